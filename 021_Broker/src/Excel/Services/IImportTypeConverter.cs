@@ -1,0 +1,14 @@
+namespace Broker.Excel.Services;
+
+using Models;
+
+/// <summary>
+/// Импортирует значение на основе данных о параметре
+/// </summary>
+public interface IImportTypeConverter
+{
+    /// <summary>
+    /// Конвертирует данные на основе типа
+    /// </summary>
+    public bool TryConvertByType<T>(string value, IExcelImportIncludeParameter parameter, out T result);
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Cat.Desktop.SDK.Dtos
+{
+    public class IdentificationMeansDto
+    {
+        public Guid ID { get; set; }
+        public string Code { get; set; }
+        public string Name { get; set; }
+        /// <summary>
+        /// BeginDate is required, and EndDate may be null.
+        /// </summary>
+        public DateTime BeginDate { get; set; }
+        public DateTime? EndDate { get; set; }
+    }
+}

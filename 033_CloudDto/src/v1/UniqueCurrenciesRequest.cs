@@ -1,0 +1,10 @@
+namespace Cloud.Dto.v1
+{
+    /// <summary>
+    /// Asks for distinct currencies used by a BIN.
+    /// </summary>
+    public class UniqueCurrenciesRequest
+    {
+        public string BIN { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Sector.Account.Clients.Commands
+{
+	public enum CloudDbNetworkAccessibleState
+	{
+		/// <summary>
+		/// Ok is zero, so default(CloudDbNetworkAccessibleState) and an unset field both read as
+		/// Ok.
+		/// </summary>
+		Ok = 0,
+		Forbidden,
+		InternalError,
+		Unavailable
+	}
+}

@@ -1,0 +1,7 @@
+namespace Sector.Account.Clients.Commands
+{
+    public class EnsureCloudDbNetworkAccessibleResponse
+    {
+        public CloudDbNetworkAccessibleState State { get; set; }
+    }
+}
