@@ -84,6 +84,7 @@ namespace Tests
                     using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
                         body = reader.ReadToEnd();
                     byte[] answer = Encoding.UTF8.GetBytes(handler(ctx.Request.Url.AbsolutePath, ctx.Request.Headers["Authorization"], body));
+                    ctx.Response.KeepAlive = false;
                     ctx.Response.ContentLength64 = answer.Length;
                     ctx.Response.OutputStream.Write(answer, 0, answer.Length);
                     ctx.Response.Close();
