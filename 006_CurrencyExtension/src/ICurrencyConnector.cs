@@ -34,9 +34,10 @@ namespace CurrencyExtension
     }
 
     /// <summary>
-    /// The country edition passed to the add-in.
+    /// The country edition passed to the add-in. Its name is the base currency's Alpha3 (Enum.GetName),
+    /// so the aliases come after the codes they stand for.
     /// </summary>
-    public enum CountryProgram { KZT, KGS }
+    public enum CountryProgram { KZT, KGS, Ru, Kazakhstan = KZT, Kyrgyzstan = KGS }
 
 
 }

@@ -35,6 +35,11 @@ namespace CurrencyLibrary
             return new MainWindow(Connection, proxy, requestCountryProgram);
         }
 
+        public UserControl GetWebRequestFailureUserControl()
+        {
+            return new UserControl() { Content = new TextBlock() { Text = "Не удалось получить курсы валют из сети. Проверьте подключение к интернету и настройки прокси-сервера.", TextWrapping = System.Windows.TextWrapping.Wrap } };
+        }
+
         public CurrencyRate CurrencyRate(DateTime date, string baseCurrencyCode, string foreignCurrencyCode, bool isAutoUpdate = false)
         {
             // Codes that differ only in case give a 1:1 rate without touching the database, even

@@ -35,8 +35,8 @@ namespace CurrencyLibrary
         private Preloader _preloader = new Preloader();
         private ObservableCollection<RateControl> lstRatesControl = new ObservableCollection<RateControl>();
 
-        private BitmapImage bmpDown = new BitmapImage(new Uri("/Images/arrow.down.png", UriKind.Relative));
-        private BitmapImage bmpUp = new BitmapImage(new Uri("/Images/arrow.up.png", UriKind.Relative));
+        private BitmapImage bmpDown = new BitmapImage(new Uri("/CurrencyLibrary;component/Images/arrow.down.png", UriKind.Relative));
+        private BitmapImage bmpUp = new BitmapImage(new Uri("/CurrencyLibrary;component/Images/arrow.up.png", UriKind.Relative));
 
         private SolidColorBrush greenCustomColor = new SolidColorBrush(new Color
                     {

@@ -74,6 +74,12 @@ namespace SolroVan
 
         private static void ForceNodeFromTemplate(XmlNode templateNode, XmlDocument elCopyDocument)
         {
+            // Only elements are matched by path; text and comments come with their imported element.
+            if (!(templateNode is XmlElement))
+            {
+                return;
+            }
+
             // Get a path to the node.
             List<XmlNode> nodes = new List<XmlNode>();
             for (var node = templateNode; node != null; node = node.ParentNode)

@@ -1,4 +1,4 @@
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using ExpImpMaster.Controls;
 
 using System.Collections.Generic;

@@ -81,13 +81,13 @@ namespace Isdoc_lib
         /// </summary>
         public interface IModelProvider
         {
-            IModelsInfo GetSqlData(object[] parameters);
+            IModelsInfo GetSqlData(params object[] parameters);
             /// <summary>
             /// Returns the ids written together with a string result; savePath defaults to empty.
             /// </summary>
             Tuple<List<Guid>, string> SerializeToJson(string jsonFolderPath, string savePath = "");
             IModelsInfo GetJsonData(string jsonFolderPath);
-            object[] Deserialize(object[] parameters);
+            object[] Deserialize(params object[] parameters);
             int GetModelType();
             void GetExportReport(IModelsInfo modelsInfo);
             string Name { get; }

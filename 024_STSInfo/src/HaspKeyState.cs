@@ -6,5 +6,7 @@ namespace STS.Info
         Absent = 1,
         Unknown = 2,
         ServiceDown = 3,
+        // Name 032 uses.
+        ServiceUnavailable = ServiceDown,
     }
 }

@@ -9,7 +9,6 @@ using Core;
 using Sector.Account;
 using Sector.Account.Models.Ticket;
 using Sector.Core;
-using Sector.Core.Exceptions;
 
 namespace STS.Info
 {

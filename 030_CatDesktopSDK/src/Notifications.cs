@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Cat.Sync.SQLite.SDK.Models;
+using Cat.Desktop.SDK.Services;
 
 namespace Cat.Desktop.SDK;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Sector.Account.Advanced;
-using Sector.Account.CryptLibrary;
+using CryptLibrary;
 using Sector.Account.Clients;
 using Sector.Account.Helpers;
 using Sector.Account.Models.Ticket;
@@ -231,7 +231,7 @@ namespace Sector.Account
                 // an exception.
                 switch (result.ResultCode)
                 {
-                    case ResultCode.Ok:
+                    case ResultCode.OK:
                         return;
                     case ResultCode.Error:
                     case ResultCode.Conflict:

@@ -9,6 +9,9 @@ namespace Sector.Account
 		Normal,
 		Warning,
 		TicketExpired,
+		// Names the callers (024, 032) use.
+		Undefined = Invalid,
+		Blocked = Invalid,
 	}
 
 	public enum LicenseType
@@ -18,6 +21,13 @@ namespace Sector.Account
 		Paid,
 		Free,
 		Advance,
+		// Names the callers (024, 025) use; no ticket carries Lease.
+		LicNone = None,
+		LicDemo = Demo,
+		LicFull = Paid,
+		LicFree = Free,
+		LicAdvance = Advance,
+		Lease,
 	}
 
 	public enum WorkplaceType
@@ -25,6 +35,14 @@ namespace Sector.Account
 		None,
 		Hasp,
 		Virtual,
-		InternetUser
+		InternetUser,
+		// Names the callers (024, 021, 025, 032) use: the dongle key and this computer's key.
+		Undefined = None,
+		Headless = Hasp,
+		Local = Hasp,
+		Physical = Hasp,
+		Normal = Hasp,
+		SectorBroker = Hasp,
+		OnPremises = Virtual,
 	}
 }

@@ -72,7 +72,8 @@ namespace Cat.Sync.SDK.Models
 				None = 0,
 				IsObfuscated = 1,
 				IsEncrypted = 2,
-				IsCodeGen = 4
+				IsCodeGen = 4,
+				PrimaryKey = 8
 			}
 
 			public string Name { get; set; }

@@ -1,6 +1,6 @@
 using Ionic.Zip;
 using Isdoc_lib;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using Newtonsoft.Json;
 
 namespace sdoc_lib.Models.CASH

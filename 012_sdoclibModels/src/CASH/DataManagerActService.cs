@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using Newtonsoft.Json;
 
 namespace sdoc_lib.Models.CASH

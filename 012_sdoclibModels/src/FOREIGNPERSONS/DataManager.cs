@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using Newtonsoft.Json;
-using sdoc_lib.TOOLS;
-using sdoc_lib.Views;
 
 namespace sdoc_lib.Models.FOREIGNPERSONS
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Data.Linq;
 using Isdoc_lib;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using Newtonsoft.Json;
 using sdoc_lib.Models.USERS;
 

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Isdoc_lib;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using Newtonsoft.Json;
 
 namespace sdoc_lib.Models.MDP
@@ -78,6 +78,15 @@ namespace sdoc_lib.Models.MDP
         public string ThisConnectionString = string.Empty;
 
         public Filter Filter { get; set; }
+
+        // No record filter for this model: the whole date window is exported.
+        public void InitFilter(object[] parameters)
+        {
+        }
+
+        public void SetFilter(List<object> list, bool ismart)
+        {
+        }
 
 
         private readonly Dictionary<string, int> deserializeCount = new Dictionary<string, int>();

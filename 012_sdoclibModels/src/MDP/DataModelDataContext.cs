@@ -6,7 +6,7 @@ using System.Linq.Expressions;
 using System.ComponentModel;
 using System;
 using Isdoc_lib;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 
 namespace sdoc_lib.Models.MDP
 {

@@ -4,8 +4,7 @@ using System.Data.Linq;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting;
-using Isdoc_lib.ExClasses;
-using Isdoc_lib.Helper;
+using static Isdoc_lib.ExClasses;
 using Newtonsoft.Json;
 
 namespace sdoc_lib.Models.SVH

@@ -6,7 +6,7 @@ using System.IO;
 using System.ComponentModel;
 using System.Globalization;
 using Isdoc_lib;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using Newtonsoft.Json;
 using sdoc_lib.Models.USERS;
 
@@ -60,6 +60,15 @@ namespace sdoc_lib.Models.StatementDT
         public Dictionary<string, int> DeserializeSkiped => deserializeSkiped;
 
         public Filter Filter { get; set; }
+
+        // No record filter for this model: the whole date window is exported.
+        public void InitFilter(object[] parameters)
+        {
+        }
+
+        public void SetFilter(List<object> list, bool ismart)
+        {
+        }
 
         #endregion Фиалды
 

@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Isdoc_lib;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using Ionic.Zip;
 using sdoc_lib.Models.USERS;
 using System.Data.Linq;

@@ -1,8 +1,7 @@
 using Isdoc_lib;
-using Isdoc_lib.ExClasses;
+using static Isdoc_lib.ExClasses;
 using ExpImpMaster;
 using ExpImpMaster.Controls;
-using ExpImpMaster.Core;
 using Ionic.Zip;
 using sdoc_lib.Models;
 using sdoc_lib.Models.BANKS;
@@ -315,7 +314,7 @@ namespace sdoc_lib
             try
             {
                 if (zipPath == null)
-                    throw new FileVersionException("Не удалось провести миграцию файла резервной копии на новую версию. Пожалуйста, обратитесь в службу технической поддержки.", FileVersionException.ErrorType.Wrong);
+                    throw new FileVersionException("Не удалось провести миграцию файла резервной копии на новую версию. Пожалуйста, обратитесь в службу технической поддержки.", FileVersionException.ErrorType.MigrationFailed);
                 if (!(uiControl is IndexControl))
                     throw new ArgumentException("unexpected type of control passed", nameof(uiControl));
 
@@ -337,7 +336,7 @@ namespace sdoc_lib
                 if (info.ProgId != EnvProviderConnector.BackupInfo.ProgId)
                     throw new Exception($"Файл который вы пытаетесь импортировать в программу {EnvProviderConnector.BackupInfo.ProgramName} принадлежит программе {info.ProgramName}!");
                 if (info.FileVersion < 2)
-                    throw new FileVersionException("Версия файла не соответствует мастеру экспорта/импорта документов. Пожалуйста обратитесь в службу технической поддержки.", FileVersionException.ErrorType.ForeignProgram);
+                    throw new FileVersionException("Версия файла не соответствует мастеру экспорта/импорта документов. Пожалуйста обратитесь в службу технической поддержки.", FileVersionException.ErrorType.IncompatibleVersion);
 
                 Version importVersion = new Version("1.9.66.3567");
                 Version fileVersion = new Version(info.ProgramVersion);
@@ -345,7 +344,7 @@ namespace sdoc_lib
                 {
                     info.ProgramVersion = EnvProviderConnector.BackupInfo.ProgramVersion;
                     info.XmlDescription = "MIGRATION";
-                    throw new FileVersionException($"Резезвная копия была создана в устаревшей версии программы {fileVersion}.\r\nНевозможно установить ее на версию начиная с {importVersion} и старше (установленная версия: {EnvProviderConnector.BackupInfo.ProgramVersion}).\r\n\r\nПрограмма может произвести миграцию со старого формата резервной копии на новый автоматически. Начать?", FileVersionException.ErrorType.Migration)
+                    throw new FileVersionException($"Резезвная копия была создана в устаревшей версии программы {fileVersion}.\r\nНевозможно установить ее на версию начиная с {importVersion} и старше (установленная версия: {EnvProviderConnector.BackupInfo.ProgramVersion}).\r\n\r\nПрограмма может произвести миграцию со старого формата резервной копии на новый автоматически. Начать?", FileVersionException.ErrorType.OldVersionFormat)
                     { Data = { { "Metadata", info.GenerateXmlFromObj("MIGRATION", "D") } } };
                 }
 
@@ -435,7 +434,7 @@ namespace sdoc_lib
             List<ImportReportInfo> reportInfo = new List<ImportReportInfo>();
             List<IModelsInfo> selectedModelInfo = modelsInfo.Where(s => s.ModelType != ModelInfoType.Users && s.isSelected).ToList();
 
-            sdoc_lib.Models.USERS.DataManager dm = new sdoc_lib.Models.USERS.DataManager(SdocConnector.ConnectionString);
+            sdoc_lib.Models.USERS.DataManager dm = new sdoc_lib.Models.USERS.DataManager(ConnectionString);
             foreach (IUsersExtendedModel exRemoteUser in exUsers.Where(p => p.IsRemote))
             {
                 if (!users.Any(p => p.Id == exRemoteUser.Id))

@@ -42,16 +42,14 @@ namespace Cat.Desktop.SDK.Helpers
         }
 
         // Распаковывает Name/TreeName дерева ТНВЭД из CData и очищает CData.
-        public static T Decrypt<T>(this TnvedDescriptionDto value, IEncryptionService service) where T : TnvedDescriptionDto
+        public static T Decrypt<T>(this T value, IEncryptionService service) where T : TnvedDescriptionDto
         {
             var map = DecryptToMap(value.CData, service);
             value.TreeName = GetValue<string>(map, "TreeName");
             value.Name = GetValue<string>(map, "Name");
 
             value.CData = null;
-            // If the instance is not actually a T, the cast gives null, but its CData has already
-            // been cleared.
-            return value as T;
+            return value;
         }
 
         // Распаковывает ставки сбора (TaxAdvalor, TaxSpecific, TaxCurrencyId) из CData и очищает её.

@@ -233,7 +233,7 @@ where
                             }
                             if(!string.IsNullOrEmpty(t?.GroupCode))
                             {
-                                _obfuscationService.Deobfuscate(t.GroupCode);
+                                t.GroupCode = _obfuscationService.Deobfuscate(t.GroupCode);
                             }
                             return (tnved, (IMNRDocsTnvedCode)t, (IMNRNormAct)a, (IMNRDocument)d);
                         },

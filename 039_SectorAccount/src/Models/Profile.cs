@@ -5,7 +5,6 @@ using System.Security.Principal;
 using System.Threading;
 using Sector.Account.Helpers;
 using Sector.Account.Models.Ticket;
-using Sector.Account.Models.Ticket.Enums;
 
 namespace Sector.Account.Models
 {

@@ -9,6 +9,11 @@ namespace Sector.Account.Clients.Commands
 		Ok = 0,
 		Forbidden,
 		InternalError,
-		Unavailable
+		Unavailable,
+		// Names 024 uses (None: no answer from the server).
+		None = Unavailable,
+		Accessible = Ok,
+		NotAccessible = Forbidden,
+		UnknownError = InternalError,
 	}
 }

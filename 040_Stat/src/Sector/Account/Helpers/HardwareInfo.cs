@@ -12,7 +12,7 @@ namespace Sector.Account.Helpers
   /// <summary>
   /// Hardware and .NET snapshot used to build a station ID; serializes to JSON for sending.
   /// </summary>
-  public sealed class HardwareInfo
+  internal sealed class HardwareInfo
   {
     /// <summary>
     /// Cached after the first local load and reused for the process lifetime; the cache has no

@@ -1,0 +1,6 @@
+namespace Cat.Desktop.SDK.Entities
+{
+    public interface IRate
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Cat.Desktop.SDK.Enums
+{
+    public enum RateByTnvedQueryType
+    {
+    }
+}

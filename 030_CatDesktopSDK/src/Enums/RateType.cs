@@ -1,0 +1,7 @@
+namespace Cat.Desktop.SDK.Enums
+{
+    public enum RateType
+    {
+        Excise
+    }
+}

@@ -1,0 +1,6 @@
+namespace Cat.Desktop.SDK.Services
+{
+    public interface IGovermentResolutions
+    {
+    }
+}

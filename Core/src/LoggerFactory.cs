@@ -1,0 +1,17 @@
+using System;
+using System.IO;
+
+namespace Core
+{
+	/// <summary>
+	/// Выдаёт журнал программы: файл %LOCALAPPDATA%\Sector\Logs\yyyy-MM-dd.log.
+	/// </summary>
+	public static class LoggerFactory
+	{
+		public static Logger GetLogger()
+		{
+			string directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Sector", "Logs");
+			return new Logger(Path.Combine(directory, DateTime.Today.ToString("yyyy-MM-dd") + ".log"));
+		}
+	}
+}
