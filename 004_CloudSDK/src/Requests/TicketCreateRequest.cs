@@ -10,7 +10,7 @@ namespace Cloud.SDK.Requests
     {
         public bool ForSupport { get; set; }
         public string Message { get; set; }
-        public DocumentType DocumentType { get; set; }
+        public Cloud.Dto.DocumentType DocumentType { get; set; }
         public string DocumentNumber { get; set; }
         /// <summary>
         /// Null when the ticket is not tied to a declaration.

@@ -1,5 +1,5 @@
 using System;
-using Cloud.SDK.Models.Common;
+using Cloud.Dto.v1;
 using Cloud.SDK.Models.DTS.Goods;
 using Cloud.SDK.Models.DTS.Main;
 

@@ -1,5 +1,7 @@
 using System;
-using Cloud.SDK.Models.Common;
+using OrganizationType = Cloud.Dto.v1.OrganizationType;
+using FilledPersonType = Cloud.Dto.v1.FilledPersonType;
+using CurrencyListType = Cloud.Dto.v1.CurrencyListType;
 using Cloud.SDK.Models.Declaration.Goods;
 using Cloud.SDK.Models.Declaration.Main;
 

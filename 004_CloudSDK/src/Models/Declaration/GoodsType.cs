@@ -1,7 +1,15 @@
 using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using Cloud.SDK.Models.Common;
+using GoodsRateType = Cloud.Dto.v1.GoodsRateType;
+using DeliveryTermType = Cloud.Dto.v1.DeliveryTermType;
+using GoodsSTZType = Cloud.Dto.v1.GoodsSTZType;
+using GoodsPreferencyType = Cloud.Dto.v1.GoodsPreferencyType;
+using GoodsProcedureType = Cloud.Dto.v1.GoodsProcedureType;
+using GoodsQuotaType = Cloud.Dto.v1.GoodsQuotaType;
+using GoodsPrecedingDocumentType = Cloud.Dto.v1.GoodsPrecedingDocumentType;
+using GoodsPercentType = Cloud.Dto.v1.GoodsPercentType;
+using PresentedDocumentType = Cloud.Dto.v1.PresentedDocumentType;
 using Cloud.SDK.Models.Declaration.Goods;
 
 namespace Cloud.SDK.Models.Declaration

@@ -23,7 +23,7 @@ namespace Cloud.SDK.Models.Share
         public string Organization { get; set; }
         public string Workplace { get; set; }
 
-        public DocumentType DocumentType { get; set; }
+        public Cloud.Dto.DocumentType DocumentType { get; set; }
         public string DocumentNumber { get; set; }
         /// <summary>
         /// Null when the ticket is not tied to a declaration.

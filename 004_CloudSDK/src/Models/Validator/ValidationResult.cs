@@ -17,6 +17,6 @@ namespace Cloud.SDK.Models.Validator
         /// field.
         /// </summary>
         public int GoodsNumber { get; set; }
-        public Box Box { get; set; }
+        public Cloud.Dto.Box Box { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-using Cloud.SDK.Models.Common;
+using Cloud.Dto.v1;
 
 namespace Cloud.SDK.Models.DTS.Goods
 {

@@ -1,5 +1,5 @@
 using System;
-using Cloud.SDK.Models.Common;
+using Cloud.Dto.v1;
 
 namespace Cloud.SDK.Models.DTS.Main
 {

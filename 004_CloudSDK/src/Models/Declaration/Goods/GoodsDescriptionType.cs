@@ -3,7 +3,7 @@ using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using Cloud.SDK.Enums;
-using Cloud.SDK.Models.Common;
+using Cloud.Dto.v1;
 
 namespace Cloud.SDK.Models.Declaration.Goods
 {
@@ -11,7 +11,7 @@ namespace Cloud.SDK.Models.Declaration.Goods
   [XmlType(AnonymousType = true)]
     public class GoodsDescriptionType
   {
-      public GoodsKindModeEnum Kind { get; set; }
+      public Cloud.Dto.GoodsDescriptionKind Kind { get; set; }
       public string GoodsDescription { get; set; }
       public string TnvedDescription { get; set; }
       public GoodsGroupInformationType[] GoodsGroupInformation { get; set; }

@@ -1,4 +1,4 @@
-using Cloud.SDK.Models.Common;
+using Cloud.Dto.v1;
 using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;

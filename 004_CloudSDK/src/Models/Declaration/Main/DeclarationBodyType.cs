@@ -2,7 +2,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.Xml.Serialization;
 using Cloud.SDK.Enums;
-using Cloud.SDK.Models.Common;
+using Cloud.Dto.v1;
 
 namespace Cloud.SDK.Models.Declaration.Main
 {
@@ -29,7 +29,7 @@ namespace Cloud.SDK.Models.Declaration.Main
       public bool ConsignorEqualDeclarant { get; set; }
       public bool ConsigneeEqualDeclarant { get; set; }
       public bool FinancialPersonEqualDeclarant { get; set; }
-      public CountryProgramEnum CountryProgram { get; set; }
+      public Cloud.Dto.CountryProgram CountryProgram { get; set; }
       public string RecipientCountryCode { get; set; }
       public RegistrationNumberType RegistrationNumber { get; set; }
       public RegimeType Regime { get; set; }

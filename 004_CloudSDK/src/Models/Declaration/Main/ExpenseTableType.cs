@@ -1,7 +1,7 @@
 using System.CodeDom.Compiler;
 using System.Xml.Serialization;
 using Cloud.SDK.Enums;
-using Cloud.SDK.Models.Common;
+using Cloud.Dto.v1;
 
 namespace Cloud.SDK.Models.Declaration.Main
 {
@@ -15,8 +15,8 @@ namespace Cloud.SDK.Models.Declaration.Main
       public decimal SumStatWeight { get; set; }
       public decimal TotalWeightBrutto { get; set; }
       public decimal TotalWeightNetto { get; set; }
-      public CalculationCostModeEnum CalcCostMode { get; set; }
-      public DirectionEnum Direction { get; set; }
+      public Cloud.Dto.CalculationCostMode CalcCostMode { get; set; }
+      public Cloud.Dto.Direction Direction { get; set; }
       public TotalValueType AgentBonus { get; set; }
       public TotalValueType PackageExpenses { get; set; }
       public TotalValueType StoreCost { get; set; }
@@ -40,6 +40,6 @@ namespace Cloud.SDK.Models.Declaration.Main
     {
         public string CurrencyCode { get; set; }
         public decimal Value { get; set; }
-        public AllocationAlgorithmEnum AllocationAlgorithm { get; set; }
+        public Cloud.Dto.AllocationAlgorithm AllocationAlgorithm { get; set; }
     }
 }

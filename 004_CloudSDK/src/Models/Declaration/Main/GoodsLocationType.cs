@@ -1,6 +1,6 @@
 using System.CodeDom.Compiler;
 using System.Xml.Serialization;
-using Cloud.SDK.Models.Common;
+using Cloud.Dto.v1;
 
 namespace Cloud.SDK.Models.Declaration.Main
 {

@@ -9,7 +9,7 @@ namespace Cloud.SDK.Models.Declaration.Main
   [XmlType(AnonymousType = true)]
     public class RegimeType
   {
-      public DirectionEnum Direction { get; set; }
+      public Cloud.Dto.Direction Direction { get; set; }
       public string CustomsProcedure { get; set; }
       public string CustomsModeCode { get; set; }
       public string CustomsModeName { get; set; }

@@ -1,0 +1,23 @@
+using System;
+
+namespace Cloud.Dto.v1
+{
+    /// <summary>
+    /// One summary row per declaration, enough to list it without loading the full document.
+    /// </summary>
+    public class DeclarationHeader
+    {
+        public Guid Id { get; set; }
+        public string Number { get; set; }
+        public string RegistrationNumber { get; set; }
+        public DateTime ExecutionDate { get; set; }
+        public string CustomsProcedure { get; set; }
+        public string CustomsModeCode { get; set; }
+        public string ConsignorName { get; set; }
+        public string ConsigneeName { get; set; }
+        public string DeclarantName { get; set; }
+        public string GoodsDescription { get; set; }
+        public int GoodsCount { get; set; }
+        public int Version { get; set; }
+    }
+}
