@@ -3,10 +3,10 @@ using System.ComponentModel;
 using Sector.Core;
 using BaseDict;
 
-namespace Discionary
+namespace BrokerDataClasses.Spr
 {
 [SaveClass(AutoIncKey=false, TableName="Country", IsHistoryTable=false)]
-public class sprCountryRec : SaveObject
+public class sprCountryRec : BaseDictionaryRecord
 {
     private string fCode;
     private string fFullName;
@@ -14,7 +14,7 @@ public class sprCountryRec : SaveObject
     private string fCodeLat;
     private string fCodeLat2;
 
-    [ DictionaryGridColumn(Name="Код", Width = 80, Sort = GridColumnSort.ASC),
+    [ DictionaryGridColumn(Name="Код", Width = 80, Sort = GridColumnSort.Ascending),
       NeedSave]
     public string Code
     {
@@ -84,6 +84,11 @@ public class sprCountryRec : SaveObject
     public sprCountryRec()
     {
     }
+
+    public override bool EqualsID(object obj)
+    {
+        return obj is sprCountryRec rec && rec.Code == Code;
+    }
 }
 
 [DictionaryAttribute]
@@ -94,9 +99,10 @@ public class sprCountry : BaseDictionary
     {
         ID = 1;
         Name = "Страны";
-        WindowType = null;
-        // The list must exist before Load fills it from the Country table.
+        WindowTypeName = null;
+        // The lists must exist before Load fills them from the Country table.
         fList = new BindingList<sprCountryRec>();
+        fOriginalList = new BindingList<sprCountryRec>();
         Load("Country");
     }
 

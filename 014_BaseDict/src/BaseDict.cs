@@ -15,7 +15,6 @@ using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Core;
 using Sector.Core;
-using DictDialogs;
 
 namespace BaseDict
 {

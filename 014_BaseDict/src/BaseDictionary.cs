@@ -22,6 +22,14 @@ namespace BaseDict
 	public class BaseDictionary
 	{
 		/// <summary>
+		/// IDs of the dictionaries callers look up by name.
+		/// </summary>
+		public static class DictionaryNameSpr
+		{
+			public const int sprTnved = 7;
+		}
+
+		/// <summary>
 		/// Public so records can zero it, and Revert set it to -1, which makes the next SetLanguage
 		/// call see a change and rebuild fList.
 		/// </summary>

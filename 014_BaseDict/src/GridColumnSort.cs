@@ -1,0 +1,9 @@
+namespace BaseDict
+{
+	public enum GridColumnSort
+	{
+		None,
+		Ascending,
+		Descending
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for DevExpress.Xpf.Editors.Settings.BaseEditSettings: how a grid column shows its values.
+using System.Windows;
+
+namespace DevExpress.Xpf.Editors.Settings
+{
+	public class BaseEditSettings : DependencyObject
+	{
+		/// <summary>
+		/// A value equal to this one is shown as empty.
+		/// </summary>
+		public object NullValue { get; set; }
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for DevExpress.Xpf.Editors.Settings.TextEditSettings.
+using System.Windows;
+
+namespace DevExpress.Xpf.Editors.Settings
+{
+	public class TextEditSettings : BaseEditSettings
+	{
+		public TextWrapping TextWrapping { get; set; } = TextWrapping.NoWrap;
+
+		/// <summary>
+		/// The template of the tooltip a cell shows with its full text.
+		/// </summary>
+		public DataTemplate TrimmedTextToolTipContentTemplate { get; set; }
+	}
+}

@@ -1,0 +1,209 @@
+// Stand-in for DevExpress.Xpf.Grid.DataViewBase: shows a GridControl's rows in a WPF DataGrid,
+// filtered by SearchString and the columns' AutoFilterValue, sorted by the columns' SortOrder.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Data;
+
+namespace DevExpress.Xpf.Grid
+{
+	public class DataViewBase : ContentControl
+	{
+		public static readonly DependencyProperty FocusedRowProperty = DependencyProperty.Register("FocusedRow", typeof(object), typeof(DataViewBase),
+			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DataViewBase)d).OnFocusedRowChanged(e.OldValue, e.NewValue)));
+
+		public static readonly DependencyProperty SearchStringProperty = DependencyProperty.Register("SearchString", typeof(string), typeof(DataViewBase),
+			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DataViewBase)d).Refresh()));
+
+		private readonly DataGrid fDataGrid;
+		private List<object> fRows = new List<object>();
+		private bool fAllowEditing = true;
+		private bool fSelecting;
+
+		public DataViewBase()
+		{
+			fDataGrid = new DataGrid
+			{
+				AutoGenerateColumns = false,
+				CanUserAddRows = false,
+				CanUserDeleteRows = false,
+				SelectionMode = DataGridSelectionMode.Single,
+				HeadersVisibility = DataGridHeadersVisibility.Column
+			};
+			fDataGrid.SelectionChanged += delegate
+			{
+				if (!fSelecting)
+				{
+					FocusedRow = fDataGrid.SelectedItem;
+				}
+			};
+			Content = fDataGrid;
+		}
+
+		public event FocusedRowChangedEventHandler FocusedRowChanged;
+
+		public GridControl Grid { get; internal set; }
+
+		public object FocusedRow
+		{
+			get { return GetValue(FocusedRowProperty); }
+			set { SetValue(FocusedRowProperty, value); }
+		}
+
+		/// <summary>
+		/// The position of the focused row among the shown rows; -1 when no row is focused.
+		/// </summary>
+		public int FocusedRowHandle
+		{
+			get { return FocusedRow == null ? -1 : fRows.IndexOf(FocusedRow); }
+		}
+
+		public string SearchString
+		{
+			get { return (string)GetValue(SearchStringProperty); }
+			set { SetValue(SearchStringProperty, value); }
+		}
+
+		public bool AllowEditing
+		{
+			get { return fAllowEditing; }
+			set { fAllowEditing = value; Refresh(); }
+		}
+
+		public void MoveNextRow()
+		{
+			int handle = FocusedRowHandle;
+			if (handle + 1 < fRows.Count)
+			{
+				FocusedRow = fRows[handle + 1];
+			}
+		}
+
+		public void MovePrevRow()
+		{
+			int handle = FocusedRowHandle;
+			if (handle > 0)
+			{
+				FocusedRow = fRows[handle - 1];
+			}
+		}
+
+		/// <summary>
+		/// Rebuilds the columns and rows. When the focused row is gone, the row now at its
+		/// position is focused.
+		/// </summary>
+		internal void Refresh()
+		{
+			if (Grid == null)
+			{
+				return;
+			}
+			int oldHandle = FocusedRowHandle;
+			List<GridColumn> columns = Grid.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex < 0 ? int.MaxValue : c.VisibleIndex).ToList();
+			fDataGrid.Columns.Clear();
+			foreach (GridColumn column in columns)
+			{
+				fDataGrid.Columns.Add(column.CreateColumn(AllowEditing));
+			}
+
+			IEnumerable<object> rows = (Grid.ItemsSource as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
+			rows = rows.Where(row => IsShown(row, columns));
+			IOrderedEnumerable<object> sorted = null;
+			foreach (GridColumn column in columns.Where(c => c.SortOrder != ColumnSortOrder.None))
+			{
+				GridColumn sortColumn = column;
+				Func<object, object> key = row => sortColumn.GetCellValue(row);
+				bool descending = column.SortOrder == ColumnSortOrder.Descending;
+				if (sorted == null)
+				{
+					sorted = descending ? rows.OrderByDescending(key) : rows.OrderBy(key);
+				}
+				else
+				{
+					sorted = descending ? sorted.ThenByDescending(key) : sorted.ThenBy(key);
+				}
+			}
+			fRows = (sorted ?? rows).ToList();
+
+			fSelecting = true;
+			fDataGrid.ItemsSource = fRows;
+			fSelecting = false;
+			if (FocusedRow != null && !fRows.Contains(FocusedRow) && oldHandle >= 0 && fRows.Count > 0)
+			{
+				FocusedRow = fRows[Math.Min(oldHandle, fRows.Count - 1)];
+			}
+			else
+			{
+				SelectFocusedRow();
+			}
+		}
+
+		private bool IsShown(object row, List<GridColumn> columns)
+		{
+			string search = SearchString;
+			if (!string.IsNullOrEmpty(search) && !columns.Any(c => CellText(c, row).IndexOf(search, StringComparison.CurrentCultureIgnoreCase) >= 0))
+			{
+				return false;
+			}
+			foreach (GridColumn column in Grid.Columns)
+			{
+				string filter = column.AutoFilterValue?.ToString();
+				if (string.IsNullOrEmpty(filter))
+				{
+					continue;
+				}
+				string text = CellText(column, row);
+				bool match;
+				switch (column.AutoFilterCondition)
+				{
+					case AutoFilterCondition.Contains:
+						match = text.IndexOf(filter, StringComparison.CurrentCultureIgnoreCase) >= 0;
+						break;
+					case AutoFilterCondition.Equals:
+						match = string.Equals(text, filter, StringComparison.CurrentCultureIgnoreCase);
+						break;
+					default:
+						match = text.StartsWith(filter, StringComparison.CurrentCultureIgnoreCase);
+						break;
+				}
+				if (!match)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		private static string CellText(GridColumn column, object row)
+		{
+			return column.GetCellValue(row)?.ToString() ?? string.Empty;
+		}
+
+		private void OnFocusedRowChanged(object oldRow, object newRow)
+		{
+			SelectFocusedRow();
+			FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(oldRow, newRow));
+		}
+
+		private void SelectFocusedRow()
+		{
+			fSelecting = true;
+			try
+			{
+				object row = FocusedRow != null && fRows.Contains(FocusedRow) ? FocusedRow : null;
+				fDataGrid.SelectedItem = row;
+				if (row != null)
+				{
+					fDataGrid.ScrollIntoView(row);
+				}
+			}
+			finally
+			{
+				fSelecting = false;
+			}
+		}
+	}
+}

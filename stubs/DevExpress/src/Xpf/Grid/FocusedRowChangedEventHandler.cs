@@ -1,0 +1,5 @@
+// Stand-in for DevExpress.Xpf.Grid.FocusedRowChangedEventHandler.
+namespace DevExpress.Xpf.Grid
+{
+	public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
+}

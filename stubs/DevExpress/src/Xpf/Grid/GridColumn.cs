@@ -1,0 +1,113 @@
+// Stand-in for DevExpress.Xpf.Grid.GridColumn: one column of a GridControl, shown as a WPF DataGrid column.
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using DevExpress.Data;
+using DevExpress.Utils;
+using DevExpress.Xpf.Editors.Settings;
+using DevExpress.XtraGrid;
+
+namespace DevExpress.Xpf.Grid
+{
+	public class GridColumn : DependencyObject
+	{
+		private string fFieldName;
+		private object fHeader;
+		private double fWidth;
+		private DefaultBoolean fAllowEditing = DefaultBoolean.Default;
+		private bool fReadOnly;
+		private BaseEditSettings fEditSettings;
+		private bool fVisible = true;
+		private int fVisibleIndex = -1;
+		private ColumnSortOrder fSortOrder;
+		private AutoFilterCondition fAutoFilterCondition;
+		private object fAutoFilterValue;
+
+		internal GridControl Owner { get; set; }
+
+		public string FieldName { get { return fFieldName; } set { fFieldName = value; Changed(); } }
+
+		public object Header { get { return fHeader; } set { fHeader = value; Changed(); } }
+
+		public double Width { get { return fWidth; } set { fWidth = value; Changed(); } }
+
+		public DefaultBoolean AllowEditing { get { return fAllowEditing; } set { fAllowEditing = value; Changed(); } }
+
+		public bool ReadOnly { get { return fReadOnly; } set { fReadOnly = value; Changed(); } }
+
+		public BaseEditSettings EditSettings { get { return fEditSettings; } set { fEditSettings = value; Changed(); } }
+
+		public bool Visible { get { return fVisible; } set { fVisible = value; Changed(); } }
+
+		/// <summary>
+		/// Columns with an index come first in its order; -1 keeps the order of the collection.
+		/// </summary>
+		public int VisibleIndex { get { return fVisibleIndex; } set { fVisibleIndex = value; Changed(); } }
+
+		public ColumnSortMode SortMode { get; set; }
+
+		public ColumnSortOrder SortOrder { get { return fSortOrder; } set { fSortOrder = value; Changed(); } }
+
+		public AutoFilterCondition AutoFilterCondition { get { return fAutoFilterCondition; } set { fAutoFilterCondition = value; Changed(); } }
+
+		/// <summary>
+		/// Rows whose text in this column doesn't match the value (by AutoFilterCondition) are hidden.
+		/// </summary>
+		public object AutoFilterValue { get { return fAutoFilterValue; } set { fAutoFilterValue = value; Changed(); } }
+
+		/// <summary>
+		/// The value of FieldName (a property path such as "Function.ID") in the row.
+		/// </summary>
+		internal object GetCellValue(object row)
+		{
+			if (row == null || string.IsNullOrEmpty(FieldName))
+			{
+				return row;
+			}
+			object value = row;
+			foreach (string name in FieldName.Split('.'))
+			{
+				value = value == null ? null : TypeDescriptor.GetProperties(value).Find(name, false)?.GetValue(value);
+			}
+			return value;
+		}
+
+		internal DataGridColumn CreateColumn(bool viewAllowsEditing)
+		{
+			bool readOnly = ReadOnly || AllowEditing == DefaultBoolean.False || !viewAllowsEditing;
+			Binding binding = new Binding(FieldName ?? string.Empty) { Mode = readOnly ? BindingMode.OneWay : BindingMode.TwoWay };
+			if (EditSettings != null)
+			{
+				binding.Converter = new CellValueConverter(EditSettings);
+			}
+			DataGridTextColumn column = new DataGridTextColumn
+			{
+				Header = Header ?? FieldName,
+				Binding = binding,
+				IsReadOnly = readOnly
+			};
+			if (Width > 0)
+			{
+				column.Width = new DataGridLength(Width);
+			}
+			if (SortOrder != ColumnSortOrder.None)
+			{
+				column.SortDirection = SortOrder == ColumnSortOrder.Ascending ? ListSortDirection.Ascending : ListSortDirection.Descending;
+			}
+			TextEditSettings textSettings = EditSettings as TextEditSettings;
+			if (textSettings != null && textSettings.TextWrapping != TextWrapping.NoWrap)
+			{
+				Style style = new Style(typeof(TextBlock));
+				style.Setters.Add(new Setter(TextBlock.TextWrappingProperty, textSettings.TextWrapping));
+				column.ElementStyle = style;
+			}
+			return column;
+		}
+
+		private void Changed()
+		{
+			Owner?.RefreshData();
+		}
+	}
+}

@@ -1,0 +1,117 @@
+// Stand-in for DevExpress.Xpf.Grid.GridControl: shows ItemsSource by Columns in its View.
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace DevExpress.Xpf.Grid
+{
+	public class GridControl : ContentControl
+	{
+		public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(GridControl),
+			new PropertyMetadata(null, (d, e) => ((GridControl)d).OnItemsSourceChanged(e.OldValue, e.NewValue)));
+
+		public static readonly DependencyProperty ViewProperty = DependencyProperty.Register("View", typeof(DataViewBase), typeof(GridControl),
+			new PropertyMetadata(null, (d, e) => ((GridControl)d).OnViewChanged((DataViewBase)e.OldValue, (DataViewBase)e.NewValue)));
+
+		private bool fRefreshPending;
+
+		public GridControl()
+		{
+			Columns = new GridColumnCollection(this);
+			View = new TableView();
+		}
+
+		public object ItemsSource
+		{
+			get { return GetValue(ItemsSourceProperty); }
+			set { SetValue(ItemsSourceProperty, value); }
+		}
+
+		public DataViewBase View
+		{
+			get { return (DataViewBase)GetValue(ViewProperty); }
+			set { SetValue(ViewProperty, value); }
+		}
+
+		public GridColumnCollection Columns { get; }
+
+		public object GetFocusedRow()
+		{
+			return View?.FocusedRow;
+		}
+
+		/// <summary>
+		/// The row at the index of ItemsSource, or null when there is none.
+		/// </summary>
+		public object GetRowByListIndex(int listIndex)
+		{
+			IList list = ItemsSource as IList;
+			return list != null && listIndex >= 0 && listIndex < list.Count ? list[listIndex] : null;
+		}
+
+		/// <summary>
+		/// Shows the current rows of ItemsSource again.
+		/// </summary>
+		public void RefreshData()
+		{
+			View?.Refresh();
+		}
+
+		private void OnViewChanged(DataViewBase oldView, DataViewBase newView)
+		{
+			if (oldView != null)
+			{
+				oldView.Grid = null;
+			}
+			if (newView != null)
+			{
+				newView.Grid = this;
+			}
+			Content = newView;
+			RefreshData();
+		}
+
+		private void OnItemsSourceChanged(object oldSource, object newSource)
+		{
+			if (oldSource is IBindingList oldBindingList)
+			{
+				oldBindingList.ListChanged -= Source_Changed;
+			}
+			else if (oldSource is INotifyCollectionChanged oldCollection)
+			{
+				oldCollection.CollectionChanged -= Source_Changed;
+			}
+			if (newSource is IBindingList newBindingList)
+			{
+				newBindingList.ListChanged += Source_Changed;
+			}
+			else if (newSource is INotifyCollectionChanged newCollection)
+			{
+				newCollection.CollectionChanged += Source_Changed;
+			}
+			RefreshData();
+		}
+
+		/// <summary>
+		/// Changes of the source are shown once the dispatcher is idle, so a reload of many rows
+		/// refreshes the view once.
+		/// </summary>
+		private void Source_Changed(object sender, EventArgs e)
+		{
+			if (fRefreshPending)
+			{
+				return;
+			}
+			fRefreshPending = true;
+			Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(delegate
+			{
+				fRefreshPending = false;
+				RefreshData();
+			}));
+		}
+	}
+}
