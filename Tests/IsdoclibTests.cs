@@ -33,15 +33,11 @@ namespace Tests
         [TestMethod]
         public void AssemblyLoaderFindsImplementation()
         {
+            // The plug-in that the export/import master loads: 012's LibraryManager.
             var loader = new AssemblyLoader(null);
-            string file = typeof(IsdoclibTests).Assembly.Location;
-            Assert.IsInstanceOfType(loader.GetExtension<ExClasses.ISelecteble>(file), typeof(SelectablePlugin));
-            Assert.IsNull(loader.GetExtension<ExClasses.IUsersAndDocsIds>(file));
-        }
-
-        public class SelectablePlugin : ExClasses.ISelecteble
-        {
-            public bool IsSelected { get; set; }
+            string file = typeof(sdoc_lib.LibraryManager).Assembly.Location;
+            Assert.IsInstanceOfType(loader.GetExtension<ISdocConnector>(file), typeof(sdoc_lib.LibraryManager));
+            Assert.IsNull(loader.GetExtension<IEnvProviderConnector>(file));
         }
     }
 }
