@@ -209,7 +209,7 @@ namespace RepoLibrary
 
                     // Only plain text opens the in-place editor; template texts only take right
                     // clicks.
-                    if (printText.TemplateType == TemplateType.None)
+                    if (printText.TemplateType == PrintCore.TemplateTypes.User)
                         WeakEventManager<TextBlock, MouseButtonEventArgs>.AddHandler(txt, "MouseLeftButtonDown", textBlock_MouseLeftButtonDown);
 
                     WeakEventManager<TextBlock, MouseButtonEventArgs>.AddHandler(txt, "MouseRightButtonDown", textBlock_MouseRightButtonDown);

@@ -1,6 +1,5 @@
 namespace RepoLibrary
 {
-    using BrokerDataClasses;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

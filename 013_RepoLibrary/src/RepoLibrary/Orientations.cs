@@ -1,0 +1,8 @@
+namespace RepoLibrary
+{
+    public enum Orientations
+    {
+        Horizontal,
+        Vertical
+    }
+}
