@@ -7,7 +7,7 @@ namespace DevExpress.Xpf.Editors
 	public class BaseEdit : Control
 	{
 		public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BaseEdit),
-			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((BaseEdit)d).OnEditValueChanged(e.OldValue, e.NewValue)));
+			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((BaseEdit)d).ChangeEditValue(e.OldValue, e.NewValue)));
 
 		public object EditValue
 		{
@@ -17,6 +17,43 @@ namespace DevExpress.Xpf.Editors
 
 		protected virtual void OnEditValueChanged(object oldValue, object newValue)
 		{
+		}
+
+		public static readonly RoutedEvent EditValueChangedEvent = EventManager.RegisterRoutedEvent("EditValueChanged", RoutingStrategy.Direct, typeof(EditValueChangedEventHandler), typeof(BaseEdit));
+		public static readonly RoutedEvent EditValueChangingEvent = EventManager.RegisterRoutedEvent("EditValueChanging", RoutingStrategy.Direct, typeof(EditValueChangingEventHandler), typeof(BaseEdit));
+		public static readonly RoutedEvent ValidateEvent = EventManager.RegisterRoutedEvent("Validate", RoutingStrategy.Direct, typeof(ValidationEventHandler), typeof(BaseEdit));
+
+		public event EditValueChangedEventHandler EditValueChanged
+		{
+			add { AddHandler(EditValueChangedEvent, value); }
+			remove { RemoveHandler(EditValueChangedEvent, value); }
+		}
+
+		public event EditValueChangingEventHandler EditValueChanging
+		{
+			add { AddHandler(EditValueChangingEvent, value); }
+			remove { RemoveHandler(EditValueChangingEvent, value); }
+		}
+
+		public event ValidationEventHandler Validate
+		{
+			add { AddHandler(ValidateEvent, value); }
+			remove { RemoveHandler(ValidateEvent, value); }
+		}
+
+		// A change a Changing handler cancels is undone; otherwise it is validated, shown and announced.
+		private void ChangeEditValue(object oldValue, object newValue)
+		{
+			EditValueChangingEventArgs changing = new EditValueChangingEventArgs(oldValue, newValue) { RoutedEvent = EditValueChangingEvent };
+			RaiseEvent(changing);
+			if (changing.IsCancel)
+			{
+				EditValue = oldValue;
+				return;
+			}
+			RaiseEvent(new ValidationEventArgs(newValue) { RoutedEvent = ValidateEvent });
+			OnEditValueChanged(oldValue, newValue);
+			RaiseEvent(new EditValueChangedEventArgs(oldValue, newValue) { RoutedEvent = EditValueChangedEvent });
 		}
 	}
 }

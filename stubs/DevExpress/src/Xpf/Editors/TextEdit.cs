@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.Xpf.Editors.TextEdit: a WPF TextBox whose text is kept equal to EditValue.
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 namespace DevExpress.Xpf.Editors
@@ -19,7 +20,20 @@ namespace DevExpress.Xpf.Editors
 				Mode = BindingMode.TwoWay,
 				UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
 			});
+			textBox.SetBinding(TextBox.MaxLengthProperty, new Binding("MaxLength") { RelativeSource = RelativeSource.TemplatedParent });
+			textBox.SetBinding(TextBoxBase.IsReadOnlyProperty, new Binding("IsReadOnly") { RelativeSource = RelativeSource.TemplatedParent });
 			Template = new ControlTemplate(typeof(TextEdit)) { VisualTree = textBox };
+		}
+
+		/// <summary>Text shown while the editor is empty (kept, not drawn, by the stand-in).</summary>
+		public string NullText { get; set; }
+
+		public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(TextEdit));
+
+		public bool IsReadOnly
+		{
+			get { return (bool)GetValue(IsReadOnlyProperty); }
+			set { SetValue(IsReadOnlyProperty, value); }
 		}
 
 		public string Text
@@ -27,6 +41,18 @@ namespace DevExpress.Xpf.Editors
 			get { return (string)GetValue(TextProperty); }
 			set { SetValue(TextProperty, value); }
 		}
+
+		public static readonly DependencyProperty MaxLengthProperty = DependencyProperty.Register("MaxLength", typeof(int), typeof(TextEdit));
+
+		/// <summary>The most characters that can be typed; 0 for no limit.</summary>
+		public int MaxLength
+		{
+			get { return (int)GetValue(MaxLengthProperty); }
+			set { SetValue(MaxLengthProperty, value); }
+		}
+
+		/// <summary>Kept only; no mask is applied to the typed text.</summary>
+		public MaskType MaskType { get; set; }
 
 		protected override void OnEditValueChanged(object oldValue, object newValue)
 		{

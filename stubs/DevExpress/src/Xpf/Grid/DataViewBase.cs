@@ -3,7 +3,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Data;
@@ -103,13 +105,17 @@ namespace DevExpress.Xpf.Grid
 			}
 			int oldHandle = FocusedRowHandle;
 			List<GridColumn> columns = Grid.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex < 0 ? int.MaxValue : c.VisibleIndex).ToList();
+			if (columns.Count == 0 && Grid.AutoPopulateColumns)
+			{
+				columns = AutoColumns(Grid.Rows);
+			}
 			fDataGrid.Columns.Clear();
 			foreach (GridColumn column in columns)
 			{
 				fDataGrid.Columns.Add(column.CreateColumn(AllowEditing));
 			}
 
-			IEnumerable<object> rows = (Grid.ItemsSource as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
+			IEnumerable<object> rows = Grid.Rows?.Cast<object>() ?? Enumerable.Empty<object>();
 			rows = rows.Where(row => IsShown(row, columns));
 			IOrderedEnumerable<object> sorted = null;
 			foreach (GridColumn column in columns.Where(c => c.SortOrder != ColumnSortOrder.None))
@@ -141,8 +147,44 @@ namespace DevExpress.Xpf.Grid
 			}
 		}
 
+		/// <summary>
+		/// One column for each field of the rows (a DataView's columns, else the first row's properties).
+		/// </summary>
+		private static List<GridColumn> AutoColumns(IEnumerable rows)
+		{
+			PropertyDescriptorCollection properties = rows is ITypedList typed ? typed.GetItemProperties(null)
+				: rows?.Cast<object>().Select(TypeDescriptor.GetProperties).FirstOrDefault();
+			return properties?.Cast<PropertyDescriptor>().Select(p => new GridColumn { FieldName = p.Name }).ToList() ?? new List<GridColumn>();
+		}
+
+		/// <summary>
+		/// Whether the row passes the grid's FilterString "[Field] = Value".
+		/// </summary>
+		private bool MatchesFilterString(object row)
+		{
+			if (!Grid.IsFilterEnabled)
+			{
+				return true;
+			}
+			if (LikeFilter.TryMatch(Grid.FilterString, row, out bool like))
+			{
+				return like;
+			}
+			Match match = Regex.Match(Grid.FilterString ?? string.Empty, @"^\s*\[([^\]]+)\]\s*=\s*'?([^']*?)'?\s*$");
+			if (!match.Success)
+			{
+				return true;
+			}
+			object value = new GridColumn { FieldName = match.Groups[1].Value }.GetCellValue(row);
+			return string.Equals(value?.ToString(), match.Groups[2].Value, StringComparison.OrdinalIgnoreCase);
+		}
+
 		private bool IsShown(object row, List<GridColumn> columns)
 		{
+			if (!MatchesFilterString(row))
+			{
+				return false;
+			}
 			string search = SearchString;
 			if (!string.IsNullOrEmpty(search) && !columns.Any(c => CellText(c, row).IndexOf(search, StringComparison.CurrentCultureIgnoreCase) >= 0))
 			{

@@ -39,6 +39,41 @@ namespace DevExpress.Xpf.Grid
 
 		public GridColumnCollection Columns { get; }
 
+		/// <summary>
+		/// With no Columns, one column is shown for each field of the rows.
+		/// </summary>
+		public bool AutoPopulateColumns { get; set; }
+
+		private string fFilterString;
+
+		/// <summary>
+		/// Shows only the rows whose field equals the value: "[Field] = Value".
+		/// </summary>
+		public string FilterString
+		{
+			get { return fFilterString; }
+			set { fFilterString = value; RefreshData(); }
+		}
+
+		private bool fIsFilterEnabled = true;
+
+		/// <summary>
+		/// When false, FilterString is kept but not applied.
+		/// </summary>
+		public bool IsFilterEnabled
+		{
+			get { return fIsFilterEnabled; }
+			set { fIsFilterEnabled = value; RefreshData(); }
+		}
+
+		/// <summary>
+		/// The rows of ItemsSource; a DataTable gives its DefaultView.
+		/// </summary>
+		internal IEnumerable Rows
+		{
+			get { return (ItemsSource as IListSource)?.GetList() ?? ItemsSource as IEnumerable; }
+		}
+
 		public object GetFocusedRow()
 		{
 			return View?.FocusedRow;
@@ -77,6 +112,8 @@ namespace DevExpress.Xpf.Grid
 
 		private void OnItemsSourceChanged(object oldSource, object newSource)
 		{
+			oldSource = (oldSource as IListSource)?.GetList() ?? oldSource;
+			newSource = (newSource as IListSource)?.GetList() ?? newSource;
 			if (oldSource is IBindingList oldBindingList)
 			{
 				oldBindingList.ListChanged -= Source_Changed;

@@ -4,5 +4,13 @@ namespace DevExpress.Xpf.Grid
 	public class TableView : DataViewBase
 	{
 		public bool ShowAutoFilterRow { get; set; }
+
+		public bool AutoWidth { get; set; }
+
+		public bool ShowGroupPanel { get; set; }
+
+		public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
+
+		public GridViewNavigationStyle NavigationStyle { get; set; }
 	}
 }

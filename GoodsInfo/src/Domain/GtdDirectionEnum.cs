@@ -1,0 +1,11 @@
+namespace GoodsInfo.Domain
+{
+    /// <summary>
+    /// Направление перемещения товара.
+    /// </summary>
+    public enum GtdDirectionEnum
+    {
+        Import,
+        Export
+    }
+}

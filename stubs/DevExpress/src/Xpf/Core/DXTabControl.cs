@@ -1,0 +1,26 @@
+// Stand-in for DevExpress.Xpf.Core.DXTabControl: a WPF TabControl.
+using System.Windows.Controls;
+
+namespace DevExpress.Xpf.Core
+{
+	public class DXTabControl : TabControl
+	{
+		private int fSelectedIndex = -1;
+
+		public DXTabControl()
+		{
+			// Selection changes of lists inside the tabs bubble up here too; only the tabs' own are passed on.
+			base.SelectionChanged += (s, e) =>
+			{
+				if (e.OriginalSource == this)
+				{
+					int oldIndex = fSelectedIndex;
+					fSelectedIndex = SelectedIndex;
+					SelectionChanged?.Invoke(this, new TabControlSelectionChangedEventArgs(oldIndex, fSelectedIndex));
+				}
+			};
+		}
+
+		public new event TabControlSelectionChangedEventHandler SelectionChanged;
+	}
+}
