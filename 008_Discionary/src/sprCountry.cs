@@ -130,6 +130,19 @@ public class sprCountry : BaseDictionary
     }
 
     /// <summary>
+    /// Looks up a country by its two-letter Latin code (CodeLat2), ignoring spaces and case.
+    /// </summary>
+    public sprCountryRec GetCountryByCodeLat2(string code)
+    {
+        if (code == null)
+            return null;
+        foreach (sprCountryRec rec in fList)
+            if (!string.IsNullOrEmpty(rec.CodeLat2) && rec.CodeLat2.Trim().ToUpper() == code.Trim().ToUpper())
+                return rec;
+        return null;
+    }
+
+    /// <summary>
     /// Always returns null, whatever is passed.
     /// </summary>
     public override object GetDictionaryRecord(object obj)

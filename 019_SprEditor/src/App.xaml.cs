@@ -1,4 +1,9 @@
+using System;
+using System.IO;
 using System.Windows;
+using BaseDict;
+using BrokerDataClasses;
+using Sector.Core;
 
 namespace SprEditor
 {
@@ -7,5 +12,28 @@ namespace SprEditor
     /// </summary>
     public partial class App : Application
     {
+        /// <summary>
+        /// The dictionaries load from SQL Server when created, so the connection from default.udl
+        /// beside the program is opened and AppData.Dictionarys filled before MainWindow.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            try
+            {
+                MSSQLUtils.Connect(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "default.udl"));
+                AppData.Dictionarys.Load(typeof(AppData).Assembly, typeof(App).Assembly);
+                // The country dictionary lives in its own assembly (Discionary).
+                var countries = new DictionaryList();
+                countries.Load(typeof(BrokerDataClasses.Spr.sprCountry).Assembly, typeof(App).Assembly);
+                AppData.Dictionarys.AddRange(countries);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                Shutdown();
+                return;
+            }
+            base.OnStartup(e);
+        }
     }
 }

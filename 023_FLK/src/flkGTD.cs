@@ -21,7 +21,7 @@ namespace FLK
         /// Per-goods snapshot of the box A date, TNVED code, combined procedure code, restriction
         /// sign and goods number.
         /// </summary>
-        class INDATA_NTR
+        internal class INDATA_NTR
         {
             public DateTime ga;
             public string goody_g33;

@@ -1,8 +1,8 @@
 using BrokerDataClasses;
 using BrokerDataClasses.KDT;
 using BrokerDataClasses.KDTKTS;
-using BrokerDataClasses.AppData;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.Spr;
 using System;
 using System.Collections.Generic;

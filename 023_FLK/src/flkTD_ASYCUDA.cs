@@ -1,5 +1,3 @@
-using BodyBase.Asycuda.Customs;
-using Broker.Asycuda;
 using BrokerDataClasses;
 using System;
 using System.Collections.Generic;
@@ -8,11 +6,9 @@ using System.Threading.Tasks;
 using Cat.Desktop.SDK;
 using Cat.Desktop.SDK.Services;
 
-using Broker;
-using Broker.Asycuda.Gtd.Customs;
-using Broker.CommonControls;
-using Core.Asycuda.Model.CatalogModel;
-using flkGTD;
+using Broker.Transit;
+using static FLK.flkGTD;
+using Transit = BrokerDataClasses.Transit;
 
 namespace FLK
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.XPath;
 using AppData = BrokerDataClasses.AppData;
 using ELFunctionAttribute = BrokerDataClasses.ELFunctionAttribute;
-using CustomRelationHelper = BrokerDataClasses.CustomRelationHelper;
 using ELFunctionResult = BrokerDataClasses.ELFunctionResult;
 using LocalFLKConfig = BrokerDataClasses.LocalFLKConfig;
 

@@ -96,7 +96,7 @@ namespace ELFunctions
 
 			// The list is fetched once per declaration. IndexOf is an exact, case-sensitive match,
 			// so "01011 " with a trailing space is reported.
-			List<string> list = ((Spr.sprDocumentCode)AppData.Dictionarys.GetDictionary(SprCodeClass.DocumentCode, dDeclarationDate)).GetCodeList();
+			List<string> list = ((BrokerDataClasses.Spr.sprDocumentCode)AppData.Dictionarys.GetDictionary(SprCodeClass.DocumentCode, dDeclarationDate)).GetCodeList();
 
 			if (nodes != null)
 			{

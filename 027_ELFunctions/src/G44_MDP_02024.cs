@@ -111,7 +111,7 @@ namespace ELFunctions
 
 			// The code list is loaded but not consulted below. Loading it still requires the
 			// dictionary to exist for that date.
-			List<string> list = ((Spr.sprDocumentCode)AppData.Dictionarys.GetDictionary(SprCodeClass.DocumentCode, dDeclarationDate)).GetCodeList();
+			List<string> list = ((BrokerDataClasses.Spr.sprDocumentCode)AppData.Dictionarys.GetDictionary(SprCodeClass.DocumentCode, dDeclarationDate)).GetCodeList();
 
 			if (nodes != null)
 			{

@@ -88,9 +88,9 @@ namespace CommonLib
         /// <summary>
         /// Asynchronously determines whether a synchronization operation is currently running on any external instance.
         /// </summary>
-        /// <returns>A tuple containing two values: the first indicates whether an external synchronization service instance is
-        /// running; the second indicates whether a synchronization operation is currently in progress.</returns>
-        Task<(bool Running, bool InProgress)> IsExternalSyncRunning();
+        /// <returns>A tuple containing two values: the first indicates whether another instance is synchronizing catalogs of
+        /// the same structure version; the second whether it is synchronizing catalogs of a different structure version.</returns>
+        Task<(bool InProcess, bool InProcessDifferentStructVersion)> IsExternalSyncRunning();
         
         /// <summary>
         /// Sets the sync image shown in the synchronization notification window.

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using BrokerDataClasses;
-using BrokerDataClasses.Service.GTDService;
+using static BrokerDataClasses.Service.GTDService;
 using Newtonsoft.Json;
 
 namespace CommonLib

@@ -19,6 +19,25 @@ namespace Core
 		public string FileName { get; }
 
 		/// <summary>
+		/// Записывает строку текста; ошибка записи журнала не выходит наружу.
+		/// </summary>
+		public void LogText(string text)
+		{
+			string line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} [INFO] {1}{2}", DateTime.Now, text, Environment.NewLine);
+			try
+			{
+				lock (Sync)
+				{
+					Directory.CreateDirectory(Path.GetDirectoryName(FileName));
+					File.AppendAllText(FileName, line, Encoding.UTF8);
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		/// <summary>
 		/// Записывает исключение со всеми вложенными; ошибка записи журнала не выходит наружу.
 		/// </summary>
 		public void LogException(Exception ex)

@@ -29,15 +29,65 @@ namespace Sector.Core
 		public event EventHandler Saved;
 
 		/// <summary>
+		/// Raised at the start of every Save.
+		/// </summary>
+		public event EventHandler Saving;
+
+		/// <summary>
 		/// Set on the copy an edit dialog works on.
 		/// </summary>
 		[XmlIgnore]
 		public bool IsEditRecord { get; set; }
 
 		/// <summary>
+		/// Объект-владелец (документ для товара, товар для строки графы).
+		/// </summary>
+		[XmlIgnore]
+		public SaveObject MainObject { get; set; }
+
+		/// <summary>
+		/// The nearest owner (along MainObject) of the given type, or null.
+		/// </summary>
+		public T GetParentObject<T>() where T : SaveObject
+		{
+			for (SaveObject owner = MainObject; owner != null; owner = owner.MainObject)
+			{
+				if (owner is T found)
+				{
+					return found;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// The key value the record was last loaded or saved with; null for a new record.
 		/// </summary>
 		internal object StoredKey { get; private set; }
+
+		/// <summary>
+		/// Takes over the stored state of another record of the same table, so that Save updates
+		/// that record instead of inserting a new one.
+		/// </summary>
+		public void TakeStoredState(SaveObject stored)
+		{
+			fStored = stored.fStored;
+			StoredKey = stored.StoredKey;
+		}
+
+		/// <summary>
+		/// Whether the record is in its table (Save updates it) or new (Save inserts it); setting it
+		/// true takes the current key as the stored one.
+		/// </summary>
+		protected bool IsStored
+		{
+			get { return fStored; }
+			set
+			{
+				fStored = value;
+				StoredKey = value ? GetKeyProperty(GetType()).GetValue(this, null) : null;
+			}
+		}
 
 		protected void DoPropertyChanged(string propertyName)
 		{
@@ -46,6 +96,7 @@ namespace Sector.Core
 
 		public virtual void Save()
 		{
+			Saving?.Invoke(this, EventArgs.Empty);
 			Type type = GetType();
 			SaveClassAttribute saveClass = GetSaveClass(type);
 			PropertyInfo key = GetKeyProperty(type);

@@ -30,5 +30,13 @@ namespace Sector.Core
 					return five;
 			}
 		}
+
+		/// <summary>
+		/// Округление до decimals знаков; awayFromZero - арифметическое (0,5 вверх), иначе банковское.
+		/// </summary>
+		public static decimal Round(decimal value, int decimals, bool awayFromZero = true)
+		{
+			return Math.Round(value, decimals, awayFromZero ? MidpointRounding.AwayFromZero : MidpointRounding.ToEven);
+		}
 	}
 }

@@ -2,7 +2,7 @@
 
 namespace ExpImpMaster.Controls
 {
-    using Isdoc_lib.ExClasses;
+    using static Isdoc_lib.ExClasses;
     using System;
     using System.Diagnostics;
     using System.Windows;

@@ -5,7 +5,7 @@ namespace ExpImpMaster.Controls
     using Core;
     using DevExpress.Xpf.Core;
     using DevExpress.Xpf.Editors;
-    using Isdoc_lib.ExClasses;
+    using static Isdoc_lib.ExClasses;
     using System;
     using System.Diagnostics;
     using System.Linq;

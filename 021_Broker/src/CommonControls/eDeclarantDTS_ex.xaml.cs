@@ -1,5 +1,4 @@
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
 using BrokerDataClasses.Spr;
 using DevExpress.Xpf.Editors;
 using Sector.Core;
@@ -42,7 +41,7 @@ namespace Broker.CommonControls
             eIdentityCard.cbOrgDoc.Visibility = System.Windows.Visibility.Collapsed;
             // Hides the caption of the organization-name field inside the embedded identity card
             // by matching its text, so the match breaks if that caption text changes.
-            foreach (var ui in (eIdentityCard.cbOrgDoc.Parent as Canvas).Children)
+            foreach (var ui in (eIdentityCard.cbOrgDoc.Parent as Panel).Children)
             {
                 var tb = ui as TextBlock;
                 if (tb != null && tb.Text != null && tb.Text.Contains("Наименование организации"))

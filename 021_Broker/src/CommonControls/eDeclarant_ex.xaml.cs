@@ -1,13 +1,11 @@
 using BaseDict;
 using BrokerDataClasses;
-using BrokerDataClasses.CcSustanceInfo;
 using BrokerDataClasses.Spr;
 using CommonControl;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
-using MahApps.Metro.Controls;
 using Sector.Core;
 using System;
 using System.Collections.Generic;
@@ -481,7 +479,7 @@ namespace Broker.CommonControls
         {
             get
             {
-                if (DataSource != null && DataSource.MainObject is Transit.TD)
+                if (DataSource != null && DataSource.MainObject is BrokerDataClasses.Transit.TD)
                 {
                     if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateTD507)
                     {

@@ -42,7 +42,7 @@ namespace ELFunctions.KTS
             // with that code exists yet, so codes are never duplicated.
             List<KeyValue> lstKeyValues = new List<KeyValue>();
 
-            Spr.sprPaymentSpecific cls = (Spr.sprPaymentSpecific)AppData.Dictionarys.GetDictionary((int)DictionaryID.sprPaymentSpecific);
+            BrokerDataClasses.Spr.sprPaymentSpecific cls = (BrokerDataClasses.Spr.sprPaymentSpecific)AppData.Dictionarys.GetDictionary((int)DictionaryID.sprPaymentSpecific);
             
             var docNav = doc.CreateNavigator();
 

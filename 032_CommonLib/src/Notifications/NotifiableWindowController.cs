@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using BrokerDataClasses.Bootstrap;
+using static BrokerDataClasses.Bootstrap;
 using CommonLib.CatSyncStatus;
 using CommonLib.Services;
 

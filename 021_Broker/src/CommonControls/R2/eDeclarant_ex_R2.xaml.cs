@@ -356,7 +356,7 @@ namespace Broker.CommonControls.R2
         {
             get
             {
-                if (DataSource != null && DataSource.MainObject is Transit.TD)
+                if (DataSource != null && DataSource.MainObject is BrokerDataClasses.Transit.TD)
                 {
                     if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateTD507)
                     {

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BrokerDataClasses.Service.GTDService;
+using Logger = BrokerDataClasses.Service.GTDService.Logger;
 using Core;
 using STS.Info;
 

@@ -1,5 +1,4 @@
 using BrokerDataClasses;
-using BrokerDataClasses.Models.Classifiers;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;

@@ -178,7 +178,7 @@ public class ImportUserSettingsViewModel : INotifyPropertyChanged
             catch (Exception ex)
             {
                 GTDService.Logger.GetLogger().LogException(ex);
-                _dialogService.ShowMessage("Не удалось перенести настройки «" + selectedTile.Name + "». Выберите другой вариант или начните со стандартных настроек.\n" + ex.Message, "Перенос настроек", DialogButtons.OK, DialogIcon.Error);
+                _dialogService.ShowMessage("Не удалось перенести настройки «" + selectedTile.Name + "». Выберите другой вариант или начните со стандартных настроек.\n" + ex.Message, "Перенос настроек", DialogButtons.Ok, DialogIcon.Error);
                 return;
             }
         }

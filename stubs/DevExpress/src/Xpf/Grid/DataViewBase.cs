@@ -63,6 +63,16 @@ namespace DevExpress.Xpf.Grid
 			get { return FocusedRow == null ? -1 : fRows.IndexOf(FocusedRow); }
 		}
 
+		internal int GetRowHandle(object row)
+		{
+			return row == null ? -1 : fRows.IndexOf(row);
+		}
+
+		internal object GetRowByHandle(int rowHandle)
+		{
+			return rowHandle >= 0 && rowHandle < fRows.Count ? fRows[rowHandle] : null;
+		}
+
 		public string SearchString
 		{
 			get { return (string)GetValue(SearchStringProperty); }
@@ -108,6 +118,10 @@ namespace DevExpress.Xpf.Grid
 			if (columns.Count == 0 && Grid.AutoPopulateColumns)
 			{
 				columns = AutoColumns(Grid.Rows);
+			}
+			if (Grid.AutoGenerateColumns == AutoGenerateColumnsMode.AddNew)
+			{
+				columns.AddRange(AutoColumns(Grid.Rows).Where(a => columns.All(c => c.FieldName != a.FieldName)));
 			}
 			fDataGrid.Columns.Clear();
 			foreach (GridColumn column in columns)

@@ -57,6 +57,11 @@ namespace DevExpress.Xpf.Grid
 		public object AutoFilterValue { get { return fAutoFilterValue; } set { fAutoFilterValue = value; Changed(); } }
 
 		/// <summary>
+		/// Not Bound: the cells come from the grid's CustomUnboundColumnData, read-only.
+		/// </summary>
+		public UnboundColumnType UnboundType { get; set; }
+
+		/// <summary>
 		/// The value of FieldName (a property path such as "Function.ID") in the row.
 		/// </summary>
 		internal object GetCellValue(object row)
@@ -80,6 +85,11 @@ namespace DevExpress.Xpf.Grid
 			if (EditSettings != null)
 			{
 				binding.Converter = new CellValueConverter(EditSettings);
+			}
+			if (UnboundType != UnboundColumnType.Bound)
+			{
+				readOnly = true;
+				binding = new Binding { Mode = BindingMode.OneWay, Converter = new UnboundValueConverter(this) };
 			}
 			DataGridTextColumn column = new DataGridTextColumn
 			{

@@ -44,6 +44,21 @@ namespace DevExpress.Xpf.Grid
 		/// </summary>
 		public bool AutoPopulateColumns { get; set; }
 
+		/// <summary>
+		/// AddNew: a column for each row property the declared columns lack.
+		/// </summary>
+		public AutoGenerateColumnsMode AutoGenerateColumns { get; set; }
+
+		public event GridColumnDataEventHandler CustomUnboundColumnData;
+
+		internal object GetUnboundValue(GridColumn column, object row)
+		{
+			IList list = (ItemsSource as IListSource)?.GetList() ?? ItemsSource as IList;
+			GridColumnDataEventArgs e = new GridColumnDataEventArgs(column, row, list?.IndexOf(row) ?? -1, true);
+			CustomUnboundColumnData?.Invoke(this, e);
+			return e.Value;
+		}
+
 		private string fFilterString;
 
 		/// <summary>
@@ -77,6 +92,14 @@ namespace DevExpress.Xpf.Grid
 		public object GetFocusedRow()
 		{
 			return View?.FocusedRow;
+		}
+
+		/// <summary>
+		/// The row shown at the handle, or null.
+		/// </summary>
+		public object GetRow(int rowHandle)
+		{
+			return View?.GetRowByHandle(rowHandle);
 		}
 
 		/// <summary>

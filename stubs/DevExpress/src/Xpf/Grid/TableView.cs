@@ -12,5 +12,23 @@ namespace DevExpress.Xpf.Grid
 		public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
 
 		public GridViewNavigationStyle NavigationStyle { get; set; }
+
+		public RowData FocusedRowData
+		{
+			get { return FocusedRow == null ? null : new RowData(FocusedRow); }
+		}
+
+		/// <summary>
+		/// The row that holds the element (its DataGrid row), or handle -1.
+		/// </summary>
+		public TableViewHitInfo CalcHitInfo(System.Windows.DependencyObject element)
+		{
+			while (element != null && !(element is System.Windows.Controls.DataGridRow))
+			{
+				element = element is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(element) : System.Windows.LogicalTreeHelper.GetParent(element);
+			}
+			System.Windows.Controls.DataGridRow row = element as System.Windows.Controls.DataGridRow;
+			return new TableViewHitInfo(row == null ? -1 : GetRowHandle(row.Item));
+		}
 	}
 }

@@ -1,7 +1,7 @@
 using BrokerDataClasses;
 using BrokerDataClasses.AiDos;
 using BrokerDataClasses.AiDos.Models;
-using BrokerDataClasses.Bootstrap;
+using static BrokerDataClasses.Bootstrap;
 using BrokerDataClasses.DeclarationSyncAudit;
 using BrokerDataClasses.Personalization;
 using BrokerDataClasses.Personalization.Models;
@@ -15,7 +15,6 @@ using CommonLib.Properties;
 using CommonLib.Services;
 using Duende.IdentityModel.OidcClient;
 using Duende.IdentityModel.OidcClient.Results;
-using Logger;
 using Sector.Account;
 using STS.Info;
 using System;

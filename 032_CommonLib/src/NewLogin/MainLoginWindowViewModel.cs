@@ -1,0 +1,208 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using BrokerDataClasses;
+using CommonLib.NewLogin.Helpers;
+using CommonLib.Properties;
+using Sector.Account;
+
+namespace CommonLib.NewLogin
+{
+    /// <summary>
+    /// Окно входа в программу: выбор рабочего места (ключа) и вход пользователя по логину и паролю.
+    /// </summary>
+    public class MainLoginWindowViewModel : INotifyPropertyChanged
+    {
+        private readonly ILoginContextService _loginContextService;
+        private readonly IProgramRunnableChecker _programRunnableChecker;
+        private Workplace _selectedWorkplace;
+        private string _login;
+        private bool _isLoading;
+
+        public MainLoginWindowViewModel(ILoginContextService loginContextService)
+            : this(loginContextService, new ProgramRunnableChecker())
+        {
+        }
+
+        public MainLoginWindowViewModel(ILoginContextService loginContextService, IProgramRunnableChecker programRunnableChecker)
+        {
+            _loginContextService = loginContextService;
+            _programRunnableChecker = programRunnableChecker;
+            PropertyChangedEventManager.AddHandler(_loginContextService, OnWorkplacesChanged, nameof(ILoginContextService.AvailableWorkplaces));
+            PropertyChangedEventManager.AddHandler(_loginContextService, OnLegacyUsersChanged, nameof(ILoginContextService.LegacyUsers));
+        }
+
+        public ILoginContextService LoginContext => _loginContextService;
+
+        public ObservableCollection<Workplace> Workplaces => _loginContextService.AvailableWorkplaces;
+
+        public ObservableCollection<string> LegacyUsers => _loginContextService.LegacyUsers;
+
+        public Workplace SelectedWorkplace
+        {
+            get => _selectedWorkplace;
+            set
+            {
+                if (_selectedWorkplace == value)
+                    return;
+                _selectedWorkplace = value;
+                OnPropertyChanged(nameof(SelectedWorkplace));
+            }
+        }
+
+        public string Login
+        {
+            get => _login;
+            set
+            {
+                if (_login == value)
+                    return;
+                _login = value;
+                OnPropertyChanged(nameof(Login));
+            }
+        }
+
+        public bool IsLoading
+        {
+            get => _isLoading;
+            private set
+            {
+                if (_isLoading == value)
+                    return;
+                _isLoading = value;
+                OnPropertyChanged(nameof(IsLoading));
+            }
+        }
+
+        /// <summary>
+        /// Загружает рабочие места и пользователей. Ошибка одной загрузки пишется в журнал и не
+        /// мешает остальным.
+        /// </summary>
+        public async Task InitializeAsync()
+        {
+            IsLoading = true;
+            try
+            {
+                try { Login = Settings.Default.LastUserName; } catch { }
+                await Load(() => _loginContextService.LoadWorkplacesAsync());
+                await Load(_loginContextService.LoadLegacyUsersAsync);
+                await Load(_loginContextService.LoadRemoteUsersAsync);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
+        }
+
+        /// <summary>
+        /// Вход по логину и паролю. Нужны рабочее место, разрешение на запуск программы
+        /// (ProgramRunnableChecker), верный логин и пароль и действующая лицензия ключа.
+        /// Возвращает текст отказа или null при успешном входе.
+        /// </summary>
+        public string SignIn(string password, Window dialogOwner)
+        {
+            if (SelectedWorkplace == null)
+                return "Выберите рабочее место.";
+
+            if (!_programRunnableChecker.IsProgramRunnable(SelectedWorkplace, dialogOwner))
+                return string.Empty;
+
+            Guid userId;
+            string userName;
+            if (!FindUser(Login, password, out userId, out userName))
+                return "Не верное имя пользователя или пароль";
+
+            AppData.ActiveKey = SelectedWorkplace.ToKey();
+            if (AppData.ActiveKey.Profile?.ProfileState == TicketState.Invalid)
+            {
+                AppData.ActiveKey = null;
+                return "Полученная лицензия не действительна. Проверьте правильно ли установлены системные часы и/или дата.";
+            }
+
+            AppData.SetUser(userId, userName);
+            try
+            {
+                Settings.Default.LastUserName = Login;
+                int lastKey;
+                if (int.TryParse(SelectedWorkplace.Number, out lastKey))
+                    Settings.Default.LastKey = lastKey;
+                Settings.Default.Save();
+            }
+            catch { }
+            return null;
+        }
+
+        /// <summary>
+        /// Пользователь из таблицы users с этим логином и паролем (пустой пароль — пароль не задан).
+        /// </summary>
+        private static bool FindUser(string login, string password, out Guid userId, out string userName)
+        {
+            userId = Guid.Empty;
+            userName = string.Empty;
+            SqlCommand command;
+            if (string.IsNullOrEmpty(password))
+            {
+                command = new SqlCommand("select ID,Name from users where Login=@Login and Password is null", AppData.Connection);
+            }
+            else
+            {
+                command = new SqlCommand("select ID,Name from users where Login=@Login and Password = @Password", AppData.Connection);
+                command.Parameters.Add("Password", SqlDbType.NVarChar).Value = password;
+            }
+            command.Parameters.Add("Login", SqlDbType.NVarChar).Value = login ?? string.Empty;
+            using (command)
+            using (SqlDataReader reader = command.ExecuteReader())
+            {
+                if (!reader.Read())
+                    return false;
+                if (reader["Name"] != DBNull.Value)
+                    userName = (string)reader["Name"];
+                userId = (Guid)reader["ID"];
+                return true;
+            }
+        }
+
+        private static async Task Load(Func<Task> load)
+        {
+            try
+            {
+                await load();
+            }
+            catch (Exception ex)
+            {
+                BrokerDataClasses.Service.GTDService.Logger.GetLogger().LogException(ex);
+            }
+        }
+
+        /// <summary>
+        /// После загрузки выбирается то же рабочее место, иначе последнее использованное.
+        /// </summary>
+        private void OnWorkplacesChanged(object sender, PropertyChangedEventArgs e)
+        {
+            string number = SelectedWorkplace?.Number;
+            if (number == null)
+            {
+                try { number = Settings.Default.LastKey.ToString(); } catch { }
+            }
+            SelectedWorkplace = Workplaces.FirstOrDefault(w => w.Number == number) ?? Workplaces.FirstOrDefault();
+            OnPropertyChanged(nameof(Workplaces));
+        }
+
+        private void OnLegacyUsersChanged(object sender, PropertyChangedEventArgs e)
+        {
+            OnPropertyChanged(nameof(LegacyUsers));
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrokerDataClasses.AiDos.Models
+{
+    public class ProfileData
+    {
+        public UserProfileAttributes Attributes { get; set; }
+    }
+}

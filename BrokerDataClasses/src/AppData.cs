@@ -1,0 +1,30 @@
+using BaseDict;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Общие данные программы.
+    /// </summary>
+    public static partial class AppData
+    {
+        /// <summary>
+        /// Справочники программы (загружаются DictionaryList.Load из сборки справочников).
+        /// </summary>
+        public static DictionaryList Dictionarys { get; set; } = new DictionaryList();
+
+        /// <summary>
+        /// Функции ФЛК документов (сборка FLK).
+        /// </summary>
+        public static FLKFunctions FLK { get; set; } = new FLKFunctions();
+
+        /// <summary>
+        /// ФЛК электронной копии по шаблонам.
+        /// </summary>
+        public static ELFLK ELFLK { get; set; } = new ELFLK();
+
+        /// <summary>
+        /// Каталоги образа справочников (задаются при создании служб справочников).
+        /// </summary>
+        public static ICatalogsFacade CatalogsFacade { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using Sector.Core;
+
+namespace BrokerDataClasses.DTS
+{
+    /// <summary>
+    /// Декларация таможенной стоимости, форма ДТС-1; G5 - документы графы 5.
+    /// </summary>
+    public class DTS1 : SaveObject
+    {
+        public G44 G5 { get; set; } = new G44();
+
+        /// <summary>
+        /// ДТ, к которой составлена ДТС.
+        /// </summary>
+        public GTD fdt { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Курс валюты документа за одну единицу.
+    /// </summary>
+    public class CurrencyListItem
+    {
+        public string Code { get; set; }
+
+        public decimal RateForEd { get; set; }
+    }
+}

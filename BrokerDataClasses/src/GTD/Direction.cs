@@ -1,0 +1,11 @@
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Направление перемещения документа.
+    /// </summary>
+    public enum Direction
+    {
+        Import,
+        Export,
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 20: условия поставки.
+    /// </summary>
+    public class G20
+    {
+        public string Code { get; set; }
+    }
+}

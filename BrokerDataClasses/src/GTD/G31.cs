@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 31: описание товара.
+    /// </summary>
+    public class G31
+    {
+        public bool Auto { get; set; }
+
+        public decimal StoimSyr { get; set; }
+
+        public DateTime StartDate317 { get; set; }
+
+        public GoodsGroupDescription GoodsGroupDescription { get; set; } = new GoodsGroupDescription();
+
+        public G31_10 G31_10 { get; set; } = new G31_10();
+
+        public GoodsQuantity Count1 { get; set; } = new GoodsQuantity();
+
+        public GoodsQuantity Count2 { get; set; } = new GoodsQuantity();
+    }
+}

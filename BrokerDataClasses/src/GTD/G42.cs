@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 42: цена товара.
+    /// </summary>
+    public class G42
+    {
+        public decimal Count { get; set; }
+    }
+}

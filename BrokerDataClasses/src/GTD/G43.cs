@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 43: метод определения таможенной стоимости.
+    /// </summary>
+    public class G43
+    {
+        public string CodePlase { get; set; }
+    }
+}

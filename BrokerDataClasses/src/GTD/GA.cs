@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа А: дата декларации.
+    /// </summary>
+    public class GA
+    {
+        public DateTime Date { get; set; }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Декларация на товары (ДТ).
+    /// </summary>
+    public class GTD : SaveObject
+    {
+        public GTD()
+        {
+            TableCosts = new TableCosts { MainObject = this };
+        }
+
+        public Guid ID { get; set; }
+
+        /// <summary>
+        /// Вид декларации (Resolutions / DeclarationScope), по которому выбираются справочники.
+        /// </summary>
+        public int Resolution { get; set; }
+
+        public GA gA { get; set; } = new GA();
+
+        public Regime Regime { get; set; } = new Regime();
+
+        /// <summary>
+        /// Товары ДТ (для списков - итоговые товары).
+        /// </summary>
+        public List<GTDGoody> Goodys { get; set; } = new List<GTDGoody>();
+
+        /// <summary>
+        /// Списочные товары.
+        /// </summary>
+        public List<GTDGoody> ListGoodys { get; set; } = new List<GTDGoody>();
+
+        public int GoodyCount
+        {
+            get { return Goodys.Count; }
+        }
+
+        /// <summary>
+        /// ДТ подаётся со списками товаров.
+        /// </summary>
+        public bool IsListGoodys { get; set; }
+
+        public bool AutoCalcGB { get; set; } = true;
+
+        public bool AutoCalcG47 { get; set; } = true;
+
+        /// <summary>
+        /// Применяются пониженные ставки пошлин (ВТО).
+        /// </summary>
+        public bool VTO_sign { get; set; }
+
+        /// <summary>
+        /// Формируется электронная копия для бухгалтерии.
+        /// </summary>
+        public bool El_IsMakingBuhReportElCopy { get; set; }
+
+        /// <summary>
+        /// Дата расчёта платежей.
+        /// </summary>
+        public DateTime DateCalculate { get; set; }
+
+        public string g7 { get; set; }
+
+        public CodeInfo g15 { get; set; } = new CodeInfo();
+
+        public G20 g20 { get; set; } = new G20();
+
+        public G22 g22 { get; set; } = new G22();
+
+        public G24 g24 { get; set; } = new G24();
+
+        public G54 g50_g54 { get; set; } = new G54();
+
+        public CurrencyList CurrencyList { get; set; } = new CurrencyList();
+
+        public TableCosts TableCosts { get; set; }
+    }
+}

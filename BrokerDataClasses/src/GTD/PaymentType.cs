@@ -1,0 +1,14 @@
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Вид платежа графы 47.
+    /// </summary>
+    public enum PaymentType
+    {
+        Fee,
+        SborFee,
+        AduavnayaPoshlina,
+        Aktsiz,
+        Nds,
+    }
+}

@@ -1,0 +1,46 @@
+using System.Linq;
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Общая таблица расходов ДТ: итоги, введённые вручную (Total*), и суммы по товарам ДТ-владельца (Sum*).
+    /// </summary>
+    public class TableCosts : SaveObject
+    {
+        public TotalValue TotalInvoiceValue { get; set; } = new TotalValue();
+
+        public decimal TotalCustomsValue { get; set; }
+
+        public decimal TotalWeightBrutto { get; set; }
+
+        public decimal TotalWeightNetto { get; set; }
+
+        public CalcCostMode CalcCostMode { get; set; }
+
+        public decimal SumInvoiceValue
+        {
+            get { return Goods.Sum(g => g.g42.Count); }
+        }
+
+        public decimal SumCustomsValue
+        {
+            get { return Goods.Sum(g => g.g45); }
+        }
+
+        public decimal SumWeightBrutto
+        {
+            get { return Goods.Sum(g => g.g35); }
+        }
+
+        public decimal SumWeightNetto
+        {
+            get { return Goods.Sum(g => g.g38); }
+        }
+
+        private System.Collections.Generic.IEnumerable<GTDGoody> Goods
+        {
+            get { return (MainObject as GTD)?.Goodys ?? Enumerable.Empty<GTDGoody>(); }
+        }
+    }
+}

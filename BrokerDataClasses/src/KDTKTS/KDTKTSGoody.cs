@@ -1,0 +1,9 @@
+namespace BrokerDataClasses.KDTKTS
+{
+    /// <summary>
+    /// Товар КДТ.
+    /// </summary>
+    public class KDTKTSGoody : GTDGoody
+    {
+    }
+}

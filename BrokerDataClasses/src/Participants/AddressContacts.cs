@@ -1,0 +1,20 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Контакты участника: телефоны, адреса e-mail (общие и бухгалтерии), факс, телекс.
+    /// </summary>
+    public class AddressContacts : SaveObject
+    {
+        public string ContactPhonesStr { get; set; }
+
+        public string ContactEmailsStr { get; set; }
+
+        public string Contact_buh_EmailsStr { get; set; }
+
+        public string ContactFax { get; set; }
+
+        public string ContactTelex { get; set; }
+    }
+}

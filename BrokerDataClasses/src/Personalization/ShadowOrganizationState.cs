@@ -1,0 +1,12 @@
+namespace BrokerDataClasses.Personalization
+{
+    /// <summary>
+    /// Итог проверки организации пользователя на Портале.
+    /// </summary>
+    public enum ShadowOrganizationState
+    {
+        Ok,
+        OkConfirmedElsewhere,
+        EnsureFailed
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Ставка платежа, выбранная расчётом платежей (движка ставок в репозитории нет: Rates - заглушка).
+    /// </summary>
+    public class RateInfo
+    {
+        public Guid TaxCurrencyID { get; set; }
+
+        public decimal TaxAdvalor { get; set; }
+
+        public decimal TaxSpecific { get; set; }
+
+        /// <summary>
+        /// Дочерняя преференция ставки.
+        /// </summary>
+        public string ChildPref { get; set; }
+
+        /// <summary>
+        /// Пониженная ставка ВТО.
+        /// </summary>
+        public bool IsVTO { get; set; }
+    }
+}

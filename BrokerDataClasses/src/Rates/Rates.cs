@@ -1,0 +1,17 @@
+using System;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Заглушка движка ставок таможенных платежей: его правил выбора ставки в репозитории нет.
+    /// Ставка не находится (null), поэтому проверки актуальности ставки сбора ничего не сообщают.
+    /// </summary>
+    public static class Rates
+    {
+        public static RateInfo SelectRate(RateType rateType, int goodyNum, string tnved, DateTime date, Guid currencyID,
+            string countryCode, ref int osn, GTDGoody goody, string paymentModeCode = null)
+        {
+            return null;
+        }
+    }
+}

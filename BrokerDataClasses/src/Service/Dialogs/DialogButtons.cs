@@ -1,0 +1,10 @@
+namespace BrokerDataClasses.Service.Dialogs
+{
+    public enum DialogButtons
+    {
+        Ok,
+        OkCancel,
+        YesNo,
+        YesNoCancel
+    }
+}

@@ -1,0 +1,11 @@
+namespace BrokerDataClasses.Service.Dialogs
+{
+    public enum DialogIcon
+    {
+        None,
+        Information,
+        Warning,
+        Error,
+        Question
+    }
+}

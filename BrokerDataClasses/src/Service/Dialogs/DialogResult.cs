@@ -1,0 +1,11 @@
+namespace BrokerDataClasses.Service.Dialogs
+{
+    public enum DialogResult
+    {
+        None,
+        Ok,
+        Cancel,
+        Yes,
+        No
+    }
+}

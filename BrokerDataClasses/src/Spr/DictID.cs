@@ -1,0 +1,12 @@
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Номера справочников (AppData.Dictionarys).
+    /// </summary>
+    public static class DictID
+    {
+        public const int DocumentCode = 33;
+
+        public const int PaymentSpecific = 42;
+    }
+}

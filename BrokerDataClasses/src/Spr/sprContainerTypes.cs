@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprContainerTypes : sprClassifier<sprContainerTypesRec>
+    {
+        public sprContainerTypes()
+            : base((int)DictionarysID.sprContainerTypes_Blank, "Типы контейнеров")
+        {
+        }
+    }
+}

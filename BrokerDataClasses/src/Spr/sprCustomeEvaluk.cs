@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprCustomeEvaluk : sprClassifier<sprCustomeEvalukRec>
+    {
+        public sprCustomeEvaluk()
+            : base((int)DictionarysID.sprCustomeEvaluk, "Методы определения таможенной стоимости")
+        {
+        }
+    }
+}

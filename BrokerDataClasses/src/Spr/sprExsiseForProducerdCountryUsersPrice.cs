@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprExsiseForProducerdCountryUsersPrice : sprClassifier<sprExsiseForProducerdCountryUsersPriceRec>
+    {
+        public sprExsiseForProducerdCountryUsersPrice()
+            : base((int)DictionarysID.sprExsiseForProducerdCountryUsersPrice, "Страны-пользователи ставкой акциза для товаропроизводителей")
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprGoodsCategories : sprClassifier<sprGoodsCategoriesRec>
+    {
+        public sprGoodsCategories()
+            : base((int)DictionarysID.sprGoods_Categories, "Категории товаров")
+        {
+        }
+    }
+}

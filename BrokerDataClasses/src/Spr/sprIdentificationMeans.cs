@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprIdentificationMeans : sprClassifier<sprIdentificationMeansRec>
+    {
+        public sprIdentificationMeans()
+            : base((int)DictionarysID.sprTransGroup31_Blank, "Средства идентификации")
+        {
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using BaseDict;
+using Sector.Core;
+
+namespace BrokerDataClasses.Spr
+{
+    /// <summary>
+    /// Запись справочника «Виды документов, удостоверяющих личность (ЕАЭС)»: код вида, название,
+    /// код раздела (страны).
+    /// </summary>
+    [SaveClass(AutoIncKey = false, TableName = "IdentityDocEEC", IsHistoryTable = false)]
+    public class sprIdentityDocRecEEC : DateRangeDictionaryRecord
+    {
+        [NeedSave]
+        public string KindCode { get; set; }
+
+        [NeedSave]
+        public string DocumentName { get; set; }
+
+        [NeedSave]
+        public string SectionCode { get; set; }
+
+        public override bool EqualsID(object obj)
+        {
+            return obj is sprIdentityDocRecEEC rec && Equals(rec.KindCode, KindCode) && Equals(rec.SectionCode, SectionCode);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprKVTP : sprClassifier<sprKVTPRec>
+    {
+        public sprKVTP()
+            : base((int)DictionarysID.sprKVTP, "Виды таможенных платежей")
+        {
+        }
+    }
+}

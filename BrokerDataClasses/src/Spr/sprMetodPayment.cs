@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprMetodPayment : sprClassifier<sprMetodPaymentRec>
+    {
+        public sprMetodPayment()
+            : base((int)DictionarysID.sprMetodPayment, "Способы уплаты")
+        {
+        }
+    }
+}

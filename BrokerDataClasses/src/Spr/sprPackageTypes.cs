@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprPackageTypes : sprClassifier<sprPackageTypesRec>
+    {
+        public sprPackageTypes()
+            : base((int)DictionarysID.sprTravelerPackTypes, "Виды груза, упаковки")
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprPreferency : sprClassifier<sprPreferencyRec>
+    {
+        public sprPreferency()
+            : base((int)DictionarysID.sprKindPrefVed, "Льготы (преференции) по таможенным платежам")
+        {
+        }
+    }
+}

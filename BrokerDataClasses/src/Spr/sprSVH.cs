@@ -1,0 +1,21 @@
+using System.ComponentModel;
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    /// <summary>
+    /// Справочник «СВХ».
+    /// </summary>
+    [Dictionary]
+    public class sprSVH : BaseDictionary
+    {
+        public sprSVH()
+        {
+            ID = (int)DictionarysID.sprWarehauses;
+            Name = "СВХ";
+            fList = new BindingList<sprSVHRec>();
+            fOriginalList = new BindingList<sprSVHRec>();
+            Load("SVH");
+        }
+    }
+}

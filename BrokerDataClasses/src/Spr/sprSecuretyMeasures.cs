@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprSecuretyMeasures : sprClassifier<sprSecuretyMeasuresRec>
+    {
+        public sprSecuretyMeasures()
+            : base((int)DictionarysID.sprSecuretyMeasures, "Меры обеспечения")
+        {
+        }
+    }
+}

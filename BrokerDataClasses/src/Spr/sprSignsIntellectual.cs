@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprSignsIntellectual : sprClassifier<sprIntellectualProperty>
+    {
+        public sprSignsIntellectual()
+            : base((int)DictionarysID.sprSignsIntellectual, "Сведения об объектах интеллектуальной собственности")
+        {
+        }
+    }
+}

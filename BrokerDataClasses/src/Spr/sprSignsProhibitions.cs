@@ -1,0 +1,13 @@
+using BaseDict;
+
+namespace BrokerDataClasses.Spr
+{
+    [Dictionary]
+    public class sprSignsProhibitions : sprClassifier<sprSignsProhibitionsRec>
+    {
+        public sprSignsProhibitions()
+            : base((int)DictionarysID.sprSignsProhibitions, "Признаки запретов")
+        {
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using BaseDict;
+using Sector.Core;
+
+namespace BrokerDataClasses.Spr
+{
+    /// <summary>
+    /// Запись справочника «ТН ВЭД».
+    /// </summary>
+    [SaveClass(AutoIncKey = false, TableName = "Tnved", IsHistoryTable = false)]
+    public class sprTnvedRec : DateRangeDictionaryRecord
+    {
+        [NeedSave]
+        public string Code { get; set; }
+
+        [NeedSave]
+        public string Name { get; set; }
+
+        public override bool EqualsID(object obj)
+        {
+            return obj is sprTnvedRec rec && Equals(rec.Code, Code);
+        }
+    }
+}

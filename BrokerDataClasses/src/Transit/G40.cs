@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace BrokerDataClasses.Transit
+{
+    /// <summary>
+    /// Графа 40 ТД: предшествующие документы.
+    /// </summary>
+    public class G40
+    {
+        public List<DocG40> List { get; set; } = new List<DocG40>();
+    }
+}

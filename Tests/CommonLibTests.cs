@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using BrokerDataClasses;
+using BrokerDataClasses.Service;
+using BrokerDataClasses.Service.Dialogs;
+using Cat.Desktop.PipeCommunication;
+using Cat.Desktop.SDK;
+using CommonLib;
+using CommonLib.NewLogin.Components;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Unity;
+
+namespace Tests
+{
+    [TestClass]
+    public class CommonLibTests
+    {
+        private sealed class ProfileSync : ISettingsProfileSync
+        {
+            public bool IsChoicePending { get; set; } = true;
+            public SettingsSources Sources = new SettingsSources();
+            public int Kept;
+            public List<SettingsSource> Transferred = new List<SettingsSource>();
+            public bool FailTransfer;
+
+            public Task<SettingsSources> GetSources() => Task.FromResult(Sources);
+
+            public void KeepCurrentSettings() => Kept++;
+
+            public Task Transfer(SettingsSource source)
+            {
+                if (FailTransfer)
+                    throw new IOException("нет доступа");
+                Transferred.Add(source);
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> SignIn(Guid userId, string bin, bool isFirstSignIn, bool isOffline) => Task.FromResult(true);
+        }
+
+        private sealed class Dialogs : IDialogService
+        {
+            public List<string> Messages = new List<string>();
+
+            public DialogResult ShowMessage(string message, string title, DialogButtons buttons, DialogIcon icon)
+            {
+                Messages.Add(message);
+                return DialogResult.Ok;
+            }
+
+            public void ShowCustomInfoMessage(string title, string message, DialogIcon icon = DialogIcon.Warning) => Messages.Add(message);
+
+            public T ShowOptions<T>(string title, string message, params DialogOption<T>[] options) => default;
+
+            public T ShowOptions<T>(string title, string message, DialogOptionsSettings settings, params DialogOption<T>[] options) => default;
+
+            public bool Confirm(string title, string message, bool isDestructive = false) => false;
+        }
+
+        [TestMethod]
+        public async Task SettingsImportAppliesExactlyOneChoice()
+        {
+            var dialogs = new Dialogs();
+            Bootstrap.RegisterDependecies(c => c.RegisterInstance<IDialogService>(dialogs));
+
+            // Nothing pending: no window and nothing kept.
+            var sync = new ProfileSync { IsChoicePending = false };
+            Assert.IsNull(await ImportUserSettingsViewModel.ForPendingChoice(sync, "ivanov"));
+            Assert.AreEqual(0, sync.Kept);
+
+            // Pending but nowhere to import from: current settings are kept without asking.
+            sync = new ProfileSync();
+            Assert.IsNull(await ImportUserSettingsViewModel.ForPendingChoice(sync, "ivanov"));
+            Assert.AreEqual(1, sync.Kept);
+
+            // Only the non-empty group is offered; the legacy user who signed in last is marked.
+            sync = new ProfileSync();
+            var legacy = new SettingsSource { Name = "ivanov", Description = "Старая форма входа", IsLegacyUser = true };
+            sync.Sources.ComputerUsers.Add(legacy);
+            sync.Sources.ComputerUsers.Add(new SettingsSource { Name = "petrov", Description = "Петров" });
+            var model = await ImportUserSettingsViewModel.ForPendingChoice(sync, "ivanov");
+            Assert.AreEqual(1, model.Groups.Count);
+            Assert.AreEqual("Старая форма входа, последний вход на этом компьютере", model.Groups[0].Tiles[0].Description);
+            Assert.AreEqual("Петров", model.Groups[0].Tiles[1].Description);
+
+            // Apply without a choice does nothing; a failed transfer is reported and leaves the choice open.
+            Assert.IsFalse(model.ApplyCommand.CanExecute(null));
+            await model.Apply();
+            Assert.IsFalse(model.IsCompleted);
+            model.Groups[0].Tiles[0].IsSelected = true;
+            Assert.AreSame(model.Groups[0].Tiles[0], model.SelectedTile);
+            sync.FailTransfer = true;
+            await model.Apply();
+            Assert.IsFalse(model.IsCompleted);
+            Assert.AreEqual(1, dialogs.Messages.Count);
+            StringAssert.Contains(dialogs.Messages[0], "ivanov");
+
+            // A successful transfer completes and closes; closing afterwards keeps nothing more.
+            sync.FailTransfer = false;
+            bool closed = false;
+            model.RequestClose += (s, e) => closed = true;
+            await model.Apply();
+            Assert.IsTrue(model.IsCompleted && closed);
+            CollectionAssert.AreEqual(new[] { legacy }, sync.Transferred);
+            model.Decline();
+            Assert.AreEqual(0, sync.Kept);
+
+            // Closing without a choice keeps the current settings once.
+            var declined = await ImportUserSettingsViewModel.ForPendingChoice(sync, null);
+            declined.Decline();
+            declined.Decline();
+            Assert.AreEqual(1, sync.Kept);
+        }
+
+        [TestMethod]
+        public void RestartDataIsReadOnce()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "{\"Workplace\":\"7\",\"UserId\":\"5f0c6a52-2a4e-4f43-9c1a-2c1d2b7f0a11\",\"InitiatorProcessId\":42,"
+                + "\"OpenDocuments\":[{\"Type\":" + (int)DocumentType.MDP + ",\"Id\":\"doc-1\"}]}");
+
+            RestartData data = AppRestarter.ParseRestartData(file);
+
+            Assert.AreEqual("7", data.Workplace);
+            Assert.AreEqual(new Guid("5f0c6a52-2a4e-4f43-9c1a-2c1d2b7f0a11"), data.UserId);
+            Assert.AreEqual(42, data.InitiatorProcessId);
+            Assert.AreEqual(DocumentType.MDP, data.OpenDocuments.Single().Type);
+            Assert.AreEqual("doc-1", data.OpenDocuments.Single().Id);
+            // The file is used once.
+            Assert.IsFalse(File.Exists(file));
+            Assert.IsNull(AppRestarter.ParseRestartData(file));
+
+            // Unreadable data is logged and gives null.
+            File.WriteAllText(file, "{ broken");
+            Assert.IsNull(AppRestarter.ParseRestartData(file));
+        }
+
+        [TestMethod]
+        public void IsLocalDBRecognisesThisMachine()
+        {
+            Assert.IsTrue(CommonLib.TorlaTor.Utils.IsLocalDB(@".\SQLEXPRESS"));
+            Assert.IsTrue(CommonLib.TorlaTor.Utils.IsLocalDB(@"LOCALHOST\SQL2019"));
+            Assert.IsTrue(CommonLib.TorlaTor.Utils.IsLocalDB("127.0.0.1"));
+            Assert.IsTrue(CommonLib.TorlaTor.Utils.IsLocalDB(Environment.MachineName.ToUpper() + @"\SQLEXPRESS"));
+            Assert.IsFalse(CommonLib.TorlaTor.Utils.IsLocalDB(@"db-server\SQLEXPRESS"));
+        }
+
+        [TestMethod]
+        public async Task PipeMessagesReachTheOtherProgram()
+        {
+            string suffix = Guid.NewGuid().ToString("N");
+            PipeCommunicationService.ListenPipeName = "test.ToSTS." + suffix;
+            PipeCommunicationService.SendPipeName = "test.ToGTM." + suffix;
+            var received = new TaskCompletionSource<MessageWrapper>();
+            Action<MessageWrapper> onMessage = w => received.TrySetResult(w);
+            Action onDisconnected = () => { };
+            PipeCommunicationService.Initialize(onMessage, onDisconnected);
+            try
+            {
+                // No other program: the request gets no answer.
+                Assert.IsNull(await PipeCommunicationService.SendAndWaitForResponse<IsCatalogsUpdating.Response>(new IsCatalogsUpdating.Request(3)));
+
+                // The other program answers the request by its correlation id.
+                using (var peerIn = new NamedPipeServerStream(PipeCommunicationService.SendPipeName, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+                {
+                    var ask = PipeCommunicationService.SendAndWaitForResponse<IsCatalogsUpdating.Response>(new IsCatalogsUpdating.Request(3));
+                    await peerIn.WaitForConnectionAsync();
+                    var request = (MessageWrapper)MessageSerializer.Deserialize(await new StreamReader(peerIn).ReadLineAsync());
+                    Assert.AreEqual(3, ((IsCatalogsUpdating.Request)request.Message).StructVersion);
+
+                    using (var peerOut = new NamedPipeClientStream(".", PipeCommunicationService.ListenPipeName, PipeDirection.Out))
+                    {
+                        peerOut.Connect(2000);
+                        var writer = new StreamWriter(peerOut, new UTF8Encoding(false)) { AutoFlush = true };
+                        await writer.WriteLineAsync(MessageSerializer.Serialize(new MessageWrapper
+                        {
+                            IsResponse = true,
+                            CorrelationId = request.CorrelationId,
+                            Message = new IsCatalogsUpdating.Response(true, false)
+                        }));
+                        var response = await ask;
+                        Assert.IsTrue(response.InProcess);
+                        Assert.IsFalse(response.InProcessDifferentStructVersion);
+
+                        // A message that answers nothing goes to the handler.
+                        await writer.WriteLineAsync(MessageSerializer.Serialize(new MessageWrapper { Message = new CatalogsUpdatingProgress(40, "Проверка", 3) }));
+                        var progress = (CatalogsUpdatingProgress)(await received.Task).Message;
+                        Assert.AreEqual(40, progress.PercentCompleted);
+                    }
+                }
+            }
+            finally
+            {
+                PipeCommunicationService.Stop(onMessage, onDisconnected);
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for DevExpress.Xpf.Grid.TableViewHitInfo: which row an element of the view belongs to.
+namespace DevExpress.Xpf.Grid
+{
+	public class TableViewHitInfo
+	{
+		public TableViewHitInfo(int rowHandle)
+		{
+			RowHandle = rowHandle;
+		}
+
+		/// <summary>The row's position among the shown rows; negative outside data rows.</summary>
+		public int RowHandle { get; private set; }
+	}
+}
