@@ -26,6 +26,7 @@ namespace BaseDict
 		}
 
         public bool IsLoaded { get; private set; }
+        public DictionaryCatalog Catalog { get; } = new DictionaryCatalog();
         public void Load(System.Reflection.Assembly assembly, System.Reflection.Assembly assemblyDialogs)
         {
             // Reset first, so a failed reload is never reported as loaded.
