@@ -31,7 +31,7 @@ using Broker.Common;
 using BrokerDataClasses.AdditionalData;
 using BrokerDataClasses.Common;
 using Cat.Desktop.SDK.Services;
-using Cat.Sync.SQLite.SDK.Models.SQLiteBatchResponse;
+using static Cat.Sync.SQLite.SDK.Models.SQLiteBatchResponse;
 using CommonLib.Controls;
 using Core;
 using MahApps.Metro.Controls;
@@ -40,6 +40,8 @@ using Newtonsoft.Json.Linq;
 using ProxySettingsProvider;
 using Sector.Account;
 using Sector.Core;
+using Services = CommonLib.Services;
+using TorlaTor = CommonLib.TorlaTor;
 
 namespace Manager
 {

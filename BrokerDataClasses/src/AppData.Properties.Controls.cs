@@ -13,6 +13,11 @@ namespace BrokerDataClasses
                 /// Размывать окно под открытым поверх него слоем.
                 /// </summary>
                 public static bool EnableBlurEffect { get; set; } = true;
+
+                /// <summary>
+                /// Показывать подсказки клавиш (Alt) на ленте.
+                /// </summary>
+                public static bool SHOWALTTIP { get; set; } = true;
             }
 
             /// <summary>

@@ -303,6 +303,64 @@ namespace BrokerDataClasses.CashBlock
         }
 
         /// <summary>
+        /// Печатные формы акта — шаблоны программы (AppData.Report), в имени которых есть
+        /// «Счет фактура», «Акт выполненных работ», «Приходно кассовый ордер» или «Счет». Переменные
+        /// шаблона называются как поля акта («NumID», «ActDate», «Supplier.OrganizationName»,
+        /// «Total»…); строки услуг — «Service1.Name», «Service1.Total» и т. д. Номера и переменные
+        /// настоящих шаблонов в первом коммите не заданы: это простая замена, дающая печать по ним.
+        /// </summary>
+        public RepoLibrary.PrintDocument Print()
+        {
+            Recalc();
+            string[] forms = { "Счет фактура", "Акт выполненных работ", "Приходно кассовый ордер", "Счет" };
+            RepoLibrary.PrintDocument document = new RepoLibrary.PrintDocument(AppData.Report, "Акт № " + GetNumID());
+            foreach (RepoLibrary.PrintTemplate template in AppData.Report.Templates.Where(t => t.Name != null && forms.Any(f => t.Name.IndexOf(f) != -1)))
+            {
+                int index = document.AddTemplatePages(template);
+                foreach (System.Collections.Generic.KeyValuePair<string, string> value in PrintValues())
+                {
+                    document.SetText(index, value.Key, value.Value);
+                }
+            }
+            return document;
+        }
+
+        private System.Collections.Generic.Dictionary<string, string> PrintValues()
+        {
+            System.Collections.Generic.Dictionary<string, string> values = new System.Collections.Generic.Dictionary<string, string>
+            {
+                { "NumID", GetNumID() },
+                { "ActDate", ActDate?.ToString("dd.MM.yyyy") ?? "" },
+                { "PettyCashReceipt", PettyCashReceipt ?? "" },
+                { "PaymentPurpose", PaymentPurpose ?? "" },
+                { "DeliveryContract_NUM", DeliveryContract_NUM ?? "" },
+                { "DeliveryContract_DATE", DeliveryContract_DATE?.ToString("dd.MM.yyyy") ?? "" },
+                { "NoNDSCost", NoNDSCost.ToString("0.00") },
+                { "NDS", NDS.ToString("0.00") },
+                { "Total", Price.ToString("0.00") }
+            };
+            foreach ((string name, ActOrganization party) in new[] { ("Supplier", Supplier), ("Buyer", Buyer), ("Consignor", Consignor), ("Consignee", Consignee) })
+            {
+                values[name] = party.StringValue ?? "";
+                values[name + ".OrganizationName"] = party.OrganizationName ?? "";
+                values[name + ".BIN"] = party.BIN ?? "";
+                values[name + ".Address"] = party.Address ?? "";
+                values[name + ".TengeAccount"] = party.TengeAccount.StringValue ?? "";
+            }
+            ActService[] services = Services.Where(s => !s.IsEmpty).ToArray();
+            for (int i = 0; i < services.Length; i++)
+            {
+                string prefix = "Service" + (i + 1) + ".";
+                values[prefix + "Name"] = services[i].Name ?? "";
+                values[prefix + "Unit"] = services[i].Unit ?? "";
+                values[prefix + "Quantity"] = services[i].Quantity.ToString("0.##");
+                values[prefix + "Cost"] = services[i].CostTenge.ToString("0.00");
+                values[prefix + "Total"] = services[i].Total.ToString("0.00");
+            }
+            return values;
+        }
+
+        /// <summary>
         /// Итоги по услугам и строковые формы сторон.
         /// </summary>
         public void Recalc()

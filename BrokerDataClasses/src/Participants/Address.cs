@@ -30,5 +30,26 @@ namespace BrokerDataClasses
         public string StreetHouse { get; set; }
 
         public AddressContacts Contacts { get; set; } = new AddressContacts();
-    }
+    
+        /// <summary>
+        /// Копирует адрес (код и название страны - в свой объект страны, контакты - в свои).
+        /// </summary>
+        public override void Assign(object source)
+        {
+            Address address = source as Address;
+            if (address == null)
+            {
+                base.Assign(source);
+                return;
+            }
+            PostalCode = address.PostalCode;
+            Country.Code = address.Country?.Code;
+            Country.Name = address.Country?.Name;
+            Region = address.Region;
+            RegionCode = address.RegionCode;
+            City = address.City;
+            StreetHouse = address.StreetHouse;
+            Contacts.Assign(address.Contacts);
+        }
+}
 }

@@ -16,5 +16,20 @@ namespace BrokerDataClasses
         public string ContactFax { get; set; }
 
         public string ContactTelex { get; set; }
-    }
+    
+        public override void Assign(object source)
+        {
+            AddressContacts contacts = source as AddressContacts;
+            if (contacts == null)
+            {
+                base.Assign(source);
+                return;
+            }
+            ContactPhonesStr = contacts.ContactPhonesStr;
+            ContactEmailsStr = contacts.ContactEmailsStr;
+            Contact_buh_EmailsStr = contacts.Contact_buh_EmailsStr;
+            ContactFax = contacts.ContactFax;
+            ContactTelex = contacts.ContactTelex;
+        }
+}
 }

@@ -25,5 +25,19 @@ namespace BrokerDataClasses
         public string BuildingNumber { get; set; }
 
         public string RoomNumber { get; set; }
-    }
+    
+        public override void Assign(object source)
+        {
+            base.Assign(source);
+            AddressExtended address = source as AddressExtended;
+            if (address != null)
+            {
+                District = address.District;
+                Settlement = address.Settlement;
+                Street = address.Street;
+                BuildingNumber = address.BuildingNumber;
+                RoomNumber = address.RoomNumber;
+            }
+        }
+}
 }

@@ -55,5 +55,49 @@ namespace BrokerDataClasses
         public IdentityCard IdentityCard { get; set; }
 
         public BranchDescription BranchDescription { get; set; }
-    }
+    
+        /// <summary>
+        /// Заполняет участника из другого участника или из записи справочника участников ВЭД
+        /// или иностранных лиц (наименование, краткое наименование, вид лица, номера, адрес,
+        /// документ личности).
+        /// </summary>
+        public override void Assign(object source)
+        {
+            switch (source)
+            {
+                case Declarant declarant:
+                    OrganizationName = declarant.OrganizationName;
+                    ShortName = declarant.ShortName;
+                    IsOrganization = declarant.IsOrganization;
+                    BIN = declarant.BIN;
+                    OKPO = declarant.OKPO;
+                    NameLang = declarant.NameLang;
+                    ContractorIndicatorInt = declarant.ContractorIndicatorInt;
+                    ITN.Assign(declarant.ITN);
+                    Address.Assign(declarant.Address);
+                    IdentityCard.Assign(declarant.IdentityCard);
+                    break;
+                case Spr.sprParticipantsVEDRec rec:
+                    AssignRecord(rec.Name, rec.KrName, rec.IsFiz, rec.OKPO, rec.ITN, rec.Address);
+                    IdentityCard.Assign(rec.IdentityCard);
+                    break;
+                case Spr.sprForeignPersonsRec rec:
+                    AssignRecord(rec.Name, rec.KrName, rec.IsFiz, rec.OKPO, rec.ITN, rec.Address);
+                    break;
+                default:
+                    base.Assign(source);
+                    break;
+            }
+        }
+
+        private void AssignRecord(string name, string shortName, bool isFiz, string okpo, ITN itn, Address address)
+        {
+            OrganizationName = name;
+            ShortName = shortName;
+            IsOrganization = !isFiz;
+            OKPO = okpo;
+            ITN.Assign(itn);
+            Address.Assign(address);
+        }
+}
 }

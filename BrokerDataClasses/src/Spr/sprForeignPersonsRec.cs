@@ -51,6 +51,26 @@ namespace BrokerDataClasses.Spr
 
         public Address Address { get; } = new Address();
 
+        /// <summary>
+        /// Запись из участника документа (наименование, краткое наименование, вид лица, номера,
+        /// адрес); прочее - по одноимённым колонкам.
+        /// </summary>
+        public override void Assign(object source)
+        {
+            Declarant declarant = source as Declarant;
+            if (declarant == null)
+            {
+                base.Assign(source);
+                return;
+            }
+            Name = declarant.OrganizationName;
+            KrName = declarant.ShortName;
+            IsFiz = !declarant.IsOrganization;
+            OKPO = declarant.OKPO;
+            ITN.Assign(declarant.ITN);
+            Address.Assign(declarant.Address);
+        }
+
         public override bool EqualsID(object obj)
         {
             return obj is sprForeignPersonsRec rec && rec.ID == ID;

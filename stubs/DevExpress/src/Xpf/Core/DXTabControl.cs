@@ -15,6 +15,14 @@ namespace DevExpress.Xpf.Core
 				if (e.OriginalSource == this)
 				{
 					int oldIndex = fSelectedIndex;
+					// The stand-in asks after WPF has switched: a cancelled change switches back.
+					TabControlSelectionChangingEventArgs changing = new TabControlSelectionChangingEventArgs(oldIndex, SelectedIndex);
+					SelectionChanging?.Invoke(this, changing);
+					if (changing.Cancel && oldIndex != SelectedIndex)
+					{
+						SelectedIndex = oldIndex;
+						return;
+					}
 					fSelectedIndex = SelectedIndex;
 					SelectionChanged?.Invoke(this, new TabControlSelectionChangedEventArgs(oldIndex, fSelectedIndex));
 				}
@@ -22,5 +30,7 @@ namespace DevExpress.Xpf.Core
 		}
 
 		public new event TabControlSelectionChangedEventHandler SelectionChanged;
+
+		public event TabControlSelectionChangingEventHandler SelectionChanging;
 	}
 }

@@ -26,6 +26,16 @@ namespace DevExpress.Xpf.Grid
 
 		internal GridControl Owner { get; set; }
 
+		private DataGridColumn fShownColumn;
+
+		/// <summary>
+		/// The shown column's width; Width until the column is laid out.
+		/// </summary>
+		public double ActualWidth
+		{
+			get { return fShownColumn != null && fShownColumn.ActualWidth > 0 ? fShownColumn.ActualWidth : fWidth; }
+		}
+
 		public string FieldName { get { return fFieldName; } set { fFieldName = value; Changed(); } }
 
 		public object Header { get { return fHeader; } set { fHeader = value; Changed(); } }
@@ -105,6 +115,7 @@ namespace DevExpress.Xpf.Grid
 			{
 				column.SortDirection = SortOrder == ColumnSortOrder.Ascending ? ListSortDirection.Ascending : ListSortDirection.Descending;
 			}
+			fShownColumn = column;
 			TextEditSettings textSettings = EditSettings as TextEditSettings;
 			if (textSettings != null && textSettings.TextWrapping != TextWrapping.NoWrap)
 			{

@@ -67,8 +67,19 @@ namespace DevExpress.Xpf.Grid
 		public string FilterString
 		{
 			get { return fFilterString; }
-			set { fFilterString = value; RefreshData(); }
+			set { fFilterString = value; RefreshData(); FilterChanged?.Invoke(this, new RoutedEventArgs()); }
 		}
+
+		/// <summary>
+		/// The filter as a criteria object; null when there is none.
+		/// </summary>
+		public DevExpress.Data.Filtering.CriteriaOperator FilterCriteria
+		{
+			get { return DevExpress.Data.Filtering.CriteriaOperator.Parse(FilterString); }
+			set { FilterString = value?.ToString(); }
+		}
+
+		public event RoutedEventHandler FilterChanged;
 
 		private bool fIsFilterEnabled = true;
 

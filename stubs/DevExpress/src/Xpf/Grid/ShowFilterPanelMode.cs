@@ -5,6 +5,7 @@ namespace DevExpress.Xpf.Grid
 	{
 		Default,
 		ShowAlways,
-		Never
+		Never,
+		Always = ShowAlways
 	}
 }

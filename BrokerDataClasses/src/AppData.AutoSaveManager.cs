@@ -1,0 +1,21 @@
+using System;
+using System.IO;
+
+namespace BrokerDataClasses
+{
+    public static partial class AppData
+    {
+        /// <summary>
+        /// Файлы автосохранения открытых документов (папка AutoSave в локальных данных программы).
+        /// </summary>
+        public static class AutoSaveManager
+        {
+            public static string Folder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Broker", "AutoSave");
+
+            /// <summary>
+            /// Акт кассового блока.
+            /// </summary>
+            public static AutoSaveFileInfo ACT { get; } = new AutoSaveFileInfo("ACT.cb3");
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for DevExpress.Xpf.Ribbon.RibbonDefaultPageCategory: the ribbon pages, shown as tabs.
+using System.Windows.Controls;
+
+namespace DevExpress.Xpf.Ribbon
+{
+	public class RibbonDefaultPageCategory : TabControl
+	{
+	}
+}
