@@ -426,6 +426,14 @@ public int GetMaxZIndex()
             obj.SizeChanged += new SizeChangedEventHandler(fPanel_SizeChanged);
         }
 
+        /// <summary>
+        /// Opens obj as a layer with no opener (the base page of a tab).
+        /// </summary>
+        public void AddLayer(int x, int y, FrameworkElement obj)
+        {
+            AddLayer(x, y, obj, null);
+        }
+
         public object GetFirstLayer()
         {
             // Index 1 is the first layer above the base. Returns null while only the base exists.

@@ -147,7 +147,7 @@ namespace CashBlock
                 MessageBoxResult dr = MessageBox.Show(@"Удалить выбранный документ?", @"Внимание!", MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (dr == MessageBoxResult.OK)
                 {
-                    BrokerDataClasses.MDP.MDP.DeleteMDPToTrash(row.ID);
+                    BrokerDataClasses.CashBlock.ActDoc.DeleteAct(row.ID);
                     DocList.Remove(row);
                 }
             }

@@ -8,6 +8,7 @@ using System.Xml;
 using BrokerDataClasses;
 using Broker;
 using CommonLib;
+using Services = CommonLib.Services;
 using Core;
 using DevExpress.Data;
 using DevExpress.Xpf.Core;

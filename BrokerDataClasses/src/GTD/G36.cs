@@ -8,10 +8,12 @@ namespace BrokerDataClasses
     /// </summary>
     public class G36
     {
-        public G36Item Duty { get; set; } = new G36Item();
+        public g36Item Tax { get; set; } = new g36Item();
 
-        public G36Item Excise { get; set; } = new G36Item();
+        public g36Item Duty { get; set; } = new g36Item();
 
-        public G36Item NDS { get; set; } = new G36Item();
+        public g36Item Excise { get; set; } = new g36Item();
+
+        public g36Item NDS { get; set; } = new g36Item();
     }
 }

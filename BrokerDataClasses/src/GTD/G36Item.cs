@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Часть графы 36: код преференции и коэффициент.
     /// </summary>
-    public class G36Item
+    public class g36Item
     {
         public string Code { get; set; }
 

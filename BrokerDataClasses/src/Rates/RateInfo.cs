@@ -22,5 +22,12 @@ namespace BrokerDataClasses
         /// Пониженная ставка ВТО.
         /// </summary>
         public bool IsVTO { get; set; }
+
+        /// <summary>
+        /// Текст ставки и комментарий к ней (по ним конфликт ставок разрешается без окна).
+        /// </summary>
+        public string TRStr { get; set; }
+
+        public string Comment { get; set; }
     }
 }

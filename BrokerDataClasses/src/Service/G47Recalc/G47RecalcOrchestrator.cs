@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace BrokerDataClasses.Service.G47Recalc
+{
+    /// <summary>
+    /// Заглушка нового механизма пересчёта гр.47: его правил (стратегии расчёта платежей, выбор ставок)
+    /// в репозитории нет. Пересчёт ничего не считает и строки гр.47 товаров не меняет.
+    /// </summary>
+    public sealed class G47RecalcOrchestrator
+    {
+        private G47RecalcOrchestrator(IRateConflictResolver resolver)
+        {
+            ConflictResolver = resolver;
+        }
+
+        public IRateConflictResolver ConflictResolver { get; }
+
+        /// <summary>
+        /// Механизм с заданным разрешением конфликтов ставок; второй аргумент вызывающие передают null.
+        /// </summary>
+        public static G47RecalcOrchestrator CreateWith(IRateConflictResolver resolver, object settings)
+        {
+            return new G47RecalcOrchestrator(resolver);
+        }
+
+        public Task RecalcAsync(IList<GTDGoody> goodys, bool skipSlowOperations)
+        {
+            return Task.CompletedTask;
+        }
+    }
+}
