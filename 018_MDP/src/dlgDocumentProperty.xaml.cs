@@ -6,15 +6,12 @@ using System.Data.SqlClient;
 using System.Data.EntityClient;
 using Sector;
 using Sector.Core;
-using Sector.Reports;
-using Sector.Reports.Controls;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Bars;
 using Core;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using BrokerDataClasses.MDP;
-using CommonLib.Core;
 
 namespace MDP
 {

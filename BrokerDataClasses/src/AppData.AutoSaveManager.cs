@@ -16,6 +16,11 @@ namespace BrokerDataClasses
             /// Акт кассового блока.
             /// </summary>
             public static AutoSaveFileInfo ACT { get; } = new AutoSaveFileInfo("ACT.cb3");
+
+            /// <summary>
+            /// Книжка МДП.
+            /// </summary>
+            public static AutoSaveFileInfo MDP { get; } = new AutoSaveFileInfo("MDP.xd3");
         }
     }
 }

@@ -53,7 +53,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// A failed autosave is dropped: it must not interrupt the user's work.
         /// </summary>
-        private void SaveNow()
+        public void SaveNow()
         {
             try
             {

@@ -20,12 +20,22 @@ namespace BrokerDataClasses
             register(Root);
         }
 
+        /// <summary>
+        /// Регистрирует IMapper с профилями AutoMapper этой сборки (профилей DTO облака -> документ в репозитории нет).
+        /// </summary>
+        public static void RegisterMapper()
+        {
+            var configuration = new AutoMapper.MapperConfiguration(cfg => cfg.AddMaps(typeof(Bootstrap).Assembly));
+            Root.RegisterInstance<AutoMapper.IMapper>(configuration.CreateMapper());
+        }
+
         private static IUnityContainer CreateRoot()
         {
             IUnityContainer container = new UnityContainer();
             container.RegisterType<ILegacyUserService, LegacyUserService>();
             container.RegisterType<IRemoteUserService, RemoteUserService>();
             container.RegisterType<IAiDosClient, AiDosClient>();
+            container.RegisterType<IAccessTokenProviderService, AccessTokenProviderService>();
             return container;
         }
     }

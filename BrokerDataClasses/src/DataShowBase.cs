@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Threading.Tasks;
+using BrokerDataClasses.Service.Dialogs;
 
 namespace BrokerDataClasses
 {
@@ -74,6 +77,70 @@ namespace BrokerDataClasses
         }
 
         public virtual void SaveToFile(Guid id, string numId)
+        {
+        }
+
+        /// <summary>
+        /// Последние открытые документы модуля.
+        /// </summary>
+        public BindingList<LastDocData> LastDocList { get; set; } = new BindingList<LastDocData>();
+
+        /// <summary>
+        /// Шаблоны документов модуля.
+        /// </summary>
+        public BindingList<DocData> TemplateList { get; set; } = new BindingList<DocData>();
+
+        public virtual void FillInfoDataList()
+        {
+        }
+
+        public virtual void FillLastDocDataList()
+        {
+        }
+
+        public virtual void FillTemplateList()
+        {
+        }
+
+        public virtual void Delete(Guid id)
+        {
+        }
+
+        public virtual void Delete(List<Guid> idList)
+        {
+        }
+
+        public virtual void OpenFrom()
+        {
+        }
+
+        /// <summary>
+        /// Документы вошедшего пользователя (стартовая страница удалённого пользователя); DocList
+        /// тогда держит документы остальных.
+        /// </summary>
+        public BindingList<DocData> MyDocList { get; set; } = new BindingList<DocData>();
+
+        public virtual void FillMyDocDataList()
+        {
+        }
+
+        /// <summary>
+        /// Передаёт документ вошедшему пользователю; true, если передан.
+        /// </summary>
+        public virtual Task<bool> MoveToMyDocuments(Guid id, IDialogService dialogService)
+        {
+            return Task.FromResult(false);
+        }
+
+        public virtual void CreateFromTemplate(Guid id)
+        {
+        }
+
+        public virtual void EditTemplate(Guid id)
+        {
+        }
+
+        public virtual void DeleteTemplate(Guid id)
         {
         }
 

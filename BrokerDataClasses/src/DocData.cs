@@ -27,6 +27,18 @@ namespace BrokerDataClasses
 
         public string NumID { get; set; }
 
+        public string Comment { get; set; }
+
+        /// <summary>
+        /// Число товаров документа.
+        /// </summary>
+        public int CountGoody { get; set; }
+
+        /// <summary>
+        /// Направление документа: «ИМ» (импорт) или «ЭК» (экспорт).
+        /// </summary>
+        public string Direction { get; set; }
+
         public string forwarder { get; set; }
 
         public string consignee { get; set; }

@@ -8,6 +8,16 @@ namespace Core
 	/// </summary>
 	public static class LoggerFactory
 	{
+		/// <summary>
+		/// Настройки журнала, заданные программой при запуске.
+		/// </summary>
+		public static BdkLoggerConfiguration Configuration { get; private set; }
+
+		public static void Initialize(BdkLoggerConfiguration configuration)
+		{
+			Configuration = configuration;
+		}
+
 		public static Logger GetLogger()
 		{
 			string directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Sector", "Logs");

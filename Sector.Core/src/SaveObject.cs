@@ -40,6 +40,20 @@ namespace Sector.Core
 		public bool IsEditRecord { get; set; }
 
 		/// <summary>
+		/// Загрузка объекта закончена (EndLoad); false, пока объект заполняется.
+		/// </summary>
+		[XmlIgnore]
+		public bool IsLoaded { get; set; }
+
+		/// <summary>
+		/// Отмечает конец заполнения объекта.
+		/// </summary>
+		public virtual void EndLoad()
+		{
+			IsLoaded = true;
+		}
+
+		/// <summary>
 		/// Объект-владелец (документ для товара, товар для строки графы).
 		/// </summary>
 		[XmlIgnore]

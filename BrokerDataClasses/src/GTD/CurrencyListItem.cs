@@ -11,5 +11,12 @@ namespace BrokerDataClasses
         public string Code { get; set; }
 
         public decimal RateForEd { get; set; }
+
+        /// <summary>
+        /// Курс за Base единиц валюты.
+        /// </summary>
+        public decimal Rate { get; set; }
+
+        public decimal Base { get; set; }
     }
 }

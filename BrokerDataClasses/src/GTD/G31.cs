@@ -18,6 +18,18 @@ namespace BrokerDataClasses
 
         public G31_10 G31_10 { get; set; } = new G31_10();
 
+        public GoodsPacking GoodsPacking { get; set; } = new GoodsPacking();
+
+        public Containers Containers { get; set; } = new Containers();
+
+        public Excise Excise { get; set; } = new Excise();
+
+        public GoodsItemDeliveryTerms2 GoodsItemDeliveryTerms2 { get; set; } = new GoodsItemDeliveryTerms2();
+
+        public GoodsCondition GoodsCondition { get; set; } = new GoodsCondition();
+
+        public GoodsSTZType GoodsSTZ { get; set; } = new GoodsSTZType();
+
         public GoodsQuantity Count1 { get; set; } = new GoodsQuantity();
 
         public GoodsQuantity Count2 { get; set; } = new GoodsQuantity();

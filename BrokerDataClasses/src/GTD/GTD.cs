@@ -7,12 +7,42 @@ namespace BrokerDataClasses
     /// <summary>
     /// Декларация на товары (ДТ).
     /// </summary>
-    public class GTD : SaveObject
+    public partial class GTD : SaveObject
     {
         public GTD()
         {
             TableCosts = new TableCosts { MainObject = this };
         }
+
+        public GTD(object data, object owner)
+            : this()
+        {
+        }
+
+        /// <summary>
+        /// Номер декларации.
+        /// </summary>
+        public string NumID { get; set; }
+
+        /// <summary>
+        /// Идёт заполнение документа (загрузка); пересчёты при смене значений не выполняются.
+        /// </summary>
+        public bool IsDataLoading { get; set; }
+
+        /// <summary>
+        /// Курсы валют подгружаются при смене значений документа.
+        /// </summary>
+        public bool IsLoadCurrencyList { get; set; } = true;
+
+        public G2 g2 { get; set; } = new G2();
+
+        public G8 g8 { get; set; } = new G8();
+
+        public G9 g9 { get; set; } = new G9();
+
+        public G14 g14 { get; set; } = new G14();
+
+        public G30_2 g30_2 { get; set; } = new G30_2();
 
         public Guid ID { get; set; }
 

@@ -7,8 +7,34 @@ namespace BrokerDataClasses
     /// <summary>
     /// Товар ДТ; MainObject - документ.
     /// </summary>
-    public class GTDGoody : SaveObject
+    public partial class GTDGoody : SaveObject
     {
+        public GTDGoody()
+        {
+        }
+
+        public GTDGoody(GTD gtd)
+        {
+            MainObject = gtd;
+        }
+
+        /// <summary>
+        /// Ключ товара в документе.
+        /// </summary>
+        public int Key { get; set; }
+
+        /// <summary>
+        /// Графа 46: статистическая стоимость.
+        /// </summary>
+        public decimal g46 { get; set; }
+
+        /// <summary>
+        /// Ставка НДС, выбранная расчётом платежей.
+        /// </summary>
+        public decimal SelectedNDS { get; set; }
+
+        public CalcProcentGTD CalcProcentGTD { get; set; }
+
         /// <summary>
         /// Коды графы 24 (первый подраздел), при которых метод графы 43 проверяется: 80, 81, 82.
         /// </summary>

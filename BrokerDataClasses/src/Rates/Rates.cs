@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace BrokerDataClasses
 {
@@ -8,6 +9,11 @@ namespace BrokerDataClasses
     /// </summary>
     public static class Rates
     {
+        /// <summary>
+        /// Ставки, подобранные автоматически при расчёте товара.
+        /// </summary>
+        public static List<RateInfo> list_autorate { get; } = new List<RateInfo>();
+
         public static RateInfo SelectRate(RateType rateType, int goodyNum, string tnved, DateTime date, Guid currencyID,
             string countryCode, ref int osn, GTDGoody goody, string paymentModeCode = null)
         {

@@ -22,6 +22,8 @@ namespace DevExpress.Xpf.Editors
 			});
 			textBox.SetBinding(TextBox.MaxLengthProperty, new Binding("MaxLength") { RelativeSource = RelativeSource.TemplatedParent });
 			textBox.SetBinding(TextBoxBase.IsReadOnlyProperty, new Binding("IsReadOnly") { RelativeSource = RelativeSource.TemplatedParent });
+			textBox.SetBinding(TextBox.TextWrappingProperty, new Binding("TextWrapping") { RelativeSource = RelativeSource.TemplatedParent });
+			textBox.SetBinding(TextBoxBase.AcceptsReturnProperty, new Binding("AcceptsReturn") { RelativeSource = RelativeSource.TemplatedParent });
 			Template = new ControlTemplate(typeof(TextEdit)) { VisualTree = textBox };
 		}
 
@@ -40,6 +42,23 @@ namespace DevExpress.Xpf.Editors
 		{
 			get { return (string)GetValue(TextProperty); }
 			set { SetValue(TextProperty, value); }
+		}
+
+		public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register("TextWrapping", typeof(TextWrapping), typeof(TextEdit), new PropertyMetadata(TextWrapping.NoWrap));
+
+		public TextWrapping TextWrapping
+		{
+			get { return (TextWrapping)GetValue(TextWrappingProperty); }
+			set { SetValue(TextWrappingProperty, value); }
+		}
+
+		public static readonly DependencyProperty AcceptsReturnProperty = DependencyProperty.Register("AcceptsReturn", typeof(bool), typeof(TextEdit));
+
+		/// <summary>Enter types a new line instead of going to the default button.</summary>
+		public bool AcceptsReturn
+		{
+			get { return (bool)GetValue(AcceptsReturnProperty); }
+			set { SetValue(AcceptsReturnProperty, value); }
 		}
 
 		public static readonly DependencyProperty MaxLengthProperty = DependencyProperty.Register("MaxLength", typeof(int), typeof(TextEdit));

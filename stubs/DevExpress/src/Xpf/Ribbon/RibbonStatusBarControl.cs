@@ -15,5 +15,7 @@ namespace DevExpress.Xpf.Ribbon
 		}
 
 		public ObservableCollection<object> LeftItemLinks { get; } = new ObservableCollection<object>();
+
+		public ObservableCollection<object> RightItemLinks { get; } = new ObservableCollection<object>();
 	}
 }

@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 31: контейнеры товара.
+    /// </summary>
+    public class Containers : SaveObject
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 31: акцизные марки товара.
+    /// </summary>
+    public class Excise : SaveObject
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 14: декларант.
+    /// </summary>
+    public class G14 : SaveObject
+    {
+    }
+}

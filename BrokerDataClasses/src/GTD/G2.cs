@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 2: отправитель.
+    /// </summary>
+    public class G2 : SaveObject
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 30: местонахождение товаров.
+    /// </summary>
+    public class G30_2 : SaveObject
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 31: состояние товара.
+    /// </summary>
+    public class GoodsCondition : SaveObject
+    {
+    }
+}

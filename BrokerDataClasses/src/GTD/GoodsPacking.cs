@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 31: упаковка товара.
+    /// </summary>
+    public class GoodsPacking : SaveObject
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа 31: сведения СТЗ товара.
+    /// </summary>
+    public class GoodsSTZType : SaveObject
+    {
+    }
+}

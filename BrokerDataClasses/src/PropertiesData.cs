@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Настройки профиля пользователя в памяти, по номеру настройки. Таблицы, где профиль хранится, в репозитории нет:
+    /// Load начинает с пустого набора, save у ApplyProperties ничего не записывает.
+    /// </summary>
+    public static class PropertiesData
+    {
+        public static Dictionary<int, string> Values { get; } = new Dictionary<int, string>();
+
+        public static void Load()
+        {
+            Values.Clear();
+        }
+
+        public static void ApplyProperties(DbProperty[] properties, bool save)
+        {
+            foreach (DbProperty property in properties)
+            {
+                Values[property.Id] = property.Value;
+            }
+        }
+    }
+}

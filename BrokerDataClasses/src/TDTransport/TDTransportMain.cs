@@ -1,0 +1,374 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using Sector.Core;
+
+namespace BrokerDataClasses.TDTransport
+{
+    /// <summary>
+    /// Декларация на транспортные средства. Строка таблицы [TDTransport] хранит ключ, владельца,
+    /// поля списка документов и признак корзины; весь документ — в XmlProperties: элемент
+    /// TDTransportMain (XmlSerializer, без XML-заголовка). Файл .xd3 — тот же элемент внутри
+    /// заголовка Root (DocumentType, Date, Version, FileType).
+    /// </summary>
+    [SaveClass(AutoIncKey = false, TableName = "TDTransport", IsHistoryTable = false)]
+    public class TDTransportMain : SaveObject
+    {
+        /// <summary>
+        /// Версия формата документа; документы версии ниже 2 преобразуются при загрузке.
+        /// </summary>
+        public const int CurrentVersion = 2;
+
+        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(TDTransportMain));
+
+        private string fCustomsCode;
+        private DateTime? fDate;
+        private string fRegTransportModeCode;
+        private string fGTDNumber;
+        private string fSavedXml;
+
+        public TDTransportMain()
+        {
+            loadedVersion = CurrentVersion;
+        }
+
+        public TDTransportMain(SaveObject mainObject) : this()
+        {
+            MainObject = mainObject;
+        }
+
+        [NeedSave]
+        [XmlIgnore]
+        public Guid ID { get; set; }
+
+        [NeedSave]
+        [XmlIgnore]
+        public DateTime CreateDate { get; set; }
+
+        [NeedSave]
+        [XmlIgnore]
+        public Guid UserID { get; set; }
+
+        /// <summary>
+        /// Документ в корзине (список документов показывает только IsDeleted = 0).
+        /// </summary>
+        [NeedSave]
+        [XmlIgnore]
+        public bool IsDeleted { get; set; }
+
+        [NeedSave]
+        [XmlIgnore]
+        public string XmlProperties { get; set; }
+
+        [NeedSave]
+        public bool IsImport { get; set; }
+
+        /// <summary>
+        /// Код таможенного органа — первая часть номера декларации.
+        /// </summary>
+        [NeedSave]
+        public string CustomsCode
+        {
+            get { return fCustomsCode; }
+            set { fCustomsCode = value; NumberChanged(nameof(CustomsCode)); }
+        }
+
+        /// <summary>
+        /// Дата декларации — вторая часть номера.
+        /// </summary>
+        [NeedSave]
+        public DateTime? Date
+        {
+            get { return fDate; }
+            set { fDate = value; NumberChanged(nameof(Date)); }
+        }
+
+        /// <summary>
+        /// Код вида транспорта — третья часть номера.
+        /// </summary>
+        [NeedSave]
+        public string RegTransportModeCode
+        {
+            get { return fRegTransportModeCode; }
+            set { fRegTransportModeCode = value; NumberChanged(nameof(RegTransportModeCode)); }
+        }
+
+        /// <summary>
+        /// Порядковый номер декларации.
+        /// </summary>
+        [NeedSave]
+        public string GTDNumber
+        {
+            get { return fGTDNumber; }
+            set { fGTDNumber = value; NumberChanged(nameof(GTDNumber)); }
+        }
+
+        /// <summary>
+        /// Декларант (графа 4), столбец «Декларант» списка документов.
+        /// </summary>
+        [NeedSave]
+        public string G4FullName { get; set; }
+
+        [NeedSave]
+        public string Comment { get; set; }
+
+        /// <summary>
+        /// Версия формата, с которой документ записан.
+        /// </summary>
+        public int Version { get; set; }
+
+        /// <summary>
+        /// Версия формата загруженного документа (у нового — текущая).
+        /// </summary>
+        [XmlIgnore]
+        public int loadedVersion { get; private set; }
+
+        [XmlIgnore]
+        public bool IsReadOnly { get; set; }
+
+        /// <summary>
+        /// Декларация ещё не сохранена в базе.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsNew
+        {
+            get { return ID == Guid.Empty || !IsStored; }
+        }
+
+        [XmlIgnore]
+        public string CreateDateStr
+        {
+            get { return CreateDate == DateTime.MinValue ? string.Empty : CreateDate.ToString("dd.MM.yyyy HH:mm"); }
+        }
+
+        /// <summary>
+        /// Номер в виде списка документов: «10702020/050321/31 0001234».
+        /// </summary>
+        public string GetNumID()
+        {
+            return string.Format("{0}/{1}/{2} {3}", CustomsCode, Date.HasValue ? Date.Value.ToString("ddMMyy") : "", RegTransportModeCode, GTDNumber);
+        }
+
+        /// <summary>
+        /// Заголовок вкладки документа.
+        /// </summary>
+        [XmlIgnore]
+        public string HeaderName
+        {
+            get { return IsNew ? "Новая декларация на ТС" : "Декларация на ТС " + GetNumID(); }
+        }
+
+        private void NumberChanged(string propertyName)
+        {
+            DoPropertyChanged(propertyName);
+            DoPropertyChanged(nameof(HeaderName));
+        }
+
+        /// <summary>
+        /// Есть ли несохранённые изменения: новый документ или данные отличаются от загруженных или
+        /// сохранённых последними.
+        /// </summary>
+        public bool isNeedSave()
+        {
+            return IsNew || ToXmlProperties() != fSavedXml;
+        }
+
+        /// <summary>
+        /// Новая декларация (ID пуст) получает ключ, дату создания и владельца — вошедшего
+        /// пользователя.
+        /// </summary>
+        public override void Save()
+        {
+            if (ID == Guid.Empty)
+            {
+                ID = Guid.NewGuid();
+                CreateDate = DateTime.Now;
+                if (UserID == Guid.Empty)
+                {
+                    UserID = AppData.UserID;
+                }
+                IsStored = false;
+            }
+            else if (!IsStored)
+            {
+                IsStored = Exists(ID);
+            }
+            if (CreateDate == DateTime.MinValue)
+            {
+                CreateDate = DateTime.Now;
+            }
+            Version = CurrentVersion;
+            XmlProperties = ToXmlProperties();
+            base.Save();
+            fSavedXml = XmlProperties;
+            DoPropertyChanged(nameof(HeaderName));
+        }
+
+        /// <summary>
+        /// Сохраняет данные как новую декларацию вошедшего пользователя.
+        /// </summary>
+        public void SaveAs()
+        {
+            ID = Guid.Empty;
+            UserID = AppData.UserID;
+            IsReadOnly = false;
+            Save();
+        }
+
+        /// <summary>
+        /// Читает декларацию с ключом ID из базы.
+        /// </summary>
+        public void Load()
+        {
+            using (SqlCommand command = new SqlCommand("select * from [TDTransport] where [ID] = @id", MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@id", ID);
+                using (SqlDataReader reader = command.ExecuteReader())
+                {
+                    if (!reader.Read())
+                    {
+                        throw new Exception("Декларация на транспортные средства не найдена: " + ID);
+                    }
+                    Load(reader, GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .Where(p => p.IsDefined(typeof(NeedSaveAttribute), true)).ToList());
+                }
+            }
+            if (!string.IsNullOrEmpty(XmlProperties))
+            {
+                using (StringReader reader = new StringReader(XmlProperties))
+                {
+                    CopyFrom((TDTransportMain)Serializer.Deserialize(reader));
+                }
+            }
+            else
+            {
+                loadedVersion = CurrentVersion;
+            }
+            fSavedXml = ToXmlProperties();
+            IsLoaded = true;
+        }
+
+        /// <summary>
+        /// Файл .xd3: заголовок Root с элементом TDTransportMain внутри.
+        /// </summary>
+        public void SaveToFile(string fileName, FileType type)
+        {
+            Version = CurrentVersion;
+            string text = string.Format("<Root DocumentType=\"{1}\" Date=\"{2}\" Version=\"{3}\" FileType=\"{4}\">\r\n{0}\r\n</Root>",
+                ToXmlProperties(), (int)DocumentType.TDTransport, DateTime.Today.ToString("dd.MM.yyyy", Core.FormatInfo.DateTimeFormat), 1, (int)type);
+            File.WriteAllText(fileName, text, Encoding.UTF8);
+        }
+
+        /// <summary>
+        /// Читает данные декларации из файла, записанного SaveToFile; ключ и владелец не меняются.
+        /// </summary>
+        public void LoadFromFile(string fileName)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(fileName);
+            XmlElement root = doc.DocumentElement;
+            if (root == null || root.Name != "Root" || !root.HasAttribute("DocumentType"))
+            {
+                throw new Exception("У открываемого файла не найден заголовок");
+            }
+            XmlNode node = root.SelectSingleNode("TDTransportMain");
+            if (Convert.ToInt32(root.GetAttribute("DocumentType")) != (int)DocumentType.TDTransport || node == null)
+            {
+                throw new Exception("Открываемый файл не является файлом декларации на транспортные средства");
+            }
+            using (XmlNodeReader reader = new XmlNodeReader(node))
+            {
+                CopyFrom((TDTransportMain)Serializer.Deserialize(reader));
+            }
+            fSavedXml = null;
+            IsLoaded = true;
+        }
+
+        /// <summary>
+        /// Перемещает декларацию в корзину.
+        /// </summary>
+        public static void DeleteTDTransprot(Guid id)
+        {
+            using (SqlCommand command = new SqlCommand("update [TDTransport] set [IsDeleted] = 1, [DeleteDate] = @date where [ID] = @id", MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@date", DateTime.Now);
+                command.Parameters.AddWithValue("@id", id);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public static void Delete(List<Guid> idList)
+        {
+            foreach (Guid id in idList)
+            {
+                DeleteTDTransprot(id);
+            }
+        }
+
+        /// <summary>
+        /// Возвращает декларацию из корзины.
+        /// </summary>
+        public static void RecoveryTDTransportFromTrash(Guid id)
+        {
+            using (SqlCommand command = new SqlCommand("update [TDTransport] set [IsDeleted] = 0, [DeleteDate] = null where [ID] = @id", MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@id", id);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// Удаляет декларацию из базы насовсем.
+        /// </summary>
+        public static void DeleteTDTransportFromDB(Guid id)
+        {
+            using (SqlCommand command = new SqlCommand("delete from [TDTransport] where [ID] = @id", MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@id", id);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private static bool Exists(Guid id)
+        {
+            using (SqlCommand command = new SqlCommand("select count(*) from [TDTransport] where [ID] = @id", MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@id", id);
+                return Convert.ToInt32(command.ExecuteScalar()) > 0;
+            }
+        }
+
+        private string ToXmlProperties()
+        {
+            XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces();
+            namespaces.Add(string.Empty, string.Empty);
+            StringBuilder text = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true }))
+            {
+                Serializer.Serialize(writer, this, namespaces);
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// Берёт данные документа (сериализуемые свойства) у прочитанной копии.
+        /// </summary>
+        private void CopyFrom(TDTransportMain source)
+        {
+            foreach (PropertyInfo property in typeof(TDTransportMain).GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (property.CanWrite && property.GetSetMethod() != null && !property.IsDefined(typeof(XmlIgnoreAttribute), true) && property.GetIndexParameters().Length == 0)
+                {
+                    property.SetValue(this, property.GetValue(source, null), null);
+                }
+            }
+            loadedVersion = source.Version;
+        }
+    }
+}

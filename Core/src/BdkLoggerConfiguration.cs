@@ -1,0 +1,9 @@
+namespace Core
+{
+	/// <summary>
+	/// Настройки журнала программы (LoggerFactory.Initialize); журнал пишется в файл LoggerFactory.
+	/// </summary>
+	public class BdkLoggerConfiguration
+	{
+	}
+}
