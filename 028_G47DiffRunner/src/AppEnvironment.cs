@@ -91,7 +91,7 @@ namespace G47DiffRunner
             // them from the container.
             Bootstrap.RegisterDependecies(container =>
             {
-                container.RegisterInstance(typeof(Dialogs.IDialogService), null, new HeadlessDialogService(), null);
+                container.RegisterInstance(typeof(IDialogService), null, new HeadlessDialogService(), null);
                 container.RegisterSingleton<CommonLib.Services.IActiveWindowProvider, CommonLib.Services.ActiveWindowService>();
             });
             Bootstrap.RegisterMapper();

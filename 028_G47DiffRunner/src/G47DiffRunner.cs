@@ -278,7 +278,7 @@ namespace G47DiffRunner
         {
             // Yes for any question with a Yes button, OK otherwise. Cancel and No are never
             // returned.
-            return buttons == DialogButtons.YesNo || buttons == DialogButtons.YesNoCancel ? DialogResult.Yes : DialogResult.OK;
+            return buttons == DialogButtons.YesNo || buttons == DialogButtons.YesNoCancel ? DialogResult.Yes : DialogResult.Ok;
         }
 
         public void ShowCustomInfoMessage(string title, string message, DialogIcon icon = DialogIcon.Information)

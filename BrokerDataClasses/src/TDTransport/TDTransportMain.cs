@@ -27,15 +27,15 @@ namespace BrokerDataClasses.TDTransport
 
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(TDTransportMain));
 
-        private string fCustomsCode;
-        private DateTime? fDate;
-        private string fRegTransportModeCode;
-        private string fGTDNumber;
+        private RegNumber fRegNumber;
+        private Signer fSigner;
         private string fSavedXml;
 
         public TDTransportMain()
         {
             loadedVersion = CurrentVersion;
+            RegNumber = new RegNumber();
+            Signer = new Signer();
         }
 
         public TDTransportMain(SaveObject mainObject) : this()
@@ -70,43 +70,56 @@ namespace BrokerDataClasses.TDTransport
         public bool IsImport { get; set; }
 
         /// <summary>
-        /// Код таможенного органа — первая часть номера декларации.
+        /// Регистрационный номер декларации.
+        /// </summary>
+        public RegNumber RegNumber
+        {
+            get { return fRegNumber; }
+            set { fRegNumber = Attach(fRegNumber, value ?? new RegNumber()); }
+        }
+
+        /// <summary>
+        /// Подписавший декларацию; его дата — дата номера.
+        /// </summary>
+        public Signer Signer
+        {
+            get { return fSigner; }
+            set { fSigner = Attach(fSigner, value ?? new Signer()); }
+        }
+
+        /// <summary>
+        /// Столбцы номера в таблице (для списка документов) — части RegNumber и дата Signer.
         /// </summary>
         [NeedSave]
+        [XmlIgnore]
         public string CustomsCode
         {
-            get { return fCustomsCode; }
-            set { fCustomsCode = value; NumberChanged(nameof(CustomsCode)); }
+            get { return RegNumber.CustomsCode; }
+            set { RegNumber.CustomsCode = value; }
         }
 
-        /// <summary>
-        /// Дата декларации — вторая часть номера.
-        /// </summary>
         [NeedSave]
+        [XmlIgnore]
         public DateTime? Date
         {
-            get { return fDate; }
-            set { fDate = value; NumberChanged(nameof(Date)); }
+            get { return Signer.IssueDate; }
+            set { Signer.IssueDate = value; }
         }
 
-        /// <summary>
-        /// Код вида транспорта — третья часть номера.
-        /// </summary>
         [NeedSave]
+        [XmlIgnore]
         public string RegTransportModeCode
         {
-            get { return fRegTransportModeCode; }
-            set { fRegTransportModeCode = value; NumberChanged(nameof(RegTransportModeCode)); }
+            get { return RegNumber.RegTransportModeCode; }
+            set { RegNumber.RegTransportModeCode = value; }
         }
 
-        /// <summary>
-        /// Порядковый номер декларации.
-        /// </summary>
         [NeedSave]
+        [XmlIgnore]
         public string GTDNumber
         {
-            get { return fGTDNumber; }
-            set { fGTDNumber = value; NumberChanged(nameof(GTDNumber)); }
+            get { return RegNumber.GTDNumber; }
+            set { RegNumber.GTDNumber = value; }
         }
 
         /// <summary>
@@ -164,9 +177,23 @@ namespace BrokerDataClasses.TDTransport
             get { return IsNew ? "Новая декларация на ТС" : "Декларация на ТС " + GetNumID(); }
         }
 
-        private void NumberChanged(string propertyName)
+        /// <summary>
+        /// Делает part частью декларации: изменения номера и даты меняют заголовок.
+        /// </summary>
+        private T Attach<T>(T old, T part) where T : SaveObject
         {
-            DoPropertyChanged(propertyName);
+            if (old != null)
+            {
+                old.PropertyChanged -= Part_PropertyChanged;
+            }
+            part.MainObject = this;
+            part.PropertyChanged += Part_PropertyChanged;
+            DoPropertyChanged(nameof(HeaderName));
+            return part;
+        }
+
+        private void Part_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
             DoPropertyChanged(nameof(HeaderName));
         }
 
