@@ -28,6 +28,14 @@ namespace BrokerDataClasses
                 /// Наступил переход на формат ТД 507 (длинные наименования участников ТД).
                 /// </summary>
                 public static bool IsTransitionPeriodDateTD507 { get; set; }
+
+                /// <summary>
+                /// XML-шаблон электронной копии декларации на транспортные средства.
+                /// </summary>
+                public static string GetPathTDTS()
+                {
+                    return Core.FileUtils.GetPath() + @"Templates\TDTS.xml";
+                }
             }
         }
     }

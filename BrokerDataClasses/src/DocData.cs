@@ -39,6 +39,18 @@ namespace BrokerDataClasses
         /// </summary>
         public string Direction { get; set; }
 
+        /// <summary>
+        /// Дата документа (для ДТ — дата регистрации в её номере).
+        /// </summary>
+        public DateTime GTDDate { get; set; }
+
+        /// <summary>
+        /// Владелец — удалённый пользователь.
+        /// </summary>
+        public bool IsUserRemote { get; set; }
+
+        public DocState State { get; set; }
+
         public string forwarder { get; set; }
 
         public string consignee { get; set; }

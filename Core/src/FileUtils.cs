@@ -22,5 +22,13 @@ namespace Core
 		{
 			return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Sector", "Catalogs");
 		}
+
+		/// <summary>
+		/// Writes the text of a document file (.xd3) in UTF-8.
+		/// </summary>
+		public static void WriteXD3(string fileName, string text)
+		{
+			System.IO.File.WriteAllText(fileName, text, System.Text.Encoding.UTF8);
+		}
 	}
 }

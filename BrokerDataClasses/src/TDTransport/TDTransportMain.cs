@@ -289,7 +289,7 @@ namespace BrokerDataClasses.TDTransport
             Version = CurrentVersion;
             string text = string.Format("<Root DocumentType=\"{1}\" Date=\"{2}\" Version=\"{3}\" FileType=\"{4}\">\r\n{0}\r\n</Root>",
                 ToXmlProperties(), (int)DocumentType.TDTransport, DateTime.Today.ToString("dd.MM.yyyy", Core.FormatInfo.DateTimeFormat), 1, (int)type);
-            File.WriteAllText(fileName, text, Encoding.UTF8);
+            Core.FileUtils.WriteXD3(fileName, text);
         }
 
         /// <summary>
