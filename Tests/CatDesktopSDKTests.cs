@@ -70,8 +70,7 @@ namespace Tests
                 $"insert into TnvedTree values (3, '0101290000', null, null, null, '2020-01-01 00:00:00', '2023-12-31 00:00:00', 1, 1, 1, 3, {Quote(horses)});");
             try
             {
-                using var encryption = new EncryptionService(new CatalogsEncryptionOptions(Convert.ToBase64String(Key), Convert.ToBase64String(IV)));
-                var service = new TreeService(path, encryption);
+                var service = new TreeService(path, new OneShotEncryption());
 
                 var description = service.GetDescription(new DateTime(2024, 1, 1), "010121%").Single();
                 Assert.AreEqual("Лошади", description.TreeName);
@@ -92,6 +91,17 @@ namespace Tests
                 SqliteConnection.ClearAllPools();
                 File.Delete(path);
             }
+        }
+
+        /// <summary>
+        /// The program's EncryptionService, a new one a call: it keeps one decryptor a thread, and
+        /// Mono's AES transforms can't be reused (CanReuseTransform is false) as .NET Framework's can.
+        /// </summary>
+        class OneShotEncryption : IEncryptionService
+        {
+            static CatalogsEncryptionOptions Options => new CatalogsEncryptionOptions(Convert.ToBase64String(Key), Convert.ToBase64String(IV));
+            public byte[] Encrypt(byte[] data) { using var service = new EncryptionService(Options); return service.Encrypt(data); }
+            public byte[] Decrypt(byte[] data) { using var service = new EncryptionService(Options); return service.Decrypt(data); }
         }
 
         [TestMethod]

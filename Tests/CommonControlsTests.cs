@@ -1,4 +1,6 @@
 using System;
+using BrokerDataClasses;
+using BrokerDataClasses.Spr;
 using CommonControl;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
@@ -38,5 +40,37 @@ namespace Tests
             Assert.AreEqual(new TimeSpan(7, 5, 0), Utils.ParseDate("0705", "HH:mm").Value.TimeOfDay);
             Assert.IsNull(Utils.ParseDate("25:00", "HH:mm"));
         }
-    }
+    
+        /// <summary>
+        /// eDeclarant_ex puts a participant into the foreign persons directory and takes one from
+        /// it: names, kind of person, numbers and address go both ways, and the address is copied,
+        /// not shared.
+        /// </summary>
+        [TestMethod]
+        public void DeclarantToAndFromForeignPersons()
+        {
+            Declarant declarant = new Declarant { OrganizationName = "ООО Альфа", ShortName = "Альфа", IsOrganization = false };
+            declarant.ITN.BIN = "123456789012";
+            declarant.Address.Country.Code = "RU";
+            declarant.Address.City = "Москва";
+            declarant.Address.Contacts.ContactPhonesStr = "+7 495 000";
+
+            sprForeignPersonsRec rec = new sprForeignPersonsRec();
+            rec.Assign(declarant);
+            Assert.AreEqual("ООО Альфа", rec.Name);
+            Assert.AreEqual("Альфа", rec.KrName);
+            Assert.IsTrue(rec.IsFiz);
+            Assert.AreEqual("123456789012", rec.BIN);
+            Assert.AreEqual("Москва", rec.Address.City);
+
+            Declarant back = new Declarant();
+            back.Assign(rec);
+            Assert.AreEqual("ООО Альфа", back.OrganizationName);
+            Assert.IsFalse(back.IsOrganization);
+            Assert.AreEqual("123456789012", back.ITN.BIN);
+            Assert.AreEqual("RU", back.Address.Country.Code);
+            Assert.AreEqual("+7 495 000", back.Address.Contacts.ContactPhonesStr);
+            Assert.AreNotSame(rec.Address.Country, back.Address.Country);
+        }
+}
 }

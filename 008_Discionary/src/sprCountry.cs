@@ -14,6 +14,9 @@ public class sprCountryRec : BaseDictionaryRecord
     private string fCodeLat;
     private string fCodeLat2;
 
+    [NeedSave]
+    public Guid ID { get; set; }
+
     [ DictionaryGridColumn(Name="Код", Width = 80, Sort = GridColumnSort.Ascending),
       NeedSave]
     public string Code

@@ -12,7 +12,7 @@ namespace BrokerDataClasses
             /// <summary>
             /// Даты перехода на новые форматы документов.
             /// </summary>
-            public static class TransitionPeriodProperty
+            public static partial class TransitionPeriodProperty
             {
                 /// <summary>
                 /// С этой даты (графа А) КДТ проверяется и правилами ДТ (формат ДТ 5.12.0).

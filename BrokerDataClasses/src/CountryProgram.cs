@@ -20,6 +20,8 @@ namespace BrokerDataClasses
         Belarus = 112,
         BELARUS = Belarus,
         BL = Belarus,
-        By = Belarus
+        By = Belarus,
+        /// <summary>Армения (вид номера налогоплательщика для участника вне РК).</summary>
+        ARTN = 51
     }
 }

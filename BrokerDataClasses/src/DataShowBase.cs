@@ -36,6 +36,21 @@ namespace BrokerDataClasses
             set { fCaptionNewDoc2 = value; OnPropertyChanged(nameof(CaptionNewDoc2)); }
         }
 
+        private string fCaptionNewVEDGTD;
+
+        /// <summary>
+        /// Заголовок кнопки «новый документ из файла ВЭД»; пустой — кнопки нет.
+        /// </summary>
+        public string CaptionNewVEDGTD
+        {
+            get { return fCaptionNewVEDGTD; }
+            set { fCaptionNewVEDGTD = value; OnPropertyChanged(nameof(CaptionNewVEDGTD)); }
+        }
+
+        public virtual void NewDocFromVED()
+        {
+        }
+
         /// <summary>
         /// Имя версии базы (таблица version).
         /// </summary>

@@ -7,7 +7,7 @@ namespace BrokerDataClasses
     /// Строка списка документов (стартовая страница, окно открытия): сведения о документе из его
     /// таблицы. Reserve* и Logical* — поля, смысл которых задаёт вид документа.
     /// </summary>
-    public class DocData : INotifyPropertyChanged
+    public partial class DocData : INotifyPropertyChanged
     {
         private bool fLogical1;
         private bool fLogical2;
@@ -26,6 +26,23 @@ namespace BrokerDataClasses
         public string User { get; set; }
 
         public string NumID { get; set; }
+
+        /// <summary>
+        /// Регистрационный номер ДТ (графа A).
+        /// </summary>
+        public string Num { get; set; }
+
+        /// <summary>
+        /// Состояние документа в базе (2 — «В реестре»).
+        /// </summary>
+        public int Status { get; set; }
+
+        public string StatusName { get; set; }
+
+        /// <summary>
+        /// Код процедуры (графа 37).
+        /// </summary>
+        public string g37 { get; set; }
 
         public string Comment { get; set; }
 

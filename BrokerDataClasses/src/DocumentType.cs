@@ -18,9 +18,29 @@ namespace BrokerDataClasses
         Statement,
         StatementDT,
         ADT,
+        // Виды, которые подписывает корзина (TrashDocument.Name), у которых нет других имен.
+        GSI, GSIS, PSI, PSI50,
         // Имена акта кассового блока у его окон: одна блокировка на все.
         ActDoc = Act,
         DocAct = Act,
-        CashBlock = Act
+        CashBlock = Act,
+        // Имена видов у корзины (подписи строк, шаблоны строк, меню).
+        DT = GTD,
+        DT1 = TD,
+        DTSC = KTS,
+        DTSD = KDT,
+        StatementBefore = StatementDT,
+        GTDExpress = ExpresDT,
+        TransportationInformation = TDTransport,
+        DT_GTD = GTD,
+        DT_TD = TD,
+        DT_DTS = DTS,
+        DT_KTS = KTS,
+        DT_KDT = KDT,
+        DT_MDP = MDP,
+        DT_STATEMENT = Statement,
+        DT_STATEMENT_DT = StatementDT,
+        DT_EXPRESS_DT = ExpresDT,
+        DT_TD_TR = TDTransport
     }
 }

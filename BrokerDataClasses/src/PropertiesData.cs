@@ -15,6 +15,11 @@ namespace BrokerDataClasses
             Values.Clear();
         }
 
+        /// <summary>Записать профиль: таблицы нет, ничего не пишется (как у ApplyProperties).</summary>
+        public static void Save()
+        {
+        }
+
         public static void ApplyProperties(DbProperty[] properties, bool save)
         {
             foreach (DbProperty property in properties)

@@ -176,6 +176,26 @@ namespace Sector.Core
 		}
 
 		/// <summary>
+		/// The first column of the first row of a query on the shared connection with the given parameters
+		/// (null for none); null when there is no row or the value is DBNull.
+		/// </summary>
+		public static object GetSingleValue(string sql, System.Collections.Generic.Dictionary<string, object> parameters)
+		{
+			using (SqlCommand command = new SqlCommand(sql, Connection))
+			{
+				if (parameters != null)
+				{
+					foreach (var p in parameters)
+					{
+						command.Parameters.AddWithValue(p.Key, p.Value ?? DBNull.Value);
+					}
+				}
+				object value = command.ExecuteScalar();
+				return value == DBNull.Value ? null : value;
+			}
+		}
+
+		/// <summary>
 		/// The end of the last full backup of the connection's database from the server's history;
 		/// with removable, only backups written to a removable drive count. MinValue when none.
 		/// </summary>

@@ -46,6 +46,14 @@ namespace Sector.Core
 		public bool IsLoaded { get; set; }
 
 		/// <summary>
+		/// Отмечает начало заполнения объекта (до EndLoad).
+		/// </summary>
+		public virtual void BeginLoad()
+		{
+			IsLoaded = false;
+		}
+
+		/// <summary>
 		/// Отмечает конец заполнения объекта.
 		/// </summary>
 		public virtual void EndLoad()

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using BrokerDataClasses.DeclarationSyncAudit.Models;
 
 namespace BrokerDataClasses.DeclarationSyncAudit
 {
@@ -11,5 +14,10 @@ namespace BrokerDataClasses.DeclarationSyncAudit
         /// Удаляет устаревшие записи журнала.
         /// </summary>
         Task ClearOldEntries();
+
+        /// <summary>
+        /// Записи журнала по декларации, в порядке событий.
+        /// </summary>
+        Task<IEnumerable<DeclarationAuditAggregateModel>> GetEntries(Guid declarationId);
     }
 }

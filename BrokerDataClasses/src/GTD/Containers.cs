@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31: контейнеры товара.
     /// </summary>
-    public class Containers : SaveObject
+    public partial class Containers : SaveObject
     {
     }
 }

@@ -7,5 +7,8 @@ namespace BrokerDataClasses
     {
         Import,
         Export,
+        Back,
+        ZeroDeclaration,
+        Экспорт = Export,
     }
 }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Строка графы 40 (предшествующий документ); MainObject - товар.
     /// </summary>
-    public class DocG40 : SaveObject
+    public partial class DocG40 : SaveObject
     {
         public string TNVEDCode { get; set; }
 
@@ -20,6 +20,6 @@ namespace BrokerDataClasses
 
         public DateTime DocDate { get; set; }
 
-        public GoodsQuantity SupplementaryGoodsQuantity { get; set; } = new GoodsQuantity();
+        public Quantity SupplementaryGoodsQuantity { get; set; } = new Quantity();
     }
 }

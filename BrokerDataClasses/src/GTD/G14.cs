@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 14: декларант.
     /// </summary>
-    public class G14 : SaveObject
+    public class G14 : Declarant
     {
     }
 }

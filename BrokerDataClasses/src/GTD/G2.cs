@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 2: отправитель.
     /// </summary>
-    public class G2 : SaveObject
+    public class G2 : Declarant
     {
     }
 }

@@ -6,16 +6,16 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31.10: диапазоны кодов маркировки.
     /// </summary>
-    public class G31_10
+    public partial class G31_10
     {
         public bool MarkingCodeTypeFlag { get; set; }
 
-        public List<CIMRange> CIM { get; set; } = new List<CIMRange>();
+        public System.ComponentModel.BindingList<CIMRange> CIM { get; set; } = new System.ComponentModel.BindingList<CIMRange>();
 
         /// <summary>
         /// Диапазон кодов маркировки (первый и последний код).
         /// </summary>
-        public class CIMRange
+        public partial class CIMRange
         {
             public string First { get; set; }
 

@@ -8,6 +8,18 @@ namespace BrokerDataClasses
     /// </summary>
     public class g36Item
     {
+        public g36Item()
+        {
+        }
+
+        /// <summary>A part of the given box 36 (null for a free-standing pick).</summary>
+        public g36Item(G36 aOwner)
+        {
+            Owner = aOwner;
+        }
+
+        public G36 Owner { get; }
+
         public string Code { get; set; }
 
         public decimal Koef { get; set; }

@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 8: получатель.
     /// </summary>
-    public class G8 : SaveObject
+    public class G8 : Declarant
     {
     }
 }

@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 9: лицо, ответственное за финансовое урегулирование.
     /// </summary>
-    public class G9 : SaveObject
+    public class G9 : Declarant
     {
     }
 }

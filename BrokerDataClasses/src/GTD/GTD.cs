@@ -7,7 +7,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Декларация на товары (ДТ).
     /// </summary>
-    public partial class GTD : SaveObject
+    public partial class GTD : BrokerSaveObject
     {
         public GTD()
         {

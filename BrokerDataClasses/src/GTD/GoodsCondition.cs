@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31: состояние товара.
     /// </summary>
-    public class GoodsCondition : SaveObject
+    public partial class GoodsCondition : SaveObject
     {
     }
 }

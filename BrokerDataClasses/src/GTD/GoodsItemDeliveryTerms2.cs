@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31: условия поставки товара.
     /// </summary>
-    public class GoodsItemDeliveryTerms2 : SaveObject
+    public partial class GoodsItemDeliveryTerms2 : SaveObject
     {
     }
 }

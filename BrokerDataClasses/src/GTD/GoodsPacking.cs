@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31: упаковка товара.
     /// </summary>
-    public class GoodsPacking : SaveObject
+    public partial class GoodsPacking : SaveObject
     {
     }
 }

@@ -7,7 +7,7 @@ namespace BrokerDataClasses.KTS
     /// <summary>
     /// Корректировка таможенной стоимости (КТС).
     /// </summary>
-    public class KTS2 : SaveObject
+    public partial class KTS2 : SaveObject
     {
         public DateTime DateCalculate { get; set; }
 

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// Адрес участника: индекс, страна (код и название), область (и её код), населённый пункт,
     /// улица и дом, и контакты. MainObject - владелец (участник или документ).
     /// </summary>
-    public class Address : SaveObject
+    public partial class Address : SaveObject
     {
         public Address()
         {

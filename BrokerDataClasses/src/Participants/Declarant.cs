@@ -7,7 +7,7 @@ namespace BrokerDataClasses
     /// физическое лицо, его номера, адрес, документ личности и обособленное подразделение.
     /// Смена IsOrganization сообщается через PropertyChanged.
     /// </summary>
-    public class Declarant : SaveObject
+    public partial class Declarant : SaveObject
     {
         private bool fIsOrganization = true;
 

@@ -10,5 +10,11 @@ namespace BrokerDataClasses
         public const int sprTnved = 7;
 
         public const int sprDealCharacter = 46;
+
+        public const int sprForeignPersons = (int)DictionarysID.sprForeignPerson;
+
+        public const int sprParticipantsVED = (int)DictionarysID.sprParticipantsVED;
+
+        public const int sprLanguage = (int)DictionarysID.sprLang;
     }
 }

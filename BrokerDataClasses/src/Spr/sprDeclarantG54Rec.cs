@@ -7,7 +7,7 @@ namespace BrokerDataClasses.Spr
     /// Декларант для графы 54: ФИО, должность, ИИН и документ, удостоверяющий личность.
     /// </summary>
     [SaveClass(AutoIncKey = true, TableName = "DeclarantG54", IsHistoryTable = false)]
-    public class sprDeclarantG54Rec : BaseDictionaryRecord
+    public partial class sprDeclarantG54Rec : BaseDictionaryRecord
     {
         [NeedSave]
         public int ID { get; set; }

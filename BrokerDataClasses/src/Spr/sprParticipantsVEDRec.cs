@@ -7,7 +7,7 @@ namespace BrokerDataClasses.Spr
     /// Запись справочника «Участники ВЭД».
     /// </summary>
     [SaveClass(AutoIncKey = false, TableName = "ParticipantsVED", IsHistoryTable = false)]
-    public class sprParticipantsVEDRec : BaseDictionaryRecord
+    public partial class sprParticipantsVEDRec : BaseDictionaryRecord
     {
         [NeedSave]
         public int ID { get; set; }

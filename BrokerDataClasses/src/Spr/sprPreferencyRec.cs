@@ -3,7 +3,7 @@ using Sector.Core;
 namespace BrokerDataClasses.Spr
 {
     [SaveClass(AutoIncKey = true, TableName = "Preferency")]
-    public class sprPreferencyRec : sprClassifierRec
+    public partial class sprPreferencyRec : sprClassifierRec
     {
     }
 }

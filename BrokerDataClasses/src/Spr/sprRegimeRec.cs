@@ -8,7 +8,7 @@ namespace BrokerDataClasses.Spr
     /// платежи по ней начисляются (со своими кодами льгот).
     /// </summary>
     [SaveClass(AutoIncKey = true, TableName = "Regime", IsHistoryTable = false)]
-    public class sprRegimeRec : DateRangeDictionaryRecord
+    public partial class sprRegimeRec : DateRangeDictionaryRecord
     {
         [NeedSave]
         public int ID { get; set; }

@@ -3,7 +3,7 @@ using Sector.Core;
 namespace BrokerDataClasses.Spr
 {
     [SaveClass(AutoIncKey = true, TableName = "UnitsEEC")]
-    public class sprUnitsEECRec : sprClassifierRec
+    public partial class sprUnitsEECRec : sprClassifierRec
     {
     }
 }

@@ -7,7 +7,7 @@ namespace BrokerDataClasses.TDTransport
     /// Лицо, подписавшее декларацию на транспортные средства; дата подписи — дата регистрационного
     /// номера декларации.
     /// </summary>
-    public class Signer : SaveObject
+    public partial class Signer : SaveObject
     {
         private DateTime? fIssueDate;
 

@@ -18,7 +18,7 @@ namespace BrokerDataClasses.TDTransport
     /// заголовка Root (DocumentType, Date, Version, FileType).
     /// </summary>
     [SaveClass(AutoIncKey = false, TableName = "TDTransport", IsHistoryTable = false)]
-    public class TDTransportMain : SaveObject
+    public partial class TDTransportMain : SaveObject
     {
         /// <summary>
         /// Версия формата документа; документы версии ниже 2 преобразуются при загрузке.

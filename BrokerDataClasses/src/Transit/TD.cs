@@ -6,7 +6,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Транзитная декларация (ТД).
     /// </summary>
-    public class TD : SaveObject
+    public partial class TD : SaveObject
     {
         public GA gA { get; set; } = new GA();
 

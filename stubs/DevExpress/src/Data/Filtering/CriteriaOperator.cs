@@ -5,9 +5,25 @@ namespace DevExpress.Data.Filtering
 	{
 		private readonly string fText;
 
-		private CriteriaOperator(string text)
+		protected CriteriaOperator(string text)
 		{
 			fText = text;
+		}
+
+		/// <summary>
+		/// Both conditions; a null side is no condition.
+		/// </summary>
+		public static CriteriaOperator operator &(CriteriaOperator left, CriteriaOperator right)
+		{
+			if (ReferenceEquals(left, null))
+			{
+				return right;
+			}
+			if (ReferenceEquals(right, null))
+			{
+				return left;
+			}
+			return new CriteriaOperator(left.fText + " And " + right.fText);
 		}
 
 		/// <summary>

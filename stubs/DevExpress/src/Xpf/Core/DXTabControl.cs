@@ -32,5 +32,11 @@ namespace DevExpress.Xpf.Core
 		public new event TabControlSelectionChangedEventHandler SelectionChanged;
 
 		public event TabControlSelectionChangingEventHandler SelectionChanging;
+
+		public object SelectedTabItem
+		{
+			get { return SelectedItem; }
+			set { SelectedItem = value; }
+		}
 	}
 }

@@ -11,6 +11,11 @@ namespace DevExpress.Xpf.Core
 			NewSelectedIndex = newSelectedIndex;
 		}
 
+		public TabControlSelectionChangingEventArgs(int oldSelectedIndex, int newSelectedIndex, object oldSelectedItem, object newSelectedItem)
+			: this(oldSelectedIndex, newSelectedIndex)
+		{
+		}
+
 		public int OldSelectedIndex { get; private set; }
 
 		public int NewSelectedIndex { get; private set; }

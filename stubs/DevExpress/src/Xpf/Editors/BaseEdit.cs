@@ -15,6 +15,17 @@ namespace DevExpress.Xpf.Editors
 			set { SetValue(EditValueProperty, value); }
 		}
 
+		/// <summary>
+		/// The template of the editor's border; kept for the callers that swap it (no own look here).
+		/// </summary>
+		public static readonly DependencyProperty BorderTemplateProperty = DependencyProperty.Register("BorderTemplate", typeof(ControlTemplate), typeof(BaseEdit));
+
+		public ControlTemplate BorderTemplate
+		{
+			get { return (ControlTemplate)GetValue(BorderTemplateProperty); }
+			set { SetValue(BorderTemplateProperty, value); }
+		}
+
 		protected virtual void OnEditValueChanged(object oldValue, object newValue)
 		{
 		}

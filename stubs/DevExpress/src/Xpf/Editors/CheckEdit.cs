@@ -42,8 +42,15 @@ namespace DevExpress.Xpf.Editors
 			}
 		}
 
+		/// <summary>Raised when the box becomes checked.</summary>
+		public event RoutedEventHandler Checked;
+
 		private void OnIsCheckedChanged(bool? isChecked)
 		{
+			if (isChecked == true)
+			{
+				Checked?.Invoke(this, new RoutedEventArgs());
+			}
 			if (!Equals(EditValue as bool?, isChecked))
 			{
 				EditValue = isChecked;

@@ -23,6 +23,9 @@ namespace DevExpress.Xpf.Editors
 
 		public event RoutedEventHandler SelectedIndexChanged;
 
+		/// <summary>Extra buttons (kept, not drawn).</summary>
+		public System.Collections.ObjectModel.Collection<ButtonInfo> Buttons { get; } = new System.Collections.ObjectModel.Collection<ButtonInfo>();
+
 		private int fSelectedIndex = -1;
 
 		/// <summary>The item property shown.</summary>

@@ -23,6 +23,12 @@ namespace DevExpress.Xpf.Editors
 
 		public string Mask { get; set; }
 
+		/// <summary>The stand-in has no calendar popup.</summary>
+		public bool IsPopupOpen
+		{
+			get { return false; }
+		}
+
 		public DateTime DateTime
 		{
 			get { return EditValue is DateTime ? (DateTime)EditValue : DateTime.MinValue; }

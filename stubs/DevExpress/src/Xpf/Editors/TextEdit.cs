@@ -24,6 +24,7 @@ namespace DevExpress.Xpf.Editors
 			textBox.SetBinding(TextBoxBase.IsReadOnlyProperty, new Binding("IsReadOnly") { RelativeSource = RelativeSource.TemplatedParent });
 			textBox.SetBinding(TextBox.TextWrappingProperty, new Binding("TextWrapping") { RelativeSource = RelativeSource.TemplatedParent });
 			textBox.SetBinding(TextBoxBase.AcceptsReturnProperty, new Binding("AcceptsReturn") { RelativeSource = RelativeSource.TemplatedParent });
+			textBox.SetBinding(TextBox.CharacterCasingProperty, new Binding("CharacterCasing") { RelativeSource = RelativeSource.TemplatedParent });
 			Template = new ControlTemplate(typeof(TextEdit)) { VisualTree = textBox };
 		}
 
@@ -68,6 +69,15 @@ namespace DevExpress.Xpf.Editors
 		{
 			get { return (int)GetValue(MaxLengthProperty); }
 			set { SetValue(MaxLengthProperty, value); }
+		}
+
+		public static readonly DependencyProperty CharacterCasingProperty = DependencyProperty.Register("CharacterCasing", typeof(CharacterCasing), typeof(TextEdit), new PropertyMetadata(CharacterCasing.Normal));
+
+		/// <summary>Case of the typed letters (upper, lower or as typed).</summary>
+		public CharacterCasing CharacterCasing
+		{
+			get { return (CharacterCasing)GetValue(CharacterCasingProperty); }
+			set { SetValue(CharacterCasingProperty, value); }
 		}
 
 		/// <summary>Kept only; no mask is applied to the typed text.</summary>

@@ -61,6 +61,86 @@ namespace DevExpress.Xpf.Grid
 		public int FocusedRowHandle
 		{
 			get { return FocusedRow == null ? -1 : fRows.IndexOf(FocusedRow); }
+			set { FocusedRow = GetRowByHandle(value); }
+		}
+
+		private System.Windows.Controls.DataTemplateSelector fDataRowTemplateSelector;
+
+		/// <summary>
+		/// Picks a template shown under the selected row; the selector gets the row as RowData with its handle.
+		/// </summary>
+		public System.Windows.Controls.DataTemplateSelector DataRowTemplateSelector
+		{
+			get { return fDataRowTemplateSelector; }
+			set
+			{
+				fDataRowTemplateSelector = value;
+				fDataGrid.RowDetailsVisibilityMode = DataGridRowDetailsVisibilityMode.VisibleWhenSelected;
+				fDataGrid.RowDetailsTemplateSelector = value == null ? null : new RowDataTemplateSelector(this, value);
+			}
+		}
+
+		private class RowDataTemplateSelector : System.Windows.Controls.DataTemplateSelector
+		{
+			private readonly DataViewBase fView;
+			private readonly System.Windows.Controls.DataTemplateSelector fSelector;
+
+			public RowDataTemplateSelector(DataViewBase view, System.Windows.Controls.DataTemplateSelector selector)
+			{
+				fView = view;
+				fSelector = selector;
+			}
+
+			public override DataTemplate SelectTemplate(object item, DependencyObject container)
+			{
+				return fSelector.SelectTemplate(new RowData(item) { RowHandle = new RowHandle(fView.GetRowHandle(item)) }, container);
+			}
+		}
+
+		/// <summary>
+		/// The number of rows shown.
+		/// </summary>
+		internal int RowCount
+		{
+			get { return fRows.Count; }
+		}
+
+		/// <summary>
+		/// The selected rows (the stand-in selects one row at a time: the focused one).
+		/// </summary>
+		public IList SelectedRows
+		{
+			get { return fDataGrid.SelectedItems; }
+		}
+
+		/// <summary>
+		/// Row or Cell: several rows can be selected (with Ctrl and Shift); None: one row.
+		/// </summary>
+		public MultiSelectMode MultiSelectMode
+		{
+			get { return fDataGrid.SelectionMode == DataGridSelectionMode.Single ? MultiSelectMode.None : MultiSelectMode.Row; }
+			set { fDataGrid.SelectionMode = value == MultiSelectMode.None ? DataGridSelectionMode.Single : DataGridSelectionMode.Extended; }
+		}
+
+		public int[] GetSelectedRowHandles()
+		{
+			return fDataGrid.SelectedItems.Cast<object>().Select(GetRowHandle).Where(h => h >= 0).ToArray();
+		}
+
+		public void SelectRow(int rowHandle)
+		{
+			object row = GetRowByHandle(rowHandle);
+			if (row != null)
+			{
+				FocusedRow = row;
+			}
+		}
+
+		/// <summary>
+		/// The stand-in has no search panel; SearchString filters the rows.
+		/// </summary>
+		public void ShowSearchPanel(bool focus)
+		{
 		}
 
 		internal int GetRowHandle(object row)
@@ -83,6 +163,11 @@ namespace DevExpress.Xpf.Grid
 		{
 			get { return fAllowEditing; }
 			set { fAllowEditing = value; Refresh(); }
+		}
+
+		public void ScrollIntoView(object row)
+		{
+			fDataGrid.ScrollIntoView(row);
 		}
 
 		public void MoveNextRow()

@@ -14,5 +14,8 @@ namespace DevExpress.Xpf.Grid
 		public object OldRow { get; }
 
 		public object NewRow { get; }
+
+		/// <summary>Kept only: the focus has already moved when the event is raised.</summary>
+		public bool Handled { get; set; }
 	}
 }

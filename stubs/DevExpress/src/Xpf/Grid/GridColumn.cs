@@ -38,6 +38,13 @@ namespace DevExpress.Xpf.Grid
 
 		public string FieldName { get { return fFieldName; } set { fFieldName = value; Changed(); } }
 
+		/// <summary>
+		/// The column's name (layouts are saved by it).
+		/// </summary>
+		public string Name { get; set; }
+
+		public object Tag { get; set; }
+
 		public object Header { get { return fHeader; } set { fHeader = value; Changed(); } }
 
 		public double Width { get { return fWidth; } set { fWidth = value; Changed(); } }
@@ -70,6 +77,12 @@ namespace DevExpress.Xpf.Grid
 		/// Not Bound: the cells come from the grid's CustomUnboundColumnData, read-only.
 		/// </summary>
 		public UnboundColumnType UnboundType { get; set; }
+
+		/// <summary>Kept only: the stand-in's text cells use no template.</summary>
+		public System.Windows.Controls.DataTemplateSelector CellTemplateSelector { get; set; }
+
+		/// <summary>Kept only: the stand-in's text cells use no template.</summary>
+		public DataTemplate CellTemplate { get; set; }
 
 		/// <summary>
 		/// The value of FieldName (a property path such as "Function.ID") in the row.

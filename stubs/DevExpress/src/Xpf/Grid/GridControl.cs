@@ -51,6 +51,11 @@ namespace DevExpress.Xpf.Grid
 
 		public event GridColumnDataEventHandler CustomUnboundColumnData;
 
+		/// <summary>
+		/// Kept for the forms that handle it; the stand-in shows cells with their own text and does not raise it.
+		/// </summary>
+		public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+
 		internal object GetUnboundValue(GridColumn column, object row)
 		{
 			IList list = (ItemsSource as IListSource)?.GetList() ?? ItemsSource as IList;
@@ -125,6 +130,54 @@ namespace DevExpress.Xpf.Grid
 		/// <summary>
 		/// Shows the current rows of ItemsSource again.
 		/// </summary>
+		/// <summary>The stand-in draws no groups: the rows are only sorted by the column.</summary>
+		public void GroupBy(GridColumn column, DevExpress.Data.ColumnSortOrder sortOrder)
+		{
+			column.SortOrder = sortOrder;
+		}
+
+		public bool IsValidRowHandle(int rowHandle)
+		{
+			return GetRow(rowHandle) != null;
+		}
+
+		/// <summary>
+		/// The number of rows shown.
+		/// </summary>
+		public int VisibleRowCount
+		{
+			get { return View?.RowCount ?? 0; }
+		}
+
+		/// <summary>
+		/// The stand-in shows no group rows, so a row's visible index is its handle.
+		/// </summary>
+		public int GetRowHandleByVisibleIndex(int visibleIndex)
+		{
+			return visibleIndex;
+		}
+
+		/// <summary>
+		/// The handle of the row at the index of ItemsSource; -1 when it is not shown.
+		/// </summary>
+		public int GetRowHandleByListIndex(int listIndex)
+		{
+			return View?.GetRowHandle(GetRowByListIndex(listIndex)) ?? -1;
+		}
+
+		/// <summary>
+		/// Drops from the filter string the "And" parts on the column's field.
+		/// </summary>
+		public void ClearColumnFilter(string fieldName)
+		{
+			if (string.IsNullOrEmpty(FilterString))
+			{
+				return;
+			}
+			string[] parts = System.Text.RegularExpressions.Regex.Split(FilterString, @"\s+And\s+");
+			FilterString = string.Join(" And ", System.Linq.Enumerable.Where(parts, part => part.IndexOf("[" + fieldName + "]", StringComparison.OrdinalIgnoreCase) < 0));
+		}
+
 		public void RefreshData()
 		{
 			View?.Refresh();
@@ -144,8 +197,14 @@ namespace DevExpress.Xpf.Grid
 			RefreshData();
 		}
 
+		/// <summary>
+		/// Raised after ItemsSource is replaced and the rows are shown again.
+		/// </summary>
+		public event ItemsSourceChangedEventHandler ItemsSourceChanged;
+
 		private void OnItemsSourceChanged(object oldSource, object newSource)
 		{
+			ItemsSourceChangedEventArgs changed = new ItemsSourceChangedEventArgs(oldSource, newSource);
 			oldSource = (oldSource as IListSource)?.GetList() ?? oldSource;
 			newSource = (newSource as IListSource)?.GetList() ?? newSource;
 			if (oldSource is IBindingList oldBindingList)
@@ -165,6 +224,7 @@ namespace DevExpress.Xpf.Grid
 				newCollection.CollectionChanged += Source_Changed;
 			}
 			RefreshData();
+			ItemsSourceChanged?.Invoke(this, changed);
 		}
 
 		/// <summary>

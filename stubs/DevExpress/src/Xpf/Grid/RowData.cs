@@ -9,5 +9,8 @@ namespace DevExpress.Xpf.Grid
 		}
 
 		public object Row { get; private set; }
+
+		/// <summary>The row's handle (-1 when not known).</summary>
+		public RowHandle RowHandle { get; set; } = new RowHandle(-1);
 	}
 }

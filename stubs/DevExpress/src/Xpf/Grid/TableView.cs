@@ -5,6 +5,14 @@ namespace DevExpress.Xpf.Grid
 	{
 		public bool ShowAutoFilterRow { get; set; }
 
+		/// <summary>
+		/// The target a column header dropped on empty space goes to.
+		/// </summary>
+		protected virtual DevExpress.Xpf.Core.IDropTarget CreateEmptyDropTarget()
+		{
+			return new Native.RemoveColumnDropTarget();
+		}
+
 		public bool AutoWidth { get; set; }
 
 		public bool ShowGroupPanel { get; set; }

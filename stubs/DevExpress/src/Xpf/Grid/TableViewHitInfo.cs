@@ -10,5 +10,11 @@ namespace DevExpress.Xpf.Grid
 
 		/// <summary>The row's position among the shown rows; negative outside data rows.</summary>
 		public int RowHandle { get; private set; }
+
+		/// <summary>The stand-in tells a data row (its cell) from anything else.</summary>
+		public TableViewHitTest HitTest
+		{
+			get { return RowHandle >= 0 ? TableViewHitTest.RowCell : TableViewHitTest.None; }
+		}
 	}
 }

@@ -1,0 +1,11 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Документ программы (ДТ и др.): владелец записей граф, передаётся им в конструктор.
+    /// </summary>
+    public class BrokerSaveObject : SaveObject
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrokerDataClasses.DTS2
+{
+    /// <summary>
+    /// Метод 4: цена единицы идентичных товаров.
+    /// </summary>
+    public class Method46BasisType
+    {
+        public decimal IdenticalDealNationalPrice { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Threading.Tasks;
+
+namespace BrokerDataClasses.DocCloud.Services
+{
+    /// <summary>
+    /// Облако документов (декларации пользователя Портала).
+    /// </summary>
+    public interface ICloudService
+    {
+        /// <summary>
+        /// Снимает пометку удаления с декларации в облаке.
+        /// </summary>
+        Task RecoverDeclaration(Guid declarationId);
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrokerDataClasses
+{
+    public partial class DocG40
+    {
+        /// <summary>Описание товара по документу.</summary>
+        public string GoodDecscription { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Вид заявления: обычное или на товары.
+    /// </summary>
+    public enum StatementDocType
+    {
+        Usual,
+        ТОВАРЫ
+    }
+}

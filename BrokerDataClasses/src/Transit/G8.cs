@@ -1,0 +1,23 @@
+namespace BrokerDataClasses.Transit
+{
+    /// <summary>
+    /// Графа 8 ТД: получатель.
+    /// </summary>
+    public class G8 : Declarant
+    {
+        /// <summary>Код МПО.</summary>
+        public string MPO { get; set; }
+
+        /// <summary>Участник одной строкой для графы на форме.</summary>
+        public string StringValue { get; set; }
+
+        /// <summary>
+        /// Собирает StringValue: «наименование, адрес» без пустых частей.
+        /// </summary>
+        public void ReCalcStringValue()
+        {
+            StringValue = TDText.Join(OrganizationName, TDText.Address(Address));
+            DoPropertyChanged(nameof(StringValue));
+        }
+    }
+}

@@ -1,0 +1,44 @@
+namespace BrokerDataClasses.Transit
+{
+    /// <summary>
+    /// Графы ТД, которые правят редакторы граф (Broker.Transit.eG*); MainObject каждой - декларация.
+    /// </summary>
+    public partial class TD
+    {
+        public TD()
+        {
+            g2 = new G2 { MainObject = this };
+            g8 = new G8 { MainObject = this };
+            g18 = new G18 { MainObject = this };
+            g21 = new G18 { MainObject = this };
+            g50 = new G50 { MainObject = this };
+            g52List = new G52List { MainObject = this };
+            g53 = new G53 { MainObject = this };
+            g55 = new G55 { MainObject = this };
+        }
+
+        /// <summary>Графа 2: отправитель.</summary>
+        public G2 g2 { get; set; }
+
+        /// <summary>Графа 8: получатель.</summary>
+        public G8 g8 { get; set; }
+
+        /// <summary>Графа 18: транспорт при отправлении.</summary>
+        public G18 g18 { get; set; }
+
+        /// <summary>Графа 21: транспорт на границе.</summary>
+        public G18 g21 { get; set; }
+
+        /// <summary>Графа 50: принципал.</summary>
+        public G50 g50 { get; set; }
+
+        /// <summary>Графа 52: гарантии.</summary>
+        public G52List g52List { get; set; }
+
+        /// <summary>Графа 53: таможня назначения.</summary>
+        public G53 g53 { get; set; }
+
+        /// <summary>Графа 55: перегрузки.</summary>
+        public G55 g55 { get; set; }
+    }
+}
