@@ -39,6 +39,8 @@ namespace Broker
                 // Save object types from the assembly that holds GTD are registered before any
                 // window is created.
                 Core.SaveObjectTypeFactory.Load(new[] { typeof(BrokerDataClasses.GTD).Assembly });
+                // The window services (dialogs, active window) are registered before the first NotifiableRibbonWindow is built.
+                Bootstrap.RegisterDependecies(c => CommonLib.WpfDiModule.RegisterServices(c));
 
                 MainWindow mw = new MainWindow("");
 

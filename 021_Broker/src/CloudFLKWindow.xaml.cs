@@ -24,7 +24,7 @@ namespace Broker
 {
     public partial class CloudFLKWindow : Window, INotifyPropertyChanged
     {
-        private readonly GTD _gtd;
+        private readonly BrokerDataClasses.GTD _gtd;
         private readonly DeclarationSyncContext _syncContext;
         private readonly string _xmlValue;
         private readonly IBoxNavigator _boxNavigator;
@@ -40,7 +40,7 @@ namespace Broker
 
         public List<FLKItem> Items { get; private set; } = new List<FLKItem>();
 
-        public CloudFLKWindow(GTD gtd, DeclarationSyncContext syncContext, string xmlValue, IBoxNavigator boxNavigator, Action exportDT, Action retryFLK)
+        public CloudFLKWindow(BrokerDataClasses.GTD gtd, DeclarationSyncContext syncContext, string xmlValue, IBoxNavigator boxNavigator, Action exportDT, Action retryFLK)
         {
             _gtd = gtd;
             _syncContext = syncContext;

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using CommonControls;
-using CommonClasses;
 using BrokerDataClasses;
 
 namespace Broker

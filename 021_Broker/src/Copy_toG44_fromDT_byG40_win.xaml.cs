@@ -25,8 +25,8 @@ namespace Broker
     public partial class Copy_toG44_fromDT_byG40_win : Window
     {
         private Copy_toG44_fromDT_byG40_win_Model Model = new Copy_toG44_fromDT_byG40_win_Model();
-        readonly GTD _gtd;
-        public Copy_toG44_fromDT_byG40_win(GTD gtd)
+        readonly BrokerDataClasses.GTD _gtd;
+        public Copy_toG44_fromDT_byG40_win(BrokerDataClasses.GTD gtd)
         {
             _gtd = gtd;
             InitializeComponent();

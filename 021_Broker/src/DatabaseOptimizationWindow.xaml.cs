@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using BrokerDataClasses;
-using BrokerDataClasses.Service.GTDService;
+using static BrokerDataClasses.Service.GTDService;
 using CommonControl;
 using CommonLib;
 using DevExpress.Xpf.Core;

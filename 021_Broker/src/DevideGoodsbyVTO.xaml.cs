@@ -18,10 +18,10 @@ namespace Broker
     /// </summary>
     public partial class DevideGoodsbyVTO : Window
     {
-        private GTD fdata;
+        private BrokerDataClasses.GTD fdata;
         private BindingList<VTOGoody> List;
 
-        public DevideGoodsbyVTO(GTD _fdata)
+        public DevideGoodsbyVTO(BrokerDataClasses.GTD _fdata)
         {
             fdata = _fdata;
             InitializeComponent();

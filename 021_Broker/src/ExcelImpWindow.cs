@@ -171,13 +171,13 @@ namespace Broker
                     case BindingList<DocG40> g40List:
                         bool setUsd = false;
                         bool setEur = false;
-                        string code3011 = (fMainObject?.MainObject as GTD)?.Goodys[0]?.g37.G37_12;
+                        string code3011 = (fMainObject?.MainObject as BrokerDataClasses.GTD)?.Goodys[0]?.g37.G37_12;
                         // && binds tighter than ||, so code 4077 always qualifies, while 4078
                         // qualifies only when the declaration date is on or after
                         // G40.CalcCurrencyForDocDate.
                         if (code3011 == "4077"
                             || code3011 == "4078" && 
-                            (fMainObject?.MainObject as GTD)?.gA.Date >= BrokerDataClasses.G40.CalcCurrencyForDocDate)
+                            (fMainObject?.MainObject as BrokerDataClasses.GTD)?.gA.Date >= BrokerDataClasses.G40.CalcCurrencyForDocDate)
 
                         {
                             // A currency is filled only if at least one imported document has a

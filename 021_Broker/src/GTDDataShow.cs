@@ -492,7 +492,7 @@ SELECT G7_STR, G9_STR, IIN, ReportDate from GTD WHERE ID = @ID
             {
                 // The template is removed from the list only after the database delete, and only
                 // the first matching entry is removed.
-                GTD.DeleteGTD(id);
+                BrokerDataClasses.GTD.DeleteGTD(id);
                 for (int i = 0; i < TemplateList.Count; i++)
                     if (TemplateList[i].ID.Equals(id))
                     {

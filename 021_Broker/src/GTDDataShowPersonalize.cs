@@ -38,7 +38,7 @@ internal class GTDDataShowPersonalize : GTDDataShow
 
     public override async Task<bool> MoveToMyDocuments(Guid id, IDialogService dialogService)
     {
-        var doc = new GTD {ID = id};
+        var doc = new BrokerDataClasses.GTD {ID = id};
         doc.IsLoaded = false;
         doc.Load();
         doc.SetGoodsKeys();

@@ -25,7 +25,7 @@ namespace Broker
 
         private double _gstep;
 
-        public GTD Gtd { get; set; }
+        public BrokerDataClasses.GTD Gtd { get; set; }
 
         public BindingList<GoodyNTR> GoodyList { get; set; }
 
@@ -35,7 +35,7 @@ namespace Broker
         /// Builds the window over the goods of one declaration; with no goods it shows a message
         /// and closes before any controls are created.
         /// </summary>
-        public Goodys_NTR_table_win(GTD _gtd)
+        public Goodys_NTR_table_win(BrokerDataClasses.GTD _gtd)
         {
             Gtd = _gtd;
             _count = Gtd?.Goodys.Count ?? 0;

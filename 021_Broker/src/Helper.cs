@@ -99,7 +99,7 @@ namespace Broker
 
             // Instructions for these forms open in the program associated with the file type
             // instead of the instruction window, and bookmark is not used.
-            if (obj.MainObject is PGC || obj.MainObject is PGCGoody)
+            if (obj.MainObject is BrokerDataClasses.PaymentGuaranteeCalculation.PGC || obj.MainObject is PGCGoody)
             {
                 string pathToDoc = FileUtils.GetPath() + "Instructions\\PGC.doc";
                 if (!File.Exists(pathToDoc))
@@ -110,7 +110,7 @@ namespace Broker
                 return;
             }
 
-            if (obj.MainObject is StatementDT || obj.MainObject is StatementDTGoody)
+            if (obj.MainObject is BrokerDataClasses.StatementDT.StatementDT || obj.MainObject is StatementDTGoody)
             {
                 string pathToDoc = FileUtils.GetPath() + "Instructions\\StatementDT.docx";
                 if (!File.Exists(pathToDoc))
@@ -123,7 +123,7 @@ namespace Broker
 
             // For other objects the instruction depends on the direction of the parent GTD regime;
             // without a parent GTD nothing is opened.
-            var gtd = obj.GetParentObject(typeof(GTD)) as GTD;
+            var gtd = obj.GetParentObject(typeof(BrokerDataClasses.GTD)) as BrokerDataClasses.GTD;
 
             if (gtd == null)
                 return;

@@ -16,10 +16,10 @@ namespace Broker
     /// </summary>
     public partial class ImportXML_fromASTANA_win : Window
     {
-        private readonly GTD fData;
+        private readonly BrokerDataClasses.GTD fData;
         // Наименования входного файла
         private string fileName;
-        public ImportXML_fromASTANA_win(GTD _fData, string _fileName, bool showWin = true)
+        public ImportXML_fromASTANA_win(BrokerDataClasses.GTD _fData, string _fileName, bool showWin = true)
         {
             fData = _fData;
             fileName = _fileName;

@@ -29,7 +29,7 @@ namespace Broker
     /// </summary>
     public partial class MainWindow : CommonLib.Notifications.NotifiableRibbonWindow, INotifyPropertyChanged, IProgress, IOpenDocuments
     {
-        GTD fData;
+        BrokerDataClasses.GTD fData;
         /// <summary>
         /// Writes one row per goods item of fData, starting at row 4 under a two-row header, then
         /// saves to filename. The template is only the starting workbook: sheet 1 is renamed and

@@ -247,7 +247,7 @@ namespace Broker
 
 						// Payment lines are recalculated only when automatic calculation of column
 						// 47 is on for the declaration.
-						if (((GTD)Goody.MainObject).AutoCalcG47)
+						if (((BrokerDataClasses.GTD)Goody.MainObject).AutoCalcG47)
 						{
 							if (G47RecalcRouting.UseNewMechanism)
 							{

@@ -280,7 +280,7 @@ namespace Broker
                 }
             if (openWindow.ShowDialog() == true)
             {
-                var dTG = new GTD(null, null);
+                var dTG = new BrokerDataClasses.GTD(null, null);
                 dTG.ID = openWindow.SelectedDocument.ID;
                 dTG.Load();
 
@@ -414,7 +414,7 @@ namespace Broker
                 }
             if (openWindow.ShowDialog() == true)
             {
-                var dTG = new GTD(null, null);
+                var dTG = new BrokerDataClasses.GTD(null, null);
                 dTG.ID = openWindow.SelectedDocument.ID;
                 dTG.Load();
 
@@ -602,7 +602,7 @@ namespace Broker
             const string function_name = "Проверка графы 40..";
             BeginProgressBar(function_name);
             BindingList<ELFunctionResult> findlist = new BindingList<ELFunctionResult>();
-            GTD gtd = fData;
+            BrokerDataClasses.GTD gtd = fData;
             double progressvalue = 0;
             DoProgressBar(progressvalue, function_name);
             // Integer division: 100 / Count is truncated, so with 3 goods each step is 33, not

@@ -79,22 +79,22 @@ namespace Broker
     {
         private bool IsKdtTotalGoodyOutOfList(GTDGoody s)
         {
-            return ((GTD)(this.fKDT)).ListToOutofList.Any(d => d == s.TotalGoodyID);
+            return ((BrokerDataClasses.GTD)(this.fKDT)).ListToOutofList.Any(d => d == s.TotalGoodyID);
         }
 
         private bool IsKdtOutOfListTotalGoody(GTDGoody s)
         {
-            return (s.IsTotalGoody && ((GTD)(this.fKDT)).ListToOutofList.Any(d => (d == s.ID)));
+            return (s.IsTotalGoody && ((BrokerDataClasses.GTD)(this.fKDT)).ListToOutofList.Any(d => (d == s.ID)));
         }
 
         private bool IsKdtktsTotalGoodyOutOfList(GTDGoody s)
         {
-            return ((GTD)(this.fKdtkts)).ListToOutofList.Any(d => d == s.TotalGoodyID);
+            return ((BrokerDataClasses.GTD)(this.fKdtkts)).ListToOutofList.Any(d => d == s.TotalGoodyID);
         }
 
         private bool IsKdtktsOutOfListTotalGoody(GTDGoody s)
         {
-            return (s.IsTotalGoody && ((GTD)(this.fKdtkts)).ListToOutofList.Any(d => (d == s.ID)));
+            return (s.IsTotalGoody && ((BrokerDataClasses.GTD)(this.fKdtkts)).ListToOutofList.Any(d => (d == s.ID)));
         }
 
         //COLLED BY XAML

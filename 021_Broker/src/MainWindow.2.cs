@@ -434,12 +434,12 @@ namespace Broker
 						return;
 					}
 				}
-				GTD logic = null;
+				BrokerDataClasses.GTD logic = null;
 				// With no DT open, the owner declaration is loaded by the KDT's OwnerID, then its
 				// ID is cleared so Save stores a new copy instead of overwriting the source.
 				if (fData == null)
 				{
-					logic = new GTD();
+					logic = new BrokerDataClasses.GTD();
 					if (fKDT != null)
 					{
 						logic.ID = fKDT.OwnerID;
@@ -520,10 +520,10 @@ namespace Broker
 				{
 					return;
 				}
-				GTD logic = null;
+				BrokerDataClasses.GTD logic = null;
 				if (fData == null)
 				{
-					logic = new GTD();
+					logic = new BrokerDataClasses.GTD();
 					logic.ID = fKTS.OwnerID;
 					logic.Load();
 					logic.ID = Guid.Empty;

@@ -77,7 +77,7 @@ namespace Broker
 
 			// PropertyChanged is hooked before ID is set, so the ID assignment itself reaches
 			// fData_PropertyChanged.
-			fData = new GTD(null, this);
+			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
 			fData.ID = id;
 			fDataID = id;
@@ -207,7 +207,7 @@ namespace Broker
 			fKdtkts = null;
 			fPGC = null;
 
-			fData = new GTD(null, this);
+			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
 			fData.ID = id;
 			fDataID = id;
@@ -410,7 +410,7 @@ namespace Broker
 		public void LoadGTDFromFile(XmlDocument doc, bool isLargeFile = false)
 		{
 			PrepareGTDToLoadClearData();
-			fData = new GTD(null, this);
+			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
 			fData.IsDataLoading = true;
 			fData.IsLoadCurrencyList = false;
@@ -465,7 +465,7 @@ namespace Broker
 		public void RestoreGTDFromFile(string fileName,bool isLargeFile=false)
 		{
 			PrepareGTDToLoadClearData();
-			fData = new GTD(null, this);
+			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
 			fData.IsDataLoading = true;
 			fData.IsLoadCurrencyList = false;
@@ -589,7 +589,7 @@ namespace Broker
 			fKdtkts = null;
 			fPGC?.UnregisterEventHandlersKDT();
             fPGC = null;
-            fData = new GTD(null, this);
+            fData = new BrokerDataClasses.GTD(null, this);
 			// PropertyChanged is hooked before LoadDefaultsGTD, so changes made while filling
 			// defaults reach this window.
 			fData.IsNewFormatGoodys = true;

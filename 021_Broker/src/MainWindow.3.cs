@@ -639,7 +639,7 @@ namespace Broker
 
                 if (AutoSaveManager.PGC.AutoSaveExist()) // PGC
                 {
-                    PGC restPGC = new PGC(null, 0, this);
+                    BrokerDataClasses.PaymentGuaranteeCalculation.PGC restPGC = new BrokerDataClasses.PaymentGuaranteeCalculation.PGC(null, 0, this);
                     restPGC.LoadFromFile(AutoSaveManager.PGC.AutoSaveFile);
                     if (fData.ID == restPGC.OwnerID_forxml)
                     {

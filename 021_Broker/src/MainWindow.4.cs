@@ -22,12 +22,6 @@ namespace Broker
     /// </summary>
     public partial class MainWindow : NotifiableRibbonWindow, INotifyPropertyChanged, IProgress, IOpenDocuments
     {
-        private enum ExistingG44CountryCopyBehavior
-        {
-            KeepExistingCountryCode = 0,
-            UpdateExistingCountryCode = 1,
-        }
-
         private delegate void noarg();
 
         private async void ListGoodsButton_OnItemClick(object sender, RoutedEventArgs e)

@@ -578,7 +578,7 @@ namespace Broker
                     fPGCAutoSaver.Stop();
 
                     DocLocker.Close(fData.ID, DocumentType.Declaration);
-                    GTD.DeleteToTrash(fData.ID);
+                    BrokerDataClasses.GTD.DeleteToTrash(fData.ID);
                     InitSyncInfo();
 
                     fData.UnregisterEventHandlers();

@@ -32,7 +32,7 @@ namespace Broker
             comboMassSubpoint.ItemsSource = Subpoints;
         }
 
-        public static List<Row> LoadRows(GTD data)
+        public static List<Row> LoadRows(BrokerDataClasses.GTD data)
         {
             // The units dictionary is looked up for the declaration's date.
             var Units = (sprUnits)AppData.Dictionarys.GetDictionary(c_Directory.UnitsOfQuantity, data.gA.Date);

@@ -404,7 +404,7 @@ G9_str, G7_str, IIN, gtd.[ContainersDescription], DTSExists, KDTExists, PGCExist
                     MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (result == MessageBoxResult.OK)
                 {
-                    GTD.DeleteToTrash(data.ID);
+                    BrokerDataClasses.GTD.DeleteToTrash(data.ID);
                     DocList.Remove(data);
                 }
             }

@@ -17,7 +17,7 @@ namespace Broker
         public string URL { get; set; }
 
         /// <summary>ГТД из файла</summary>
-        public GTD GTD { get; set; }
+        public BrokerDataClasses.GTD GTD { get; set; }
 
         private void bLoad_Click(object sender, RoutedEventArgs e)
         {

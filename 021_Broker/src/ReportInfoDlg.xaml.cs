@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using BrokerDataClasses;
 using BrokerDataClasses.Reports;
-using BrokerDataClasses.Reports.Auxiliary;
 
 namespace Broker
 {

@@ -7,16 +7,16 @@ using System.Windows;
 using System.Windows.Controls;
 using BrokerDataClasses;
 using BrokerDataClasses.Service.G47Recalc;
-using BrokerDataClasses.Service.GTDService;
+using static BrokerDataClasses.Service.GTDService;
 using Cat.Desktop.SDK.Services;
 
 
 namespace Broker {
 	public partial class SelectSborWin : Window {
-		private readonly GTD gtd;
+		private readonly BrokerDataClasses.GTD gtd;
 		private readonly IEnumerable<Sbor> List;
 
-		public SelectSborWin(GTD _gtd) {
+		public SelectSborWin(BrokerDataClasses.GTD _gtd) {
 			gtd = _gtd;
 
 			var factory = new RateSborDtoFactory((Spr.sprCurrency)AppData.Dictionarys.GetDictionary(SprTypes.sprCurrency));
@@ -44,7 +44,7 @@ namespace Broker {
 		/// <summary>
 		/// Appends the given text to the window title.
 		/// </summary>
-		public SelectSborWin(GTD _gtd, string v) : this(_gtd) {
+		public SelectSborWin(BrokerDataClasses.GTD _gtd, string v) : this(_gtd) {
 			Title = Title + " " + v;
 		}
 

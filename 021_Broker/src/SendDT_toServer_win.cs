@@ -167,7 +167,7 @@ namespace Broker
             switch (docType)
             {
                 case DocTypeEnum.GTD:
-                    _fData = fData as GTD;
+                    _fData = fData as BrokerDataClasses.GTD;
                     break;
                 case DocTypeEnum.TD:
                     _fData = fData as TD;
@@ -263,7 +263,7 @@ namespace Broker
             string text12;
             if (docType == DocTypeEnum.GTD)
             {
-                GTD obj = _fData as GTD;
+                BrokerDataClasses.GTD obj = _fData as BrokerDataClasses.GTD;
                 text = obj?.g14.BIN;
                 text2 = "DT#" + obj.GetNumID();
                 text3 = obj?.g50_g54.GetFillerContactPhone();
@@ -579,7 +579,7 @@ namespace Broker
                 {
                     throw new Exception("Ошибка данных документа типа \"" + Enum.GetName(typeof(DocTypeEnum), docType) + "\" и способа отправки \"" + Enum.GetName(typeof(SendTypeEnum), _sendType) + "\"\nДанные ссылаются на null.");
                 }
-                BuhReport buhReport = new BuhReport(document as GTD);
+                BuhReport buhReport = new BuhReport(document as BrokerDataClasses.GTD);
                 List<VisualPage> collection = buhReport.GetDocument().VisualTemplates.SelectMany((VisualTemplate s) => s.Pages).ToList();
                 list.AddRange(collection);
             }
@@ -629,7 +629,7 @@ namespace Broker
                         }
                         if (flag)
                         {
-                            KDTKTS kDTKTS = new KDTKTS();
+                            BrokerDataClasses.KDTKTS.KDTKTS kDTKTS = new BrokerDataClasses.KDTKTS.KDTKTS();
                             kDTKTS.LoadFromXmlNode(xmlNode);
                             kDTKTS.ID = Guid.Empty;
                             list = kDTKTS.Print().VisualTemplates.SelectMany((VisualTemplate s) => s.Pages).ToList();
@@ -659,7 +659,7 @@ namespace Broker
                         }
                         else
                         {
-                            KDT kDT = new KDT();
+                            BrokerDataClasses.KDT.KDT kDT = new BrokerDataClasses.KDT.KDT();
                             kDT.LoadFromXmlNode(xmlNode);
                             kDT.ID = Guid.Empty;
                             list = kDT.Print().VisualTemplates.SelectMany((VisualTemplate s) => s.Pages).ToList();
@@ -712,7 +712,7 @@ namespace Broker
                     XmlNode xmlNode2 = xmlDocument2.SelectSingleNode("/Root/RelationsDocuments/PGC");
                     if (xmlNode2 != null)
                     {
-                        PGC pGC = new PGC();
+                        BrokerDataClasses.PaymentGuaranteeCalculation.PGC pGC = new BrokerDataClasses.PaymentGuaranteeCalculation.PGC();
                         pGC.LoadFromXmlNode(xmlNode2);
                         pGC.ID = Guid.Empty;
                         if (pGC.GetPrintGoodys().Any())
@@ -794,7 +794,7 @@ namespace Broker
 
                 if (docType == DocTypeEnum.GTD)
                 {
-                    GTD gTD = new GTD();
+                    BrokerDataClasses.GTD gTD = new BrokerDataClasses.GTD();
                     gTD.IsDataLoading = true;
                     gTD.IsLoadCurrencyList = false;
                     gTD.LoadFromFile(filemain);
@@ -848,7 +848,7 @@ namespace Broker
                     }, null);
                     if (files_cash.All((FileItem s) => s.type != 4))
                     {
-                        BuhReport buhReport = new BuhReport(document as GTD);
+                        BuhReport buhReport = new BuhReport(document as BrokerDataClasses.GTD);
                         List<VisualPage> list = buhReport.GetDocument().VisualTemplates.SelectMany((VisualTemplate s) => s.Pages).ToList();
                         buhpdf = Path.GetTempFileName();
                         DoPdf(list, buhpdf);
@@ -859,7 +859,7 @@ namespace Broker
                                 files.Add(new FileItem(4)
                                 {
                                     ID = _countID++,
-                                    FileName = $"PDF отчет бухгалтеру DT {document_num_id.Replace("/", "")} ТС-{(_fData as GTD)?.g12:0.###}.pdf",
+                                    FileName = $"PDF отчет бухгалтеру DT {document_num_id.Replace("/", "")} ТС-{(_fData as BrokerDataClasses.GTD)?.g12:0.###}.pdf",
                                     FileInfo = new FileInfo(buhpdf),
                                     CanDelete = false
                                 });
@@ -880,7 +880,7 @@ namespace Broker
                         {
                             TextBlock_progress_file.Text = "Информационный лист pdf";
                         }, null);
-                        PrintGtd_DeclarantInfo printGtd_DeclarantInfo = new PrintGtd_DeclarantInfo(document as GTD);
+                        PrintGtd_DeclarantInfo printGtd_DeclarantInfo = new PrintGtd_DeclarantInfo(document as BrokerDataClasses.GTD);
                         string infopagepdf = Path.GetTempFileName();
                         DoPdf(printGtd_DeclarantInfo.GetDocument().VisualTemplates.SelectMany((VisualTemplate s) => s.Pages).ToList(), infopagepdf);
                         sync.Post(delegate
@@ -918,7 +918,7 @@ namespace Broker
                         string tempfile = Path.GetTempFileName();
                         ElDocSave elDocSave = new ElDocSave();
                         elDocSave.XMLTemplate = xMLTemplate;
-                        GTD gTD = document as GTD;
+                        BrokerDataClasses.GTD gTD = document as BrokerDataClasses.GTD;
                         if (gTD != null)
                         {
                             gTD.El_IsMakingBuhReportElCopy = true;
@@ -942,7 +942,7 @@ namespace Broker
                                 files.Add(new FileItem(3)
                                 {
                                     ID = _countID++,
-                                    FileName = "SBUH отчет бухгалтеру DT " + (_fData as GTD)?.gA.StringValue.Replace("/", "-") + ".sbuh",
+                                    FileName = "SBUH отчет бухгалтеру DT " + (_fData as BrokerDataClasses.GTD)?.gA.StringValue.Replace("/", "-") + ".sbuh",
                                     FileInfo = new FileInfo(tempfile),
                                     CanDelete = false
                                 });
@@ -959,7 +959,7 @@ namespace Broker
                             TextBlock_progress_file.Text = "Отчет для Свободного склада";
                         }, null);
                         string tempfile2 = Path.GetTempFileName();
-                        if (_fData is GTD gTD2)
+                        if (_fData is BrokerDataClasses.GTD gTD2)
                         {
                             if (!gTD2.SaveFreeStoreFile(tempfile2).Wait(200000))
                             {
@@ -973,7 +973,7 @@ namespace Broker
                                 files.Add(new FileItem(6)
                                 {
                                     ID = _countID++,
-                                    FileName = "Отчет для Свободного склада " + (_fData as GTD)?.GetNumID() + ".cc",
+                                    FileName = "Отчет для Свободного склада " + (_fData as BrokerDataClasses.GTD)?.GetNumID() + ".cc",
                                     FileInfo = new FileInfo(tempfile2),
                                     CanDelete = false
                                 });

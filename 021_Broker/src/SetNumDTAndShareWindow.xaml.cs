@@ -17,7 +17,7 @@ namespace Broker
         /// Original values read from the declaration and participant; IsChanged compares the bound
         /// properties against them.
         /// </summary>
-        private readonly GTD _gtd;
+        private readonly BrokerDataClasses.GTD _gtd;
 
         private string _to;
         private DateTime _date;
@@ -26,7 +26,7 @@ namespace Broker
         private string _email;
         private bool _isNumAssigned;
 
-        public SetNumDTAndShareWindow(GTD gtd)
+        public SetNumDTAndShareWindow(BrokerDataClasses.GTD gtd)
         {
             _gtd = gtd;
             _to = gtd.gA.TO;
@@ -142,7 +142,7 @@ namespace Broker
                 // Number format TO/ddMMyy/Num, e.g. "50000/150324/0012345", checked for uniqueness
                 // before anything is saved.
                 string num = $"{TO}/{Date.ToString("ddMMyy")}/{Num}";
-                if (GTD.CheckNumUnique(num))
+                if (BrokerDataClasses.GTD.CheckNumUnique(num))
                 {
                     bool wasCompleted = _gtd.Status == 2;
 

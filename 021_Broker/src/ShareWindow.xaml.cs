@@ -21,7 +21,7 @@ namespace Broker
     {
         private readonly ShareService _shareService;
 
-        private GTD _gtd;
+        private BrokerDataClasses.GTD _gtd;
         private DeclarationSyncContext _syncContext;
 
         private TD _transit;
@@ -51,13 +51,13 @@ namespace Broker
             _shareService.SyncFailed += _shareService_SyncFailed;
         }
 
-        public void ShareGTD(GTD gtd, DeclarationSyncContext syncContext)
+        public void ShareGTD(BrokerDataClasses.GTD gtd, DeclarationSyncContext syncContext)
         {
             _gtd = gtd;
             _syncContext = syncContext;
         }
 
-        public void ShareGTDToBuh(GTD gtd, DeclarationSyncContext syncContext, string buhEmail)
+        public void ShareGTDToBuh(BrokerDataClasses.GTD gtd, DeclarationSyncContext syncContext, string buhEmail)
         {
             _gtd = gtd;
             _syncContext = syncContext;

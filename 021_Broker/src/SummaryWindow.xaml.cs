@@ -41,10 +41,10 @@ namespace Broker
     {
       if(DataSource == null)
         return;
-      if(DataSource.GetType() == typeof(GTD))
+      if(DataSource.GetType() == typeof(BrokerDataClasses.GTD))
       {
         fSummaries.Clear();
-        GTD gtd = (GTD)DataSource;
+        BrokerDataClasses.GTD gtd = (BrokerDataClasses.GTD)DataSource;
 
         UpdateCaption("ДT");
         int packQ = 0;
@@ -94,10 +94,10 @@ namespace Broker
         fSummaries.Add( new KeyValuePair<string, string>( "Общая сумма платежей", g45_all.ToString() ) );
 
       }
-      if(DataSource.GetType() == typeof(KDT))
+      if(DataSource.GetType() == typeof(BrokerDataClasses.KDT.KDT))
       {
         fSummaries.Clear();
-        KDT gtd = (KDT)DataSource;
+        BrokerDataClasses.KDT.KDT gtd = (BrokerDataClasses.KDT.KDT)DataSource;
 
         UpdateCaption("КДТ");
         decimal weightB = 0.0M;

@@ -94,7 +94,7 @@ namespace Broker
                         // The local restore runs after the cloud recovery. If the cloud call
                         // throws, the local restore is skipped, the catch shows the message, and
                         // the document is still removed from the list after the switch.
-                        GTD.RecoveryFromTrash(doc.ID);
+                        BrokerDataClasses.GTD.RecoveryFromTrash(doc.ID);
                     }
                     catch (Exception err)
                     {
@@ -121,7 +121,7 @@ namespace Broker
                         // being restored.
                         Recovery(gtd);
                     }
-                    DTS.DTS.RecoveryDTSFromTrash(doc.ID);
+                    BrokerDataClasses.DTS.DTS.RecoveryDTSFromTrash(doc.ID);
                     break;
                 case DocumentType.KTS: // Восстанавливаем KTS.
                     // Сначала проверяем наличие ДТ из которой возник данный КТС.
@@ -131,34 +131,34 @@ namespace Broker
                     // is authorised and owns the parent.
                     if (gtd != null)
                         Recovery(gtd);
-                    KTS.KTS2.RecoveryKTSFromTrash(doc.ID);
+                    BrokerDataClasses.KTS.KTS2.RecoveryKTSFromTrash(doc.ID);
                     break;
                 case DocumentType.KDT: // Восстанавливаем KDT.
                     // Сначала проверяем наличие ДТ из которой возник данный КДТ.
                     gtd = this.GetDocument(doc.OwnerID, DocumentType.GTD);
                     if (gtd != null)
                         Recovery(gtd);
-                    KDT.KDT.RecoveryKDTFromTrash(doc.ID);
+                    BrokerDataClasses.KDT.KDT.RecoveryKDTFromTrash(doc.ID);
                     break;
                 case DocumentType.TD: // Восстанавливаем TD.
                     // A transit declaration is restored by the same routine as a declaration, with
                     // no ownership check and no cloud step.
-                    GTD.RecoveryFromTrash(doc.ID);
+                    BrokerDataClasses.GTD.RecoveryFromTrash(doc.ID);
                     break;
                 case DocumentType.MDP: // Восстанавливаем MDP.
-                    MDP.MDP.RecoveryMDPFromTrash(doc.ID);
+                    BrokerDataClasses.MDP.MDP.RecoveryMDPFromTrash(doc.ID);
                     break;
                 case DocumentType.Statement: //восстанавливаем заявления
-                    Statement.StatementDoc.RecoveryStatementFromTrash(doc.ID);
+                    BrokerDataClasses.Statement.StatementDoc.RecoveryStatementFromTrash(doc.ID);
                     break;
                 case DocumentType.StatementDT: //восстанавливаем заявления до выпуска
-                    StatementDT.StatementDT.RecoveryFromTrash(doc.ID);
+                    BrokerDataClasses.StatementDT.StatementDT.RecoveryFromTrash(doc.ID);
                     break;
                 case DocumentType.ExpresDT: //восстанавливаем экспресс ДТ
-                    ExpresDT.ExpresDT.RecoveryExpresDTFromTrash(doc.ID);
+                    BrokerDataClasses.ExpresDT.ExpresDT.RecoveryExpresDTFromTrash(doc.ID);
                     break;
                 case DocumentType.TDTransport: //восстанавливаем Декларации на ТС
-                    TDTransport.TDTransportMain.RecoveryTDTransportFromTrash(doc.ID);
+                    BrokerDataClasses.TDTransport.TDTransportMain.RecoveryTDTransportFromTrash(doc.ID);
                     break;
                 default:
                     // An unknown type throws before Remove, so the list stays unchanged.
@@ -217,39 +217,39 @@ namespace Broker
                     // The database call for a declaration is made by ID alone. Its cost,
                     // correction and carnet children are only removed from the list here; whether
                     // their rows are deleted is decided inside DeleteGTD.
-                    GTD.DeleteGTD(doc.ID);
+                    BrokerDataClasses.GTD.DeleteGTD(doc.ID);
                     // Убираем из списка все связанные документы.
                     DeleteRelationDocuments(doc.ID);
                     break;
                 case DocumentType.TD:
                     // A transit declaration has no children in this list, so no related entries
                     // are removed.
-                    Transit.TD.DeleteGTD(doc.ID);
+                    BrokerDataClasses.Transit.TD.DeleteGTD(doc.ID);
 
                     break;
                 case DocumentType.MDP:
-                    MDP.MDP.DeleteMDPFromDB(doc.ID);
+                    BrokerDataClasses.MDP.MDP.DeleteMDPFromDB(doc.ID);
                     break;
                 case DocumentType.DTS:
-                    DTS.DTS.DeleteDTSFromDB(doc.ID);
+                    BrokerDataClasses.DTS.DTS.DeleteDTSFromDB(doc.ID);
                     break;
                 case DocumentType.KTS: // Удаление КТС.
-                    KTS.KTS2.DeleteKTSFromDB(doc.ID);
+                    BrokerDataClasses.KTS.KTS2.DeleteKTSFromDB(doc.ID);
                     break;
                 case DocumentType.KDT: // Удаление KDT.
-                    KDT.KDT.DeleteKDTFromDB(doc.ID);
+                    BrokerDataClasses.KDT.KDT.DeleteKDTFromDB(doc.ID);
                     break;
                 case DocumentType.Statement:
-                    Statement.StatementDoc.DeleteDoc(doc.ID);
+                    BrokerDataClasses.Statement.StatementDoc.DeleteDoc(doc.ID);
                     break;
                 case DocumentType.StatementDT:
-                    StatementDT.StatementDT.DeleteStatementDT(doc.ID);
+                    BrokerDataClasses.StatementDT.StatementDT.DeleteStatementDT(doc.ID);
                     break;
                 case DocumentType.ExpresDT:
-                    ExpresDT.ExpresDT.DeleteExpresDTFromDB(doc.ID);
+                    BrokerDataClasses.ExpresDT.ExpresDT.DeleteExpresDTFromDB(doc.ID);
                     break;
                 case DocumentType.TDTransport:
-                    TDTransport.TDTransportMain.DeleteTDTransportFromDB(doc.ID);
+                    BrokerDataClasses.TDTransport.TDTransportMain.DeleteTDTransportFromDB(doc.ID);
                     break;
                 
                 default:

@@ -12,12 +12,12 @@ namespace Broker
 {
     public partial class GroupGoodysWindow : Window
     {
-        private GTD fData;
+        private BrokerDataClasses.GTD fData;
         private bool isModeTotalGoody;
         private bool isKdt;
         private bool isKdtkts;
 
-        public GroupGoodysWindow(GTD data, bool isshowTotalGoodyMode = false)
+        public GroupGoodysWindow(BrokerDataClasses.GTD data, bool isshowTotalGoodyMode = false)
         {
             isModeTotalGoody = isshowTotalGoodyMode;
             InitializeComponent();
@@ -41,7 +41,7 @@ namespace Broker
             gridControl1.ItemsSource = GroupGoodys;
         }
 
-        private void FillTotalGoody(GTD data)
+        private void FillTotalGoody(BrokerDataClasses.GTD data)
         {
             GroupGoodys.Clear();
             data.Goodys.Where(s => s.IsTotalGoody).ToList().ForEach(AddGoody);
@@ -49,7 +49,7 @@ namespace Broker
 
         public BindingList<GroupGoody> GroupGoodys { get; private set; }
 
-        private void FillGroupGoodys(GTD data)
+        private void FillGroupGoodys(BrokerDataClasses.GTD data)
         {
             GroupGoodys.Clear();
             // Only items with an empty goods condition are offered for grouping.
@@ -75,7 +75,7 @@ namespace Broker
             {
                 return;
             }
-            GTD document = data.MainObject as GTD;
+            BrokerDataClasses.GTD document = data.MainObject as BrokerDataClasses.GTD;
             bool UserestrictionSign = document != null
                 && document.gA.Date.Date >= BrokerDataClasses.AppData.Properties.G33Property.StartDateTimeOfUseRestrictionSign.Date;
             string tnvedDopCode = data.TnvedDopCode ?? "";

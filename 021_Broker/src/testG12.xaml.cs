@@ -5,7 +5,6 @@ namespace Broker
 	using System.Windows;
 	using System.Windows.Controls;
 	using BrokerDataClasses;
-  using Controls;
 
 	public partial class testG12 : UserControl
 	{

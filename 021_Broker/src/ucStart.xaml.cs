@@ -1144,7 +1144,7 @@ namespace Broker
             if (GTDListGrid.View.FocusedRow != null)
             {
                 var row = GTDListGrid.View.FocusedRow as DocData;
-                var gtd = new GTD() { ID = row.ID, IsLoaded = false };
+                var gtd = new BrokerDataClasses.GTD() { ID = row.ID, IsLoaded = false };
                 gtd.Load();
                 var win = new SetNumDTAndShareWindow(gtd) { Owner = WindowHelper.GetWindow(this) };
                 win.ShowDialog();

@@ -11,6 +11,8 @@ using DevExpress.Xpf.Grid;
 
 namespace Broker .R2 
 {
+    using GTD = BrokerDataClasses.GTD;
+
     /// <summary>
     /// Логика взаимодействия для ucTotalTableCosts_R2.xaml
     /// </summary>

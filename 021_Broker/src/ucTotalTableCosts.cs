@@ -394,7 +394,7 @@ namespace Broker
         private void button1_Click(object sender, RoutedEventArgs e)
         {
             var window = new GratisDelivery();
-            var gtd = DataSource.MainObject as GTD;
+            var gtd = DataSource.MainObject as BrokerDataClasses.GTD;
             var kts = DataSource.MainObject as KTS2;
             var goodyList = new BindingList<GTDGoody>();
             // Goods are numbered 1, 2, 3 and so on. The sub-items of a total good follow it as "
@@ -938,7 +938,7 @@ namespace Broker
         private void button3_Click(object sender, RoutedEventArgs e)
         {
             var window = new ex10_g45g12g43_autoclear_window();
-            var gtd = DataSource.MainObject as GTD;
+            var gtd = DataSource.MainObject as BrokerDataClasses.GTD;
             var goodyList = new BindingList<GTDGoody>();
             if (gtd != null)
             {

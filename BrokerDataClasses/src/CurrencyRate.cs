@@ -7,7 +7,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Курсы валют из каталога Catalogs.CurrencyRates (его ведёт 007_CurrencyLibrary).
     /// </summary>
-    public static class CurrencyRate
+    public partial class CurrencyRate
     {
         /// <summary>
         /// Последний курс валюты foreignCode (буквенный код) в валюте baseCode (цифровой код) на дату date; null - курса нет.

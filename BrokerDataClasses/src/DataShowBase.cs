@@ -147,6 +147,15 @@ namespace BrokerDataClasses
             return Task.FromResult(false);
         }
 
+        /// <summary>
+        /// Открывает документ из списка «Мои документы» (MyDocList); по умолчанию — как документ каталога.
+        /// </summary>
+        public virtual Task OpenMyDocument(Guid id)
+        {
+            OpenDoc(id);
+            return Task.CompletedTask;
+        }
+
         public virtual void CreateFromTemplate(Guid id)
         {
         }

@@ -83,6 +83,21 @@ namespace Sector.Core
 		}
 
 		/// <summary>
+		/// The nearest owner (MainObject, its MainObject...) of the given type; null when none.
+		/// </summary>
+		public SaveObject GetParentObject(System.Type type)
+		{
+			for (SaveObject owner = MainObject; owner != null; owner = owner.MainObject)
+			{
+				if (type.IsInstanceOfType(owner))
+				{
+					return owner;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// The key value the record was last loaded or saved with; null for a new record.
 		/// </summary>
 		internal object StoredKey { get; private set; }

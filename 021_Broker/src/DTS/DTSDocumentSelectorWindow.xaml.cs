@@ -16,6 +16,8 @@ using Sector.Core;
 
 namespace Broker.DTS
 {
+    using GTD = BrokerDataClasses.GTD;
+
     public partial class DTSDocumentSelectorWindow : UserControl
     {
         private readonly G44 _targetGraph;

@@ -32,13 +32,13 @@ namespace Broker.DTS2
         private bool fIsReadOnly;
         private readonly DTSEditList fEditList;
         private int fIndex;
-        public DTSPropertyDescriptor(DTSEditList editList, int index, string propertyName, bool isReadOnly)
+        public DTSPropertyDescriptor(DTSEditList editList, int index, string propertyName, bool flsystem)
             : base(propertyName, null)
         {
             fEditList = editList;
             fPropertyName = propertyName;
             fIndex = index;
-            fIsReadOnly = isReadOnly;
+            fIsReadOnly = flsystem;
         }
 
         public int Index

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using Broker.DeclarationSyncAudit.Models;
-using BrokerDataClasses.Bootstrap;
+using static BrokerDataClasses.Bootstrap;
 using BrokerDataClasses.DeclarationSyncAudit;
 using BrokerDataClasses.DeclarationSyncAudit.Models;
 

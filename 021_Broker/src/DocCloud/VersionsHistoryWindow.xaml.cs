@@ -23,6 +23,8 @@ using System.Windows.Controls;
 using IContainer = BrokerDataClasses.IContainer;
 
 namespace Broker.DocCloud;
+using DTS = BrokerDataClasses.DTS.DTS;
+using GTD = BrokerDataClasses.GTD;
 
 public partial class VersionsHistoryWindow : Window, INotifyPropertyChanged
 {

@@ -8,6 +8,8 @@ using System.Windows;
 
 namespace Broker.DocSync
 {
+    using GTD = BrokerDataClasses.GTD;
+
     public partial class DeclarationSyncOverSaveWindow
     {
         private readonly DeclarationSyncService _syncService;

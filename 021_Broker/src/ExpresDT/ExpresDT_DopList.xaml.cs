@@ -2,7 +2,7 @@ using BaseDict;
 using Broker.CommonControls;
 using Broker.SprDlg;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.ExpresDT;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;

@@ -24,6 +24,8 @@ using BrokerDataClasses.StatementDT;
 
 namespace Broker.GTD
 {
+    using StatementDT = BrokerDataClasses.StatementDT.StatementDT;
+
     /// <summary>
     /// Логика взаимодействия для eAvtoGoodsGroupDescription.xaml
     /// </summary>

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using BrokerDataClasses;
 using System.Windows.Data;
-using DevExpress.Xpf.Data;
 using DevExpress.Xpf.Grid;
 using Sector.Core;
 using DevExpress.Xpf.Editors;

@@ -5,7 +5,7 @@ namespace Broker.GTD
     using System.Windows.Controls;
     using System.Windows.Data;
     using BrokerDataClasses;
-    using BrokerDataClasses.AppData;
+    using static BrokerDataClasses.AppData;
     using BrokerDataClasses.Service;
     using DevExpress.Xpf.Editors;
     using Sector.Core;

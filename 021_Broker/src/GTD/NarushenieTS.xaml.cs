@@ -1,12 +1,14 @@
 namespace Broker.GTD
 {
+    using GTD = BrokerDataClasses.GTD;
+    using Spr = BrokerDataClasses;
 	using System;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
 	using System.Windows.Input;
     using BrokerDataClasses;
-    using BrokerDataClasses.AppData;
+    using static BrokerDataClasses.AppData;
     using BrokerDataClasses.Service;
     using CommonControl;
     using DevExpress.Xpf.Editors;
@@ -154,7 +156,7 @@ namespace Broker.GTD
 			if (e.Key == Key.Enter)
 				if (Keyboard.FocusedElement != null)
 				{
-					Utils.RefreshBinding(sender);
+					Broker.Utils.RefreshBinding(sender);
 					((UIElement)Keyboard.FocusedElement).MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
 					e.Handled = true;
 				}

@@ -38,7 +38,7 @@ namespace Broker.GTD
 
         private void PrintProperty_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(PrintProperty.AllowLowerCase))
+            if (e.PropertyName == nameof(AppData.Properties.PrintProperty.AllowLowerCase))
             {
                 SetCharacterCasing();
             }

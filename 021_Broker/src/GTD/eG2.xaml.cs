@@ -10,6 +10,8 @@ using System.Windows.Input;
 
 namespace Broker.GTD
 {
+    using GTD = BrokerDataClasses.GTD;
+
     /// <summary>
     /// Interaction logic for eG2.xaml
     /// </summary>

@@ -1,6 +1,6 @@
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.Service;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;

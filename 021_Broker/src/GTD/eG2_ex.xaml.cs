@@ -11,10 +11,11 @@ using System.Windows.Input;
 using DevExpress.Xpf.Editors;
 using System.Windows.Data;
 
-using BrokerRepresentations;
 
 namespace Broker.GTD
 {
+    using GTD = BrokerDataClasses.GTD;
+
     /// <summary>
     /// Interaction logic for eG2_ex.xaml
     /// </summary>

@@ -14,7 +14,7 @@ using DevExpress.Xpf.Core;
 using Sector.Core;
 using DevExpress.Xpf.Editors;
 using System.Data;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 
 namespace Broker.GTD
 {
@@ -51,7 +51,7 @@ namespace Broker.GTD
                 // The short name limit is 50 characters outside the DT2 transition period and 120
                 // inside it; the constructor applies it once, so a later period change does not
                 // alter the limit of an open panel.
-                if (!Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2)
+                if (!BrokerDataClasses.AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2)
                 {
                     return 50;
                 }

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Sector.Core;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using System.Linq;
 using DevExpress.Xpf.Editors.Settings;
 

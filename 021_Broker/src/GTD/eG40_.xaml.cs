@@ -22,6 +22,8 @@ using Sector.Core;
 
 namespace Broker.GTD
 {
+    using GTD = BrokerDataClasses.GTD;
+
     public partial class eG40 : UserControl
     {
 

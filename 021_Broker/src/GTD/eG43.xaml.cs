@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Service;
 using Sector.Core;
 using System.Windows.Input;

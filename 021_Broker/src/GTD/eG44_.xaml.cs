@@ -19,6 +19,8 @@ using Sector.Core;
 
 namespace Broker.GTD
 {
+    using GTD = BrokerDataClasses.GTD;
+
     /// <summary>
     /// Логика взаимодействия для eG44_.xaml
     /// </summary>
@@ -148,7 +150,7 @@ namespace Broker.GTD
                 var data = (G44)e.NewValue;
                 // Reordering and sorting are turned off for KDT and KDTKTS goodys. The opacity is
                 // dimmed as well, since a disabled button alone is not visibly greyed here.
-                if (data.MainObject is KDT.KDTGoody || data.MainObject is KDTKTS.KDTKTSGoody)
+                if (data.MainObject is BrokerDataClasses.KDT.KDTGoody || data.MainObject is BrokerDataClasses.KDTKTS.KDTKTSGoody)
                 {
 
                     instance.button2.IsEnabled = false; //скрыть упорядочить коды док
@@ -205,7 +207,7 @@ namespace Broker.GTD
                 instance.view.FocusedRow = data.List[data.List.Count - 1];
 
 
-                if (data.MainObject is KTS.KTSGoody2)
+                if (data.MainObject is BrokerDataClasses.KTS.KTSGoody2)
                 {
                     instance.itemCopyAll.Visibility = Visibility.Collapsed;
                     instance.itemCopyAll_2.Visibility = Visibility.Collapsed;

@@ -12,6 +12,8 @@ using DevExpress.Xpf.Editors;
 
 namespace Broker.GTD
 {
+    using G50 = BrokerDataClasses.Transit.G50;
+
     /// <summary>
     /// Interaction logic for eG50_.xaml
     /// </summary>

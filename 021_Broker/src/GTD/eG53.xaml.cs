@@ -1,5 +1,5 @@
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Service;
 using DevExpress.Xpf.Grid;
 using Sector.Core;

@@ -11,7 +11,7 @@ using BrokerDataClasses;
 using CommonControl;
 using DevExpress.Xpf.Editors;
 using Sector.Core;
-using Helper = Broker.GTD.Helper;
+using Helper = Broker.Helper;
 
 namespace Broker.GTD
 {

@@ -6,12 +6,11 @@ namespace Broker.GTD
     using System.Windows.Data;
     using DevExpress.Xpf.Core;
     using DevExpress.Xpf.Grid;
-    using DevExpress.Xpf.Editors.Popups;
     using System.Windows.Input;
     using DevExpress.Xpf.Editors;
     using BrokerDataClasses;
     using Broker.CommonControls;
-    using BrokerDataClasses.AppData;
+    using static BrokerDataClasses.AppData;
     using Sector.Core;
     using BrokerDataClasses.Spr;
 
@@ -220,7 +219,7 @@ namespace Broker.GTD
             {
                 // Pushes the editor's text into the binding source before focus leaves. eKrName
                 // shares this handler.
-                Utils.RefreshBinding(sender);
+                Broker.Utils.RefreshBinding(sender);
                 (sender as Control).MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
             }
         }

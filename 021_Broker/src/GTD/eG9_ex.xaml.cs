@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Broker.Asyst;
 using BrokerDataClasses;
 using System.Collections.Generic;
 

@@ -5,7 +5,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using BrokerDataClasses.Spr;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using Broker.CommonControls;
 using DevExpress.Xpf.Editors.Settings;
 

@@ -25,6 +25,8 @@ using Broker.SprDlg;
 
 namespace Broker.GTD
 {
+    using StatementDT = BrokerDataClasses.StatementDT.StatementDT;
+
     /// <summary>
     /// Interaction logic for eGoodsGroupDescription.xaml
     /// </summary>

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using BrokerDataClasses;
 using CommonLib;
-using CommonControls;
 
 namespace Broker.GTD
 {

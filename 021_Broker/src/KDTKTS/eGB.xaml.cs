@@ -2,6 +2,7 @@ using DevExpress.Xpf.Grid;
 
 namespace Broker.KDTKTS
 {
+    using KDTKTS = BrokerDataClasses.KDTKTS.KDTKTS;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -9,6 +9,8 @@ using BrokerDataClasses.Spr;
 
 namespace Broker.KTS
 {
+    using GTD = BrokerDataClasses.GTD;
+
     /// <summary>
     /// Interaction logic for ePaymentDocument.xaml
     /// </summary>

@@ -23,6 +23,8 @@ using CommonControl;
 using Sector.Core;
 
 namespace Broker.PGC {
+    using GTD = BrokerDataClasses.GTD;
+
 	/// <summary>
 	/// Логика взаимодействия для eG44_.xaml
 	/// </summary>

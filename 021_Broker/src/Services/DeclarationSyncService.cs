@@ -19,6 +19,11 @@ using Sector.Core;
 
 namespace Broker.Services
 {
+    using DTS = BrokerDataClasses.DTS.DTS;
+    using GTD = BrokerDataClasses.GTD;
+    using KDTKTS = BrokerDataClasses.KDTKTS.KDTKTS;
+    using PGC = BrokerDataClasses.PaymentGuaranteeCalculation.PGC;
+
     public class DeclarationSyncService
     {
         private readonly Window _ownerForModals;

@@ -8,6 +8,11 @@ using BrokerDataClasses.PaymentGuaranteeCalculation;
 
 namespace Broker.Services
 {
+    using DTS = BrokerDataClasses.DTS.DTS;
+    using GTD = BrokerDataClasses.GTD;
+    using KDT = BrokerDataClasses.KDT.KDT;
+    using PGC = BrokerDataClasses.PaymentGuaranteeCalculation.PGC;
+
     /// <summary>
     /// Carries the declaration and any in-memory related documents into a backup; a null related
     /// document is read from the database instead.

@@ -17,6 +17,12 @@ using Sector.Core;
 
 namespace Broker.Services
 {
+    using DTS = BrokerDataClasses.DTS.DTS;
+    using GTD = BrokerDataClasses.GTD;
+    using KDT = BrokerDataClasses.KDT.KDT;
+    using KDTKTS = BrokerDataClasses.KDTKTS.KDTKTS;
+    using PGC = BrokerDataClasses.PaymentGuaranteeCalculation.PGC;
+
     public class FileService
     {
         private readonly GA dataGA = new GA(null);

@@ -13,6 +13,12 @@ using CommonLib.Services;
 
 namespace Broker.Services
 {
+    using GTD = BrokerDataClasses.GTD;
+    using KDT = BrokerDataClasses.KDT.KDT;
+    using KDTKTS = BrokerDataClasses.KDTKTS.KDTKTS;
+    using PGC = BrokerDataClasses.PaymentGuaranteeCalculation.PGC;
+    using StatementDT = BrokerDataClasses.StatementDT.StatementDT;
+
     /// <summary>
     /// Each method returns false after showing the error and counting one failure, so callers only
     /// need to check the result.

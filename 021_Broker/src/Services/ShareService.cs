@@ -28,6 +28,10 @@ using STS.Info;
 
 namespace Broker.Services
 {
+    using GTD = BrokerDataClasses.GTD;
+    using KDTKTS = BrokerDataClasses.KDTKTS.KDTKTS;
+    using PGC = BrokerDataClasses.PaymentGuaranteeCalculation.PGC;
+
     /// <summary>
     /// Builds the files for a declaration, transit declaration or act, uploads them to the document
     /// cloud through a background worker, and creates a share ticket from the uploaded file ids.

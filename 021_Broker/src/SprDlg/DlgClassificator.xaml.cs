@@ -6,7 +6,6 @@ using Broker;
 using Sector.Core;
 using BrokerDataClasses;
 using DevExpress.Xpf.Editors;
-using BrokerCommon;
 
 namespace Broker.SprDlg
 {

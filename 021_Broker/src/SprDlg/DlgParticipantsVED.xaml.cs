@@ -4,7 +4,6 @@ using BrokerDataClasses.Spr;
 using CommonControl;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.Validation;
 using DevExpress.Xpf.Grid;
 using Sector.Core;
 using System;
@@ -18,6 +17,8 @@ using UserControl = System.Windows.Controls.UserControl;
 
 namespace Broker.SprDlg
 {
+    using GTD = BrokerDataClasses.GTD;
+
     public partial class DlgParticipantsVED
     {
         public static readonly DependencyProperty DataSourceProperty;

@@ -1,5 +1,4 @@
 using BaseDict;
-using BrokerDataClasses.AppData;
 using BrokerDataClasses.Spr;
 using BrokerDataClasses.Spr.Enums;
 using BrokerDataClasses.Repositories;

@@ -4,7 +4,6 @@ using System.Windows.Data;
 using BaseDict;
 
 using Sector.Core ;
-using Sector.Core.DE;
 
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;

@@ -4,8 +4,6 @@ using System.Windows.Input;
 using DevExpress.Xpf.Editors;
 using BaseDict;
 using Sector.Core;
-using BrokerCommon;
-using BrokerCommon.Controls;
 using Broker.CommonControls;
 using BrokerDataClasses;
 

@@ -2,13 +2,10 @@ using DevExpress.Xpf.Editors;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Cat.Sql;
 using Sector.Core;
 using Sector.Account;
-using Sector.Uses;
 using BaseDict;
 using BrokerDataClasses.Spr;
-using Sector.Account.Spr;
 
 namespace Broker.SprDlg
 {

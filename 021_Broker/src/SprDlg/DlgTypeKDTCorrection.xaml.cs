@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using Sector.Core;
-using BrokerCommon;
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using DevExpress.Xpf.Editors;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.ComponentModel;
-using Broker.BaseDict;
+using BaseDict;
 using SDT=BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using DevExpress.Xpf.Editors;

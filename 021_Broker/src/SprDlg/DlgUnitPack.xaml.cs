@@ -4,7 +4,7 @@ using System.Windows.Data;
 
 using SDT=BrokerDataClasses;
 
-using Broker.BaseDict;
+using BaseDict;
 using Broker;
 using Sector.Core;
 using DevExpress.Xpf.Editors;

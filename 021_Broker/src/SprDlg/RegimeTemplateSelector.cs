@@ -1,5 +1,4 @@
 using System;
-using Cat.Sql;
 using BrokerDataClasses.Spr;
 using DevExpress.Xpf.Grid;
 using Core;

@@ -8,7 +8,7 @@ using SDT=BrokerDataClasses;
 
 
 using Broker;
-using Broker.BaseDict;
+using BaseDict;
 using Sector.Core;
 using DevExpress.Xpf.Editors;
 using CommonControl;

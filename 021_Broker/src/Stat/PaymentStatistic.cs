@@ -11,6 +11,8 @@ using System.Threading.Tasks;
 
 namespace Broker.Stat
 {
+    using GTD = BrokerDataClasses.GTD;
+
     /// <summary>
     /// Sends figures from finished customs and transit declarations to the statistics collector;
     /// every public method reports failure as false instead of throwing.

@@ -11,6 +11,7 @@ using System.IO;
 
 using BrokerDataClasses;
 using BrokerDataClasses.Transit;
+using G8 = BrokerDataClasses.Transit.G8;
 using BrokerDataClasses.Spr;
 
 namespace Broker.Transit

@@ -9,6 +9,7 @@ using System.IO;
 
 using BrokerDataClasses;
 using BrokerDataClasses.Transit;
+using G9 = BrokerDataClasses.Transit.G9;
 
 namespace Broker.Transit
 {

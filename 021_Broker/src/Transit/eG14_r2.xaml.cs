@@ -8,6 +8,7 @@ using System.Windows.Input;
 using DevExpress.Xpf.Editors;
 using Core;
 using BrokerDataClasses.Transit;
+using G14 = BrokerDataClasses.Transit.G14;
 using System.Diagnostics;
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;

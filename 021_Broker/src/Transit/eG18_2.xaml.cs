@@ -7,7 +7,6 @@ using System.Windows.Input;
 using BrokerDataClasses;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Transit;
-using BrokerDataClasses.VTT;
 using DevExpress.Xpf.Editors;
 using Sector.Core;
 using TransportMeans = BrokerDataClasses.Transit.TransportMeans;

@@ -1,6 +1,7 @@
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using BrokerDataClasses.Transit;
+using G20 = BrokerDataClasses.Transit.G20;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;

@@ -5,8 +5,9 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Transit;
+using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
 
 namespace Broker.Transit
 {

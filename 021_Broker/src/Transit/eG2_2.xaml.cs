@@ -7,6 +7,7 @@ using System.Windows.Input;
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using BrokerDataClasses.Transit;
+using G2 = BrokerDataClasses.Transit.G2;
 using Core;
 using Sector.Core;
 

@@ -2,6 +2,7 @@ using Broker.CommonControls;
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using BrokerDataClasses.Transit;
+using G2 = BrokerDataClasses.Transit.G2;
 using CommonControl;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;

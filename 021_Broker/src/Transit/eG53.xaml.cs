@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 
 namespace Broker.Transit
 {

@@ -89,7 +89,7 @@ namespace Broker.Transit
         /// </summary>
         private void button1_Click(object sender, RoutedEventArgs e)
         {
-            ((this.Tag as LayerManager).BackLayer(Canvas.GetZIndex(this)));
+            (this.Tag as LayerManager).BackLayer(Canvas.GetZIndex(this));
         }
 
         /// <summary>

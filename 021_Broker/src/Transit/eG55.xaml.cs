@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 
 namespace Broker.Transit
 {

@@ -4,7 +4,6 @@ using BrokerDataClasses.Spr;
 using BrokerDataClasses.Transit;
 using Core;
 using Sender;
-using Sender.Handlers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

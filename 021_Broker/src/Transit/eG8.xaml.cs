@@ -9,6 +9,7 @@ namespace Broker.Transit
 	using Broker.CommonControls;
 	using BrokerDataClasses;
 	using BrokerDataClasses.Transit;
+	using G8 = BrokerDataClasses.Transit.G8;
 	using DevExpress.Xpf.Editors;
 	using DevExpress.Xpf.Grid;
 	using Sector.Core;

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using BrokerDataClasses;
 using DevExpress.Xpf.Grid;
 using BrokerDataClasses.Transit;
-using Utils=CommonLib.Utils;
+using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
 
 namespace Broker.Transit
 {

@@ -7,7 +7,7 @@ using DevExpress.Xpf.Grid;
 using BrokerDataClasses.TDTransport;
 using Sector.Core;
 using BrokerDataClasses.Service;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using System.Windows.Controls.Primitives;
 using DevExpress.Xpf.Editors;
 using BrokerDataClasses;

@@ -10,6 +10,8 @@ using ProxySettingsProvider;
 
 namespace Broker.VirtulaWarehouse
 {
+    using GTD = BrokerDataClasses.GTD;
+
     /// <summary>
     /// Order fixes the JSON member order: importer, products, num, date, type.
     /// </summary>

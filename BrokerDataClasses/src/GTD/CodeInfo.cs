@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Код из справочника (страна, единица измерения, валюта, графа).
     /// </summary>
-    public class CodeInfo
+    public partial class CodeInfo
     {
         public string Code { get; set; }
 

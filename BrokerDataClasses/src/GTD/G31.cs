@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31: описание товара.
     /// </summary>
-    public class G31
+    public partial class G31
     {
         public bool Auto { get; set; }
 

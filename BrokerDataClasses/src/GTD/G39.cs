@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 39: квота.
     /// </summary>
-    public class G39
+    public partial class G39 : Sector.Core.SaveObject
     {
         public decimal OstUnit { get; set; }
 

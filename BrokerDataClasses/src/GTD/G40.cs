@@ -6,8 +6,8 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 40: предшествующие документы.
     /// </summary>
-    public class G40
+    public partial class G40
     {
-        public List<DocG40> List { get; set; } = new List<DocG40>();
+        public System.ComponentModel.BindingList<DocG40> List { get; set; } = new System.ComponentModel.BindingList<DocG40>();
     }
 }

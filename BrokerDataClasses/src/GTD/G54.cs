@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графы 50-54: декларант, представитель, доверенность.
     /// </summary>
-    public class G54
+    public partial class G54 : Sector.Core.SaveObject
     {
         public DateTime ExecutionDate { get; set; }
 

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа А: дата декларации.
     /// </summary>
-    public class GA
+    public partial class GA
     {
         public DateTime Date { get; set; }
     }

@@ -1,9 +1,12 @@
+using System;
+using System.ComponentModel;
 using Sector.Core;
 
 namespace BrokerDataClasses
 {
     /// <summary>
-    /// Запись графы B (исчисление платежей): получатель платежа, задаваемый по БИН или ИИН.
+    /// Запись графы B (подробности подсчёта): платёж с суммой и его получатель, задаваемый по БИН
+    /// или ИИН; Details - разбивка платежа по датам.
     /// </summary>
     public class GBItem : SaveObject
     {
@@ -12,10 +15,32 @@ namespace BrokerDataClasses
             MainObject = mainObject;
         }
 
+        public string PaymentCode { get; set; }
+
+        public string PaymentCurrencyCode { get; set; }
+
+        public decimal SumDT { get; set; }
+
+        public DateTime PaymentDate { get; set; }
+
+        public decimal PaymentAmount { get; set; }
+
+        public string BIN { get; set; }
+
         public bool IsBIN { get; set; } = true;
 
         public bool IsIIN { get; set; }
 
         public ITN ITN { get; set; } = new ITN();
+
+        public BindingList<GBItem> Details { get; set; } = new BindingList<GBItem>();
+
+        /// <summary>Текст записи: код платежа и получатель.</summary>
+        public string StringValue { get; set; }
+
+        public void ReCalcStringValue()
+        {
+            StringValue = string.IsNullOrEmpty(BIN) ? PaymentCode : PaymentCode + " " + BIN;
+        }
     }
 }

@@ -6,10 +6,10 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31.1: описание товара по позициям.
     /// </summary>
-    public class GoodsGroupDescription
+    public partial class GoodsGroupDescription
     {
         public string IPORegistryNumber { get; set; }
 
-        public List<GoodsGroupInformation> List { get; set; } = new List<GoodsGroupInformation>();
+        public System.ComponentModel.BindingList<GoodsGroupInformation> List { get; set; } = new System.ComponentModel.BindingList<GoodsGroupInformation>();
     }
 }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Позиция описания товара в графе 31.1.
     /// </summary>
-    public class GoodsGroupInformation
+    public partial class GoodsGroupInformation
     {
         public string GoodsName { get; set; }
 

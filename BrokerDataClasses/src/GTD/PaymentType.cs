@@ -10,5 +10,8 @@ namespace BrokerDataClasses
         AduavnayaPoshlina,
         Aktsiz,
         Nds,
+
+        /// <summary>Возврат НДС.</summary>
+        ВозвратНДС,
     }
 }

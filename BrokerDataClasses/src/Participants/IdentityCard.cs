@@ -7,7 +7,7 @@ namespace BrokerDataClasses
     /// Документ, удостоверяющий личность: вид (код и название), серия, номер, дата, кем выдан,
     /// страна.
     /// </summary>
-    public class IdentityCard : SaveObject
+    public partial class IdentityCard : SaveObject
     {
         public string IdentityCardType { get; set; }
 

@@ -16,5 +16,7 @@ namespace BrokerDataClasses
         public const int sprParticipantsVED = (int)DictionarysID.sprParticipantsVED;
 
         public const int sprLanguage = (int)DictionarysID.sprLang;
+
+        public const int sprIdentificationMeans = (int)DictionarysID.sprTransGroup31_Blank;
     }
 }

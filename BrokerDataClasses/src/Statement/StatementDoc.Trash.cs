@@ -11,7 +11,8 @@ namespace BrokerDataClasses.Statement
         /// </summary>
         public static void DeleteToTrash(Guid id)
         {
-            SetDeleted(id, true);
+            MSSQLUtils.ExecuteNonQuery("update [StatementDocs] set [IsDeleted] = 1, [DeleteDate] = @date where [ID] = @id",
+                new Dictionary<string, object> { { "@date", DateTime.Now }, { "@id", id } });
         }
 
         /// <summary>
@@ -19,7 +20,7 @@ namespace BrokerDataClasses.Statement
         /// </summary>
         public static void RecoveryStatementFromTrash(Guid id)
         {
-            SetDeleted(id, false);
+            TrashSql.Execute(TrashSql.Recover, "StatementDocs", id);
         }
 
         /// <summary>
@@ -27,14 +28,7 @@ namespace BrokerDataClasses.Statement
         /// </summary>
         public static void DeleteDoc(Guid id)
         {
-            MSSQLUtils.ExecuteNonQuery("delete from StatementDocs where ID = @ID",
-                new Dictionary<string, object> { { "@ID", id } });
-        }
-
-        private static void SetDeleted(Guid id, bool deleted)
-        {
-            MSSQLUtils.ExecuteNonQuery("update StatementDocs set IsDeleted = @IsDeleted where ID = @ID",
-                new Dictionary<string, object> { { "@IsDeleted", deleted }, { "@ID", id } });
+            TrashSql.Execute(TrashSql.Delete, "StatementDocs", id);
         }
     }
 }

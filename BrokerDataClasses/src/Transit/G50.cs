@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Графа 50 ТД: принципал (декларант), перевозчик и лицо, заполнившее ТД.
     /// </summary>
-    public class G50 : SaveObject
+    public partial class G50 : SaveObject
     {
         public G50()
         {

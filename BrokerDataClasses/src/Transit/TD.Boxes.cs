@@ -15,7 +15,14 @@ namespace BrokerDataClasses.Transit
             g52List = new G52List { MainObject = this };
             g53 = new G53 { MainObject = this };
             g55 = new G55 { MainObject = this };
+            g50_r2 = new G50_r2 { MainObject = this };
         }
+
+        /// <summary>Номер решения (формата), по которому заполняется ТД.</summary>
+        public int Resolution { get; set; }
+
+        /// <summary>Дата, на которую считаются платежи и берутся справочники.</summary>
+        public System.DateTime DateCalculate { get; set; }
 
         /// <summary>Графа 2: отправитель.</summary>
         public G2 g2 { get; set; }
@@ -31,6 +38,9 @@ namespace BrokerDataClasses.Transit
 
         /// <summary>Графа 50: принципал.</summary>
         public G50 g50 { get; set; }
+
+        /// <summary>Графа 50 по решению 2: перевозчики.</summary>
+        public G50_r2 g50_r2 { get; set; }
 
         /// <summary>Графа 52: гарантии.</summary>
         public G52List g52List { get; set; }

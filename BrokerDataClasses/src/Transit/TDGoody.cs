@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Товар ТД; MainObject - декларация.
     /// </summary>
-    public class TDGoody : SaveObject
+    public partial class TDGoody : SaveObject
     {
         public int GoodyNum { get; set; }
 

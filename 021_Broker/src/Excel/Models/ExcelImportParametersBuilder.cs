@@ -83,9 +83,9 @@ namespace Broker.Excel.Models
 
 
         public ExcelImportParametersBuilder AddParameter<T>(string id, string visibleName,
-            Func<T, ValidationResult> validationDelegate)
+            Func<T, ValidationResult> validatePredicate)
         {
-            return AddParameter(id, visibleName, default, validationDelegate);
+            return AddParameter(id, visibleName, default, validatePredicate);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace Broker.Excel.Models
             string id,
             string visibleName,
             T defaultValue,
-            Func<T, ValidationResult> validationDelegate)
+            Func<T, ValidationResult> validatePredicate)
         {
             IncludeParameters.Add(id, new ExcelImportIncludeParameter<T>
             {
@@ -104,7 +104,7 @@ namespace Broker.Excel.Models
                 Type = typeof(T),
                 VisibleName = visibleName,
                 DefaultValue = defaultValue,
-                ValidationDelegate = validationDelegate
+                ValidationDelegate = validatePredicate
             });
             return this;
         }
@@ -149,12 +149,12 @@ namespace Broker.Excel.Models
             return this;
         }
 
-        public ExcelImportParametersBuilder AddRule(string messageForError, Func<IEnumerable<string>, bool> ruleIdListPredicate)
+        public ExcelImportParametersBuilder AddRule(string messageForError, Func<IEnumerable<string>, bool> validatePredicate)
         {
             ImportRules.Add(new ExcelImportRule
             {
                 MessageForError = messageForError,
-                RuleIdListPredicate = ruleIdListPredicate
+                RuleIdListPredicate = validatePredicate
             });
             return this;
         }

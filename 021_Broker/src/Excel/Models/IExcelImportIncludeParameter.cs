@@ -1,5 +1,4 @@
 using System;
-using Broker.Excel.Converters;
 
 namespace Broker.Excel.Models;
 

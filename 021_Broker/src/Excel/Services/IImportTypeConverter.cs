@@ -9,6 +9,7 @@ public interface IImportTypeConverter
 {
     /// <summary>
     /// Конвертирует данные на основе типа
+    /// Returns false when the text cannot be converted to the requested type.
     /// </summary>
     public bool TryConvertByType<T>(string value, IExcelImportIncludeParameter parameter, out T result);
 }

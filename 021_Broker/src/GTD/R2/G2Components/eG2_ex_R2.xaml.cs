@@ -7,22 +7,15 @@ using System.Collections.Generic;
 
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.Controls;
 
 using Sector.Core;
 
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
-using BrokerDataClasses.Controls;
-using BrokerDataClasses.Service.ListsProvider;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Spr;
 
-using DevExpress.Xpf.Data;
 using Broker.CommonControls.R2;
 using BrokerDataClasses.Service;
-using BrokerDataClasses.Collection;
-using BrokerDataClasses.AppErrors;
-using BrokerDataClasses.Validators;
 
 namespace Broker.GTD.R2.G2Components
 {

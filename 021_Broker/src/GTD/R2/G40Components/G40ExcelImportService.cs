@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
 using ClosedXML.Excel;
@@ -11,6 +11,8 @@ using Broker.Excel.Services;
 
 namespace Broker.GTD.R2.G40Components
 {
+    using GTD = BrokerDataClasses.GTD;
+
     /// <summary>
     /// Imports supporting-document rows for a declared good from a spreadsheet into a G40 list,
     /// validating each column and filling defaults.

@@ -1,4 +1,3 @@
-using UtilsLib;
 using BrokerDataClasses;
 
 namespace Broker.GTD.R2.G40Components;

@@ -19,6 +19,9 @@ using ClosedXML.Excel;
 
 namespace Broker.GTD.R2.G54Components
 {
+    using KDT = BrokerDataClasses.KDT.KDT;
+    using KDTKTS = BrokerDataClasses.KDTKTS.KDTKTS;
+
     public partial class eG54_R2 : UserControl
     {
         private object _dataSource = null;

@@ -10,6 +10,8 @@ namespace DevExpress.Xpf.Editors
 	{
 		public static readonly RoutedEvent DefaultButtonClickEvent = EventManager.RegisterRoutedEvent("DefaultButtonClick", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ButtonEdit));
 
+		public static readonly DependencyProperty AllowDefaultButtonProperty = DependencyProperty.Register("AllowDefaultButton", typeof(bool), typeof(ButtonEdit), new PropertyMetadata(true));
+
 		public static readonly DependencyProperty IsTextEditableProperty = DependencyProperty.Register("IsTextEditable", typeof(bool), typeof(ButtonEdit), new PropertyMetadata(true));
 
 		public ButtonEdit()
@@ -19,6 +21,7 @@ namespace DevExpress.Xpf.Editors
 			button.SetValue(DockPanel.DockProperty, Dock.Right);
 			button.SetValue(ContentControl.ContentProperty, "...");
 			button.SetValue(FrameworkElement.MinWidthProperty, 22.0);
+			button.SetBinding(UIElement.VisibilityProperty, new Binding("AllowDefaultButton") { RelativeSource = RelativeSource.TemplatedParent, Converter = new BooleanToVisibilityConverter() });
 			button.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((s, e) =>
 			{
 				e.Handled = true;
@@ -50,6 +53,16 @@ namespace DevExpress.Xpf.Editors
 			add { AddHandler(DefaultButtonClickEvent, value); }
 			remove { RemoveHandler(DefaultButtonClickEvent, value); }
 		}
+
+		/// <summary>False hides the "..." button.</summary>
+		public bool AllowDefaultButton
+		{
+			get { return (bool)GetValue(AllowDefaultButtonProperty); }
+			set { SetValue(AllowDefaultButtonProperty, value); }
+		}
+
+		/// <summary>Extra buttons (kept; the stand-in does not draw them).</summary>
+		public System.Collections.ObjectModel.Collection<ButtonInfo> Buttons { get; } = new System.Collections.ObjectModel.Collection<ButtonInfo>();
 
 		/// <summary>False leaves only the button to change the value.</summary>
 		public bool IsTextEditable

@@ -6,6 +6,7 @@ using System.Windows.Media;
 
 namespace DevExpress.Xpf.Editors
 {
+	[System.Windows.Markup.ContentProperty("Items")]
 	public class ComboBoxEdit : BaseEdit
 	{
 		private readonly ComboBox fComboBox = new ComboBox();
@@ -25,6 +26,35 @@ namespace DevExpress.Xpf.Editors
 
 		/// <summary>Extra buttons (kept, not drawn).</summary>
 		public System.Collections.ObjectModel.Collection<ButtonInfo> Buttons { get; } = new System.Collections.ObjectModel.Collection<ButtonInfo>();
+
+		/// <summary>Kept only: the stand-in draws a plain combo box.</summary>
+		public BaseEditStyleSettings StyleSettings { get; set; }
+
+		/// <summary>Kept only: the stand-in shows the selected item when not editable.</summary>
+		public ControlTemplate EditNonEditableTemplate { get; set; }
+
+		/// <summary>The template of the items in the list.</summary>
+		public DataTemplate ItemTemplate
+		{
+			get { return fComboBox.ItemTemplate; }
+			set { fComboBox.ItemTemplate = value; }
+		}
+
+		/// <summary>The checked items (with CheckedComboBoxStyleSettings); the stand-in only keeps them.</summary>
+		public System.Collections.Generic.List<object> SelectedItems { get; } = new System.Collections.Generic.List<object>();
+
+		public bool IsPopupOpen
+		{
+			get { return fComboBox.IsDropDownOpen; }
+			set { fComboBox.IsDropDownOpen = value; }
+		}
+
+		/// <summary>The text shown in the box.</summary>
+		public string Text
+		{
+			get { return fComboBox.Text; }
+			set { fComboBox.Text = value; }
+		}
 
 		private int fSelectedIndex = -1;
 
@@ -73,6 +103,12 @@ namespace DevExpress.Xpf.Editors
 		{
 			get { return fComboBox.SelectedIndex; }
 			set { fSelectedIndex = value; fComboBox.SelectedIndex = value; }
+		}
+
+		/// <summary>The text shown for the selected item.</summary>
+		public string DisplayText
+		{
+			get { return fComboBox.Text; }
 		}
 
 		public bool IsTextEditable

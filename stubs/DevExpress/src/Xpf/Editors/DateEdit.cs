@@ -29,6 +29,9 @@ namespace DevExpress.Xpf.Editors
 			get { return false; }
 		}
 
+		/// <summary>The stand-in keeps the date in EditValue: a binding to DateTime binds EditValue.</summary>
+		public static readonly DependencyProperty DateTimeProperty = EditValueProperty;
+
 		public DateTime DateTime
 		{
 			get { return EditValue is DateTime ? (DateTime)EditValue : DateTime.MinValue; }

@@ -28,8 +28,14 @@ namespace DevExpress.Xpf.Editors
 			Template = new ControlTemplate(typeof(TextEdit)) { VisualTree = textBox };
 		}
 
+		/// <summary>Raised before the value is spun; the stand-in does not spin values, so it never raises it.</summary>
+		public event SpinEventHandler Spin;
+
 		/// <summary>Text shown while the editor is empty (kept, not drawn, by the stand-in).</summary>
 		public string NullText { get; set; }
+
+		/// <summary>Format of the shown value, e.g. "N0" (kept, not applied, by the stand-in).</summary>
+		public string DisplayFormatString { get; set; }
 
 		public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(TextEdit));
 
@@ -82,6 +88,18 @@ namespace DevExpress.Xpf.Editors
 
 		/// <summary>Kept only; no mask is applied to the typed text.</summary>
 		public MaskType MaskType { get; set; }
+
+		/// <summary>
+		/// Selects the whole text of the inner box.
+		/// </summary>
+		public void SelectAll()
+		{
+			ApplyTemplate();
+			if (System.Windows.Media.VisualTreeHelper.GetChildrenCount(this) > 0 && System.Windows.Media.VisualTreeHelper.GetChild(this, 0) is TextBox textBox)
+			{
+				textBox.SelectAll();
+			}
+		}
 
 		protected override void OnEditValueChanged(object oldValue, object newValue)
 		{

@@ -21,6 +21,10 @@ namespace DevExpress.Xpf.Grid
 			{
 				return string.Empty;
 			}
+			if (fSettings is ComboBoxEditSettings)
+			{
+				return ((ComboBoxEditSettings)fSettings).GetDisplayValue(value);
+			}
 			if (value is DateTime && fSettings is DateEditSettings)
 			{
 				return ((DateTime)value).ToString("d", culture);

@@ -318,6 +318,28 @@ namespace DevExpress.Xpf.Grid
 			return true;
 		}
 
+		/// <summary>
+		/// Saves the shown rows to an .xlsx file: the headers of the visible columns on the first
+		/// line, then one line for each row with the columns' texts.
+		/// </summary>
+		public void ExportToXlsx(string filePath)
+		{
+			List<GridColumn> columns = Grid == null ? new List<GridColumn>() : Grid.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ToList();
+			using (ClosedXML.Excel.XLWorkbook book = new ClosedXML.Excel.XLWorkbook())
+			{
+				ClosedXML.Excel.IXLWorksheet sheet = book.Worksheets.Add("Sheet1");
+				for (int c = 0; c < columns.Count; c++)
+				{
+					sheet.Cell(1, c + 1).Value = (columns[c].Header ?? columns[c].FieldName)?.ToString();
+					for (int r = 0; r < fRows.Count; r++)
+					{
+						sheet.Cell(r + 2, c + 1).Value = CellText(columns[c], fRows[r]);
+					}
+				}
+				book.SaveAs(filePath);
+			}
+		}
+
 		private static string CellText(GridColumn column, object row)
 		{
 			return column.GetCellValue(row)?.ToString() ?? string.Empty;

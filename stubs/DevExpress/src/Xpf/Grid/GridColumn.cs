@@ -28,6 +28,11 @@ namespace DevExpress.Xpf.Grid
 
 		private DataGridColumn fShownColumn;
 
+		internal DataGridColumn ShownColumn
+		{
+			get { return fShownColumn; }
+		}
+
 		/// <summary>
 		/// The shown column's width; Width until the column is laid out.
 		/// </summary>
@@ -136,6 +141,7 @@ namespace DevExpress.Xpf.Grid
 				style.Setters.Add(new Setter(TextBlock.TextWrappingProperty, textSettings.TextWrapping));
 				column.ElementStyle = style;
 			}
+			EditSettings?.RaiseLoaded();
 			return column;
 		}
 

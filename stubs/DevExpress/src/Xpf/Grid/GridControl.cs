@@ -128,6 +128,24 @@ namespace DevExpress.Xpf.Grid
 		}
 
 		/// <summary>
+		/// Starts a bulk change of the rows; the view is shown again at the matching EndDataUpdate.
+		/// </summary>
+		public void BeginDataUpdate()
+		{
+			fDataUpdateLevel++;
+		}
+
+		public void EndDataUpdate()
+		{
+			if (fDataUpdateLevel > 0 && --fDataUpdateLevel == 0)
+			{
+				RefreshData();
+			}
+		}
+
+		private int fDataUpdateLevel;
+
+		/// <summary>
 		/// Shows the current rows of ItemsSource again.
 		/// </summary>
 		/// <summary>The stand-in draws no groups: the rows are only sorted by the column.</summary>

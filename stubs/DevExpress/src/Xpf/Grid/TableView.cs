@@ -31,12 +31,19 @@ namespace DevExpress.Xpf.Grid
 		/// </summary>
 		public TableViewHitInfo CalcHitInfo(System.Windows.DependencyObject element)
 		{
+			System.Windows.Controls.DataGridCell cell = null;
 			while (element != null && !(element is System.Windows.Controls.DataGridRow))
 			{
+				cell = cell ?? element as System.Windows.Controls.DataGridCell;
 				element = element is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(element) : System.Windows.LogicalTreeHelper.GetParent(element);
 			}
 			System.Windows.Controls.DataGridRow row = element as System.Windows.Controls.DataGridRow;
-			return new TableViewHitInfo(row == null ? -1 : GetRowHandle(row.Item));
+			TableViewHitInfo info = new TableViewHitInfo(row == null ? -1 : GetRowHandle(row.Item));
+			if (cell != null && Grid != null)
+			{
+				info.Column = System.Linq.Enumerable.FirstOrDefault(Grid.Columns, c => c.ShownColumn == cell.Column);
+			}
+			return info;
 		}
 	}
 }

@@ -1,8 +1,7 @@
 using Broker.Excel.Models;
 using Broker.Excel.Services;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
-using BrokerDataClasses.AppErrors;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
 using System;

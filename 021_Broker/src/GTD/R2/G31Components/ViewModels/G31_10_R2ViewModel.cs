@@ -13,6 +13,7 @@ using Sector.Core;
 using ValidationResult = Broker.Excel.Models.ValidationResult;
 
 namespace Broker.GTD.R2.G31Components.ViewModels;
+using GTD = BrokerDataClasses.GTD;
 
 public class G31_10_R2ViewModel : INotifyPropertyChanged
 {

@@ -8,11 +8,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using System.Windows;
-using BrokerDataClasses.AppData.AppDictionary;
 using Broker.GTD.R2.G31Components.Views;
-using Broker.GTD.R2.Model;
 
 namespace Broker.GTD.R2.G31Components.ViewModels
 {

@@ -1,6 +1,4 @@
 using System;
-using _Broker.Utils;
-using Broker.GTD.R2.G31Components.Helpers;
 using Broker.GTD.R2.G31Components.ViewModels;
 using BrokerDataClasses;
 using DevExpress.Xpf.Editors;

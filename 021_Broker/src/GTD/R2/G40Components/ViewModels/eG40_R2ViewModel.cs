@@ -9,11 +9,12 @@ using BrokerDataClasses;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
 using DevExpress.Xpf.Grid;
-using Broker.GTD.R2.G35Components.ViewModels;
 using BrokerDataClasses.KTS;
 
 namespace Broker.GTD.R2.G40Components.ViewModels
 {
+    using GTD = BrokerDataClasses.GTD;
+
     public class eG40_R2ViewModel : INotifyPropertyChanged
     {
         private readonly IG40ExcelImportService _excelImportService;

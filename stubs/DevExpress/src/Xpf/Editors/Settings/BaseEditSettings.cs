@@ -9,5 +9,15 @@ namespace DevExpress.Xpf.Editors.Settings
 		/// A value equal to this one is shown as empty.
 		/// </summary>
 		public object NullValue { get; set; }
+
+		/// <summary>
+		/// Raised when the grid column that uses these settings is built.
+		/// </summary>
+		public event RoutedEventHandler Loaded;
+
+		internal void RaiseLoaded()
+		{
+			Loaded?.Invoke(this, new RoutedEventArgs());
+		}
 	}
 }

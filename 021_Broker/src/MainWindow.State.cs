@@ -1,0 +1,82 @@
+using System;
+using System.Windows.Controls;
+using CommonLib.Notifications;
+
+namespace Broker
+{
+    /// <summary>
+    /// The main window's constructor and state (the partial absent from the repository): the ribbon and the
+    /// document tabs come from MainWindow.xaml; the documents open beside the declaration (fData) are kept here.
+    /// </summary>
+    public partial class MainWindow : NotifiableRibbonWindow
+    {
+        // Documents open beside the declaration: its customs-value declarations, corrections and guarantee.
+        private BrokerDataClasses.KDT.KDT fKDT;
+        private BrokerDataClasses.KDTKTS.KDTKTS fKdtkts;
+        private BrokerDataClasses.KTS.KTS2 fKTS;
+        private BrokerDataClasses.DTS.DTS fDTS;
+        private BrokerDataClasses.DTS2.DTSout_CUType fDTS2;
+        private BrokerDataClasses.PaymentGuaranteeCalculation.PGC fPGC;
+
+        // Autosave of each open document to its file.
+        private BrokerDataClasses.AutoSaver fGTDAutoSaver;
+        private BrokerDataClasses.AutoSaver fKTSAutoSaver;
+        private BrokerDataClasses.AutoSaver fDTSAutoSaver;
+        private BrokerDataClasses.AutoSaver fKDTAutoSaver;
+        private BrokerDataClasses.AutoSaver fKDTKTSAutoSaver;
+        private BrokerDataClasses.AutoSaver fPGCAutoSaver;
+
+        /// <summary>
+        /// The currency-rates window, while it is open.
+        /// </summary>
+        private CommonLib.FormViewCurrencyRate frmFormViewCurrencyRate;
+
+        /// <summary>
+        /// ID of the open declaration (Guid.Empty when none).
+        /// </summary>
+        private Guid fDataID;
+
+        /// <summary>
+        /// The declaration opened last: the start page focuses its row.
+        /// </summary>
+        public Guid LastOpenedDocument { get; set; }
+
+        private bool _isNeedSave;
+
+        /// <summary>
+        /// Set while a document is being opened or saved: the handlers that react to edits skip their work.
+        /// </summary>
+        private bool isLock;
+
+        // The electronic copy (XML) of the document is rebuilt before the next save or export.
+        private bool isNeedBuildXmlGTD;
+        private bool isNeedBuildXmlKDT;
+        private bool isNeedBuildXmlKTS;
+        private bool isNeedBuildXmlDTS;
+        private bool isNeedBuildXmlPGC;
+
+        // Status-bar elements, taken from their Loaded events (they live in templates of the status bar).
+        private ProgressBar progressBar;
+        private TextBlock textBar;
+        private TextBlock tG47RecalcInfo;
+
+        /// <summary>
+        /// The zoom of the document pages (1 = 100%).
+        /// </summary>
+        private double fScaleFactor = 1;
+
+        /// <summary>
+        /// fileName: a document to open at start; empty opens none.
+        /// </summary>
+        public MainWindow(string fileName)
+        {
+            InitializeComponent();
+            OnCreated();
+        }
+
+        /// <summary>
+        /// Opens the start page (MainWindow.Pages.cs, built together with the other MainWindow partials).
+        /// </summary>
+        partial void OnCreated();
+    }
+}

@@ -1,0 +1,22 @@
+using System.ComponentModel;
+using System.Linq;
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Графа B: подробности подсчёта (платежи и их получатели).
+    /// </summary>
+    public class GB : SaveObject
+    {
+        public BindingList<GBItem> List { get; set; } = new BindingList<GBItem>();
+
+        /// <summary>Текст графы: коды платежей через "; ".</summary>
+        public string StringValue { get; set; }
+
+        public void ReCalcStringValue()
+        {
+            StringValue = string.Join("; ", List.Where(i => !string.IsNullOrEmpty(i.PaymentCode)).Select(i => i.PaymentCode));
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BrokerDataClasses.Reports
+{
+    /// <summary>
+    /// Отчёт: наименование и описание.
+    /// </summary>
+    public class ReportInfo
+    {
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+    }
+}

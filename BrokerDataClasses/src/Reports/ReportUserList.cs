@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace BrokerDataClasses.Reports
+{
+    /// <summary>
+    /// Пользователи для выбора в отчёте.
+    /// </summary>
+    public class ReportUserList : BindingList<ReportUser>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace BrokerDataClasses.Transit
+{
+    /// <summary>
+    /// Валюта суммы обеспечения (графа 52 ТД по решению 2).
+    /// </summary>
+    public class GuaranteeCurrency
+    {
+        /// <summary>Буквенный код валюты.</summary>
+        public string CurrencyCode { get; set; }
+
+        public string Name { get; set; }
+    }
+}
