@@ -1,5 +1,5 @@
-using BrokerDataClasses.AppData;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData.Properties;
 using RepoLibrary;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31: акцизные марки товара.
     /// </summary>
-    public class Excise : SaveObject
+    public partial class Excise : SaveObject
     {
     }
 }

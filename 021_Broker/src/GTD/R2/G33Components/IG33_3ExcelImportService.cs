@@ -1,7 +1,4 @@
 using Broker.GTD.R2.G33Components.Models;
-using BrokerDataClasses.GTD.R2;
-using BrokerDataClasses.GTD.R2.G33;
-using UtilsLib;
 
 namespace Broker.GTD.R2.G33Components;
 

@@ -1,0 +1,233 @@
+using System;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using Sector.Core;
+
+namespace BrokerDataClasses.Transit
+{
+    /// <summary>
+    /// ТД как документ программы Transit (022): строка таблицы [GTD] (DocTypeID 1 - декларация,
+    /// 1001 - шаблон) хранит ключ, владельца, номер, решение, особенность перемещения и столбцы
+    /// списка; весь документ - в XmlProperties: элементы документа без корня (XmlSerializer).
+    /// Файл .xt3 - те же элементы в корне Root с DocumentType "5", как его выгружает список.
+    /// </summary>
+    public partial class TD
+    {
+        private static XmlSerializer rootSerializer;
+        private string fSavedXml;
+        private string fMovementFeature;
+
+        public const int DocTypeTD = 1;
+        public const int DocTypeTemplate = 1001;
+
+        public TD(SaveObject aMainObject) : this()
+        {
+            MainObject = aMainObject;
+        }
+
+        public Guid ID { get; set; }
+
+        public Guid UserID { get; set; }
+
+        public DateTime CreateDate { get; set; }
+
+        public string NumID { get; set; }
+
+        /// <summary>1 - декларация, 1001 - шаблон.</summary>
+        [XmlIgnore]
+        public int DocTypeID { get; set; } = DocTypeTD;
+
+        /// <summary>Особенность перемещения (графа 1(3)): "ТТ", "МПО", "МДП" или код справочника 69.</summary>
+        public string MovementFeature
+        {
+            get { return fMovementFeature; }
+            set { fMovementFeature = value; DoPropertyChanged(nameof(MovementFeature)); }
+        }
+
+        /// <summary>Перевозка по книжке МДП.</summary>
+        public bool IsMDP()
+        {
+            return MovementFeature == "МДП";
+        }
+
+        [XmlIgnore]
+        public string HeaderName
+        {
+            get { return (DocTypeID == DocTypeTemplate ? "Шаблон ТД" : "ТД") + (string.IsNullOrEmpty(NumID) ? " (новая)" : " № " + NumID); }
+        }
+
+        /// <summary>Изменён ли документ с создания, загрузки или сохранения.</summary>
+        public bool isNeedSave()
+        {
+            return !string.Equals(BuildXmlProperties(), fSavedXml);
+        }
+
+        /// <summary>Запоминает текущее состояние как сохранённое (новый документ).</summary>
+        public void SetSaved()
+        {
+            fSavedXml = BuildXmlProperties();
+        }
+
+        /// <summary>
+        /// Новый документ (ID пуст) получает ключ, дату создания, владельца и следующий номер.
+        /// </summary>
+        public override void Save()
+        {
+            bool isNew = ID == Guid.Empty || !Exists(ID);
+            if (ID == Guid.Empty)
+                ID = Guid.NewGuid();
+            if (CreateDate == DateTime.MinValue)
+                CreateDate = DateTime.Now;
+            if (UserID == Guid.Empty)
+                UserID = AppData.UserID;
+            if (string.IsNullOrEmpty(NumID))
+                NumID = NextNumID(DocTypeID);
+            string xml = BuildXmlProperties();
+            string sql = isNew
+                ? "insert into [GTD] ([ID], [DocTypeID], [NumID], [UserID], [CreateDate], [CountGoody], [Resolution], [MovementFeature], [XmlProperties], [IsDeleted]) " +
+                  "values (@id, @type, @num, @user, @created, @count, @resolution, @feature, @xml, 0)"
+                : "update [GTD] set [DocTypeID] = @type, [NumID] = @num, [UserID] = @user, [CreateDate] = @created, [CountGoody] = @count, " +
+                  "[Resolution] = @resolution, [MovementFeature] = @feature, [XmlProperties] = @xml where [ID] = @id";
+            using (SqlCommand command = new SqlCommand(sql, MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@id", ID);
+                command.Parameters.AddWithValue("@type", DocTypeID);
+                command.Parameters.AddWithValue("@num", NumID);
+                command.Parameters.AddWithValue("@user", UserID);
+                command.Parameters.AddWithValue("@created", CreateDate);
+                command.Parameters.AddWithValue("@count", Goodys.Count);
+                command.Parameters.AddWithValue("@resolution", Resolution);
+                command.Parameters.AddWithValue("@feature", (object)MovementFeature ?? DBNull.Value);
+                command.Parameters.AddWithValue("@xml", xml);
+                command.ExecuteNonQuery();
+            }
+            fSavedXml = xml;
+        }
+
+        /// <summary>Читает документ (или шаблон) с ключом ID из [GTD].</summary>
+        public void Load()
+        {
+            string xml;
+            using (SqlCommand command = new SqlCommand("select [DocTypeID], [NumID], [UserID], [CreateDate], [XmlProperties] from [GTD] where [ID] = @id", MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@id", ID);
+                using (SqlDataReader reader = command.ExecuteReader())
+                {
+                    if (!reader.Read())
+                        throw new Exception("Транзитная декларация не найдена: " + ID);
+                    Guid id = ID;
+                    xml = reader["XmlProperties"] as string;
+                    if (!string.IsNullOrEmpty(xml))
+                        CopyFrom(FromRootXml("<Root>" + xml + "</Root>"));
+                    // The row's key, kind, owner and number win over what the stored XML says.
+                    ID = id;
+                    DocTypeID = Convert.ToInt32(reader["DocTypeID"]);
+                    NumID = reader["NumID"] as string;
+                    if (reader["UserID"] != DBNull.Value) UserID = (Guid)reader["UserID"];
+                    if (reader["CreateDate"] != DBNull.Value) CreateDate = Convert.ToDateTime(reader["CreateDate"]);
+                }
+            }
+            IsLoaded = true;
+            fSavedXml = BuildXmlProperties();
+        }
+
+        /// <summary>
+        /// Делает из загруженного документа новый документ вошедшего пользователя (копия, создание
+        /// по шаблону).
+        /// </summary>
+        public void MakeNew()
+        {
+            ID = Guid.Empty;
+            NumID = null;
+            CreateDate = DateTime.MinValue;
+            UserID = AppData.UserID;
+            DocTypeID = DocTypeTD;
+        }
+
+        public void SaveToFile(string fileName, FileType fileType)
+        {
+            string text = string.Format("<Root DocumentType=\"{1}\" Date=\"{2}\" Version=\"{3}\" FileType=\"{4}\">\r\n{0}\r\n</Root>",
+                BuildXmlProperties(), "5", DateTime.Today.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture), "1", "2");
+            File.WriteAllText(fileName, text, Encoding.UTF8);
+        }
+
+        /// <summary>Читает файл .xt3; ключ, владелец и номер берутся из файла.</summary>
+        public void LoadFromFile(string fileName)
+        {
+            XmlDocument document = new XmlDocument();
+            document.XmlResolver = null;
+            document.Load(fileName);
+            XmlElement root = document.DocumentElement;
+            if (root == null || root.GetAttribute("DocumentType") != "5")
+                throw new Exception("Выбранный файл не является файлом транзитной декларации!");
+            CopyFrom(FromRootXml(root.OuterXml));
+        }
+
+        private static bool Exists(Guid id)
+        {
+            using (SqlCommand command = new SqlCommand("select count(*) from [GTD] where [ID] = @id", MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@id", id);
+                return Convert.ToInt32(command.ExecuteScalar()) > 0;
+            }
+        }
+
+        private static string NextNumID(int docTypeId)
+        {
+            using (SqlCommand command = new SqlCommand("select isnull(max(cast(rtrim([NumID]) as bigint)), 0) + 1 from [GTD] where [DocTypeID] = @type and rtrim([NumID]) not like '%[^0-9]%' and len([NumID]) between 1 and 12", MSSQLUtils.Connection))
+            {
+                command.Parameters.AddWithValue("@type", docTypeId);
+                return Convert.ToString(command.ExecuteScalar());
+            }
+        }
+
+        private static XmlSerializer RootSerializer
+        {
+            get { return rootSerializer ?? (rootSerializer = new XmlSerializer(typeof(TD), new XmlRootAttribute("Root"))); }
+        }
+
+        /// <summary>Элементы документа без корня: содержимое XmlProperties и файла .xt3.</summary>
+        private string BuildXmlProperties()
+        {
+            StringBuilder text = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                RootSerializer.Serialize(writer, this);
+            }
+            return string.Concat(XElement.Parse(text.ToString()).Nodes().Select(n => n.ToString(SaveOptions.DisableFormatting)));
+        }
+
+        private static TD FromRootXml(string xml)
+        {
+            using (StringReader reader = new StringReader(xml))
+            {
+                return (TD)RootSerializer.Deserialize(reader);
+            }
+        }
+
+        /// <summary>Берёт все сериализуемые свойства другого документа; графы снова принадлежат этому.</summary>
+        private void CopyFrom(TD other)
+        {
+            foreach (PropertyInfo property in typeof(TD).GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (property.CanRead && property.CanWrite && property.GetSetMethod() != null && property.GetIndexParameters().Length == 0
+                    && !property.IsDefined(typeof(XmlIgnoreAttribute), true))
+                {
+                    object value = property.GetValue(other, null);
+                    if (value is SaveObject box && ReferenceEquals(box.MainObject, other))
+                        box.MainObject = this;
+                    property.SetValue(this, value, null);
+                }
+            }
+            foreach (TDGoody goody in Goodys)
+                goody.MainObject = this;
+        }
+    }
+}
