@@ -9,6 +9,12 @@ namespace BrokerDataClasses
 
         public string TransitMovementFeature { get; set; }
 
+        /// <summary>Столбец [KeyNum] списка.</summary>
+        public string KeyNum { get; set; }
+
+        /// <summary>Столбец [DopInfo] списка.</summary>
+        public string DopInfo { get; set; }
+
         /// <summary>Решение для колонки списка документов.</summary>
         public string TransitResolutionStr
         {

@@ -9,7 +9,7 @@ namespace BrokerDataClasses
         public string PackageTypeCode { get; set; }
 
         /// <summary>Количество грузовых мест.</summary>
-        public decimal PackageQuantity { get; set; }
+        public int PackageQuantity { get; set; }
 
         /// <summary>Сведения об упаковке (правятся в панели GoodsPackInfo).</summary>
         public BindingList<PackingInformation> PackingInformationList { get; set; } = new BindingList<PackingInformation>();

@@ -16,6 +16,14 @@ namespace BrokerDataClasses.Transit
             g53 = new G53 { MainObject = this };
             g55 = new G55 { MainObject = this };
             g50_r2 = new G50_r2 { MainObject = this };
+            g9 = new G9 { MainObject = this };
+            g14 = new G14 { MainObject = this };
+            g18_r2 = new G18_r2 { MainObject = this };
+            g20 = new G20 { MainObject = this };
+            g51_r2 = new G51 { MainObject = this };
+            g52_r2 = new G52_r2 { MainObject = this };
+            g53_r2 = new G53_r2 { MainObject = this };
+            g55_r2 = new G55_r2 { MainObject = this };
         }
 
         /// <summary>Номер решения (формата), по которому заполняется ТД.</summary>
@@ -38,6 +46,30 @@ namespace BrokerDataClasses.Transit
 
         /// <summary>Графа 50: принципал.</summary>
         public G50 g50 { get; set; }
+
+        /// <summary>Графа 9 по решению 2: таможенный представитель.</summary>
+        public G9 g9 { get; set; }
+
+        /// <summary>Графа 14 по решению 2: декларант.</summary>
+        public G14 g14 { get; set; }
+
+        /// <summary>Графа 18 по решению 2: транспортные средства.</summary>
+        public G18_r2 g18_r2 { get; set; }
+
+        /// <summary>Графа 20 по решению 2: средства идентификации.</summary>
+        public G20 g20 { get; set; }
+
+        /// <summary>Графа 51 по решению 2: лицо, заполнившее ТД.</summary>
+        public G51 g51_r2 { get; set; }
+
+        /// <summary>Графа 52 по решению 2: обеспечение.</summary>
+        public G52_r2 g52_r2 { get; set; }
+
+        /// <summary>Графа 53 по решению 2: таможня назначения.</summary>
+        public G53_r2 g53_r2 { get; set; }
+
+        /// <summary>Графа 55 по решению 2: перегрузки.</summary>
+        public G55_r2 g55_r2 { get; set; }
 
         /// <summary>Графа 50 по решению 2: перевозчики.</summary>
         public G50_r2 g50_r2 { get; set; }

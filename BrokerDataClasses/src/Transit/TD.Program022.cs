@@ -23,6 +23,8 @@ namespace BrokerDataClasses.Transit
         private static XmlSerializer rootSerializer;
         private string fSavedXml;
         private string fMovementFeature;
+        private string fComment;
+        private string fMPP_station;
 
         public const int DocTypeTD = 1;
         public const int DocTypeTemplate = 1001;
@@ -39,6 +41,36 @@ namespace BrokerDataClasses.Transit
         public DateTime CreateDate { get; set; }
 
         public string NumID { get; set; }
+
+        public string Comment
+        {
+            get { return fComment; }
+            set { fComment = value; DoPropertyChanged(nameof(Comment)); }
+        }
+
+        [XmlIgnore]
+        public string CreateDateStr
+        {
+            get { return CreateDate == DateTime.MinValue ? "" : CreateDate.ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>Станция МПП (свойства ТД).</summary>
+        public string MPP_station
+        {
+            get { return fMPP_station; }
+            set { fMPP_station = value; DoPropertyChanged(nameof(MPP_station)); }
+        }
+
+        /// <summary>Диспетчер, подкод, станции назначения и отправления, ПД (свойства ТД).</summary>
+        public string Dispatcher { get; set; }
+
+        public string SubCode { get; set; }
+
+        public string StNaz { get; set; }
+
+        public string StOtpr { get; set; }
+
+        public string PD { get; set; }
 
         /// <summary>1 - декларация, 1001 - шаблон.</summary>
         [XmlIgnore]
@@ -91,9 +123,9 @@ namespace BrokerDataClasses.Transit
                 NumID = NextNumID(DocTypeID);
             string xml = BuildXmlProperties();
             string sql = isNew
-                ? "insert into [GTD] ([ID], [DocTypeID], [NumID], [UserID], [CreateDate], [CountGoody], [Resolution], [MovementFeature], [XmlProperties], [IsDeleted]) " +
-                  "values (@id, @type, @num, @user, @created, @count, @resolution, @feature, @xml, 0)"
-                : "update [GTD] set [DocTypeID] = @type, [NumID] = @num, [UserID] = @user, [CreateDate] = @created, [CountGoody] = @count, " +
+                ? "insert into [GTD] ([ID], [DocTypeID], [NumID], [UserID], [CreateDate], [Comment], [CountGoody], [Resolution], [MovementFeature], [XmlProperties], [IsDeleted]) " +
+                  "values (@id, @type, @num, @user, @created, @comment, @count, @resolution, @feature, @xml, 0)"
+                : "update [GTD] set [DocTypeID] = @type, [NumID] = @num, [UserID] = @user, [CreateDate] = @created, [Comment] = @comment, [CountGoody] = @count, " +
                   "[Resolution] = @resolution, [MovementFeature] = @feature, [XmlProperties] = @xml where [ID] = @id";
             using (SqlCommand command = new SqlCommand(sql, MSSQLUtils.Connection))
             {
@@ -102,6 +134,7 @@ namespace BrokerDataClasses.Transit
                 command.Parameters.AddWithValue("@num", NumID);
                 command.Parameters.AddWithValue("@user", UserID);
                 command.Parameters.AddWithValue("@created", CreateDate);
+                command.Parameters.AddWithValue("@comment", (object)Comment ?? DBNull.Value);
                 command.Parameters.AddWithValue("@count", Goodys.Count);
                 command.Parameters.AddWithValue("@resolution", Resolution);
                 command.Parameters.AddWithValue("@feature", (object)MovementFeature ?? DBNull.Value);

@@ -15,6 +15,15 @@ namespace DevExpress.Xpf.Editors
 		{
 			AddVisualChild(fComboBox);
 			AddLogicalChild(fComboBox);
+			fComboBox.DropDownOpened += delegate
+			{
+				OpenPopupEventArgs args = new OpenPopupEventArgs();
+				PopupOpening?.Invoke(this, args);
+				if (args.Cancel)
+				{
+					fComboBox.IsDropDownOpen = false;
+				}
+			};
 			fComboBox.SelectionChanged += delegate
 			{
 				EditValue = string.IsNullOrEmpty(ValueMember) ? fComboBox.SelectedItem : fComboBox.SelectedValue;
@@ -23,6 +32,9 @@ namespace DevExpress.Xpf.Editors
 		}
 
 		public event RoutedEventHandler SelectedIndexChanged;
+
+		/// <summary>Raised before the drop-down opens; Cancel keeps it closed.</summary>
+		public event OpenPopupEventHandler PopupOpening;
 
 		/// <summary>Extra buttons (kept, not drawn).</summary>
 		public System.Collections.ObjectModel.Collection<ButtonInfo> Buttons { get; } = new System.Collections.ObjectModel.Collection<ButtonInfo>();
