@@ -16,6 +16,9 @@ namespace CommonControl
         public static readonly DependencyProperty FormatValueProperty = DependencyProperty.Register("FormatValue", typeof(string), typeof(NumericEdit),
             new PropertyMetadata(null, (d, e) => ((NumericEdit)d).OnFormatValueChanged((string)e.NewValue)));
 
+        /// <summary>Kept only (set by the forms' XAML with MaxLength).</summary>
+        public bool LimitValue { get; set; }
+
         public new int MaxDecimalCount
         {
             get { return (int)GetValue(MaxDecimalCountProperty); }

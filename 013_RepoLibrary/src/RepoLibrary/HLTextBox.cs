@@ -17,6 +17,7 @@ namespace RepoLibrary
         private PrintTemplate printTemplate;
         private string componentName;
         private string addedText;
+        private bool overflowShown;
 
         public PrintTemplate PrintTemplate
         {
@@ -41,11 +42,6 @@ namespace RepoLibrary
         /// </summary>
         public bool ShowMaxLength { get; set; }
 
-        /// <summary>
-        /// True while the text does not fit the template's field.
-        /// </summary>
-        public bool IsOverflow { get; private set; }
-
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
@@ -58,9 +54,9 @@ namespace RepoLibrary
             bool isFirstTrim;
             bool overflow = printTemplate != null && !string.IsNullOrEmpty(componentName)
                 && printTemplate.isNeedTrim(componentName, Text, ref trimIndex, out isFirstTrim, addedText);
-            if (overflow == IsOverflow)
+            if (overflow == overflowShown)
                 return;
-            IsOverflow = overflow;
+            overflowShown = overflow;
             if (overflow)
                 Background = HighlightBrush;
             else

@@ -6,7 +6,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Графа 52 ТД: гарантии.
     /// </summary>
-    public class G52List : SaveObject
+    public partial class G52List : SaveObject
     {
         public BindingList<G52> List { get; set; } = new BindingList<G52>();
     }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Графа 55 ТД: перегрузки (строки G55_Data).
     /// </summary>
-    public class G55 : SaveObject
+    public partial class G55 : SaveObject
     {
         public BindingList<G55_Data> List { get; set; } = new BindingList<G55_Data>();
     }

@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Строка графы 55 ТД: одна перегрузка; MainObject - декларация.
     /// </summary>
-    public class G55_Data : SaveObject
+    public partial class G55_Data : SaveObject
     {
         public G55_Data()
         {

@@ -7,7 +7,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Графа 55 ТД по решению 2: перегрузки.
     /// </summary>
-    public class G55_r2 : SaveObject
+    public partial class G55_r2 : SaveObject
     {
         public BindingList<TranshipmentDetailsType> List { get; set; } = new BindingList<TranshipmentDetailsType>();
 

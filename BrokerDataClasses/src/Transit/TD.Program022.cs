@@ -25,9 +25,16 @@ namespace BrokerDataClasses.Transit
         private string fMovementFeature;
         private string fComment;
         private string fMPP_station;
+        private bool fAutocalc;
 
         public const int DocTypeTD = 1;
         public const int DocTypeTemplate = 1001;
+
+        /// <summary>Товары заменены: формы заново привязывают товар.</summary>
+        public event EventHandler ResetGoodyBindings;
+
+        /// <summary>Перед сменой даты расчёта; обработчик может отменить смену.</summary>
+        public event EventHandler<DateCalculateChangingEventArgs> DateCalculateChanging;
 
         public TD(SaveObject aMainObject) : this()
         {
@@ -71,6 +78,29 @@ namespace BrokerDataClasses.Transit
         public string StOtpr { get; set; }
 
         public string PD { get; set; }
+
+        /// <summary>Графа 15: страна отправления; графа 17: страна назначения.</summary>
+        public CodeInfo g15 { get; set; } = new CodeInfo();
+
+        public CodeInfo g17 { get; set; } = new CodeInfo();
+
+        /// <summary>Графа 22: валюта и общая стоимость.</summary>
+        public Money g22 { get; set; } = new Money();
+
+        /// <summary>Пункт пропуска на границе.</summary>
+        public BorderCustoms PBBorderCustoms { get; set; } = new BorderCustoms();
+
+        /// <summary>Предполагаемые дата и время прибытия.</summary>
+        public DateTime DateExpectedArrival { get; set; }
+
+        public DateTime? TimeExpectedArrival { get; set; }
+
+        /// <summary>Автопостроение граф 5 и 13.</summary>
+        public bool Autocalc
+        {
+            get { return fAutocalc; }
+            set { fAutocalc = value; DoPropertyChanged(nameof(Autocalc)); }
+        }
 
         /// <summary>1 - декларация, 1001 - шаблон.</summary>
         [XmlIgnore]

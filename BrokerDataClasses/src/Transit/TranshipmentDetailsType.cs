@@ -4,7 +4,7 @@ namespace BrokerDataClasses.Transit
     /// Перегрузка (графа 55 ТД по решению 2): место, таможня, новое транспортное средство,
     /// перевозчик; MainObject - декларация.
     /// </summary>
-    public class TranshipmentDetailsType : TransportMeans_r2
+    public partial class TranshipmentDetailsType : TransportMeans_r2
     {
         public TranshipmentDetailsType()
         {

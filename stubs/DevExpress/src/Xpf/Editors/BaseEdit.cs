@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.Xpf.Editors.BaseEdit: a control with a two-way EditValue.
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace DevExpress.Xpf.Editors
 {
@@ -28,6 +29,15 @@ namespace DevExpress.Xpf.Editors
 
 		protected virtual void OnEditValueChanged(object oldValue, object newValue)
 		{
+		}
+
+		/// <summary>
+		/// Selects the whole text of the text box inside the editor's template, if it has one.
+		/// </summary>
+		public void SelectAll()
+		{
+			if (VisualTreeHelper.GetChildrenCount(this) > 0 && VisualTreeHelper.GetChild(this, 0) is System.Windows.Controls.Primitives.TextBoxBase box)
+				box.SelectAll();
 		}
 
 		public static readonly RoutedEvent EditValueChangedEvent = EventManager.RegisterRoutedEvent("EditValueChanged", RoutingStrategy.Direct, typeof(EditValueChangedEventHandler), typeof(BaseEdit));

@@ -45,6 +45,12 @@ namespace DevExpress.Xpf.Editors
 		/// <summary>Kept only: the stand-in shows the selected item when not editable.</summary>
 		public ControlTemplate EditNonEditableTemplate { get; set; }
 
+		/// <summary>Kept only; the selected item shows as text.</summary>
+		public bool ApplyItemTemplateToSelectedItem { get; set; }
+
+		/// <summary>Kept only; typed text does not complete an item.</summary>
+		public bool AutoComplete { get; set; }
+
 		/// <summary>The template of the items in the list.</summary>
 		public DataTemplate ItemTemplate
 		{

@@ -21,6 +21,12 @@ namespace DevExpress.Xpf.Editors
 		/// <summary>The value that stands for "no date" (null unless set).</summary>
 		public object NullValue { get; set; }
 
+		/// <summary>Kept only; an empty box gives NullValue anyway.</summary>
+		public bool AllowNullInput { get; set; }
+
+		/// <summary>Kept only; no error icon is drawn.</summary>
+		public bool ShowValidationErrors { get; set; }
+
 		public string Mask { get; set; }
 
 		/// <summary>The stand-in has no calendar popup.</summary>

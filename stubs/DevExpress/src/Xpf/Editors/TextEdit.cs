@@ -89,6 +89,12 @@ namespace DevExpress.Xpf.Editors
 		/// <summary>Kept only; no mask is applied to the typed text.</summary>
 		public MaskType MaskType { get; set; }
 
+		/// <summary>Kept only, like MaskType.</summary>
+		public string Mask { get; set; }
+
+		/// <summary>Kept only; no length counter is drawn.</summary>
+		public bool ShowMaxLength { get; set; }
+
 		/// <summary>
 		/// Selects the whole text of the inner box.
 		/// </summary>

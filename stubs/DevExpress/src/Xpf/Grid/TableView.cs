@@ -17,6 +17,12 @@ namespace DevExpress.Xpf.Grid
 
 		public bool ShowGroupPanel { get; set; }
 
+		public bool AllowColumnMoving { get; set; }
+
+		public bool AllowPerPixelScrolling { get; set; }
+
+		public bool AllowSorting { get; set; }
+
 		public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
 
 		public GridViewNavigationStyle NavigationStyle { get; set; }

@@ -1,0 +1,18 @@
+using System;
+using System.ComponentModel;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Смена даты расчёта документа: NewDate - новая дата; Cancel отменяет смену.
+    /// </summary>
+    public class DateCalculateChangingEventArgs : CancelEventArgs
+    {
+        public DateCalculateChangingEventArgs(DateTime newDate)
+        {
+            NewDate = newDate;
+        }
+
+        public DateTime NewDate { get; }
+    }
+}

@@ -1,0 +1,14 @@
+using Sector.Core;
+
+namespace BrokerDataClasses.Transit
+{
+    /// <summary>
+    /// Сумма в валюте (графа 22 ТД): код валюты и сумма.
+    /// </summary>
+    public class Money : SaveObject
+    {
+        public CodeInfo Currency { get; set; } = new CodeInfo();
+
+        public decimal Count { get; set; }
+    }
+}
