@@ -102,6 +102,50 @@ namespace BrokerDataClasses.Transit
             set { fAutocalc = value; DoPropertyChanged(nameof(Autocalc)); }
         }
 
+        /// <summary>Графа 3: номер листа (основной - 1) и число листов: основной с первым товаром
+        /// и добавочные по три товара.</summary>
+        [XmlIgnore]
+        public int DocumentNum
+        {
+            get { return 1; }
+        }
+
+        [XmlIgnore]
+        public int DocumentCount
+        {
+            get { return 1 + (Math.Max(Goodys.Count, 1) + 1) / 3; }
+        }
+
+        /// <summary>Графа 5: число товаров.</summary>
+        [XmlIgnore]
+        public int GoodyCount
+        {
+            get { return Goodys.Count; }
+        }
+
+        /// <summary>Графа 4 (две части), графа 6, графа 19, графа C.</summary>
+        public string g4_1 { get; set; }
+
+        public string g4_2 { get; set; }
+
+        public string g6 { get; set; }
+
+        public string g19 { get; set; }
+
+        public string gC { get; set; }
+
+        /// <summary>Признак ПТД.</summary>
+        public bool PTDSign { get; set; }
+
+        /// <summary>Книжка МДП: номер, дата выдачи, номер страницы, держатель.</summary>
+        public string MDP_NUM { get; set; }
+
+        public DateTime? MDP_date { get; set; }
+
+        public string MDP_numPage { get; set; }
+
+        public string MDP_owner { get; set; }
+
         /// <summary>1 - декларация, 1001 - шаблон.</summary>
         [XmlIgnore]
         public int DocTypeID { get; set; } = DocTypeTD;
@@ -111,6 +155,12 @@ namespace BrokerDataClasses.Transit
         {
             get { return fMovementFeature; }
             set { fMovementFeature = value; DoPropertyChanged(nameof(MovementFeature)); }
+        }
+
+        /// <summary>Сообщает формам об изменении вычисляемого свойства документа (DocumentCount, GoodyCount).</summary>
+        public new void DoPropertyChanged(string propertyName)
+        {
+            base.DoPropertyChanged(propertyName);
         }
 
         /// <summary>Перевозка по книжке МДП.</summary>
@@ -253,7 +303,36 @@ namespace BrokerDataClasses.Transit
 
         private static XmlSerializer RootSerializer
         {
-            get { return rootSerializer ?? (rootSerializer = new XmlSerializer(typeof(TD), new XmlRootAttribute("Root"))); }
+            get { return rootSerializer ?? (rootSerializer = new XmlSerializer(typeof(TD), IgnoreOwnerLinks(), new Type[0], new XmlRootAttribute("Root"), null)); }
+        }
+
+        /// <summary>
+        /// Links to an owner typed object (ITN.ParentObject of the participants) lead back to the
+        /// document; the file keeps none of them.
+        /// </summary>
+        private static XmlAttributeOverrides IgnoreOwnerLinks()
+        {
+            var overrides = new XmlAttributeOverrides();
+            var seen = new System.Collections.Generic.HashSet<Type>();
+            var queue = new System.Collections.Generic.Queue<Type>();
+            queue.Enqueue(typeof(TD));
+            while (queue.Count > 0)
+            {
+                Type type = queue.Dequeue();
+                if (!seen.Add(type) || type.Assembly != typeof(TD).Assembly && type.Assembly != typeof(SaveObject).Assembly)
+                    continue;
+                foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (property.PropertyType == typeof(object) && !property.IsDefined(typeof(XmlIgnoreAttribute), true))
+                        overrides.Add(type, property.Name, new XmlAttributes { XmlIgnore = true });
+                    queue.Enqueue(property.PropertyType);
+                    foreach (Type argument in property.PropertyType.GetGenericArguments())
+                        queue.Enqueue(argument);
+                }
+                if (type.BaseType != null)
+                    queue.Enqueue(type.BaseType);
+            }
+            return overrides;
         }
 
         /// <summary>Элементы документа без корня: содержимое XmlProperties и файла .xt3.</summary>
