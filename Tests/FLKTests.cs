@@ -96,7 +96,7 @@ namespace Tests
             goody.g34.Code = "CN";
             goody.g36.Duty.Code = "ZZ";
             goody.g42.Count = 100;
-            goody.g31.GoodsGroupDescription.List.Add(new GoodsGroupInformation { GoodsName = "Лошади", Quantity = 1, Unit = new CodeInfo { Code = "796" } });
+            goody.g31.GoodsGroupDescription.List.Add(new GoodsGroupInformation { GoodsName = "Лошади", Quantity = 1, Unit = new Unit { Code = "796" } });
             goody.g47.List.Add(new G47Item { PaymentType = PaymentType.Fee });
             gtd.Goodys.Add(goody);
             gtd.TableCosts.TotalInvoiceValue.Count = 100;

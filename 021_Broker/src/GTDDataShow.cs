@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.ComponentModel;
 using BrokerDataClasses;
 using CommonLib.Services;
-using Core.Ambient;
 using Microsoft.Win32;
 using Sector.Core;
 using DevExpress.Xpf.Core;
@@ -16,6 +15,7 @@ using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using BrokerDataClasses.Service;
 using Broker.Services;
+using Metrics = Broker.Services.Metrics;
 
 namespace Broker
 {

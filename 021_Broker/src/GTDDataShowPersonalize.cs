@@ -8,17 +8,13 @@ using BrokerDataClasses.DocCloud.Services;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Service.Dialogs;
 using Core;
-using Core.Ambient;
 using DevExpress.Xpf.Grid;
 using Sector.Core;
 using STS.Info;
 using BrokerDataClasses.DocSync;
 using CommonLib.Services;
-using Sector.Core.Extensions;
 using System.Text.RegularExpressions;
 using BrokerDataClasses.DocCloud.Models;
-using BrokerDataClasses.DocSync.Models;
-using Broker.Extensions;
 
 namespace Broker;
 

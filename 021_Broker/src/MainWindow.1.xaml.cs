@@ -8,18 +8,10 @@ using DevExpress.Xpf.Bars;
 using DevExpress.XtraPrinting;
 using Core;
 using BrokerDataClasses;
-using BrokerDataClasses.journals;
-using Broker.Dialogs;
 using System.ComponentModel;
 using System.Diagnostics;
 using Microsoft.Win32;
-using SharpVectors.Converters;
-using DBService;
-using CommonControls;
-using Core.Enums;
-using Dicts.Aisex.DcModel.Kernel;
 using Stat;
-using docflow;
 using DevExpress.Xpf.Ribbon;
 
 namespace Broker

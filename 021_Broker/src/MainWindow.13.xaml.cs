@@ -11,49 +11,35 @@ using System.Windows.Input;
 using System.Xml.Serialization;
 using System.Windows.Interop;
 using CommonLib;
-using CommonLib.Interfaces;
 using Sector.Core;
 using CommonLib.Notifications;
 using BrokerDataClasses;
 using BrokerDataClasses.PaymentGuaranteeCalculation;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
-using BrokerDataClasses.Spr.Info;
 using System.ComponentModel;
-using BrokerDataClasses.Entity;
-using BrokerDataClasses.GridDataClasses;
-using BrokerDataClasses.Client;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
-using BrokerDataClasses.Client.Reports;
 using DevExpress.Xpf.Printing;
 using System.Windows.Documents;
 using HtmlAgilityPack;
 using System.Windows.Threading;
-using Broker.Views;
 using CommonLib.Services;
 using System.Collections.Concurrent;
 using System.Runtime.Remoting.Contexts;
 using System.Runtime.Serialization.Json;
 using System.Security.Cryptography;
-using BrokerDataClasses.SignServicies;
-using BrokerDataClasses.Update.Services;
 using DevExpress.Utils;
 using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.Printing.Native;
 using Microsoft.Win32;
-using SharpVectors.Converters;
 using Stat.Contract;
-using STS.Info.Service;
 using System.Windows.Documents.Serialization;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
-using Broker.Commands;
 using System.Runtime.CompilerServices;
 using System.Net.Sockets;
 using System.Threading;
 using System.Xml.Linq;
-using CommonLib.Processes;
 using System.Security.AccessControl;
 
 
@@ -626,7 +612,7 @@ namespace Broker
                         dateRow = gtd.gA.Date;
 
                     sprTnved dictobj =
-                        (sprTnved)AppData.Dictionarys.GetDictionary(DictionaryTypes.sprTnved, dateRow);
+                        (sprTnved)AppData.Dictionarys.GetDictionary((int)DictionaryTypes.sprTnved, dateRow);
 
                     // Grouping by (DocDate, TNVEDCode) means every distinct pair is checked only
                     // once. Each group keeps all the column-40 rows that share it, so one invalid

@@ -11,86 +11,28 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using Microsoft.Win32;
-using BarManager.Localization;
-using Broker.CTS.Repository;
-using Broker.Diff_and_merge;
-using Broker.DigitalDocuments;
-using Broker.DigitalDocuments.AddInvoices;
-using Broker.DigitalDocuments.register;
-using Broker.DTS.Proposal;
-using Broker.DTS2.Compare;
-using Broker.DTS2.UnionBDC;
-using Broker.GTD.Attachments;
-using Broker.GTD.AutoFillING.ING.Providers;
-using Broker.GTD.AutoFillING.KDT;
-using Broker.GTD.DTS1;
-using Broker.GTD.DTS2;
-using Broker.ING;
-using Broker.ING.LocalCalculationNumeric;
-using Broker.IntegrationRIDDS.GB;
 using BrokerDataClasses;
-using BrokerDataClasses.Bootstrap;
-using BrokerDataClasses.DocumentsDiff;
+using static BrokerDataClasses.Bootstrap;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Service.Dialogs;
-using BrokerDataClasses.Service.Navigation;
 
-using CTS.Repository.Models;
-using CTS.Repository.Models.Validations;
 
-using CTSService.Repository.Abstraction;
-using CTSService.Repository.Validation.Abstraction;
 
 using Core;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
 
-using BrokerDataClasses.SenderActivity;
 using CommonLib;
 using CommonLib.Notifications;
-using MahApps.Metro.Controls;
-using STS.Contract.SafeSql;
-using STS.Info.Services;
-using Broker.GTD.DG;
 using STS.Info;
-using STS.Contract.Models;
-using Broker.Banks.Tree_Banks;
-using BrokerDataClasses.COGAPST;
-using BrokerDataClasses.DigitalDocuments;
-using BrokerDataClasses.Service.Tabs;
-using BrokerDataClasses.Service.UserPermissions;
-using BrokerDataClasses.Settings;
-using Core.Services;
-using Lib.TreeDataCache;
-using CommonControls.ViewController;
 using Broker.Services;
-using BrokerDataClasses.Service.Personalization;
-using Broker.DataClasses;
 using BrokerDataClasses.DocSync;
-using BrokerDataClasses.GTDSecurity;
-using BrokerDataClasses.SenderActivity.Dto;
-using Broker.Analytics;
-using Broker.DataClasses.R2.Drools;
 
-using PermissionOwners;
 
 using Sector.Core;
-using Sector.Core.Security;
 
 using Stat.Client;
 using Stat.Contract;
-using Stat.Contract.Models;
-using Broker.GTD.History2;
-using Broker.GTD.Attachments.Presentations;
-using BrokerDataClasses.Service.InfoCache;
-using BrokerDataClasses.Service.SiteIntegration;
-using BrokerDataClasses.Service.ValuesSdo;
-using Broker.SenderActivity.Pages.EditDeclaration;
-using Broker.SenderActivity.ForteCounter;
-using Broker.Services.WordProject;
-using Broker.GB.RevocationAdvice;
-using Broker.IntegrationRIDDS;
-using CommonLib.EF;
 
 namespace Broker
 {

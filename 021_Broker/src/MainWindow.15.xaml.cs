@@ -1,58 +1,29 @@
 namespace Broker
 {
-    using APIConnector;
-    using APIConnector.Abstractions;
     using Broker.CommonControls;
-    using Broker.CustomsService;
-    using Broker.IDocProSrv;
-    using Broker.MTR;
     using Broker.Spr;
-    using BrokerClasses.Get78RT;
     using BrokerDataClasses;
-    using BrokerDataClasses.G99;
-    using BrokerDataClasses.Parts;
-    using BrokerDataClasses.PGC;
     using BrokerDataClasses.Spr;
-    using BrokerDataClasses.TP;
-    using CalcKeys;
     using Cat.Desktop.SDK;
     using Cat.Desktop.SDK.Dtos;
     using ClosedXML.Excel;
     using ClosedXML.Utils;
     using CommonLib;
-    using CommonLib.Controls.Classifiers;
     using CommonLib.Notifications;
     using Core;
-    using CustomsService;
-    using CustomsService.YandexService;
-    using ALNOVIA;
-    using ALNOVIAClasses;
-    using ALNOVIAServiceLib;
     using DevExpress.Xpf.Bars;
     using DevExpress.Xpf.Core;
-    using DevExpress.Xpf.DocumentViewer;
     using DevExpress.Xpf.Grid;
     using DevExpress.Xpf.Ribbon;
     using Ionic.Zip;
-    using KDTSrv;
-    using KDTSrv.Grpc;
     using Microsoft.Win32;
-    using MySql.Data.MySqlClient;
     using RepoLibrary;
     using Sector;
     using Sector.Account;
     using Sector.Core;
-    using Sector.EntityFramework;
-    using Sector.Info;
     using Sender;
-    using Sender.Spr;
     using Spr;
-    using Stat.Client;
-    using Stat.Contract;
-    using Stat.Contract.Directories;
-    using Stat.Contract.Documents;
     using STS.Info;
-    using Storage;
     using STS;
     using System;
     using System.ComponentModel;
@@ -69,12 +40,6 @@ namespace Broker
     using System.Windows.Documents;
     using System.Windows.Input;
     using System.Windows.Threading;
-    using Wares;
-    using Wares.ViewModels;
-    using WindowsFormsApplication1;
-    using XmlDTSClases;
-    using static Broker.MTR.MTRDocs;
-    using CustomsAgentHelpers = KDTSrv.CustomsAgentHelpers;
     public partial class MainWindow : NotifiableRibbonWindow, INotifyPropertyChanged, IProgress, IOpenDocuments, System.Windows.Markup.IStyleConnector
     {
         private bool IsKdtTotalGoodyOutOfList(GTDGoody s)
@@ -179,7 +144,9 @@ namespace Broker
 
                 PGC,
                 PGCGoodys,
-                PGCListGoodys
+                PGCListGoodys,
+                KDTKTS,
+                KDTKTSCorrection
             }
 
             public PageType Type;

@@ -15,7 +15,6 @@ using System.Xml;
 using CommonLib;
 using CommonLib.Services;
 using BrokerDataClasses;
-using BrokerDataClasses.DB;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.DTS2;
 using BrokerDataClasses.KDT;
@@ -34,7 +33,6 @@ using BrokerDataClasses.Service.G47Recalc;
 using System.Windows.Threading;
 using CommonLib.Controls;
 using Sector.Account;
-using BrokerDataClasses.Service.UI.PreSubmit;
 
 
 namespace Broker

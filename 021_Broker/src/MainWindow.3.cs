@@ -27,7 +27,6 @@ using BrokerDataClasses.KTS;
 using BrokerDataClasses.PaymentGuaranteeCalculation;
 using Sector.Core;
 using MenuItem = System.Windows.Controls.MenuItem;
-using DTSFormType = BrokerDataClasses.DTSFormType;
 
 namespace Broker
 {

@@ -7,8 +7,7 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
-using BrokerDataClasses.TNVED;
+using static BrokerDataClasses.AppData.Properties;
 using CommonLib;
 using CommonLib.Notifications;
 using Core;
@@ -297,13 +296,11 @@ namespace Broker
                 {
                     // Weights are written as numbers only when positive. A zero or negative weight
                     // leaves the cell empty instead of showing 0.
-                    ws.Cell(index, 32).SetDataType(XLDataType.Number);
                     ws.Cell(index, 32).Value = fData.Goodys[j].g38;
                 }
 
                 if (fData.Goodys[j].g35 > 0)
                 {
-                    ws.Cell(index, 33).SetDataType(XLDataType.Number);
                     ws.Cell(index, 33).Value = fData.Goodys[j].g35;
                 }
                 
@@ -527,7 +524,7 @@ namespace Broker
                         ? fData.Goodys[j].g40.StringValue
                         : fData.Goodys[j].g40.StringValue.Substring(0, 0x7FFB) + "..."
                     : "";
-                ws.Cell(index, 60).Value = fData.Goodys[j].g31.Containers;
+                ws.Cell(index, 60).Value = fData.Goodys[j].g31.Containers.StringValue;
                 // The null-conditional chain returns false for a missing or empty list, so column
                 // 61 stays blank instead of Aggregate throwing on an empty sequence.
                 if (fData.Goodys[j]?.g31?.GoodsGroupDescription?.List?.Any() == true)

@@ -15,10 +15,9 @@ using System.Windows.Threading;
 using System.Diagnostics;
 
 using System.IO;
-using UC.DialogWindow;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 
 namespace Broker
 {

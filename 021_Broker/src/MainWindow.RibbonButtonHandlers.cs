@@ -3,14 +3,6 @@ using System;
 using DevExpress.Xpf.Data;
 using DevExpress.Xpf.Grid;
 using System.Windows;
-using static Broker.AddDefaultValueToDT;
-using Broker.CheckInFromEmail;
-using Broker.NewDocumentCreator;
-using Broker.Repository;
-using Sector.Corprorate.Driving;
-using BrokerDataClasses.DocumentRevision;
-using static Broker.AutoFillAdvancedWnd;
-using Broker.ImporterInboundAct;
 
 namespace Broker
 {

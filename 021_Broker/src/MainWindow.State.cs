@@ -48,6 +48,11 @@ namespace Broker
         /// </summary>
         private bool isLock;
 
+        /// <summary>
+        /// The open declaration is a large document (set when it is loaded).
+        /// </summary>
+        private bool IsLardgeDocument;
+
         // The electronic copy (XML) of the document is rebuilt before the next save or export.
         private bool isNeedBuildXmlGTD;
         private bool isNeedBuildXmlKDT;
@@ -64,6 +69,41 @@ namespace Broker
         /// The zoom of the document pages (1 = 100%).
         /// </summary>
         private double fScaleFactor = 1;
+
+        /// <summary>
+        /// The virtual-warehouse export is shown (read once from AppData.VirtualWarehouseUrl).
+        /// </summary>
+        private static bool? showButton;
+
+        /// <summary>
+        /// The declaration date changed in resolution 2: the DTS is checked after the conversion.
+        /// </summary>
+        private bool fPendingDtsValidityCheckAfterResolution2DateChange;
+
+        // A file from GTM waits until the open declaration is closed (OpenFileFromGTM_timed).
+        private string waitingfilefromgtm;
+        private bool waitclosefdata;
+
+        /// <summary>
+        /// Sync state of the open declaration, shown in the status bar.
+        /// </summary>
+        public BrokerDataClasses.DocSync.DeclarationSyncInfo SyncInfo { get; } = new BrokerDataClasses.DocSync.DeclarationSyncInfo();
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        // The onboarding ripple over the versions-history button (MainWindow.5): a new ripple each interval
+        // (the length of one ripple), while the user hasn't yet passed the onboarding.
+        private bool? _versionsHistoryOnboardingPassed;
+        private bool _isVersionsHistoryRippleAnimationActive;
+        private DateTime _lastVersionsHistoryRippleAt;
+        private readonly TimeSpan _versionsHistoryRippleInterval = TimeSpan.FromMilliseconds(1500);
+        private System.Windows.Threading.DispatcherTimer _versionsHistoryRippleTimer;
+        private Image _versionsHistoryGlyph;
+
+        /// <summary>
+        /// Shown while the open documents are checked for changes before they close.
+        /// </summary>
+        private CommonLib.ProgressWindow progress_win;
 
         /// <summary>
         /// fileName: a document to open at start; empty opens none.

@@ -13,39 +13,29 @@ using BrokerDataClasses;
 using BrokerDataClasses.ElDoc;
 using BrokerDataClasses.Spr;
 using CommonLib;
-using CommonLib.Dialogs.Uploads;
 using CommonLib.Notifications;
-using CommonLib.DXF;
 
-using CommonControls;
 using System.Windows.Documents.Serialization;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Printing;
 using System.ComponentModel;
 using System.Collections.Concurrent;
-using CommonLib.Dialogs.Multifiles;
 using HtmlAgilityPack;
 using BrokerDataClasses.Service;
 using System.Media;
 using CommonLib.Controls;
 using System.Windows.Interop;
 using Ionic.Zip;
-using CommonLib.DefaultDicts.Views;
-using CommonLib.Links;
-using STSInfo.SubSystems;
 using System.Xml.Serialization;
 using CommonLib.Services;
 using Core;
 using RepoLibrary;
 using Sector.Account;
 using Sector.Core;
-using Sender.Service;
 using Mouse = System.Windows.Input.Mouse;
 using Point = System.Windows.Point;
 using Stat.Client;
 using STS.Info;
-using ProcessThread = Core.Threads.Process;
-using Sector.Core.HelpMessage;
 
 namespace Broker
 {

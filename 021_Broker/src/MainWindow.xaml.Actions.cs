@@ -8,7 +8,7 @@ using System.Windows.Input;
 using Broker.GTD;
 using Broker.KDTKTS;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 using CommonLib;
 using CommonLib.Notifications;
 using CommonLib.Services;

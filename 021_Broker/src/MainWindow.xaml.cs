@@ -1,5 +1,4 @@
 using BrokerDataClasses;
-using CommonControls;
 using CommonLib.Notifications;
 using Core;
 using DevExpress.Xpf.Core;
@@ -13,12 +12,9 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Broker.Controls;
 using System.Windows.Markup;
-using CommonLib.Print;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.DTS2;
-using Broker.DocForms;
 
 namespace Broker
 {
@@ -530,10 +526,10 @@ namespace Broker
                     // items the index becomes -1.
                     if (move)
                     {
-                        PageInfo pageInfo = item.Tag as PageInfo;
-                        if (pageInfo != null)
+                        PageInfo movePageInfo = item.Tag as PageInfo;
+                        if (movePageInfo != null)
                         {
-                            Broker.KTS.KTSGoods2 page0 = pageInfo.UC as Broker.KTS.KTSGoods2;
+                            Broker.KTS.KTSGoods2 page0 = movePageInfo.UC as Broker.KTS.KTSGoods2;
                             if (page0 != null)
                                 page0.GoodyIndex = fKTS.Goodys.Count - 1;
                         }   

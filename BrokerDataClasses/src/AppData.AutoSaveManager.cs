@@ -8,7 +8,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Файлы автосохранения открытых документов (папка AutoSave в локальных данных программы).
         /// </summary>
-        public static class AutoSaveManager
+        public static partial class AutoSaveManager
         {
             public static string Folder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Broker", "AutoSave");
 

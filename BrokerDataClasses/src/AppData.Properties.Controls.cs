@@ -7,7 +7,7 @@ namespace BrokerDataClasses
             /// <summary>
             /// Настройки интерфейса.
             /// </summary>
-            public static class InterfaceProperty
+            public static partial class InterfaceProperty
             {
                 /// <summary>
                 /// Размывать окно под открытым поверх него слоем.
@@ -23,7 +23,7 @@ namespace BrokerDataClasses
             /// <summary>
             /// Настройки ДТ.
             /// </summary>
-            public static class DTProperty
+            public static partial class DTProperty
             {
                 /// <summary>
                 /// Улица и дом адреса до 100 знаков (иначе до 50).

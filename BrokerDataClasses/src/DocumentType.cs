@@ -26,6 +26,8 @@ namespace BrokerDataClasses
         CashBlock = Act,
         // Имена видов у корзины (подписи строк, шаблоны строк, меню).
         DT = GTD,
+        Declaration = GTD,
+        DecGTD = GTD,
         DT1 = TD,
         DTSC = KTS,
         DTSD = KDT,

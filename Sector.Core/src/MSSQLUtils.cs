@@ -18,6 +18,14 @@ namespace Sector.Core
 		public static string ConnectionString { get; set; }
 
 		/// <summary>
+		/// A new (closed) connection to the same database, for work beside Connection (e.g. on another thread).
+		/// </summary>
+		public static SqlConnection CreateConnection()
+		{
+			return new SqlConnection(ConnectionString);
+		}
+
+		/// <summary>
 		/// Turns the .udl file into a SqlClient connection string (010's Udl).
 		/// </summary>
 		public static string GetConnectionString(string udlFile)

@@ -15,7 +15,7 @@ namespace Sector.Core
 	/// The key column is the property named ID, else the first [NeedSave] property. A record is
 	/// inserted by its first Save and updated by later ones, found by the key it was stored with.
 	/// </summary>
-	public class SaveObject : INotifyPropertyChanged
+	public partial class SaveObject : INotifyPropertyChanged
 	{
 		private const BindingFlags PropertyFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 

@@ -5,7 +5,7 @@ namespace BrokerDataClasses.DTS
     /// <summary>
     /// Декларация таможенной стоимости, форма ДТС-1; G5 - документы графы 5.
     /// </summary>
-    public class DTS1 : SaveObject
+    public partial class DTS1 : DTS
     {
         public G44 G5 { get; set; } = new G44();
 

@@ -19,7 +19,7 @@ namespace BrokerDataClasses.ElDoc
     /// элемент. Пустое значение убирает элемент с minOccurs="0". Путь, которого нет у объекта, —
     /// ошибка в ErrorList.
     /// </summary>
-    public class ElDocSave
+    public partial class ElDocSave
     {
         private static readonly string[] TemplateAttributes = { "minOccurs", "Object", "Property", "Comment", "TypeComment", "length", "SplitStr" };
 

@@ -6,7 +6,12 @@ namespace BrokerDataClasses
     public enum CalcCostMode
     {
         NotCalc,
+        DontCalc = NotCalc,
         Calc42,
         Calc42to45,
+        dmUserCostValues,
+        AddotionalOnly,
+        CalcMergeIfExceptsFields,
+        RateEachInvoice,
     }
 }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Курсы валют документа.
     /// </summary>
-    public class CurrencyList
+    public partial class CurrencyList
     {
         /// <summary>
         /// Состояние курса евро для сборов.

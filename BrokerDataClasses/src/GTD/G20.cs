@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 20: условия поставки.
     /// </summary>
-    public class G20
+    public partial class G20
     {
         public string Code { get; set; }
     }

@@ -23,5 +23,10 @@ namespace BrokerDataClasses
         public string Code { get; set; }
 
         public decimal Koef { get; set; }
+
+        /// <summary>
+        /// Часть графы меняется пересчетом: ее изменения не вызывают нового пересчета.
+        /// </summary>
+        public bool IsChanging { get; set; }
     }
 }

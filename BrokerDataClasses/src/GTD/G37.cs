@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 37: процедура (G37_1), предшествующая процедура (G37_2), оба кода вместе (G37_12).
     /// </summary>
-    public class G37
+    public partial class G37
     {
         public string G37_1 { get; set; }
 

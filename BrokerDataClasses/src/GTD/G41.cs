@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 41: дополнительная единица измерения.
     /// </summary>
-    public class G41
+    public partial class G41
     {
         public CodeInfo Name { get; set; } = new CodeInfo();
     }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 43: метод определения таможенной стоимости.
     /// </summary>
-    public class G43 : Sector.Core.SaveObject
+    public partial class G43 : Sector.Core.SaveObject
     {
         public string CodePlase { get; set; }
     }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 44: документы товара.
     /// </summary>
-    public class G44
+    public partial class G44
     {
         public List<G44_Data> List { get; set; } = new List<G44_Data>();
     }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Строка расчёта платежа графы 47.
     /// </summary>
-    public class G47Item
+    public partial class G47Item
     {
         public PaymentType PaymentType { get; set; }
 

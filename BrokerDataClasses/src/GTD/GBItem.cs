@@ -8,7 +8,7 @@ namespace BrokerDataClasses
     /// Запись графы B (подробности подсчёта): платёж с суммой и его получатель, задаваемый по БИН
     /// или ИИН; Details - разбивка платежа по датам.
     /// </summary>
-    public class GBItem : SaveObject
+    public partial class GBItem : SaveObject
     {
         public GBItem(SaveObject mainObject)
         {

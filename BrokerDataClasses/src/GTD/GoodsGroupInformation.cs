@@ -24,6 +24,6 @@ namespace BrokerDataClasses
 
         public decimal Quantity { get; set; }
 
-        public CodeInfo Unit { get; set; } = new CodeInfo();
+        public Unit Unit { get; set; } = new Unit();
     }
 }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Таможенная процедура документа.
     /// </summary>
-    public class Regime
+    public partial class Regime
     {
         public Direction Direction { get; set; }
 

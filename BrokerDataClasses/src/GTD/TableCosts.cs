@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Общая таблица расходов ДТ: итоги, введённые вручную (Total*), и суммы по товарам ДТ-владельца (Sum*).
     /// </summary>
-    public class TableCosts : SaveObject
+    public partial class TableCosts : SaveObject
     {
         public TotalValue TotalInvoiceValue { get; set; } = new TotalValue();
 

@@ -6,14 +6,8 @@ namespace BrokerDataClasses.KDTKTS
     /// <summary>
     /// КДТ с корректировкой таможенной стоимости; DT - исходная ДТ.
     /// </summary>
-    public class KDTKTS : SaveObject
+    public partial class KDTKTS : GTD
     {
-        public GA gA { get; set; } = new GA();
-
-        public G54 g50_g54 { get; set; } = new G54();
-
-        public bool VTO_sign { get; set; }
-
         public GTD DT { get; set; }
 
         public List<KDTKTSGoody> Goodys { get; set; } = new List<KDTKTSGoody>();

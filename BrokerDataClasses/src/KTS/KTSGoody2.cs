@@ -5,7 +5,7 @@ namespace BrokerDataClasses.KTS
     /// <summary>
     /// Товар КТС; у списочного товара TotalGoodyID - ID итогового.
     /// </summary>
-    public class KTSGoody2 : GTDGoody
+    public partial class KTSGoody2 : GTDGoody
     {
         public Guid TotalGoodyID { get; set; }
 

@@ -7,7 +7,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Графы 18/21 ТД: транспортные средства.
     /// </summary>
-    public class G18 : SaveObject
+    public partial class G18 : SaveObject
     {
         public BindingList<TransportMeans> List { get; set; } = new BindingList<TransportMeans>();
 

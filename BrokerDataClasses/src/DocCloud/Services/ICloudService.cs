@@ -12,5 +12,10 @@ namespace BrokerDataClasses.DocCloud.Services
         /// Снимает пометку удаления с декларации в облаке.
         /// </summary>
         Task RecoverDeclaration(Guid declarationId);
+
+        /// <summary>
+        /// Помечает декларацию в облаке удаленной.
+        /// </summary>
+        Task DeleteDeclaration(Guid declarationId);
     }
 }

@@ -6,6 +6,7 @@ namespace BrokerDataClasses.Service.Dialogs
         Information,
         Warning,
         Error,
-        Question
+        Question,
+        Success
     }
 }

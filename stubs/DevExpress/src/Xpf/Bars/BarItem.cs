@@ -26,6 +26,14 @@ namespace DevExpress.Xpf.Bars
 			set => SetValue(ContentProperty, value);
 		}
 
+		// The item's hint (shown by the ribbon's super tip).
+		public object Hint { get; set; }
+
+		// The item's small and large images.
+		public System.Windows.Media.ImageSource Glyph { get; set; }
+
+		public System.Windows.Media.ImageSource LargeGlyph { get; set; }
+
 		public DataTemplate ContentTemplate
 		{
 			get => (DataTemplate)GetValue(ContentTemplateProperty);

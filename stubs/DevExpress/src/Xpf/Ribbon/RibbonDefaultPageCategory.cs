@@ -5,5 +5,9 @@ namespace DevExpress.Xpf.Ribbon
 {
 	public class RibbonDefaultPageCategory : TabControl
 	{
+		public System.Collections.Generic.IEnumerable<RibbonPage> Pages
+		{
+			get { return System.Linq.Enumerable.OfType<RibbonPage>(Items); }
+		}
 	}
 }

@@ -15,5 +15,17 @@ namespace DevExpress.Xpf.Ribbon
 			get { return Header as string; }
 			set { Header = value; }
 		}
+
+		// The group's item links (its children).
+		public System.Collections.Generic.IEnumerable<System.Windows.UIElement> ItemLinks
+		{
+			get { return System.Linq.Enumerable.OfType<System.Windows.UIElement>(Items); }
+		}
+
+		public new bool IsVisible
+		{
+			get { return Visibility == System.Windows.Visibility.Visible; }
+			set { Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed; }
+		}
 	}
 }

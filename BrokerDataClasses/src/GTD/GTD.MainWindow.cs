@@ -1,0 +1,61 @@
+using System;
+using System.Xml.Serialization;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Сведения о ДТ, с которыми работает главное окно (импорт электронной копии, выгрузка, права).
+    /// </summary>
+    public partial class GTD
+    {
+        public string Comment { get; set; }
+
+        /// <summary>
+        /// Владелец документа.
+        /// </summary>
+        public Guid UserID { get; set; }
+
+        /// <summary>
+        /// Вид документа в таблице документов (2 — ДТ).
+        /// </summary>
+        public int fDocTypeID { get; set; }
+
+        /// <summary>
+        /// Документ открыт только для чтения.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsReadOnly { get; set; }
+
+        /// <summary>
+        /// ДТ еще не сохранена в базе.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsNew
+        {
+            get { return ID == Guid.Empty || !IsStored; }
+        }
+
+        /// <summary>
+        /// ДТ загружена из файла ГТМ.
+        /// </summary>
+        [XmlIgnore]
+        public bool isThisImportFromGTM { get; set; }
+
+        /// <summary>
+        /// ДТ загружена из контейнера.
+        /// </summary>
+        [XmlIgnore]
+        public bool isThisImportFromContainer { get; set; }
+
+        /// <summary>
+        /// ДТС-2, подготовленная к выгрузке для Астаны; сбрасывается перед выгрузкой электронной копии ДТ.
+        /// </summary>
+        [XmlIgnore]
+        public string Dts2Astana { get; set; }
+
+        public string GetNumID()
+        {
+            return NumID ?? string.Empty;
+        }
+    }
+}
