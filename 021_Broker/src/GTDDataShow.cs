@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.ComponentModel;
 using BrokerDataClasses;
 using CommonLib.Services;
+using static Core.Ambient;
 using Microsoft.Win32;
 using Sector.Core;
 using DevExpress.Xpf.Core;

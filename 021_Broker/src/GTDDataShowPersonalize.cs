@@ -13,6 +13,7 @@ using Sector.Core;
 using STS.Info;
 using BrokerDataClasses.DocSync;
 using CommonLib.Services;
+using static Core.Ambient;
 using System.Text.RegularExpressions;
 using BrokerDataClasses.DocCloud.Models;
 
