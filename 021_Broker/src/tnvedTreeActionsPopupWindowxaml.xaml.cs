@@ -10,6 +10,7 @@ using BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using DevExpress.Xpf.Core;
 using STS.Info;
+using Service = BrokerDataClasses.Service;
 
 namespace Broker
 {

@@ -5,7 +5,6 @@ using BrokerDataClasses.Service;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using Sector.Core;
-using Sector.Dialog;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -18,6 +17,9 @@ using Broker.Helpers;
 
 namespace Broker.GTD
 {
+	using G18 = BrokerDataClasses.Transit.G18;
+	using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
+
 	/// <summary>
 	/// Логика взаимодействия для eG21.xaml
 	/// </summary>

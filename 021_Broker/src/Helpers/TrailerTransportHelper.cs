@@ -4,6 +4,8 @@ using BrokerDataClasses;
 
 namespace Broker.Helpers
 {
+    using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
+
     /// <summary>
     /// Keeps TransportKindCode and Type in step by using reference dictionary 58.
     /// </summary>

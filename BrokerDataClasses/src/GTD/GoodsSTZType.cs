@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 31: сведения СТЗ товара.
     /// </summary>
-    public class GoodsSTZType : SaveObject
+    public partial class GoodsSTZType : SaveObject
     {
     }
 }

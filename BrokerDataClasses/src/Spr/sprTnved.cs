@@ -10,12 +10,13 @@ namespace BrokerDataClasses.Spr
     /// Справочник «ТН ВЭД» (записи, действующие на дату из параметров).
     /// </summary>
     [Dictionary]
-    public class sprTnved : DateRangeDictionary
+    public partial class sprTnved : DateRangeDictionary
     {
         public sprTnved()
         {
             ID = 7;
             Name = "ТН ВЭД";
+            WindowTypeName = "Broker.SprDlg.dlgTnvedTree";
             fList = new BindingList<sprTnvedRec>();
             fOriginalList = new BindingList<sprTnvedRec>();
             Load("Tnved");
@@ -24,7 +25,7 @@ namespace BrokerDataClasses.Spr
         /// <summary>
         /// Запись кода ТН ВЭД: при onDate - только действующая на дату справочника; null - кода нет.
         /// </summary>
-        public sprTnvedRec GetTnvedRecByCode(string code, bool onDate = true)
+        public sprTnvedTree GetTnvedRecByCode(string code, bool onDate = true)
         {
             return (onDate ? fList : fOriginalList).Cast<sprTnvedRec>().FirstOrDefault(r => r.Code == code);
         }

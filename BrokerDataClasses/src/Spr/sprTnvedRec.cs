@@ -7,13 +7,13 @@ namespace BrokerDataClasses.Spr
     /// Запись справочника «ТН ВЭД».
     /// </summary>
     [SaveClass(AutoIncKey = false, TableName = "Tnved", IsHistoryTable = false)]
-    public class sprTnvedRec : DateRangeDictionaryRecord
+    public class sprTnvedRec : sprTnvedTree
     {
         [NeedSave]
-        public string Code { get; set; }
+        public override string Code { get; set; }
 
         [NeedSave]
-        public string Name { get; set; }
+        public override string Name { get; set; }
 
         public override bool EqualsID(object obj)
         {

@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Графа 40 ТД: предшествующие документы.
     /// </summary>
-    public class G40 : Sector.Core.SaveObject
+    public partial class G40 : Sector.Core.SaveObject
     {
         public List<DocG40> List { get; set; } = new List<DocG40>();
     }

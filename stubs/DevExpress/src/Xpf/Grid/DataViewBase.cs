@@ -106,11 +106,11 @@ namespace DevExpress.Xpf.Grid
 		}
 
 		/// <summary>
-		/// The selected rows (the stand-in selects one row at a time: the focused one).
+		/// The selected rows (the stand-in selects one row at a time: the focused one); a copy taken when read.
 		/// </summary>
-		public IList SelectedRows
+		public IList<object> SelectedRows
 		{
-			get { return fDataGrid.SelectedItems; }
+			get { return fDataGrid.SelectedItems.Cast<object>().ToList().AsReadOnly(); }
 		}
 
 		/// <summary>

@@ -1,0 +1,21 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Строка сведений СТЗ графы 31. MainObject - товар.
+    /// </summary>
+    public class GoodsSTZTypeRec : SaveObject
+    {
+        public GoodsSTZTypeRec()
+        {
+        }
+
+        public GoodsSTZTypeRec(SaveObject mainObject)
+        {
+            MainObject = mainObject;
+        }
+
+        public string GoodDecscription { get; set; }
+    }
+}
