@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using DevExpress.Xpf.Grid;
 using Broker;
 using BrokerDataClasses;
-using BrokerDataClasses.Doc;
 using BrokerDataClasses.Spr;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Core;

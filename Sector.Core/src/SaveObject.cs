@@ -126,7 +126,7 @@ namespace Sector.Core
 			}
 		}
 
-		protected void DoPropertyChanged(string propertyName)
+		public void DoPropertyChanged(string propertyName)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}

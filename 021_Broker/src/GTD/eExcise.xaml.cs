@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using BrokerCommon.NPlainTransport;
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using DevExpress.Xpf.Editors;

@@ -14,7 +14,6 @@ using CommonControl;
 using Core;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
-using Reflector;
 using Sector.Core;
 
 namespace Broker.GTD

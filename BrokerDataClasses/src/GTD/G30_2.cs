@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 30: местонахождение товаров.
     /// </summary>
-    public class G30_2 : SaveObject
+    public partial class G30_2 : SaveObject
     {
     }
 }

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+using Sector.Core;
 
 namespace BrokerDataClasses
 {
     /// <summary>
     /// Графа 36: преференции по пошлине, акцизу и НДС.
     /// </summary>
-    public class G36
+    public class G36 : SaveObject
     {
         public g36Item Tax { get; set; } = new g36Item();
 

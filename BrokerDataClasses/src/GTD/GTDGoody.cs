@@ -11,9 +11,10 @@ namespace BrokerDataClasses
     {
         public GTDGoody()
         {
+            SetBoxesOwner();
         }
 
-        public GTDGoody(GTD gtd)
+        public GTDGoody(GTD gtd) : this()
         {
             MainObject = gtd;
         }

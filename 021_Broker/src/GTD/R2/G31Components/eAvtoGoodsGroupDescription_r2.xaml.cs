@@ -1,10 +1,7 @@
 using BrokerDataClasses;
-using BrokerDataClasses.GTDLoaders;
-using BrokerDataClasses.Print;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Service.G47Recalc;
 using BrokerDataClasses.Spr;
-using Service.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using Broker.GTD.R2.G44Components.Interfaces;
 
 namespace Broker.GTD.R2.G44Components {
     public class WinAutoFillR2ViewModel : System.ComponentModel.INotifyPropertyChanged {

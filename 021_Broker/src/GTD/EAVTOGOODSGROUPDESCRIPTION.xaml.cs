@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Windows.Input;
 using System.ComponentModel;
 using BrokerDataClasses;
-using Utils;
 using DevExpress.Xpf.Grid;
 using System.Windows.Automation.Peers;
 using CommonControl;
