@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// Настройки профиля пользователя в памяти, по номеру настройки. Таблицы, где профиль хранится, в репозитории нет:
     /// Load начинает с пустого набора, save у ApplyProperties ничего не записывает.
     /// </summary>
-    public static class PropertiesData
+    public static partial class PropertiesData
     {
         public static Dictionary<int, string> Values { get; } = new Dictionary<int, string>();
 

@@ -422,7 +422,7 @@ namespace Broker.GTD
                 {
                     if (ExcelImportDlg.IsAllGoodys)
                     {
-                        BindingList<GTDGoody> goodys = (DataSource.MainObject.MainObject as GTD).Goodys;
+                        List<GTDGoody> goodys = (DataSource.MainObject.MainObject as GTD).Goodys;
                         foreach (GTDGoody goody in goodys)
                         {
                             // BeginLoad/EndLoad wrap the batch, with EndLoad in finally. VAT rates

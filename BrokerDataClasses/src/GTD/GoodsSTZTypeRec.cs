@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Строка сведений СТЗ графы 31. MainObject - товар.
     /// </summary>
-    public class GoodsSTZTypeRec : SaveObject
+    public partial class GoodsSTZTypeRec : SaveObject
     {
         public GoodsSTZTypeRec()
         {
