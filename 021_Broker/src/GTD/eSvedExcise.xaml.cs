@@ -4,7 +4,6 @@ using System.Windows.Input;
 using DevExpress.Xpf.Editors;
 using BrokerDataClasses;
 using Sector.Core;
-using Sector.Account;
 
 namespace Broker.GTD
 {

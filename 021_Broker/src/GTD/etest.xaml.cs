@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Broker.Transit;
 
 namespace Broker.GTD
 {

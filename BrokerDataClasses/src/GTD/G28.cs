@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 28: финансовые и банковские сведения, документы реэкспорта.
     /// </summary>
-    public class G28 : SaveObject
+    public partial class G28 : SaveObject
     {
         public string AdditionalFinancialData { get; set; }
 

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Linq;
 using Sector.Core;
 
 namespace BrokerDataClasses
@@ -14,5 +15,16 @@ namespace BrokerDataClasses
         }
 
         public BindingList<TOItem> List { get; set; } = new BindingList<TOItem>();
+
+        /// <summary>
+        /// Удаляет незаполненные записи (без кода и наименования органа).
+        /// </summary>
+        public void ClearEmpty()
+        {
+            foreach (TOItem item in List.Where(i => string.IsNullOrWhiteSpace(i.CodeTO) && string.IsNullOrWhiteSpace(i.NameTO)).ToList())
+            {
+                List.Remove(item);
+            }
+        }
     }
 }

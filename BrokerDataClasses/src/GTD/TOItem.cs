@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Запись графы 53: таможенный орган (код, наименование) и страна.
     /// </summary>
-    public class TOItem : SaveObject
+    public partial class TOItem : SaveObject
     {
         public TOItem()
         {

@@ -1,0 +1,14 @@
+namespace BrokerDataClasses
+{
+    public partial class TOItem
+    {
+        /// <summary>
+        /// Код таможенного органа (CodeTO) под именем записи справочника.
+        /// </summary>
+        public string Code
+        {
+            get { return CodeTO; }
+            set { CodeTO = value; }
+        }
+    }
+}
