@@ -9,6 +9,8 @@ namespace BrokerDataClasses.Spr
         sprTnved = 7,
         sprLang = DictionarysID.sprLang,
         sprDocumentCode = DictionarysID.sprTypeDoc,
-        sprSpecialSimplifiedForm = DictionarysID.sprSpesUproshenia
+        sprSpecialSimplifiedForm = DictionarysID.sprSpesUproshenia,
+        sprModCustoms = DictionarysID.sprPostsOfficers,
+        sprGoodsPaymentType = DictionarysID.sprKVTP
     }
 }
