@@ -171,7 +171,7 @@ namespace Broker.GTD
                     var doc = g31s.MainObject as BrokerDataClasses.GTD;
                     if (doc is not null && doc.Resolution == 2)
 			        {
-                        __binding = new Binding(nameof(Goody.StringValueSTZ)) 
+                        __binding = new Binding(nameof(G40.StringValueSTZ)) 
                             { Source = g31s.g40, Mode = BindingMode.OneWay };
 				        _this.eSTZ.SetBinding(BaseEdit.EditValueProperty, __binding);
 			        }

@@ -13,6 +13,11 @@ namespace BrokerDataClasses
                 /// Копировать документы в другие товары и тогда, когда у товара уже есть документ с тем же кодом, номером и датой.
                 /// </summary>
                 public static bool IsCopyFullyEqualDocumentsToOtherGoodys { get; set; }
+
+                /// <summary>
+                /// Коды документов, которые копируются в графу 44 из предшествующих ДТ (через запятую или пробел).
+                /// </summary>
+                public static string G44_CodesToCopy { get; set; }
             }
         }
     }

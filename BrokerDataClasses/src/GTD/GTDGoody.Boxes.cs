@@ -1,4 +1,10 @@
+using System;
+using System.Collections;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Xml;
+using Sector.Core;
 
 namespace BrokerDataClasses
 {
@@ -9,9 +15,15 @@ namespace BrokerDataClasses
         /// </summary>
         private void SetBoxesOwner()
         {
+            g31.MainObject = this;
             g36.MainObject = this;
             g44.MainObject = this;
         }
+
+        /// <summary>
+        /// Товар под условием пересмотра (графа 31 открывается с раскрытыми условиями).
+        /// </summary>
+        public bool IsRevisionCondition { get; set; }
 
         /// <summary>
         /// Ставка НДС товара берётся из графы 40: строка графы 40 несёт выбранную ставку.
@@ -39,6 +51,112 @@ namespace BrokerDataClasses
         public void RequestG47Recalc(bool force = false)
         {
             CalcG47Lines(force);
+        }
+    
+        /// <summary>
+        /// Заполняет товар из элементов XML товара ДТ (элемент Item файла): элемент - свойство того же имени;
+        /// графы заполняются из своих элементов, списки - из вложенных элементов (по записи на элемент).
+        /// </summary>
+        public void Desialize(XmlNodeList nodes)
+        {
+            ReadXml(this, nodes);
+        }
+
+        private static void ReadXml(object target, XmlNodeList nodes)
+        {
+            foreach (XmlNode node in nodes.OfType<XmlElement>())
+            {
+                PropertyInfo property = target.GetType().GetProperty(node.Name, BindingFlags.Public | BindingFlags.Instance);
+                if (property == null || property.GetIndexParameters().Length != 0)
+                {
+                    continue;
+                }
+                Type type = property.PropertyType;
+                object value = property.GetValue(target, null);
+                if (value is IList list && type.IsGenericType)
+                {
+                    Type itemType = type.GetGenericArguments()[0];
+                    list.Clear();
+                    foreach (XmlNode itemNode in node.ChildNodes.OfType<XmlElement>())
+                    {
+                        object item = CreateItem(itemType, target as SaveObject);
+                        if (item == null)
+                        {
+                            continue;
+                        }
+                        if (IsSimple(itemType))
+                        {
+                            item = ParseValue(itemNode.InnerText, itemType);
+                        }
+                        else
+                        {
+                            ReadXml(item, itemNode.ChildNodes);
+                        }
+                        list.Add(item);
+                    }
+                }
+                else if (IsSimple(type))
+                {
+                    if (property.CanWrite)
+                    {
+                        property.SetValue(target, ParseValue(node.InnerText, type), null);
+                    }
+                }
+                else if (value != null)
+                {
+                    ReadXml(value, node.ChildNodes);
+                }
+            }
+        }
+
+        private static bool IsSimple(Type type)
+        {
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            return target.IsPrimitive || target.IsEnum || target == typeof(string) || target == typeof(decimal) || target == typeof(DateTime) || target == typeof(Guid);
+        }
+
+        private static object CreateItem(Type type, SaveObject owner)
+        {
+            if (IsSimple(type))
+            {
+                return type.IsValueType ? Activator.CreateInstance(type) : string.Empty;
+            }
+            ConstructorInfo withOwner = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType.IsAssignableFrom(typeof(GTDGoody)));
+            if (withOwner != null)
+            {
+                return withOwner.Invoke(new object[] { owner });
+            }
+            return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+        }
+
+        private static object ParseValue(string text, Type type)
+        {
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            if (string.IsNullOrEmpty(text))
+            {
+                return target == typeof(string) ? text : (type.IsValueType && target == type ? Activator.CreateInstance(type) : null);
+            }
+            if (target == typeof(string))
+            {
+                return text;
+            }
+            if (target.IsEnum)
+            {
+                return Enum.Parse(target, text, true);
+            }
+            if (target == typeof(Guid))
+            {
+                return new Guid(text);
+            }
+            if (target == typeof(DateTime))
+            {
+                return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            }
+            if (target == typeof(bool))
+            {
+                return text == "1" || string.Equals(text, "true", StringComparison.OrdinalIgnoreCase);
+            }
+            return Convert.ChangeType(text.Replace(",", "."), target, CultureInfo.InvariantCulture);
         }
     }
 }
