@@ -11,7 +11,7 @@ namespace Broker
 {
     /// <summary>
     /// Настройки программы: по вкладке на группу AppData.Properties (InterfaceProperty, DTProperty, PrintProperty...),
-    /// в ней строка на каждую изменяемую настройку. Значения записываются в AppData.Properties по кнопке «ОК».
+    /// в ней строка на каждую изменяемую настройку. Значения записываются в AppData.Properties и в профиль (PropertiesData.Save) по кнопке «ОК».
     /// </summary>
     public class fmProperties : Window
     {
@@ -92,6 +92,7 @@ namespace Broker
                 MessageBox.Show(this, "Неверное значение настройки: " + (ex.InnerException ?? ex).Message, "Внимание!", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
+            PropertiesData.Save();
             DialogResult = true;
         }
     }

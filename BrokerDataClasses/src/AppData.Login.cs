@@ -53,6 +53,7 @@ namespace BrokerDataClasses
         {
             UserID = userId;
             UserName = userName;
+            PropertiesData.Load();
         }
 
         /// <summary>
