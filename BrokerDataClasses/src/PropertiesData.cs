@@ -36,14 +36,14 @@ namespace BrokerDataClasses
             ApplyProperties(properties.ToArray(), false);
         }
 
-        /// <summary>Записать профиль вошедшего пользователя: строка на настройку (есть - меняется, нет - добавляется).</summary>
+        /// <summary>Записать профиль вошедшего пользователя: строка на настройку (есть - меняется, нет - добавляется); без профиля у пользователя не пишется.</summary>
         public static void Save()
         {
             foreach (DbProperty property in Snapshot())
             {
                 Sector.Core.MSSQLUtils.ExecuteNonQuery(
                     "update [dbo].[Properties] set [Value] = @value where [PropertyID] = @id and [PresetID] = (select [PropertyPresetID] from [dbo].[users] where [ID] = @user)\r\n" +
-                    "if @@ROWCOUNT = 0 insert [dbo].[Properties]([PropertyID], [PresetID], [Value], [DataType]) select @id, [PropertyPresetID], @value, @dataType from [dbo].[users] where [ID] = @user",
+                    "if @@ROWCOUNT = 0 insert [dbo].[Properties]([PropertyID], [PresetID], [Value], [DataType]) select @id, [PropertyPresetID], @value, @dataType from [dbo].[users] where [ID] = @user and [PropertyPresetID] is not null",
                     new Dictionary<string, object> { { "@id", property.Id }, { "@value", property.Value }, { "@dataType", property.DataType }, { "@user", AppData.UserID } });
             }
         }
