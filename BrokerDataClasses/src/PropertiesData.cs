@@ -29,7 +29,7 @@ namespace BrokerDataClasses
                 {
                     while (reader.Read())
                     {
-                        properties.Add(new DbProperty { Id = reader.GetInt32(0), Value = reader.IsDBNull(1) ? null : reader.GetString(1), DataType = reader.GetString(2) });
+                        properties.Add(new DbProperty { Id = reader.GetInt32(0), Value = reader.IsDBNull(1) ? null : reader.GetString(1), DataType = reader.IsDBNull(2) ? null : reader.GetString(2) });
                     }
                 }
             }
