@@ -1,6 +1,6 @@
 namespace STS.Info
 {
-    public static class Urls
+    public static partial class Urls
     {
         public static bool isProd = false;
 
@@ -18,7 +18,7 @@ namespace STS.Info
             ? "https://update-api.vendor.example/api/v1/versions/history?programId=1&buildType=Release&page=1&pageSize=20"
             : "https://update-api.staging.example/api/v1/versions/history?programId=1&buildType=Debug&page=1&pageSize=20";
 
-        public static string CatApiUrl => isProd ? "https://catalogs-api.vendor.example" : "https://catalogs-api.staging.example";
+        public static string CatApiUrl => CatApiUrlOverride ?? (isProd ? "https://catalogs-api.vendor.example" : "https://catalogs-api.staging.example");
         public static string CloudUrl => isProd ? "https://cloud-api.vendor.example" : "https://cloud-api.staging.example";
         public static string CloudShareUrl => isProd ? "https://cloud-share-api.vendor.example" : "https://cloud-share-api.staging.example";
         public static string PortalUrl => isProd ? "https://portal.vendor.example" : "https://portal.staging.example";

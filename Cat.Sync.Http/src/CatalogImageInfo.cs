@@ -1,4 +1,4 @@
-// Stand-in (Cat.Sync.Http): a catalogue image file and the database structure version it is built for.
+// Cat.Sync.Http: a catalogue image file and the database structure version it is built for.
 namespace Cat.Sync.Http
 {
     public class CatalogImageInfo

@@ -1,4 +1,4 @@
-// Stand-in (Cat.Sync.Http): the outcome of a background synchronisation of the image in use.
+// Cat.Sync.Http: the outcome of a background synchronisation of the image in use.
 using System.Collections.Generic;
 using Cat.Sync.SQLite.SDK.Models;
 

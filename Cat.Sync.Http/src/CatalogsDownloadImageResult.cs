@@ -1,4 +1,4 @@
-// Stand-in (Cat.Sync.Http): the outcome of downloading a catalogue image.
+// Cat.Sync.Http: the outcome of downloading a catalogue image.
 namespace Cat.Sync.Http
 {
     public class CatalogsDownloadImageResult

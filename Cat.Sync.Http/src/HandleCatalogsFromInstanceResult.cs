@@ -1,4 +1,4 @@
-// Stand-in (Cat.Sync.Http): the outcome of taking the catalogue image shipped beside the program.
+// Cat.Sync.Http: the outcome of taking the catalogue image shipped beside the program.
 namespace Cat.Sync.Http
 {
     public class HandleCatalogsFromInstanceResult
