@@ -157,6 +157,11 @@ namespace Tests
             Assert.IsTrue(next.HasUpdated);
             Assert.AreEqual("Изъятия 0101", next.CatalogsInfo.Single().History.Single().Description);
             CollectionAssert.AreEquivalent(new[] { "8703", "0101" }, Exceptions(service.GetImageToUse().FullName));
+
+            // Server out of reach: the download fails, the synchronisation reports no internet.
+            _host.Dispose();
+            Assert.AreEqual(CatalogsDownloadImageResult.ResultState.SomeError, (await service.DownloadImage()).State);
+            Assert.AreEqual(CatalogsSynchronizationImageResult.ResultState.NoInternet, (await service.SynchronizeImage(sync.Image)).State);
         }
 
         [TestMethod]
