@@ -13,7 +13,7 @@ namespace BrokerDataClasses
     /// в [dbo].[Properties] под профилем пользователя (users.PropertyPresetID). Настройки AppData.Properties
     /// с именем из PropertyIdentifier входят в профиль под этим номером.
     /// </summary>
-    public static class PropertiesData
+    public static partial class PropertiesData
     {
         public static Dictionary<int, string> Values { get; } = new Dictionary<int, string>();
 
