@@ -14,7 +14,6 @@ using BrokerDataClasses.Service;
 using RepoLibrary;
 using CommonControl;
 using BrokerDataClasses.Transit;
-using Broker.StringProcessing;
 using Broker.Report;
 using Broker.SprDlg;
 

@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 using Sector.Core;
 
 namespace BrokerDataClasses.Transit
@@ -7,6 +8,8 @@ namespace BrokerDataClasses.Transit
     /// </summary>
     public partial class TDGoody : SaveObject
     {
+        private string fRestrictionSign_lorlavio;
+
         public int GoodyNum { get; set; }
 
         /// <summary>
@@ -17,7 +20,25 @@ namespace BrokerDataClasses.Transit
         /// <summary>
         /// Выбранные меры нетарифного регулирования через ";".
         /// </summary>
-        public string RestrictionSign_lorlavio { get; set; }
+        public string RestrictionSign_lorlavio
+        {
+            get { return fRestrictionSign_lorlavio; }
+            set
+            {
+                fRestrictionSign_lorlavio = value;
+                DoPropertyChanged(nameof(RestrictionSign_lorlavio));
+                DoPropertyChanged(nameof(RestrictionSign_sum));
+            }
+        }
+
+        /// <summary>
+        /// Признаки мер для графы 33 на форме: выбранные меры через ";".
+        /// </summary>
+        [XmlIgnore]
+        public string RestrictionSign_sum
+        {
+            get { return fRestrictionSign_lorlavio; }
+        }
 
         public G40 g40 { get; set; } = new G40();
     }
