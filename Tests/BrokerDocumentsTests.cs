@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using BrokerDataClasses;
+using BrokerDataClasses.Statement;
 using BrokerDataClasses.Transit;
 using Sector.Core;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -56,6 +57,44 @@ namespace Tests
                 Assert.AreEqual(2, g.MDP_PartNumber);
                 CollectionAssert.AreEqual(new[] { 1, 2 }, loaded.MdpNumParts);
                 Assert.AreEqual(1, loaded.Goodys[1].MDP_PartNumber);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [TestMethod]
+        public void StatementBoxesAndGoodsSurviveTheFile()
+        {
+            StatementDoc doc = new StatementDoc { Number1 = "55301", G1 = "ДГД по г. Алматы", G6_inoutInx = 1, G9 = 1500m, DocumentType = 2 };
+            doc.Date = new DateTime(2026, 5, 4);
+            doc.G8.Add(new StatementGoody(doc) { Name = "Насос", Tnved = "841370", QtyMain = 2, Cost = 310.5m, CurrencyCode = "EUR" });
+            doc.G7DocList.Add(new DocInfo(doc) { DocName = "Инвойс", DocNumber = "INV-7" });
+            // The page's dictionary pick: the chosen record reaches the page through Assign.
+            StatementSprObject spr = new StatementSprObject { Key = doc.G1 };
+            spr.Assign("rec");
+            Assert.AreEqual("rec", spr.SprRec);
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".st3");
+            try
+            {
+                doc.SaveToFile(file);
+                StatementDoc loaded = new StatementDoc();
+                loaded.LoadFromFile(file);
+                Assert.AreEqual("55301", loaded.Number1);
+                Assert.AreEqual("ДГД по г. Алматы", loaded.G1);
+                Assert.AreEqual(1, loaded.G6_inoutInx);
+                Assert.AreEqual(1500m, loaded.G9);
+                Assert.AreEqual(2, loaded.DocumentType);
+                Assert.AreEqual(doc.Date, loaded.Date);
+                Assert.AreEqual("841370", loaded.G8[0].Tnved);
+                Assert.AreEqual(310.5m, loaded.G8[0].Cost);
+                Assert.AreSame(loaded, loaded.G8[0].MainObject);
+                Assert.AreEqual("INV-7", loaded.G7DocList[0].DocNumber);
+
+                File.WriteAllText(file, "<Root DocumentType=\"0\"><StatementDoc /></Root>");
+                Assert.ThrowsException<Exception>(() => new StatementDoc().LoadFromFile(file));
             }
             finally
             {

@@ -7,7 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using BrokerDataClasses.DTS;
 using DevExpress.Xpf.Editors;
-using BrokerDataClasses.GTD;
+using static BrokerDataClasses.GTD;
 
 namespace Broker.DTS
 {

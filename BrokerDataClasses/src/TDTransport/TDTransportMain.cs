@@ -25,7 +25,18 @@ namespace BrokerDataClasses.TDTransport
         /// </summary>
         public const int CurrentVersion = 2;
 
-        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(TDTransportMain));
+        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(TDTransportMain), IgnoreOwnerLinks());
+
+        /// <summary>
+        /// The participants' ITN.ParentObject leads back to the participant (the carrier); the
+        /// document keeps no such link.
+        /// </summary>
+        private static XmlAttributeOverrides IgnoreOwnerLinks()
+        {
+            XmlAttributeOverrides overrides = new XmlAttributeOverrides();
+            overrides.Add(typeof(ITN), nameof(ITN.ParentObject), new XmlAttributes { XmlIgnore = true });
+            return overrides;
+        }
 
         private RegNumber fRegNumber;
         private Signer fSigner;

@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace DevExpress.Xpf.Editors
 {
-	public class ValidationEventArgs : RoutedEventArgs
+	public partial class ValidationEventArgs : RoutedEventArgs
 	{
 		public ValidationEventArgs(object value)
 		{
