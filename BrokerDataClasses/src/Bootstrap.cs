@@ -9,7 +9,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Службы программы: базовые регистрируются здесь, программа добавляет свои через RegisterDependecies.
     /// </summary>
-    public static class Bootstrap
+    public static partial class Bootstrap
     {
         private static readonly IUnityContainer Root = CreateRoot();
 
@@ -36,6 +36,7 @@ namespace BrokerDataClasses
             container.RegisterType<IRemoteUserService, RemoteUserService>();
             container.RegisterType<IAiDosClient, AiDosClient>();
             container.RegisterType<IAccessTokenProviderService, AccessTokenProviderService>();
+            RegisterCloudServices(container);
             return container;
         }
     }

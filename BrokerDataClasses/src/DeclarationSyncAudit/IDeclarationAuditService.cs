@@ -8,7 +8,7 @@ namespace BrokerDataClasses.DeclarationSyncAudit
     /// <summary>
     /// Журнал аудита синхронизации деклараций.
     /// </summary>
-    public interface IDeclarationAuditService
+    public partial interface IDeclarationAuditService
     {
         /// <summary>
         /// Удаляет устаревшие записи журнала.

@@ -6,7 +6,7 @@ namespace BrokerDataClasses.DeclarationSyncAudit.Models
     /// <summary>
     /// Запись журнала синхронизации: когда и откуда.
     /// </summary>
-    public class DeclarationAuditModel
+    public partial class DeclarationAuditModel
     {
         public DateTime EventDate { get; set; }
 

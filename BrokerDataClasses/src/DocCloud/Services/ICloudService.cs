@@ -6,7 +6,7 @@ namespace BrokerDataClasses.DocCloud.Services
     /// <summary>
     /// Облако документов (декларации пользователя Портала).
     /// </summary>
-    public interface ICloudService
+    public partial interface ICloudService
     {
         /// <summary>
         /// Снимает пометку удаления с декларации в облаке.

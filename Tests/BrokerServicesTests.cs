@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using BrokerDataClasses;
+using BrokerDataClasses.DocCloud;
+using BrokerDataClasses.DocCloud.Helpers;
+using BrokerDataClasses.DocCloud.Models;
+using BrokerDataClasses.DocCloud.Services;
+using BrokerDataClasses.DocSync;
+using Cat.Desktop.SDK.Helpers;
+using Cloud.Dto.v1;
+using CloudServer;
+using Microsoft.Data.Sqlite;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Newtonsoft.Json;
+using Unity;
+
+namespace Tests
+{
+    /// <summary>
+    /// Службы облака программы (из контейнера Bootstrap) против замены сервера облака на 127.0.0.1; справочник мер над SQLite.
+    /// </summary>
+    [TestClass]
+    public class BrokerServicesTests
+    {
+        private CloudApiServer server;
+        private MemoryHeaderStore store;
+
+        /// <summary>
+        /// Строки ДТ локальной базы: только признаки синхронизации.
+        /// </summary>
+        private class MemoryHeaderStore : IDeclarationSyncHeaderStore
+        {
+            public readonly Dictionary<Guid, DeclarationSyncHeader> Rows = new Dictionary<Guid, DeclarationSyncHeader>();
+
+            public Task<DeclarationSyncHeader> Read(Guid id)
+            {
+                return Task.FromResult(Rows.TryGetValue(id, out DeclarationSyncHeader h) ? JsonConvert.DeserializeObject<DeclarationSyncHeader>(JsonConvert.SerializeObject(h)) : null);
+            }
+
+            public Task Write(Guid id, string column, object value)
+            {
+                if (Rows.TryGetValue(id, out DeclarationSyncHeader h))
+                {
+                    typeof(DeclarationSyncHeader).GetProperty(column)?.SetValue(h, column == "SyncStatus" ? Enum.ToObject(typeof(CloudSyncStatus), value) : value);
+                }
+                return Task.CompletedTask;
+            }
+        }
+
+        [TestInitialize]
+        public void Init()
+        {
+            server = new CloudApiServer();
+            server.Start(CloudApiServer.FreePort());
+            Environment.SetEnvironmentVariable(CloudApiSettings.CloudUrlVariable, server.BaseUrl);
+            Environment.SetEnvironmentVariable(CloudApiSettings.CloudShareUrlVariable, server.BaseUrl);
+            store = new MemoryHeaderStore();
+            Bootstrap.RegisterDependecies(c => c.RegisterInstance<IDeclarationSyncHeaderStore>(store));
+        }
+
+        [TestCleanup]
+        public void Cleanup()
+        {
+            Bootstrap.RegisterDependecies(c => c.RegisterType<IDeclarationSyncHeaderStore, SqlDeclarationSyncHeaderStore>());
+            Environment.SetEnvironmentVariable(CloudApiSettings.CloudUrlVariable, null);
+            Environment.SetEnvironmentVariable(CloudApiSettings.CloudShareUrlVariable, null);
+            server.Dispose();
+        }
+
+        private GTD LocalDeclaration()
+        {
+            var gtd = new GTD { ID = Guid.NewGuid(), NumID = "17" };
+            gtd.gA.TO = "55201";
+            gtd.gA.Num = "0012345";
+            gtd.Regime.Direction = Direction.Export;
+            gtd.Regime.RegimeCode = "10";
+            var goody = new GTDGoody(gtd) { Key = 1, GoodyNum = 1, g33 = "0101210000", g35 = 10, g38 = 9 };
+            goody.g34.Code = "CN";
+            gtd.Goodys.Add(goody);
+            store.Rows[gtd.ID] = new DeclarationSyncHeader { Id = gtd.ID, ExistsLocally = true };
+            return gtd;
+        }
+
+        private static T Resolve<T>()
+        {
+            return Bootstrap.Container.Resolve<T>();
+        }
+
+        [TestMethod]
+        public async Task Cloud_SavedDeclarationComesBackWithBoxesAndSecondVersion()
+        {
+            var cloud = Resolve<ICloudService>();
+            GTD gtd = LocalDeclaration();
+            await cloud.SaveDeclaration(gtd, DeclarationSaveAction.Manual);
+            gtd.Goodys[0].g35 = 12;
+            await cloud.SaveDeclaration(gtd, DeclarationSaveAction.BeforeFLK);
+
+            Assert.AreEqual(2, gtd.DocumentCloudVersion);
+            Assert.AreEqual(2, store.Rows[gtd.ID].DocumentCloudVersion);
+            GTDInfo first = await cloud.LoadDeclaration(gtd.ID, 1);
+            GTDInfo second = await cloud.LoadDeclaration(gtd.ID, 2);
+            Assert.AreEqual(10m, first.GTD.Goodys[0].g35);
+            Assert.AreEqual(12m, second.GTD.Goodys[0].g35);
+            Assert.AreEqual("17", second.GTD.NumID);
+            Assert.AreEqual("0012345", second.GTD.gA.Num);
+            Assert.AreEqual(Direction.Export, second.GTD.Regime.Direction);
+            Assert.AreEqual("0101210000", second.GTD.Goodys[0].g33);
+            Assert.AreEqual("CN", second.GTD.Goodys[0].g34.Code);
+
+            DeclarationVersionInfo[] versions = await cloud.GetVersions(gtd.ID);
+            CollectionAssert.AreEqual(new[] { DeclarationSaveAction.Manual, DeclarationSaveAction.BeforeFLK }, versions.Select(v => v.Action).ToArray());
+            Assert.AreEqual(1, versions[1].ParentVersion);
+
+            // Копия с устаревшей версией отклоняется.
+            gtd.DocumentCloudVersion = 1;
+            await Assert.ThrowsExceptionAsync<ServiceBadRequestException>(() => cloud.SaveDeclaration(gtd, DeclarationSaveAction.Manual));
+        }
+
+        [TestMethod]
+        public async Task Cloud_VersionBranches()
+        {
+            var cloud = Resolve<ICloudService>();
+            GTD gtd = LocalDeclaration();
+            await cloud.SaveDeclaration(gtd, DeclarationSaveAction.Manual);
+            gtd.Goodys[0].g33 = "0101290000";
+            await cloud.SaveDeclaration(gtd, DeclarationSaveAction.Manual);
+
+            int? branched = await cloud.BranchFromVersion(gtd.ID, 1);
+
+            Assert.AreEqual(3, branched);
+            Assert.AreEqual("0101210000", (await cloud.LoadDeclaration(gtd.ID, 3)).GTD.Goodys[0].g33);
+            DeclarationVersionInfo last = (await cloud.GetVersions(gtd.ID)).Last();
+            Assert.AreEqual(DeclarationSaveAction.VersionRestore, last.Action);
+            Assert.AreEqual(1, last.ParentVersion);
+        }
+
+        [TestMethod]
+        public async Task Share_PackageArrivesWithItsFiles()
+        {
+            var share = Resolve<IShareService>();
+            var sent = new Dictionary<string, byte[]> { ["DT_17.xd3"] = Encoding.UTF8.GetBytes("<Root/>"), ["DT_17.pdf"] = new byte[] { 1, 2, 3, 4 } };
+            var ids = new List<Guid>();
+            foreach (KeyValuePair<string, byte[]> file in sent)
+            {
+                var stream = new MemoryStream(file.Value);
+                byte[] hash = HashHelper.GetSha256(stream);
+                TicketFileUploadUrl url = await share.CreateFileUploadUrl(new TicketFileUploadInfo
+                    { FileName = file.Key, ContentType = "gtd/pdf", Length = stream.Length, SHA256 = HashHelper.Sha256ToHex(hash) });
+                await share.UploadS3File(url.Url, stream, HashHelper.Sha256ToBase64(hash));
+                await share.AcceptFile(url.Id);
+                ids.Add(url.Id);
+            }
+            Guid ticketId = await share.CreateTicket(false, "ДТ 17", ShareDocumentType.DT, "17", Guid.NewGuid(), false, 2, ids.ToArray());
+
+            using (var http = new HttpClient())
+            {
+                var ticket = JsonConvert.DeserializeObject<TicketResponse>(await http.GetStringAsync(server.BaseUrl + "/api/v1/ticket?id=" + ticketId)).Ticket;
+                Assert.AreEqual("17", ticket.DocumentNumber);
+                CollectionAssert.AreEquivalent(sent.Keys.ToList(), ticket.Files.Select(f => f.FileName).ToList());
+                foreach (TicketFileModel file in ticket.Files)
+                {
+                    CollectionAssert.AreEqual(sent[file.FileName], await http.GetByteArrayAsync(server.BaseUrl + "/s3/" + file.Id));
+                }
+            }
+
+            // Содержимое, не совпадающее с заявленным хешем, не принимается.
+            TicketFileUploadUrl bad = await share.CreateFileUploadUrl(new TicketFileUploadInfo { FileName = "x", Length = 1, SHA256 = "00" });
+            await Assert.ThrowsExceptionAsync<ServiceBadRequestException>(() => share.UploadS3File(bad.Url, new MemoryStream(new byte[] { 9 }), "AA=="));
+        }
+
+        [TestMethod]
+        public async Task Catalogs_FacadeFindsMeasuresOfCodeOnDate()
+        {
+            SqliteTypesInitializer.Initialize();
+            string path = Path.Combine(Path.GetTempPath(), "cat_" + Guid.NewGuid().ToString("N") + ".db");
+            using (var connection = new SqliteConnection("Data Source=" + path))
+            {
+                connection.Open();
+                SqliteCommand cmd = connection.CreateCommand();
+                cmd.CommandText =
+                    "create table KEDEN_NTMTAR(TAR_COD text, NTM_COD text, B37 text, NTM_CAT text, VALID_FROM text, VALID_TO text);" +
+                    "create table KEDEN_NTMTAB(NTM_COD text, VALID_FROM text, VALID_TO text, NTM_CAT text, NTM_NAM text, NTM_NAM1 text, NTM_NAM2 text, NTM_FNAM1 text, NTM_FNAM2 text, NTM_FNAM3 text, MODIFY_TIME text, FLG_REM integer, NTM_MUL integer, FNAME_PR text);" +
+                    "create table KEDEN_NTMCAT(NTM_CAT text, VALID_FROM text, VALID_TO text, CAT_NAM text, CAT_NAM1 text, CAT_NAM2 text, CAT_FNAM1 text, CAT_FNAM2 text, CAT_FNAM3 text, MODIFY_TIME text, FLG_REM integer);" +
+                    "insert into KEDEN_NTMTAR values ('010121', 'A1', '40', 'b', '2023-01-01', '2024-12-31'), ('0102', 'A2', '40', 'b', '2023-01-01', null);" +
+                    "insert into KEDEN_NTMTAB (NTM_COD, VALID_FROM, NTM_CAT, NTM_NAM, NTM_MUL) values ('A1', '2020-01-01', 'b', 'Ветеринарный сертификат', 1), ('A2', '2020-01-01', 'b', 'Другая мера', 0);" +
+                    "insert into KEDEN_NTMCAT (NTM_CAT, VALID_FROM, CAT_NAM) values ('b', '2020-01-01', 'Разрешительные');";
+                cmd.ExecuteNonQuery();
+            }
+            AppData.CatalogsImageFullPath = path;
+            try
+            {
+                AppData.CreateCatServices(false);
+
+                var found = (await AppData.CatalogsFacade.Kzntm.GetFilteredData("0101210000", new DateTime(2024, 6, 1))).ToList();
+                Assert.AreEqual(1, found.Count);
+                Assert.AreEqual("A1", found[0].tar.NTM_COD);
+                Assert.AreEqual("40", found[0].tar.B37);
+                Assert.AreEqual("Ветеринарный сертификат", found[0].tab.NTM_NAM);
+                Assert.AreEqual(1, found[0].tab.NTM_MUL);
+                Assert.AreEqual("Разрешительные", found[0].cat.CAT_NAM);
+                Assert.AreEqual(0, (await AppData.CatalogsFacade.Kzntm.GetFilteredData("0101210000", new DateTime(2025, 1, 1))).Count());
+            }
+            finally
+            {
+                AppData.DestroyContext();
+                AppData.CatalogsImageFullPath = null;
+            }
+        }
+
+        [TestMethod]
+        public async Task Sync_ReportsConflictWhenBothSidesChanged()
+        {
+            var cloud = Resolve<ICloudService>();
+            var headers = Resolve<IDeclarationHeaderSyncService>();
+            GTD gtd = LocalDeclaration();
+            await cloud.SaveDeclaration(gtd, DeclarationSaveAction.Manual);
+            await headers.SyncHeader(gtd.ID);
+            Assert.AreEqual(DeclarationSyncState.UpToDate, (await headers.GetSyncHeader(gtd.ID)).ToDeclarationSyncState());
+
+            // Другое рабочее место выгружает версию 2.
+            var request = new DeclarationSaveRequest { Declaration = DeclarationCloudMapper.ToCloud(gtd), VersionFrom = 1, VersionTo = 2 };
+            using (var http = new HttpClient())
+            {
+                var answer = await http.PostAsync(server.BaseUrl + "/api/v1/declaration/save", new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"));
+                Assert.IsTrue(answer.IsSuccessStatusCode);
+            }
+            await headers.SyncHeader(gtd.ID);
+            Assert.AreEqual(DeclarationSyncState.RemotelyChangedNoConflict, (await headers.GetSyncHeader(gtd.ID)).ToDeclarationSyncState());
+
+            await gtd.SetIsLocalChangedOnlyAsync(true);
+            DeclarationSyncHeader header = await headers.GetSyncHeader(gtd.ID);
+            Assert.AreEqual(2, header.SyncDocumentCloudVersion);
+            Assert.AreEqual(DeclarationSyncState.BothChangedCanBeResolved, header.ToDeclarationSyncState());
+
+            await cloud.DeleteDeclaration(gtd.ID);
+            await headers.SyncHeader(gtd.ID);
+            Assert.AreEqual(DeclarationSyncState.RemotelyDeleted, (await headers.GetSyncHeader(gtd.ID)).ToDeclarationSyncState());
+        }
+    }
+}
