@@ -114,55 +114,5 @@ namespace Broker
                     break;
             }
         }
-
-        public class PageInfo
-        {
-            public enum PageType
-            {
-                GTDMain = 1,
-                DTS1,
-                DTS2,
-                DTS3,
-                DTS4,
-                StartPage,
-                GTDGoodys,
-                KTS,
-                KTSGoody,
-                KDT,
-                KDTGoodys,
-                ListGoodys,
-                KDTListGoodys,
-                KTSListGoodys,
-                DTS2Main,
-                DTS236,
-                DTS46,
-                DTS56,
-                DTS61,
-                KDTKTSMain,
-                KDTKTSGoodys,
-                KDTKTSListGoodys,
-
-                PGC,
-                PGCGoodys,
-                PGCListGoodys,
-                KDTKTS,
-                KDTKTSCorrection
-            }
-
-            public PageType Type;
-            public int Index;
-            public object Data;
-            public LayerManager LayerManager;
-            public double Width;
-            public double Height;
-            public object UC;
-        }
-
-        public readonly struct Resolution2ConversionCopyMarker
-        {
-            public static Resolution2ConversionCopyMarker Enabled { get; } = new Resolution2ConversionCopyMarker(true);
-            private Resolution2ConversionCopyMarker(bool isEnabled) => IsEnabled = isEnabled;
-            public bool IsEnabled { get; }
-        }
     }
 }

@@ -46,7 +46,7 @@ namespace Broker
         /// <summary>
         /// Set while a document is being opened or saved: the handlers that react to edits skip their work.
         /// </summary>
-        private bool isLock;
+        internal bool isLock;
 
         /// <summary>
         /// The open declaration is a large document (set when it is loaded).
