@@ -111,6 +111,7 @@ namespace Broker
         public MainWindow(string fileName)
         {
             InitializeComponent();
+            BrokerDataClasses.Service.DocumentCreationWorkflow.AskResolution = () => NewDocumentCreatorWindow.AskResolution(this);
             OnCreated();
         }
 

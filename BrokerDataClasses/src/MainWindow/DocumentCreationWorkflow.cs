@@ -1,15 +1,19 @@
 namespace BrokerDataClasses.Service
 {
     /// <summary>
-    /// The steps before a new declaration is created (new, copy, from a template, import).
-    /// Stand-in: the creation dialog (the choice of the declaration's resolution) is not in the repository,
-    /// so it asks nothing and creates in the second resolution (V2, the form copies are converted to).
+    /// The steps before a new declaration is created (new, copy, from a template, import): the creation dialog
+    /// (AskResolution) asks the declaration's resolution; closing it without a choice cancels the creation.
     /// </summary>
-    public static class DocumentCreationWorkflow
+    public static partial class DocumentCreationWorkflow
     {
         public static DocumentCreationResult CreateDeclaration()
         {
-            return new DocumentCreationResult { Status = DocumentCreationStatus.Success, Resolution = DtResolution.V2 };
+            if (AskResolution == null)
+                return new DocumentCreationResult { Status = DocumentCreationStatus.Failed };
+            DtResolution? resolution = AskResolution();
+            if (!resolution.HasValue)
+                return new DocumentCreationResult { Status = DocumentCreationStatus.Cancelled };
+            return new DocumentCreationResult { Status = DocumentCreationStatus.Success, Resolution = resolution };
         }
     }
 }

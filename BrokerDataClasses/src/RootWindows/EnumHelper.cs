@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Подписи значений перечислений.
     /// </summary>
-    public static class EnumHelper
+    public static partial class EnumHelper
     {
         /// <summary>
         /// Текст атрибута [Description] значения, иначе его имя.
