@@ -53,6 +53,47 @@ namespace BrokerDataClasses
         [XmlIgnore]
         public string Dts2Astana { get; set; }
 
+        /// <summary>
+        /// Дата создания документа.
+        /// </summary>
+        public DateTime CreateDate { get; set; }
+
+        [XmlIgnore]
+        public string CreateDateStr
+        {
+            get { return CreateDate == DateTime.MinValue ? "" : CreateDate.ToString("dd.MM.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>
+        /// ДТ аннулирована (параметры ДТ; столбец DT_Anylirovana таблицы GTD).
+        /// </summary>
+        public bool DT_Anylirovana { get; set; }
+
+        /// <summary>
+        /// Не включать ДТ в отчет по иностранным товарам.
+        /// </summary>
+        public bool ExcludeFromForeignGoodsReport { get; set; }
+
+        /// <summary>
+        /// Признак условного выпуска (DTuslovnijvipusk) флажком параметров ДТ.
+        /// </summary>
+        [XmlIgnore]
+        public bool DT_uslovnijvipusk
+        {
+            get { return DTuslovnijvipusk == 1; }
+            set { DTuslovnijvipusk = value ? 1 : 0; }
+        }
+
+        /// <summary>
+        /// Признак КДТ для отчета (KDTReport) флажком параметров ДТ.
+        /// </summary>
+        [XmlIgnore]
+        public bool DT_KDTforReport
+        {
+            get { return KDTReport == 1; }
+            set { KDTReport = value ? 1 : 0; }
+        }
+
         public string GetNumID()
         {
             return NumID ?? string.Empty;
