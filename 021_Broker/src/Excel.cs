@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using BrokerDataClasses;
+using Sector.Core;
 using ClosedXML.Excel;
 using DevExpress.Xpf.Grid;
 

@@ -10,7 +10,7 @@ namespace BrokerDataClasses
     /// Источник данных стартовой страницы модуля: заголовки, версия базы, список документов и
     /// действия над ними. Модуль переопределяет то, что умеет; остальное ничего не делает.
     /// </summary>
-    public abstract partial class DataShowBase : INotifyPropertyChanged
+    public partial class DataShowBase : INotifyPropertyChanged
     {
         private string fCaption;
         private string fCaptionNewDoc;

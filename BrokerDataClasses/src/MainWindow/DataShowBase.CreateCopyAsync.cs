@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace BrokerDataClasses
 {
-    public abstract partial class DataShowBase
+    public partial class DataShowBase
     {
         /// <summary>
         /// Creates a copy of the document id: here through CreateCopy; a source that syncs with the cloud waits for it.
