@@ -185,7 +185,7 @@ namespace Broker
             if (String.IsNullOrEmpty(eQuantity.Text))
                 item.Quantity = 0;
             else
-                item.Quantity = Convert.ToDouble(eQuantity.Text);
+                item.Quantity = Convert.ToDecimal(eQuantity.Text);
 
             // The release date is set only when text is given, so otherwise the entry keeps its
             // own default.

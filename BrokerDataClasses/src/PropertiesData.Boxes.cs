@@ -8,7 +8,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Меняет настройку AppData.Properties с именем id (в любой группе настроек).
         /// </summary>
-        public static void SetValue(Property._PropertiesEnum id, object value)
+        public static void SetValue(global::Property._PropertiesEnum id, object value)
         {
             string name = id.ToString();
             foreach (Type group in typeof(AppData.Properties).GetNestedTypes())

@@ -37,7 +37,7 @@ namespace Broker.GTD
             InitializeComponent();
             LoadStateExpanderTnved();
 
-            (AppData.Properties.PrintProperty as INotifyPropertyChanged).PropertyChanged += PrintProperty_PropertyChanged;
+            AppData.Properties.PrintProperty.PropertyChanged += PrintProperty_PropertyChanged;
             SetCharacterCasing();
             DataObject.AddPastingHandler(eRabV, OnPaste);
             eRabVPopup.Opened += async (o, args) =>
@@ -48,7 +48,7 @@ namespace Broker.GTD
             };
             this.Unloaded += delegate
             {
-                (AppData.Properties.PrintProperty as INotifyPropertyChanged).PropertyChanged -= PrintProperty_PropertyChanged;
+                AppData.Properties.PrintProperty.PropertyChanged -= PrintProperty_PropertyChanged;
                 if (DataSource == null)
                     return;
                 GTDGoody goody = DataSource.MainObject as GTDGoody;
@@ -93,7 +93,7 @@ namespace Broker.GTD
 
         private void PrintProperty_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(PrintProperty.AllowLowerCase))
+            if (e.PropertyName == nameof(AppData.Properties.PrintProperty.AllowLowerCase))
             {
                 SetCharacterCasing();
             }
@@ -101,7 +101,7 @@ namespace Broker.GTD
 
         private void EG31_Unloaded(object sender, System.Windows.RoutedEventArgs e)
         {
-            (AppData.Properties.PrintProperty as INotifyPropertyChanged).PropertyChanged -= PrintProperty_PropertyChanged;
+            AppData.Properties.PrintProperty.PropertyChanged -= PrintProperty_PropertyChanged;
 
         }
 

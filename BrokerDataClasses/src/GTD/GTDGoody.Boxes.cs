@@ -26,6 +26,11 @@ namespace BrokerDataClasses
         public bool IsRevisionCondition { get; set; }
 
         /// <summary>
+        /// Фактурная стоимость товара - сумма стоимостей позиций описания графы 31.
+        /// </summary>
+        public decimal OriginalInvoiceCost { get; set; }
+
+        /// <summary>
         /// Ставка НДС товара берётся из графы 40: строка графы 40 несёт выбранную ставку.
         /// </summary>
         public bool ShouldUseG40NdsRate()

@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 namespace BrokerDataClasses
 {
     public partial class TOItem
@@ -5,6 +6,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Код таможенного органа (CodeTO) под именем записи справочника.
         /// </summary>
+        [XmlIgnore]
         public string Code
         {
             get { return CodeTO; }

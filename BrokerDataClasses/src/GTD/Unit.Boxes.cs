@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 using System;
 using Sector.Core;
 
@@ -19,6 +20,7 @@ namespace BrokerDataClasses
         }
 
         /// <summary>Дата документа, на которую единица выбирается из справочника.</summary>
+        [XmlIgnore]
         public DateTime DocumentDate { get; set; }
 
         /// <summary>

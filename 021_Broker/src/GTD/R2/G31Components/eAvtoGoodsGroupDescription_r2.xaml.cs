@@ -2,6 +2,7 @@ using BrokerDataClasses;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Service.G47Recalc;
 using BrokerDataClasses.Spr;
+using BrokerDataClasses.R2;
 using System;
 using System.Collections.Generic;
 using System.Linq;

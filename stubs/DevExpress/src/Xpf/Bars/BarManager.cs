@@ -7,7 +7,7 @@ using System.Windows.Media;
 
 namespace DevExpress.Xpf.Bars
 {
-	public class BarManager : ContentControl
+	public partial class BarManager : ContentControl
 	{
 		public ObservableCollection<BarItem> Items { get; } = new ObservableCollection<BarItem>();
 

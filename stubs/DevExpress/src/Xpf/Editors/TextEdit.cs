@@ -6,7 +6,7 @@ using System.Windows.Data;
 
 namespace DevExpress.Xpf.Editors
 {
-	public class TextEdit : BaseEdit
+	public class TextEdit : TextEditBase
 	{
 		public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextEdit),
 			new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((TextEdit)d).OnTextChanged((string)e.NewValue)));

@@ -10,7 +10,7 @@ using DevExpress.XtraGrid;
 
 namespace DevExpress.Xpf.Grid
 {
-	public class GridColumn : DependencyObject
+	public class GridColumn : GridColumnBase
 	{
 		private string fFieldName;
 		private object fHeader;

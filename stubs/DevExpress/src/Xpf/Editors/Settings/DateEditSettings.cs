@@ -1,7 +1,7 @@
 // Stand-in for DevExpress.Xpf.Editors.Settings.DateEditSettings: dates shown as short dates.
 namespace DevExpress.Xpf.Editors.Settings
 {
-	public class DateEditSettings : TextEditSettings
+	public partial class DateEditSettings : TextEditSettings
 	{
 	}
 }
