@@ -1,4 +1,3 @@
-using BW.Infrastructure.Wpf.Controls;
 using BrokerDataClasses;
 using BrokerDataClasses.DocCloud.Enums;
 using BrokerDataClasses.DocCloud.Models;

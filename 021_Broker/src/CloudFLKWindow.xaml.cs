@@ -16,6 +16,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using BrokerDataClasses.DocCloud.Services;
 using CommonLib.Services;
+using Metrics = Broker.Services.Metrics;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using ValidationResult = BrokerDataClasses.DocCloud.Models.ValidationResult;

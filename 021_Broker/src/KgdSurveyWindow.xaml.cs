@@ -2,8 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
-using BrokerDataClasses.Service.GTDService;
+using static BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.Service.GTDService;
 
 namespace Broker
 {

@@ -1,5 +1,5 @@
 using System.Windows;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 
 namespace Broker
 {

@@ -6,7 +6,7 @@ namespace Core
 	/// <summary>
 	/// Texts of exceptions for messages to the user.
 	/// </summary>
-	public static class ExceptionUtils
+	public static partial class ExceptionUtils
 	{
 		/// <summary>
 		/// The messages of the exception and of each inner exception, outermost first, one a line.

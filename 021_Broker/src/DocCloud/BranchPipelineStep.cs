@@ -8,7 +8,7 @@ public enum BranchPipelineStep
   /// <summary>
   /// Presave unsaved edition.
   /// </summary>
-  Presave,
+  SaveUnsaved,
   /// <summary>
   /// Branch version.
   /// </summary>

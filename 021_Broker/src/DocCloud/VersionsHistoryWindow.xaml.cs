@@ -1,6 +1,7 @@
 using Broker.Services;
 using BrokerDataClasses;
-using BrokerDataClasses.Bootstrap;
+using Core;
+using static BrokerDataClasses.Bootstrap;
 using BrokerDataClasses.DocCloud;
 using BrokerDataClasses.DocCloud.Models;
 using BrokerDataClasses.DocCloud.Services;

@@ -1,4 +1,5 @@
 using BrokerDataClasses;
+using Core;
 using BrokerDataClasses.DocSync;
 using Broker.DocCloud;
 using Broker.Services;

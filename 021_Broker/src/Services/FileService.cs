@@ -5,7 +5,7 @@ using System.Text;
 using System.Windows;
 using System.Xml;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.DTS2;
 using BrokerDataClasses.KDT;

@@ -156,7 +156,7 @@ namespace Broker.VirtulaWarehouse
                 GTDExportProduct product = new GTDExportProduct
                     {
                         Code = groupInformation.GoodsMarking,
-                        Count = groupInformation.Quantity
+                        Count = (double)groupInformation.Quantity
                     };
                 result.Products.Add(product);
             }

@@ -5,7 +5,7 @@ namespace BrokerDataClasses.DocCloud
     /// <summary>
     /// Документ в облаке принадлежит другой организации (код 409).
     /// </summary>
-    public class OwnerConflictException : ServiceException
+    public class OwnerConflictException : Exception
     {
         public OwnerConflictException(string message, Exception innerException = null)
             : base(message, innerException)

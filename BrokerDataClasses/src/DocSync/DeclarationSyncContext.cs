@@ -8,7 +8,7 @@ namespace BrokerDataClasses.DocSync
     /// <summary>
     /// Формы, открытые вместе с декларацией: синхронизируются и сохраняются вместе с ней.
     /// </summary>
-    public class DeclarationSyncContext
+    public partial class DeclarationSyncContext
     {
         public DeclarationSyncContext(DTS.DTS dts1, DTSout_CUType dts2, KDTKTS.KDTKTS kdt, PGC pgc, KTS2 kts)
         {

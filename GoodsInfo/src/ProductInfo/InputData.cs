@@ -7,7 +7,7 @@ namespace GoodsInfo.ProductInfo
     /// <summary>
     /// Параметры справки по товару. Поля, привязанные к форме, сообщают об изменении.
     /// </summary>
-    public class InputData : INotifyPropertyChanged
+    public partial class InputData : INotifyPropertyChanged
     {
         private GtdDirectionEnum direction;
         private string tnved;
@@ -52,7 +52,7 @@ namespace GoodsInfo.ProductInfo
 
         public int SpravVer { get; set; }
 
-        private void OnPropertyChanged(string name)
+        protected void OnPropertyChanged(string name)
         {
             var handler = PropertyChanged;
             if (handler != null)

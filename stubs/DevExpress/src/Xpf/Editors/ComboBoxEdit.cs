@@ -7,7 +7,7 @@ using System.Windows.Media;
 namespace DevExpress.Xpf.Editors
 {
 	[System.Windows.Markup.ContentProperty("Items")]
-	public class ComboBoxEdit : BaseEdit
+	public partial class ComboBoxEdit : BaseEdit
 	{
 		private readonly ComboBox fComboBox = new ComboBox();
 

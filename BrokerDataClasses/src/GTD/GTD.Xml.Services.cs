@@ -1,0 +1,27 @@
+using System.Xml.Serialization;
+
+namespace BrokerDataClasses
+{
+    public partial class GTD
+    {
+        /// <summary>
+        /// Весь документ для столбца XmlProperties (строится BuildXmlProperties).
+        /// </summary>
+        [XmlIgnore]
+        public string XmlProperties { get; set; }
+
+        public string BuildXmlProperties()
+        {
+            XmlProperties = DocumentXml.Build(this);
+            return XmlProperties;
+        }
+
+        /// <summary>
+        /// Документ изменён после последнего сохранения (по XML последнего BuildXmlProperties).
+        /// </summary>
+        public bool IsNeedSave()
+        {
+            return DocumentXml.IsChanged(this);
+        }
+    }
+}
