@@ -49,6 +49,29 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
+        /// Заполняет документ из элементов без корня (XML, который пишет Build): изменяемые свойства, которые пишет XML.
+        /// </summary>
+        public static void Load(SaveObject document, string innerXml)
+        {
+            Type type = document.GetType();
+            XmlSerializer serializer = Serializers.GetOrAdd(type, t => new XmlSerializer(t, IgnoreOwnerLinks(t), new Type[0], new XmlRootAttribute("Root"), null));
+            object loaded;
+            using (var reader = new System.IO.StringReader("<Root>" + innerXml + "</Root>"))
+            {
+                loaded = serializer.Deserialize(reader);
+            }
+            foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
+                    && !property.IsDefined(typeof(XmlIgnoreAttribute), true) && property.PropertyType != typeof(object)
+                    && !property.Name.Equals("XmlProperties", StringComparison.OrdinalIgnoreCase))
+                {
+                    property.SetValue(document, property.GetValue(loaded, null), null);
+                }
+            }
+        }
+
+        /// <summary>
         /// XML, построенный последним, отличается от XML последнего сохранения (или документ ещё не сохранялся).
         /// </summary>
         public static bool IsChanged(SaveObject document)

@@ -5,7 +5,7 @@ namespace Core
 	/// <summary>
 	/// Paths of the program's files.
 	/// </summary>
-	public static class FileUtils
+	public static partial class FileUtils
 	{
 		/// <summary>
 		/// The program's folder, ending with a separator, so callers append file names to it.

@@ -10,6 +10,7 @@ namespace Sector.Core
         ZIP,
         MM_DEF_FORMAT,
         TTD,
-        MDP
+        MDP,
+        XML = Xml
     }
 }

@@ -8,7 +8,7 @@ namespace Sector.Core
 	/// <summary>
 	/// The program's one shared SQL Server connection, opened from a .udl file.
 	/// </summary>
-	public static class MSSQLUtils
+	public static partial class MSSQLUtils
 	{
 		/// <summary>
 		/// Null until Connect succeeds.

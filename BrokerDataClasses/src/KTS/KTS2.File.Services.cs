@@ -1,0 +1,36 @@
+using System;
+using System.Text;
+using System.Xml;
+using Core;
+using Sector.Core;
+
+namespace BrokerDataClasses.KTS
+{
+    public partial class KTS2
+    {
+        public KTS2()
+        {
+        }
+
+        /// <summary>
+        /// КТС документа owner; progress - ход загрузки.
+        /// </summary>
+        public KTS2(SaveObject owner, IProgress progress)
+            : this()
+        {
+            MainObject = owner;
+        }
+
+        public Guid ID { get; set; }
+
+        public void DoSerialize(StringBuilder text)
+        {
+            text.Append(DocumentXml.Build(this));
+        }
+
+        public void LoadFromXmlNode(XmlNode node)
+        {
+            DocumentXml.Load(this, node.InnerXml);
+        }
+    }
+}
