@@ -213,6 +213,34 @@ namespace Tests
         }
 
         [TestMethod]
+        public void FileService_ReadsRelatedDocumentsOfDeclarationFile()
+        {
+            var kdt = new BrokerDataClasses.KDTKTS.KDTKTS { ID = Guid.NewGuid(), NumID = "5" };
+            kdt.gA.Num = "0012345";
+            var xml = new StringWriter();
+            kdt.DoSerialize2(xml);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xd3");
+            Core.FileUtils.WriteXD3(path, $"<Root DocumentType=\"{(int)DocumentType.Declaration}\" Date=\"13.12.2026\" Version=\"4\" FileType=\"1\">" +
+                "<NumID>5</NumID><RelationsDocuments><KDT>" + xml + "</KDT></RelationsDocuments></Root>");
+            try
+            {
+                var file = new Broker.Services.FileService();
+                file.LoadFile(path);
+
+                Assert.IsTrue(file.HasKDT);
+                Assert.IsFalse(file.HasDTS || file.HasKTS || file.HasPGC);
+                var loaded = file.GetKDTKTS(null);
+                Assert.AreEqual("5", loaded.NumID);
+                Assert.AreEqual("0012345", loaded.gA.Num);
+                Assert.AreEqual(Guid.Empty, loaded.ID);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [TestMethod]
         public async Task Sync_ReportsConflictWhenBothSidesChanged()
         {
             var cloud = Resolve<ICloudService>();

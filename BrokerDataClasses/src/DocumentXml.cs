@@ -12,7 +12,8 @@ namespace BrokerDataClasses
 {
     /// <summary>
     /// XML документа для столбца XmlProperties: элементы документа без корня (XmlSerializer; ссылки на владельца
-    /// типа object и сам столбец XmlProperties не пишутся), и XML, с которым документ был сохранён последний раз (по событию Saved).
+    /// типа object, сам столбец XmlProperties свойства, которые XmlSerializer не может создать,
+    /// и свойства базового класса, скрытые свойством производного, не пишутся), и XML, с которым документ был сохранён последний раз (по событию Saved).
     /// </summary>
     internal static class DocumentXml
     {
@@ -79,9 +80,45 @@ namespace BrokerDataClasses
             return !States.TryGetValue(document, out SavedState state) || !string.Equals(state.Current, state.Saved);
         }
 
+        /// <summary>
+        /// XmlSerializer can write and read back the property: a value with a public setter, or a collection it can fill, of types it can create
+        /// (no interfaces, abstract classes or dictionaries, a public constructor without parameters).
+        /// </summary>
+        private static bool CanWrite(PropertyInfo property)
+        {
+            if (property.GetIndexParameters().Length > 0)
+                return false;
+            Type type = property.PropertyType;
+            bool collection = type != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(type);
+            if (!collection && !(property.CanWrite && property.GetSetMethod() != null))
+                return false;
+            return CanCreate(type);
+        }
+
+        private static bool CanCreate(Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
+                || type == typeof(Guid) || type == typeof(TimeSpan) || type == typeof(byte[]))
+                return true;
+            if (type.IsArray)
+                return CanCreate(type.GetElementType());
+            if (type.IsInterface || type.IsAbstract || typeof(System.Collections.IDictionary).IsAssignableFrom(type))
+                return false;
+            if (!type.IsValueType && type.GetConstructor(Type.EmptyTypes) == null)
+                return false;
+            foreach (Type argument in type.GetGenericArguments())
+            {
+                if (!CanCreate(argument))
+                    return false;
+            }
+            return true;
+        }
+
         private static XmlAttributeOverrides IgnoreOwnerLinks(Type documentType)
         {
             var overrides = new XmlAttributeOverrides();
+            var ignored = new HashSet<string>();
             var seen = new HashSet<Type>();
             var queue = new Queue<Type>();
             queue.Enqueue(documentType);
@@ -92,9 +129,18 @@ namespace BrokerDataClasses
                     continue;
                 foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
+                    for (Type baseType = type.BaseType; baseType != null; baseType = baseType.BaseType)
+                    {
+                        PropertyInfo hidden = baseType.GetProperty(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                        if (hidden != null && hidden.PropertyType != property.PropertyType && ignored.Add(baseType.FullName + "." + property.Name))
+                            overrides.Add(baseType, property.Name, new XmlAttributes { XmlIgnore = true });
+                    }
+                    if (ignored.Contains(type.FullName + "." + property.Name))
+                        continue;
                     bool ownerLink = property.PropertyType == typeof(object);
                     bool ownColumn = property.Name.Equals("XmlProperties", StringComparison.OrdinalIgnoreCase);
-                    if ((ownerLink || ownColumn) && !property.IsDefined(typeof(XmlIgnoreAttribute), true))
+                    if ((ownerLink || ownColumn || !CanWrite(property)) && !property.IsDefined(typeof(XmlIgnoreAttribute), true)
+                        && ignored.Add(type.FullName + "." + property.Name))
                         overrides.Add(type, property.Name, new XmlAttributes { XmlIgnore = true });
                     queue.Enqueue(property.PropertyType);
                     foreach (Type argument in property.PropertyType.GetGenericArguments())
