@@ -9,7 +9,8 @@ namespace BrokerDataClasses.DocSync
 {
     /// <summary>
     /// Заголовки деклараций из CloudAPI (адрес - CloudApiSettings.CloudUrl). Версия и дата облака пишутся в локальную
-    /// строку ДТ; признак удаления в облаке держится в памяти процесса до следующей синхронизации.
+    /// строку ДТ; последний заголовок облака (признак удаления, версия декларации без локальной строки) держится
+    /// в памяти процесса до следующей синхронизации.
     /// </summary>
     public class DeclarationHeaderSyncService : IDeclarationHeaderSyncService
     {
@@ -17,7 +18,10 @@ namespace BrokerDataClasses.DocSync
 
         public const string SyncRoute = Cloud.SDK.Helpers.RoutesHelper.Declaration.BASE + "/sync";
 
-        private static readonly ConcurrentDictionary<Guid, bool> RemotelyDeleted = new ConcurrentDictionary<Guid, bool>();
+        /// <summary>
+        /// Последние полученные заголовки облака (null - в облаке декларации нет).
+        /// </summary>
+        private static readonly ConcurrentDictionary<Guid, CloudDeclarationHeader> CloudHeaders = new ConcurrentDictionary<Guid, CloudDeclarationHeader>();
 
         private readonly CloudApiClient client;
         private readonly IDeclarationSyncHeaderStore store;
@@ -64,14 +68,21 @@ namespace BrokerDataClasses.DocSync
 
         public async Task<DeclarationSyncHeader> GetSyncHeader(Guid id)
         {
-            DeclarationSyncHeader header = await store.Read(id) ?? new DeclarationSyncHeader { Id = id };
-            header.IsRemotelyDeleted = RemotelyDeleted.TryGetValue(id, out bool deleted) && deleted;
+            CloudHeaders.TryGetValue(id, out CloudDeclarationHeader cloud);
+            DeclarationSyncHeader header = await store.Read(id) ?? new DeclarationSyncHeader
+            {
+                Id = id,
+                NumId = cloud?.Number,
+                SyncDocumentCloudVersion = cloud?.Version ?? 0,
+                SyncDocumentCloudDateModified = cloud?.DateModified
+            };
+            header.IsRemotelyDeleted = cloud != null && cloud.IsDeleted;
             return header;
         }
 
         private async Task Apply(Guid id, CloudDeclarationHeader header)
         {
-            RemotelyDeleted[id] = header != null && header.IsDeleted;
+            CloudHeaders[id] = header;
             if (await store.Read(id) == null)
             {
                 return;
