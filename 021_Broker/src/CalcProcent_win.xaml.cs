@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using BrokerDataClasses;
-using CommonControls;
 using Core;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;

@@ -1,4 +1,3 @@
-using Broker.BrokerService;
 using System.Windows;
 using System.Windows.Controls;
 using Core;

@@ -1,5 +1,5 @@
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Dictionary;
 using BrokerDataClasses.KTS;
 using BrokerDataClasses.OTR_DTS1;

@@ -3,7 +3,7 @@ namespace Sector.Core
 	/// <summary>
 	/// Расширения для сумм.
 	/// </summary>
-	public static class DecimalExtensions
+	public static partial class DecimalExtensions
 	{
 		/// <summary>
 		/// То же число без хвостовых нулей дробной части (12.500 -> 12.5).

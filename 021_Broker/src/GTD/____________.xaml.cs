@@ -17,6 +17,7 @@ using BrokerDataClasses.PaymentGuaranteeCalculation;
 using CommonControl;
 using Sector.Core;
 using Window = System.Windows.Window;
+using DictionaryBase = BaseDict.BaseDictionary;
 
 namespace Broker.GTD
 {
@@ -172,7 +173,7 @@ namespace Broker.GTD
 
             if (e.PropertyName == "PaymentModeCode")
             {
-                var persent = Spr.sprG47.GetPersent(Date);
+                var persent = BrokerDataClasses.Spr.sprG47.GetPersent(Date);
                 // Percent mode is decided by whether the payment mode code is among the codes
                 // GetPersent returns for Date. It is stored both here and in BindingPeni, so the
                 // layout and the formula in Peni() always agree.
@@ -291,7 +292,7 @@ namespace Broker.GTD
         private void pickUp_paymentcode(object sender, RoutedEventArgs e)
         {
             DictionaryBase dictionaryBase = BrokerDataClasses.AppData.Dictionarys.GetDictionary(35,Date);
-            dictionaryBase.Exec(g47, (WhileExec)null);
+            dictionaryBase.Exec(g47, null);
             var items = this.DataContext as BindingPeni;
             if (items != null && ePaymentModeCode.EditValue != null)
             {
@@ -307,7 +308,7 @@ namespace Broker.GTD
         {
             DictionaryBase dictionaryBase = BrokerDataClasses.AppData.Dictionarys.GetDictionary(42, Date);
 
-            dictionaryBase.Exec(g47, (WhileExec)null);
+            dictionaryBase.Exec(g47, null);
             var items = this.DataContext as BindingPeni;
             if (items != null && ePaymentCode.EditValue != null)
             {

@@ -8,10 +8,8 @@ using System.Windows.Input;
 using BrokerDataClasses;
 using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Service;
-using CommonType;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
-using Single = BrokerDataClasses.Single;
 
 
 namespace Broker.GTD

@@ -12,7 +12,7 @@ namespace Broker.KDTKTS
     using BrokerDataClasses;
     using BrokerDataClasses.KDTKTS;
     using BrokerDataClasses.Service;
-    using BrokerDataClasses.AppData;
+    using static BrokerDataClasses.AppData;
     using Sector.Core;
     using Broker.GTD;
 
@@ -104,7 +104,7 @@ namespace Broker.KDTKTS
             // leaves.
             if (e.Key == Key.Return && Keyboard.FocusedElement != null)
             {
-                Utils.RefreshBinding(sender);
+                Broker.Utils.RefreshBinding(sender);
                 ((UIElement)Keyboard.FocusedElement).MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                 e.Handled = true;
             }

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using DevExpress.Xpf.Grid;
 using BrokerDataClasses.KTS;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using Sector.Core;
 using System.Linq;
 using BrokerDataClasses;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using BrokerDataClasses;
 using BrokerDataClasses.PaymentGuaranteeCalculation;
-using Broker.HelperClass;
 using BrokerDataClasses.Service;
 
 namespace  Broker.PGC
@@ -467,7 +466,7 @@ namespace  Broker.PGC
 
                 Broker.GTD.GBBINWindow win = new Broker.GTD.GBBINWindow(tmp);
                 {
-                    Broker.HelperClass.LayerManager layerManager = this.Tag as Broker.HelperClass.LayerManager;
+                    LayerManager layerManager = this.Tag as LayerManager;
                     if (layerManager != null)
                         win.Owner = layerManager.Owner;
                     // Places the dialog 20 units inside the top-left corner of the details group

@@ -1,15 +1,34 @@
-using System;
-using System.Collections.Generic;
+using System.ComponentModel;
+using Sector.Core;
 
 namespace BrokerDataClasses
 {
     /// <summary>
     /// Графа 47: расчёт платежей товара.
     /// </summary>
-    public class G47
+    public class G47 : SaveObject
     {
+        public G47()
+        {
+        }
+
+        public G47(SaveObject mainObject)
+        {
+            MainObject = mainObject;
+        }
+
         public bool IsCombineDutyAdvalor { get; set; }
 
-        public List<G47Item> List { get; set; } = new List<G47Item>();
+        public BindingList<G47Item> List { get; set; } = new BindingList<G47Item>();
+
+        /// <summary>
+        /// Ставка рефинансирования, которую окно расчёта пени предлагает по умолчанию (последняя введённая).
+        /// </summary>
+        public static decimal Peni_Rate { get; set; }
+
+        /// <summary>
+        /// Коэффициент кратности ставки для расчёта пени (последний введённый).
+        /// </summary>
+        public static decimal Peni_coef { get; set; }
     }
 }

@@ -1,13 +1,23 @@
 using System;
 using System.Collections.Generic;
+using Sector.Core;
 
 namespace BrokerDataClasses
 {
     /// <summary>
     /// Строка расчёта платежа графы 47.
     /// </summary>
-    public partial class G47Item
+    public partial class G47Item : SaveObject
     {
+        public G47Item()
+        {
+        }
+
+        public G47Item(SaveObject mainObject)
+        {
+            MainObject = mainObject;
+        }
+
         public PaymentType PaymentType { get; set; }
 
         public G47ItemType ItemType { get; set; }

@@ -7,5 +7,11 @@ namespace BrokerDataClasses
     {
         Regular,
         RaschetItem,
+
+        /// <summary>Строка платежа по основной ставке.</summary>
+        td5100,
+
+        /// <summary>Строка платежа по второй ставке (второй акциз).</summary>
+        td5500,
     }
 }

@@ -13,5 +13,17 @@ namespace BrokerDataClasses
 
         /// <summary>Возврат НДС.</summary>
         ВозвратНДС,
+
+        Duty = AduavnayaPoshlina,
+        Excise = Aktsiz,
+
+        /// <summary>Антидемпинговая (компенсационная) пошлина.</summary>
+        Compensation = ВозвратНДС + 1,
+
+        /// <summary>Специальная пошлина.</summary>
+        Special,
+
+        /// <summary>Защитная пошлина.</summary>
+        Protduty,
     }
 }

@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Ставка платежа, выбранная расчётом платежей (движка ставок в репозитории нет: Rates - заглушка).
     /// </summary>
-    public class RateInfo
+    public partial class RateInfo
     {
         public Guid TaxCurrencyID { get; set; }
 

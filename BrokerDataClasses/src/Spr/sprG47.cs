@@ -3,7 +3,7 @@ namespace BrokerDataClasses.Spr
     /// <summary>
     /// Константы графы 47.
     /// </summary>
-    public static class sprG47
+    public static partial class sprG47
     {
         /// <summary>
         /// Коды видов платежей-пеней (не сверяются со ставкой сбора). Перечня в репозитории нет - пуст.

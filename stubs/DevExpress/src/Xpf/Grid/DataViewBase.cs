@@ -12,7 +12,7 @@ using DevExpress.Data;
 
 namespace DevExpress.Xpf.Grid
 {
-	public class DataViewBase : ContentControl
+	public partial class DataViewBase : ContentControl
 	{
 		public static readonly DependencyProperty FocusedRowProperty = DependencyProperty.Register("FocusedRow", typeof(object), typeof(DataViewBase),
 			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DataViewBase)d).OnFocusedRowChanged(e.OldValue, e.NewValue)));

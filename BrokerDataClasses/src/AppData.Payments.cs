@@ -1,0 +1,15 @@
+namespace BrokerDataClasses
+{
+    public static partial class AppData
+    {
+        /// <summary>
+        /// Версия справочника ценовой информации (с версии 3 в нём есть изготовитель и товарный знак); 0 - не известна.
+        /// </summary>
+        public static int CurrentPriceVersion { get; set; }
+
+        /// <summary>
+        /// Ценовая информация актуальна (справочник цен обновлён); иначе при ценах показывается предупреждение.
+        /// </summary>
+        public static bool ActualPriceInformation { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using Sector.Core;
+
+namespace BrokerDataClasses.KDT
+{
+    /// <summary>
+    /// Строка графы 47 корректировки.
+    /// </summary>
+    public class G47ItemKdt : G47Item
+    {
+        public G47ItemKdt()
+        {
+        }
+
+        public G47ItemKdt(SaveObject mainObject) : base(mainObject)
+        {
+        }
+    }
+}

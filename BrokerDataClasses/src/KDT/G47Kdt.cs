@@ -1,0 +1,26 @@
+using System.ComponentModel;
+using Sector.Core;
+
+namespace BrokerDataClasses.KDT
+{
+    /// <summary>
+    /// Графа 47 корректировки: строки до корректировки (PreviousList), после неё (List) и строки
+    /// результата в порядке показа (ResultList).
+    /// </summary>
+    public class G47Kdt : G47
+    {
+        public G47Kdt()
+        {
+            ResultListSync.Follow(List, ResultList);
+        }
+
+        public G47Kdt(SaveObject mainObject) : this()
+        {
+            MainObject = mainObject;
+        }
+
+        public BindingList<G47Item> PreviousList { get; set; } = new BindingList<G47Item>();
+
+        public BindingList<G47Item> ResultList { get; set; } = new BindingList<G47Item>();
+    }
+}

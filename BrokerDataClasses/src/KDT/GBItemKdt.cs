@@ -1,0 +1,14 @@
+using Sector.Core;
+
+namespace BrokerDataClasses.KDT
+{
+    /// <summary>
+    /// Запись графы B корректировки.
+    /// </summary>
+    public class GBItemKdt : GBItem
+    {
+        public GBItemKdt(SaveObject mainObject) : base(mainObject)
+        {
+        }
+    }
+}

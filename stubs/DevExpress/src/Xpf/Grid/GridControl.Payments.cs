@@ -1,0 +1,76 @@
+// Stand-in for DevExpress.Xpf.Grid.GridControl (members of the payment windows): total summaries of
+// the shown rows. Sum/Min/Max/Count/Average are computed here, Custom by the CustomSummary handler.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using DevExpress.Data;
+
+namespace DevExpress.Xpf.Grid
+{
+	public partial class GridControl
+	{
+		public ObservableCollection<GridSummaryItem> TotalSummary { get; } = new ObservableCollection<GridSummaryItem>();
+
+		public event CustomSummaryEventHandler CustomSummary;
+
+		/// <summary>
+		/// Computes the total summaries again and stores them in the columns' TotalSummaries.
+		/// </summary>
+		public void UpdateTotalSummary()
+		{
+			foreach (GridColumn column in Columns)
+			{
+				column.TotalSummaries = new List<GridTotalSummaryData>();
+			}
+			foreach (GridSummaryItem item in TotalSummary.ToList())
+			{
+				GridColumn column = Columns.FirstOrDefault(c => c.FieldName == item.FieldName) ?? new GridColumn { FieldName = item.FieldName };
+				object value = CalcTotal(item, column);
+				column.TotalSummaries.Add(new GridTotalSummaryData(item, value));
+			}
+		}
+
+		private object CalcTotal(GridSummaryItem item, GridColumn column)
+		{
+			int count = View?.RowCount ?? 0;
+			List<KeyValuePair<int, object>> rows = new List<KeyValuePair<int, object>>();
+			for (int handle = 0; handle < count; handle++)
+			{
+				rows.Add(new KeyValuePair<int, object>(handle, View.GetRowByHandle(handle)));
+			}
+			if (item.SummaryType == SummaryItemType.Custom)
+			{
+				CustomSummaryEventArgs start = new CustomSummaryEventArgs(item, CustomSummaryProcess.Start, -1, null, null, null);
+				CustomSummary?.Invoke(this, start);
+				object total = start.TotalValue;
+				foreach (KeyValuePair<int, object> row in rows)
+				{
+					CustomSummaryEventArgs calc = new CustomSummaryEventArgs(item, CustomSummaryProcess.Calculate, row.Key, row.Value, column.GetCellValue(row.Value), total);
+					CustomSummary?.Invoke(this, calc);
+					total = calc.TotalValue;
+				}
+				CustomSummaryEventArgs finish = new CustomSummaryEventArgs(item, CustomSummaryProcess.Finalize, -1, null, null, total);
+				CustomSummary?.Invoke(this, finish);
+				return finish.TotalValue;
+			}
+			List<decimal> values = rows.Select(r => column.GetCellValue(r.Value)).Where(v => v != null && !(v is string s && s.Length == 0))
+				.Select(v => Convert.ToDecimal(v)).ToList();
+			switch (item.SummaryType)
+			{
+				case SummaryItemType.Sum:
+					return values.Sum();
+				case SummaryItemType.Min:
+					return values.Count == 0 ? (object)null : values.Min();
+				case SummaryItemType.Max:
+					return values.Count == 0 ? (object)null : values.Max();
+				case SummaryItemType.Count:
+					return rows.Count;
+				case SummaryItemType.Average:
+					return values.Count == 0 ? (object)null : values.Average();
+				default:
+					return null;
+			}
+		}
+	}
+}
