@@ -71,5 +71,54 @@ namespace Tests
             Assert.AreEqual(15M, gb.TotalAmount);
             Assert.IsTrue(gb.HasData);
         }
+            private static GTD CostsDocument(int resolution, params (decimal g42, decimal g45, decimal g35)[] goods)
+        {
+            var gtd = new GTD { Resolution = resolution };
+            foreach (var g in goods)
+            {
+                var goody = new GTDGoody { g45 = g.g45, g35 = g.g35 };
+                goody.g42.Count = g.g42;
+                gtd.Goodys.Add(goody);
+            }
+            return gtd;
+        }
+
+        [TestMethod]
+        public void TableCosts_ManualRowTotalIsSumOfGoods()
+        {
+            var gtd = CostsDocument(1, (10M, 10M, 1M), (20M, 20M, 2M));
+            gtd.Goodys[0].TableCostG17 = 12.5M;
+            gtd.Goodys[1].TableCostG17 = 7.25M;
+            gtd.TableCosts.TotalG17.AllocationAlgorithm = AllocationAlgorithm.Manually;
+
+            gtd.TableCosts.RecalcGoodys();
+
+            Assert.AreEqual(19.75M, gtd.TableCosts.TotalG17.Value);
+            Assert.AreEqual(12.5M, gtd.Goodys[0].TableCostG17);
+        }
+
+        [TestMethod]
+        public void TableCosts_ByWeight_CentsGoToLastHeaviestGoody()
+        {
+            var gtd = CostsDocument(1, (1M, 1M, 5M), (1M, 1M, 5M), (1M, 1M, 5M));
+            gtd.TableCosts.TotalG15.Value = 10M;
+
+            gtd.TableCosts.RecalcGoodys();
+
+            CollectionAssert.AreEqual(new[] { 3.33M, 3.33M, 3.34M }, gtd.Goodys.Select(g => g.TableCostG15).ToArray());
+        }
+
+        [TestMethod]
+        public void TableCosts_ByCostInResolution2_CentsGoToFirstMaxG42()
+        {
+            var gtd = CostsDocument(2, (101M, 1M, 1M), (100M, 1M, 9M), (100M, 1M, 2M));
+            gtd.TableCosts.CalcCostMode = CalcCostMode.cm42to45;
+            gtd.TableCosts.TotalG17.AllocationAlgorithm = AllocationAlgorithm.CostPrice;
+            gtd.TableCosts.TotalG17.Value = 7M;
+
+            gtd.TableCosts.RecalcGoodys();
+
+            CollectionAssert.AreEqual(new[] { 2.34M, 2.33M, 2.33M }, gtd.Goodys.Select(g => g.TableCostG17).ToArray());
+        }
     }
 }

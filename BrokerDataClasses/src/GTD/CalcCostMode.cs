@@ -13,5 +13,11 @@ namespace BrokerDataClasses
         AddotionalOnly,
         CalcMergeIfExceptsFields,
         RateEachInvoice,
+
+        /// <summary>Расчёт от фактурной стоимости (гр. 42) к таможенной (гр. 45).</summary>
+        cm42to45 = Calc42to45,
+
+        /// <summary>Расчёт от таможенной стоимости (гр. 45) к фактурной (гр. 42).</summary>
+        cm45to42 = RateEachInvoice + 1,
     }
 }

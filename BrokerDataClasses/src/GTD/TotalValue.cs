@@ -3,7 +3,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Итоговое значение, введённое вручную.
     /// </summary>
-    public class TotalValue
+    public partial class TotalValue
     {
         public decimal Count { get; set; }
     }

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    public partial class TableCosts
+    {
+        private List<TotalValue> fTotalCostList;
+
+        // Строки таблицы в порядке граф ДТС-1 13а-24.
+        public TotalValue TotalG13a { get { return Total(ChargesAndDeductionsType.ExciseTax); } }
+
+        public TotalValue TotalG13b { get { return Total(ChargesAndDeductionsType.Vat); } }
+
+        public TotalValue TotalG14a { get { return Total(ChargesAndDeductionsType.StateDuty); } }
+
+        public TotalValue TotalG14b { get { return Total(ChargesAndDeductionsType.CustomDuty); } }
+
+        public TotalValue TotalG14v { get { return Total(ChargesAndDeductionsType.AntidumpingDuty); } }
+
+        public TotalValue TotalG14g { get { return Total(ChargesAndDeductionsType.SpecialDuty); } }
+
+        public TotalValue TotalG15 { get { return Total(ChargesAndDeductionsType.CustomsFee); } }
+
+        public TotalValue TotalG16 { get { return Total(ChargesAndDeductionsType.SpecialCommission); } }
+
+        public TotalValue TotalG17 { get { return Total(ChargesAndDeductionsType.OtherCharges); } }
+
+        public TotalValue TotalG18 { get { return Total(ChargesAndDeductionsType.InterestRateFee); } }
+
+        public TotalValue TotalG19 { get { return Total(ChargesAndDeductionsType.PenaltyPenalties); } }
+
+        public TotalValue TotalG21 { get { return Total(ChargesAndDeductionsType.ValueConsumedServices); } }
+
+        public TotalValue TotalG22 { get { return Total(ChargesAndDeductionsType.OtherDeductions); } }
+
+        public TotalValue TotalG23 { get { return Total(ChargesAndDeductionsType.FinalPayment); } }
+
+        public TotalValue TotalEx11 { get { return Total(ChargesAndDeductionsType.VatUndefined); } }
+
+        /// <summary>
+        /// Все строки начислений и вычетов (по умолчанию распределяются по весу брутто).
+        /// </summary>
+        public List<TotalValue> TotalCostList
+        {
+            get
+            {
+                if (fTotalCostList == null)
+                {
+                    fTotalCostList = Enum.GetValues(typeof(ChargesAndDeductionsType)).Cast<ChargesAndDeductionsType>().Distinct()
+                        .Select(t => new TotalValue { MainObject = this, ChargesAndDeductionsType = t, Name = Description(t), AllocationAlgorithm = AllocationAlgorithm.WeightBrutto })
+                        .ToList();
+                }
+                return fTotalCostList;
+            }
+        }
+
+        private TotalValue Total(ChargesAndDeductionsType type)
+        {
+            return TotalCostList.First(t => t.ChargesAndDeductionsType == type);
+        }
+
+        private static string Description(ChargesAndDeductionsType type)
+        {
+            // У строки несколько имён (графы, начисления и вычеты); описание есть у основного.
+            DescriptionAttribute attribute = typeof(ChargesAndDeductionsType).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                .Where(f => (ChargesAndDeductionsType)f.GetValue(null) == type)
+                .Select(f => (DescriptionAttribute)Attribute.GetCustomAttribute(f, typeof(DescriptionAttribute)))
+                .FirstOrDefault(a => a != null);
+            return attribute?.Description ?? type.ToString();
+        }
+
+        /// <summary>
+        /// Товары, по которым распределяются суммы: товары документа без итоговых товаров списков.
+        /// </summary>
+        public List<GTDGoody> GetTableCostGoodyList()
+        {
+            GTD gtd = MainObject as GTD;
+            return gtd == null ? new List<GTDGoody>() : gtd.VirtualGoodys.Where(g => !g.IsTotalGoody).ToList();
+        }
+
+        /// <summary>
+        /// Итог строки, распределяемой вручную, - сумма её значений по товарам (как итог столбца таблицы по товарам).
+        /// </summary>
+        public void CalcSumOnTable(ChargesAndDeductionsType type)
+        {
+            Total(type).Value = GetTableCostGoodyList().Sum(g => GetGoodyValue(g, type));
+        }
+
+        /// <summary>
+        /// Строка снова распределяется по весу брутто, её значения по товарам обнуляются.
+        /// </summary>
+        public void SetDefaultValue(ChargesAndDeductionsType type)
+        {
+            Total(type).AllocationAlgorithm = AllocationAlgorithm.WeightBrutto;
+            foreach (GTDGoody goody in GetTableCostGoodyList())
+            {
+                SetGoodyValue(goody, type, 0M);
+            }
+            Total(type).Value = 0M;
+        }
+
+        /// <summary>
+        /// Распределяет суммы строк по товарам выбранным для строки способом: доля товара - сумма,
+        /// умноженная на отношение его базы (вес брутто, стоимость) к сумме баз, округлённая до
+        /// копеек; остаток округления отдаётся одному товару, так что сумма долей равна сумме строки.
+        /// Строки, распределяемые вручную, не меняются, их итог - сумма по товарам.
+        /// </summary>
+        public void RecalcGoodys()
+        {
+            List<GTDGoody> goods = GetTableCostGoodyList();
+            if (goods.Count == 0)
+            {
+                return;
+            }
+            foreach (TotalValue total in TotalCostList)
+            {
+                if (total.AllocationAlgorithm == AllocationAlgorithm.Manually)
+                {
+                    CalcSumOnTable(total.ChargesAndDeductionsType);
+                    continue;
+                }
+                decimal[] shares = Allocate(total.Value, goods.Select(g => AllocationBase(g, total.AllocationAlgorithm)).ToList(), ResidualRecipient(goods));
+                for (int i = 0; i < goods.Count; i++)
+                {
+                    SetGoodyValue(goods[i], total.ChargesAndDeductionsType, shares[i]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// База распределения товара: вес брутто (гр. 35) или стоимость - фактурная (гр. 42), а при
+        /// расчёте от таможенной стоимости (cm45to42) - таможенная (гр. 45).
+        /// </summary>
+        private decimal AllocationBase(GTDGoody goody, AllocationAlgorithm algorithm)
+        {
+            if (algorithm == AllocationAlgorithm.CostPrice)
+            {
+                return CalcCostMode == CalcCostMode.cm45to42 ? goody.g45 : goody.g42.Count;
+            }
+            return goody.g35;
+        }
+
+        /// <summary>
+        /// Товар, которому отдаётся остаток округления: во второй резолюции - первый товар с
+        /// наибольшей гр. 42 (cm42to45) или гр. 45 (cm45to42); иначе - последний товар с наибольшим весом брутто.
+        /// </summary>
+        private int ResidualRecipient(List<GTDGoody> goods)
+        {
+            GTD gtd = MainObject as GTD;
+            int recipient = 0;
+            for (int i = 1; i < goods.Count; i++)
+            {
+                if (gtd != null && gtd.Resolution == 2 && CalcCostMode == CalcCostMode.cm42to45)
+                {
+                    if (goods[i].g42.Count > goods[recipient].g42.Count) recipient = i;
+                }
+                else if (gtd != null && gtd.Resolution == 2 && CalcCostMode == CalcCostMode.cm45to42)
+                {
+                    if (goods[i].g45 > goods[recipient].g45) recipient = i;
+                }
+                else if (goods[i].g35 >= goods[recipient].g35)
+                {
+                    recipient = i;
+                }
+            }
+            return recipient;
+        }
+
+        /// <summary>
+        /// Доли суммы по базам, округлённые до копеек (половина - от нуля); остаток округления - товару
+        /// recipient. При нулевой сумме баз вся сумма достаётся ему.
+        /// </summary>
+        public static decimal[] Allocate(decimal total, IList<decimal> bases, int recipient)
+        {
+            decimal[] shares = new decimal[bases.Count];
+            decimal baseSum = bases.Sum();
+            if (baseSum != 0M)
+            {
+                for (int i = 0; i < bases.Count; i++)
+                {
+                    shares[i] = Utils.Round(total * bases[i] / baseSum, 2);
+                }
+            }
+            if (shares.Length > 0)
+            {
+                shares[recipient] += total - shares.Sum();
+            }
+            return shares;
+        }
+
+        private static decimal GetGoodyValue(GTDGoody goody, ChargesAndDeductionsType type)
+        {
+            switch (type)
+            {
+                case ChargesAndDeductionsType.ExciseTax: return goody.TableCostG13a;
+                case ChargesAndDeductionsType.Vat: return goody.TableCostG13b;
+                case ChargesAndDeductionsType.StateDuty: return goody.TableCostG14a;
+                case ChargesAndDeductionsType.CustomDuty: return goody.TableCostG14b;
+                case ChargesAndDeductionsType.AntidumpingDuty: return goody.TableCostG14v;
+                case ChargesAndDeductionsType.SpecialDuty: return goody.TableCostG14g;
+                case ChargesAndDeductionsType.CustomsFee: return goody.TableCostG15;
+                case ChargesAndDeductionsType.SpecialCommission: return goody.TableCostG16;
+                case ChargesAndDeductionsType.OtherCharges: return goody.TableCostG17;
+                case ChargesAndDeductionsType.InterestRateFee: return goody.TableCostG18;
+                case ChargesAndDeductionsType.PenaltyPenalties: return goody.TableCostG19;
+                case ChargesAndDeductionsType.ValueConsumedServices: return goody.TableCostG21;
+                case ChargesAndDeductionsType.OtherDeductions: return goody.TableCostG22;
+                case ChargesAndDeductionsType.FinalPayment: return goody.TableCostG23;
+                default: return goody.TableCostEX11;
+            }
+        }
+
+        private static void SetGoodyValue(GTDGoody goody, ChargesAndDeductionsType type, decimal value)
+        {
+            switch (type)
+            {
+                case ChargesAndDeductionsType.ExciseTax: goody.TableCostG13a = value; break;
+                case ChargesAndDeductionsType.Vat: goody.TableCostG13b = value; break;
+                case ChargesAndDeductionsType.StateDuty: goody.TableCostG14a = value; break;
+                case ChargesAndDeductionsType.CustomDuty: goody.TableCostG14b = value; break;
+                case ChargesAndDeductionsType.AntidumpingDuty: goody.TableCostG14v = value; break;
+                case ChargesAndDeductionsType.SpecialDuty: goody.TableCostG14g = value; break;
+                case ChargesAndDeductionsType.CustomsFee: goody.TableCostG15 = value; break;
+                case ChargesAndDeductionsType.SpecialCommission: goody.TableCostG16 = value; break;
+                case ChargesAndDeductionsType.OtherCharges: goody.TableCostG17 = value; break;
+                case ChargesAndDeductionsType.InterestRateFee: goody.TableCostG18 = value; break;
+                case ChargesAndDeductionsType.PenaltyPenalties: goody.TableCostG19 = value; break;
+                case ChargesAndDeductionsType.ValueConsumedServices: goody.TableCostG21 = value; break;
+                case ChargesAndDeductionsType.OtherDeductions: goody.TableCostG22 = value; break;
+                case ChargesAndDeductionsType.FinalPayment: goody.TableCostG23 = value; break;
+                default: goody.TableCostEX11 = value; break;
+            }
+        }
+    }
+}
