@@ -8,7 +8,7 @@ namespace BrokerDataClasses
 {
     public partial class TableCosts
     {
-        private List<TotalValue> fTotalCostList;
+        private TotalValue[] fTotals;
 
         // Строки таблицы в порядке граф ДТС-1 13а-24.
         public TotalValue TotalG13a { get { return Total(ChargesAndDeductionsType.ExciseTax); } }
@@ -42,25 +42,30 @@ namespace BrokerDataClasses
         public TotalValue TotalEx11 { get { return Total(ChargesAndDeductionsType.VatUndefined); } }
 
         /// <summary>
-        /// Все строки начислений и вычетов (по умолчанию распределяются по весу брутто).
+        /// Все строки начислений и вычетов (по умолчанию распределяются по весу брутто); новый список при каждом чтении.
         /// </summary>
         public List<TotalValue> TotalCostList
         {
+            get { return Totals.ToList(); }
+        }
+
+        private TotalValue[] Totals
+        {
             get
             {
-                if (fTotalCostList == null)
+                if (fTotals == null)
                 {
-                    fTotalCostList = Enum.GetValues(typeof(ChargesAndDeductionsType)).Cast<ChargesAndDeductionsType>().Distinct()
+                    fTotals = Enum.GetValues(typeof(ChargesAndDeductionsType)).Cast<ChargesAndDeductionsType>().Distinct()
                         .Select(t => new TotalValue { MainObject = this, ChargesAndDeductionsType = t, Name = Description(t), AllocationAlgorithm = AllocationAlgorithm.WeightBrutto })
-                        .ToList();
+                        .ToArray();
                 }
-                return fTotalCostList;
+                return fTotals;
             }
         }
 
         private TotalValue Total(ChargesAndDeductionsType type)
         {
-            return TotalCostList.First(t => t.ChargesAndDeductionsType == type);
+            return Totals[(int)type];
         }
 
         private static string Description(ChargesAndDeductionsType type)
@@ -116,7 +121,7 @@ namespace BrokerDataClasses
             {
                 return;
             }
-            foreach (TotalValue total in TotalCostList)
+            foreach (TotalValue total in Totals)
             {
                 if (total.AllocationAlgorithm == AllocationAlgorithm.Manually)
                 {
