@@ -65,6 +65,62 @@ namespace Tests
         }
 
         [TestMethod]
+        public void MdpCarnetBoxesAndGoodsSurviveTheFile()
+        {
+            BrokerDataClasses.MDP.MDP mdp = new BrokerDataClasses.MDP.MDP();
+            mdp.Carrier.OrganizationName = "ТрансАзия";
+            mdp.Carrier.TIRHolderID = "KAZ/123/45";
+            mdp.Carrier.ITN = new ITN();
+            mdp.Carrier.ITN.ParentObject = mdp.Carrier;
+            mdp.Driver.SurName = "Ахметов";
+            mdp.Driver.IdentityCard.IdentityCardCode = 21;
+            mdp.Transport.List.Add(new BrokerDataClasses.MDP.TransportItem(mdp) { TransportIdentifier = "123ABC02" });
+            mdp.PBBorderCustoms.Code = "55201";
+            mdp.ShipmentInfo[0].Consignee.OrganizationName = "Получатель";
+            mdp.ShipmentInfo[0].IdentityMark.Add(new BrokerDataClasses.MDP.IdentityMarkInfo(mdp) { IdentityNumber = "P-77" });
+            BrokerDataClasses.MDP.MDPGoods goods = mdp.ShipmentInfo[0].Goods[0];
+            goods.TNVEDCode = "8703210000";
+            goods.PackingInfo.List.Add(new BrokerDataClasses.MDP.PackingInfoTypeItem(mdp) { PackingCode = "PK", PackingQuantity = 4 });
+            goods.PrecedingDocuments.List.Add(new BrokerDataClasses.MDP.PrecedingDocumentItem(mdp) { PrecedingDocumentNumber = "10702020/010126/0000001" });
+            goods.PrecedingDocuments.List.Add(new BrokerDataClasses.MDP.PrecedingDocumentItem(mdp));
+            mdp.ShipmentInfo[0].Goods.Add(new BrokerDataClasses.MDP.MDPGoods(mdp));
+            // The goods page's "for all goods": the document goes to every other goods item.
+            mdp.DocumentItemForAll(goods.PrecedingDocuments.List[0], 0, 0);
+            Assert.AreEqual("10702020/010126/0000001", mdp.ShipmentInfo[0].Goods[1].PrecedingDocuments.List[0].PrecedingDocumentNumber);
+            // Blank rows go; filled ones stay.
+            mdp.ShipmentInfo[0].RemoveBlankRows();
+            Assert.AreEqual(1, goods.PrecedingDocuments.List.Count);
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xd3");
+            try
+            {
+                mdp.SaveToFile(file);
+                BrokerDataClasses.MDP.MDP loaded = new BrokerDataClasses.MDP.MDP();
+                bool rebound = false;
+                loaded.ResetBindingMDP += (s, e) => rebound = true;
+                loaded.LoadFromFile(file);
+                Assert.IsTrue(rebound);
+                Assert.AreEqual("ТрансАзия", loaded.Carrier.OrganizationName);
+                Assert.AreEqual("KAZ/123/45", loaded.Carrier.TIRHolderID);
+                Assert.AreEqual("Ахметов", loaded.Driver.SurName);
+                Assert.AreEqual(21, loaded.Driver.IdentityCard.IdentityCardCode);
+                Assert.AreEqual("123ABC02", loaded.Transport.List[0].TransportIdentifier);
+                Assert.AreEqual("55201", loaded.PBBorderCustoms.Code);
+                Assert.AreEqual("Получатель", loaded.ShipmentInfo[0].Consignee.OrganizationName);
+                Assert.AreEqual("P-77", loaded.ShipmentInfo[0].IdentityMark[0].IdentityNumber);
+                BrokerDataClasses.MDP.MDPGoods g = loaded.ShipmentInfo[0].Goods[0];
+                Assert.AreEqual("8703210000", g.TNVEDCode);
+                Assert.AreEqual(4m, g.PackingInfo.List[0].PackingQuantity);
+                Assert.AreEqual(1, g.PrecedingDocuments.List.Count);
+                Assert.AreEqual(2, loaded.ShipmentInfo[0].Goods[1].GoodyNum);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [TestMethod]
         public void StatementBoxesAndGoodsSurviveTheFile()
         {
             StatementDoc doc = new StatementDoc { Number1 = "55301", G1 = "ДГД по г. Алматы", G6_inoutInx = 1, G9 = 1500m, DocumentType = 2 };

@@ -15,6 +15,7 @@ using BrokerDataClasses.MDP;
 using DevExpress.Xpf.Editors;
 using CommonControl;
 using Service = BrokerDataClasses.Service;
+using PresentedDocumentsItem = BrokerDataClasses.ExpresDT.PresentedDocumentsItem;
 
 namespace Broker.MDP
 {
@@ -28,7 +29,7 @@ namespace Broker.MDP
         /// the focused row, and paste reads its current values at paste time.
         /// </summary>
         public BrokerDataClasses.MDP.PrecedingDocumentItem PrecedingDocument_bufer;
-        public BrokerDataClasses.MDP.PresentedDocumentsItem PrecededDocument_bufer;
+        public PresentedDocumentsItem PrecededDocument_bufer;
         #region VARIABLES
 
 

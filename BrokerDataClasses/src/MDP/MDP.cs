@@ -20,9 +20,20 @@ namespace BrokerDataClasses.MDP
     /// заголовком DocumentType/Date/Version/FileType, как его выгружает список документов.
     /// </summary>
     [SaveClass(AutoIncKey = false, TableName = "MDP", IsHistoryTable = false)]
-    public class MDP : SaveObject
+    public partial class MDP : SaveObject
     {
-        private static readonly XmlSerializer RootSerializer = new XmlSerializer(typeof(MDP), new XmlRootAttribute("Root"));
+        private static readonly XmlSerializer RootSerializer = new XmlSerializer(typeof(MDP), IgnoreOwnerLinks(), new Type[0], new XmlRootAttribute("Root"), null);
+
+        /// <summary>
+        /// The participants' ITN.ParentObject leads back to the participant; the document keeps no
+        /// such link.
+        /// </summary>
+        private static XmlAttributeOverrides IgnoreOwnerLinks()
+        {
+            XmlAttributeOverrides overrides = new XmlAttributeOverrides();
+            overrides.Add(typeof(ITN), nameof(ITN.ParentObject), new XmlAttributes { XmlIgnore = true });
+            return overrides;
+        }
 
         private string fNumID;
         private string fComment;
@@ -386,6 +397,8 @@ namespace BrokerDataClasses.MDP
                     goods.MainObject = this;
                 }
             }
+            // The pages bound to the old shipments and goods bind again.
+            ResetBindingMDP?.Invoke(this, EventArgs.Empty);
         }
     }
 }

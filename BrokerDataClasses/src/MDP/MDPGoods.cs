@@ -6,7 +6,7 @@ namespace BrokerDataClasses.MDP
     /// <summary>
     /// Товар товарной партии книжки МДП.
     /// </summary>
-    public class MDPGoods : SaveObject
+    public partial class MDPGoods : SaveObject
     {
         private string fTNVEDCode;
         private string fDescription;

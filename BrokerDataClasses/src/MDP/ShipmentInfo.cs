@@ -9,7 +9,7 @@ namespace BrokerDataClasses.MDP
     /// Товарная партия книжки МДП: её товары и итоги по ним. Итоги (Sum*) считаются по товарам;
     /// при любом изменении списка товаров или товара сообщается об изменении всех итогов.
     /// </summary>
-    public class ShipmentInfo : SaveObject
+    public partial class ShipmentInfo : SaveObject
     {
         private decimal fTotalPlacesQuantity;
 

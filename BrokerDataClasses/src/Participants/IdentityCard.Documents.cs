@@ -21,6 +21,17 @@ namespace BrokerDataClasses
             }
         }
 
+        /// <summary>Код вида документа числом (IdentityCardType); 0 - вид не выбран.</summary>
+        [XmlIgnore]
+        public int IdentityCardCode
+        {
+            get { return int.TryParse(IdentityCardType, out int code) ? code : 0; }
+            set { IdentityCardType = value == 0 ? null : value.ToString(); }
+        }
+
+        /// <summary>Идентификационный номер физического лица.</summary>
+        public string IDNumberFizL { get; set; }
+
         /// <summary>Сообщает формам, что StringValue надо перечитать.</summary>
         public void ReCalcStringValue()
         {

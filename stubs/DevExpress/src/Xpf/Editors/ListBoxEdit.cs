@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace DevExpress.Xpf.Editors
 {
-	public class ListBoxEdit : ListBox
+	public partial class ListBoxEdit : ListBox
 	{
 	}
 }

@@ -9,7 +9,7 @@ using System.Windows.Threading;
 
 namespace DevExpress.Xpf.Grid
 {
-	public class GridControl : ContentControl
+	public partial class GridControl : ContentControl
 	{
 		public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(GridControl),
 			new PropertyMetadata(null, (d, e) => ((GridControl)d).OnItemsSourceChanged(e.OldValue, e.NewValue)));

@@ -5,7 +5,7 @@ using System.ComponentModel;
 
 namespace DevExpress.Xpf.Editors.Settings
 {
-	public class ComboBoxEditSettings : BaseEditSettings
+	public partial class ComboBoxEditSettings : BaseEditSettings
 	{
 		public string DisplayMember { get; set; }
 

@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace DevExpress.Xpf.Editors.Settings
 {
-	public class TextEditSettings : BaseEditSettings
+	public partial class TextEditSettings : BaseEditSettings
 	{
 		public TextWrapping TextWrapping { get; set; } = TextWrapping.NoWrap;
 
