@@ -14,7 +14,6 @@ using CommonControl;
 using Core;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
-using Reflector;
 using Sector.Core;
 
 namespace Broker.GTD
@@ -423,7 +422,7 @@ namespace Broker.GTD
                 {
                     if (ExcelImportDlg.IsAllGoodys)
                     {
-                        BindingList<GTDGoody> goodys = (DataSource.MainObject.MainObject as GTD).Goodys;
+                        List<GTDGoody> goodys = (DataSource.MainObject.MainObject as GTD).Goodys;
                         foreach (GTDGoody goody in goodys)
                         {
                             // BeginLoad/EndLoad wrap the batch, with EndLoad in finally. VAT rates
