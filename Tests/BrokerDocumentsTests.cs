@@ -54,6 +54,8 @@ namespace Tests
                 Assert.AreEqual(999.99m, g.g42.Count);
                 Assert.AreEqual("ЛР;ЗП", g.RestrictionSign_sum);
                 Assert.AreEqual("02015", g.g44.List[0].DocumentCode);
+                // The box-44 editor reaches the declaration through the box's owner.
+                Assert.AreSame(loaded, g.g44.GetParentObject<TD>());
                 Assert.AreEqual(2, g.MDP_PartNumber);
                 CollectionAssert.AreEqual(new[] { 1, 2 }, loaded.MdpNumParts);
                 Assert.AreEqual(1, loaded.Goodys[1].MDP_PartNumber);

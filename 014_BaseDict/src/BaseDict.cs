@@ -18,7 +18,7 @@ using Sector.Core;
 
 namespace BaseDict
 {
-	public class DictionaryList : List<object>
+	public partial class DictionaryList : List<object>
 	{
 		public DictionaryList()
 		{

@@ -10,5 +10,6 @@ namespace BrokerDataClasses
         Back,
         ZeroDeclaration,
         Экспорт = Export,
+        export = Export,
     }
 }

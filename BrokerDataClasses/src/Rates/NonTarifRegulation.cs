@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Заглушка мер нетарифного регулирования (перечня приложения № 1 в репозитории нет): код в него не входит.
     /// </summary>
-    public static class NonTarifRegulation
+    public static partial class NonTarifRegulation
     {
         public static bool IsCodeInApp1(string tnved, DateTime date)
         {

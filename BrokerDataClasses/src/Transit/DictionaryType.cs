@@ -3,7 +3,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Номера справочников графы 52 ТД (AppData.Dictionarys.GetDictionary).
     /// </summary>
-    public static class DictionaryType
+    public static partial class DictionaryType
     {
         /// <summary>Случаи непредоставления обеспечения.</summary>
         public const int NoGuaranteeCauses = (int)DictionarysID.sprExceptions;

@@ -7,7 +7,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Графа 52 ТД по решению 2: предоставлено ли обеспечение, причина непредоставления и документы.
     /// </summary>
-    public class G52_r2 : SaveObject
+    public partial class G52_r2 : SaveObject
     {
         public bool GuaranteePresent { get; set; }
 

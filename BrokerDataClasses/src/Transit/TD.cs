@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using Sector.Core;
 
 namespace BrokerDataClasses.Transit
@@ -12,6 +13,6 @@ namespace BrokerDataClasses.Transit
 
         public Regime Regime { get; set; } = new Regime();
 
-        public List<TDGoody> Goodys { get; set; } = new List<TDGoody>();
+        public BindingList<TDGoody> Goodys { get; set; } = new BindingList<TDGoody>();
     }
 }

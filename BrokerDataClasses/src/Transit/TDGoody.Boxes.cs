@@ -1,4 +1,5 @@
 using System.Xml.Serialization;
+using Sector.Core;
 
 namespace BrokerDataClasses.Transit
 {
@@ -10,7 +11,19 @@ namespace BrokerDataClasses.Transit
         public TDGoody()
         {
             g31 = new G31 { MainObject = this };
+            g44 = new G44();
         }
+
+        /// <summary>Новый товар декларации td.</summary>
+        public TDGoody(SaveObject td) : this()
+        {
+            MainObject = td;
+        }
+
+        /// <summary>Отправитель и получатель товара (по партиям книжки МДП); с основного листа - графы 2 и 8 ТД.</summary>
+        public G2 G2 { get; set; } = new G2();
+
+        public G8 G8 { get; set; } = new G8();
 
         /// <summary>Графа 31: описание товара.</summary>
         public G31 g31 { get; set; }
@@ -41,8 +54,19 @@ namespace BrokerDataClasses.Transit
         /// <summary>Графа 42: стоимость товара и валюта.</summary>
         public Money g42 { get; set; } = new Money();
 
-        /// <summary>Графа 44: документы товара.</summary>
-        public G44 g44 { get; set; } = new G44();
+        private G44 fg44;
+
+        /// <summary>Графа 44: документы товара; её владелец - товар (и после чтения файла).</summary>
+        public G44 g44
+        {
+            get { return fg44; }
+            set
+            {
+                fg44 = value;
+                if (value != null)
+                    value.MainObject = this;
+            }
+        }
 
         /// <summary>Номер партии книжки МДП, к которой относится товар (с 1).</summary>
         public int MDP_PartNumber { get; set; } = 1;
