@@ -69,5 +69,27 @@ namespace Tests
             Assert.AreEqual("Все ДТ", items[0].ToString());
             Assert.AreEqual((int)DocStatusEnum.InRegistry, (int)items[2].Value);
         }
+        /// <summary>
+        /// The notification to resolution 130 groups the chosen goods by subpoint, in letter order, each goods item
+        /// numbered by its place in the declaration; goods without a subpoint stay out.
+        /// </summary>
+        [TestMethod]
+        public void Notification130GroupsGoodsBySubpoint()
+        {
+            var gtd = new GTD();
+            for (int i = 0; i < 3; i++)
+                gtd.Goodys.Add(new GTDGoody { ID = Guid.NewGuid(), g33 = "000000000" + i });
+            var subpoints = new System.Collections.Generic.Dictionary<Guid, string>
+            {
+                { gtd.Goodys[0].ID, "б" }, { gtd.Goodys[1].ID, "" }, { gtd.Goodys[2].ID, "а" }
+            };
+
+            var blocks = NotificationResolution130.BuildBlocks(gtd, subpoints);
+
+            Assert.AreEqual(2, blocks.Count);
+            Assert.AreEqual("а", blocks[0].Subpoint);
+            Assert.AreEqual(3, blocks[0].Goods[0].Num);
+            Assert.AreEqual("0000000000", blocks[1].Goods[0].Code);
+        }
     }
 }
