@@ -106,10 +106,32 @@ namespace Broker
         private CommonLib.ProgressWindow progress_win;
 
         /// <summary>
+        /// The currency-rates window of the open document, while it is open (MainWindow.3 moves it to the document
+        /// of the selected tab).
+        /// </summary>
+        private CommonLib.FormViewMainCurrencyRate fCurrencyWindow;
+
+        /// <summary>
+        /// The page of the DTS form 3 (a new canvas each time the page is built).
+        /// </summary>
+        private Canvas canvasDTS3;
+
+        /// <summary>
+        /// The program's folder (without the closing separator): the one-time ribbon layout file is read from it.
+        /// </summary>
+        private readonly string appPath = Core.FileUtils.GetPath().TrimEnd('\\', '/');
+
+        /// <summary>
+        /// The file given at start (from GTM): opened when the window has loaded instead of the autosave restore.
+        /// </summary>
+        private string fileFromGTM;
+
+        /// <summary>
         /// fileName: a document to open at start; empty opens none.
         /// </summary>
         public MainWindow(string fileName)
         {
+            fileFromGTM = fileName;
             InitializeComponent();
             BrokerDataClasses.Service.DocumentCreationWorkflow.AskResolution = () => NewDocumentCreatorWindow.AskResolution(this);
             OnCreated();
