@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace DevExpress.Xpf.Bars
 {
-	public class BarItem : FrameworkContentElement
+	public partial class BarItem : FrameworkContentElement
 	{
 		public static readonly DependencyProperty IsVisibleProperty =
 			DependencyProperty.Register(nameof(IsVisible), typeof(bool), typeof(BarItem), new PropertyMetadata(true));

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace DevExpress.Xpf.Ribbon
 {
-	public class RibbonControl : ContentControl
+	public partial class RibbonControl : ContentControl
 	{
 		public bool IsMinimized { get; set; }
 
