@@ -69,6 +69,7 @@ namespace Tests
             Assert.AreEqual("Все ДТ", items[0].ToString());
             Assert.AreEqual((int)DocStatusEnum.InRegistry, (int)items[2].Value);
         }
+
         /// <summary>
         /// The notification to resolution 130 groups the chosen goods by subpoint, in letter order, each goods item
         /// numbered by its place in the declaration; goods without a subpoint stay out.
