@@ -909,17 +909,5 @@ namespace Broker
 			// The resolution chosen in the dialog is applied after the new GTD and its tabs exist.
 			SetResolution(result.IntResolution);
 		}
-		private string GetPath() => Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
-
-		public void SaveFocusedElement()
-		{
-			var focused = FocusManager.GetFocusedElement(this);
-			if (focused != null)
-			{
-				// Raising LostFocus makes the focused editor push its pending value to the binding
-				// source before the document is saved or replaced.
-				focused.RaiseEvent(new RoutedEventArgs(LostFocusEvent));
-			}
-		}
 	}
 }

@@ -1,13 +1,17 @@
+using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Threading;
 
 namespace Broker
 {
     /// <summary>
     /// The members of the MainWindow partials that the pages call and that need no other partial:
-    /// PageInfo and Resolution2ConversionCopyMarker (moved whole from MainWindow.15.xaml.cs) and the
-    /// progress bar of the status bar (moved whole from MainWindow.9.xaml.cs).
+    /// PageInfo and Resolution2ConversionCopyMarker (moved whole from MainWindow.15.xaml.cs), the
+    /// progress bar of the status bar (moved whole from MainWindow.9.xaml.cs), GetPath and
+    /// SaveFocusedElement (moved whole from MainWindow.2.xaml.cs, for MainWindow.1 and .8).
     /// </summary>
     public partial class MainWindow
     {
@@ -128,5 +132,18 @@ namespace Broker
 		}
 
         #endregion ProgressBar
+
+		private string GetPath() => Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
+
+		public void SaveFocusedElement()
+		{
+			var focused = FocusManager.GetFocusedElement(this);
+			if (focused != null)
+			{
+				// Raising LostFocus makes the focused editor push its pending value to the binding
+				// source before the document is saved or replaced.
+				focused.RaiseEvent(new RoutedEventArgs(LostFocusEvent));
+			}
+		}
     }
 }
