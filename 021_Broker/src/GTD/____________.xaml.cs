@@ -17,6 +17,7 @@ using BrokerDataClasses.PaymentGuaranteeCalculation;
 using CommonControl;
 using Sector.Core;
 using Window = System.Windows.Window;
+using G47 = BrokerDataClasses.G47;
 using DictionaryBase = BaseDict.BaseDictionary;
 
 namespace Broker.GTD
