@@ -8,12 +8,12 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Dictionarys;
-using BrokerDataClasses.AppData.Properties;
+using BrokerDataClasses.R2;
+using static BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.Service;
 using CommonControl;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.Validation;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Printing;
 using Sector.Core;
@@ -171,7 +171,7 @@ namespace Broker.GTD
                     var doc = g31s.MainObject as BrokerDataClasses.GTD;
                     if (doc is not null && doc.Resolution == 2)
 			        {
-                        __binding = new Binding(nameof(Goody.StringValueSTZ)) 
+                        __binding = new Binding(nameof(G40.StringValueSTZ)) 
                             { Source = g31s.g40, Mode = BindingMode.OneWay };
 				        _this.eSTZ.SetBinding(BaseEdit.EditValueProperty, __binding);
 			        }

@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using BrokerDataClasses;
+using BrokerDataClasses.Statement;
+using BrokerDataClasses.Transit;
+using Sector.Core;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace Tests
+{
+    /// <summary>
+    /// Broker's other documents (DTS, statement, MDP carnet, transit declaration): their pages are
+    /// WPF, so what runs here is the document model the pages bind, saved and read back.
+    /// </summary>
+    [TestClass]
+    public class BrokerDocumentsTests
+    {
+        [TestMethod]
+        public void TransitGoodsBoxesSurviveTheFile()
+        {
+            TD td = new TD((SaveObject)null) { MovementFeature = "МДП" };
+            TDGoody goody = new TDGoody { MainObject = td, GoodyNum = 1 };
+            td.Goodys.Add(goody);
+            // As the goods form (Broker.Transit.eGoods) edits them.
+            goody.G34Code = "CN";
+            goody.g35 = 120.5m;
+            goody.g37.G37_1 = "80";
+            goody.g37.G37_3 = "000";
+            goody.g41.CountValue = 3;
+            goody.g42.Currency.Code = "USD";
+            goody.g42.Count = 999.99m;
+            goody.RestrictionSign_lorlavio = "ЛР;ЗП";
+            goody.g44.List.Add(new G44_Data { DocumentCode = "02015" });
+            // A second MDP part is opened only once the first is in use.
+            Assert.IsTrue(td.IsAllowAddMdpNumPart());
+            goody.MDP_PartNumber = td.GetNextMdpNumPart();
+            Assert.AreEqual(2, goody.MDP_PartNumber);
+            td.Goodys.Add(new TDGoody { MainObject = td, GoodyNum = 2 });
+            Assert.IsFalse(new TD((SaveObject)null) { MdpPartCount = 2 }.IsAllowAddMdpNumPart());
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xt3");
+            try
+            {
+                td.SaveToFile(file, FileType.TTD);
+                TD loaded = new TD((SaveObject)null);
+                loaded.LoadFromFile(file);
+                TDGoody g = loaded.Goodys[0];
+                Assert.AreEqual("CN", g.G34Code);
+                Assert.AreEqual(120.5m, g.g35);
+                Assert.AreEqual("80", g.g37.G37_1);
+                Assert.AreEqual("000", g.g37.G37_3);
+                Assert.AreEqual(3m, g.g41.CountValue);
+                Assert.AreEqual("USD", g.g42.Currency.Code);
+                Assert.AreEqual(999.99m, g.g42.Count);
+                Assert.AreEqual("ЛР;ЗП", g.RestrictionSign_sum);
+                Assert.AreEqual("02015", g.g44.List[0].DocumentCode);
+                // The box-44 editor reaches the declaration through the box's owner.
+                Assert.AreSame(loaded, g.g44.GetParentObject<TD>());
+                Assert.AreEqual(2, g.MDP_PartNumber);
+                CollectionAssert.AreEqual(new[] { 1, 2 }, loaded.MdpNumParts);
+                Assert.AreEqual(1, loaded.Goodys[1].MDP_PartNumber);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [TestMethod]
+        public void MdpCarnetBoxesAndGoodsSurviveTheFile()
+        {
+            BrokerDataClasses.MDP.MDP mdp = new BrokerDataClasses.MDP.MDP();
+            mdp.Carrier.OrganizationName = "ТрансАзия";
+            mdp.Carrier.TIRHolderID = "KAZ/123/45";
+            mdp.Carrier.ITN = new ITN();
+            mdp.Carrier.ITN.ParentObject = mdp.Carrier;
+            mdp.Driver.SurName = "Ахметов";
+            mdp.Driver.IdentityCard.IdentityCardCode = 21;
+            mdp.Transport.List.Add(new BrokerDataClasses.MDP.TransportItem(mdp) { TransportIdentifier = "123ABC02" });
+            mdp.PBBorderCustoms.Code = "55201";
+            mdp.ShipmentInfo[0].Consignee.OrganizationName = "Получатель";
+            mdp.ShipmentInfo[0].IdentityMark.Add(new BrokerDataClasses.MDP.IdentityMarkInfo(mdp) { IdentityNumber = "P-77" });
+            BrokerDataClasses.MDP.MDPGoods goods = mdp.ShipmentInfo[0].Goods[0];
+            goods.TNVEDCode = "8703210000";
+            goods.PackingInfo.List.Add(new BrokerDataClasses.MDP.PackingInfoTypeItem(mdp) { PackingCode = "PK", PackingQuantity = 4 });
+            goods.PrecedingDocuments.List.Add(new BrokerDataClasses.MDP.PrecedingDocumentItem(mdp) { PrecedingDocumentNumber = "10702020/010126/0000001" });
+            goods.PrecedingDocuments.List.Add(new BrokerDataClasses.MDP.PrecedingDocumentItem(mdp));
+            mdp.ShipmentInfo[0].Goods.Add(new BrokerDataClasses.MDP.MDPGoods(mdp));
+            // The goods page's "for all goods": the document goes to every other goods item.
+            mdp.DocumentItemForAll(goods.PrecedingDocuments.List[0], 0, 0);
+            Assert.AreEqual("10702020/010126/0000001", mdp.ShipmentInfo[0].Goods[1].PrecedingDocuments.List[0].PrecedingDocumentNumber);
+            // Blank rows go; filled ones stay.
+            mdp.ShipmentInfo[0].RemoveBlankRows();
+            Assert.AreEqual(1, goods.PrecedingDocuments.List.Count);
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xd3");
+            try
+            {
+                mdp.SaveToFile(file);
+                BrokerDataClasses.MDP.MDP loaded = new BrokerDataClasses.MDP.MDP();
+                bool rebound = false;
+                loaded.ResetBindingMDP += (s, e) => rebound = true;
+                loaded.LoadFromFile(file);
+                Assert.IsTrue(rebound);
+                Assert.AreEqual("ТрансАзия", loaded.Carrier.OrganizationName);
+                Assert.AreEqual("KAZ/123/45", loaded.Carrier.TIRHolderID);
+                Assert.AreEqual("Ахметов", loaded.Driver.SurName);
+                Assert.AreEqual(21, loaded.Driver.IdentityCard.IdentityCardCode);
+                Assert.AreEqual("123ABC02", loaded.Transport.List[0].TransportIdentifier);
+                Assert.AreEqual("55201", loaded.PBBorderCustoms.Code);
+                Assert.AreEqual("Получатель", loaded.ShipmentInfo[0].Consignee.OrganizationName);
+                Assert.AreEqual("P-77", loaded.ShipmentInfo[0].IdentityMark[0].IdentityNumber);
+                BrokerDataClasses.MDP.MDPGoods g = loaded.ShipmentInfo[0].Goods[0];
+                Assert.AreEqual("8703210000", g.TNVEDCode);
+                Assert.AreEqual(4m, g.PackingInfo.List[0].PackingQuantity);
+                Assert.AreEqual(1, g.PrecedingDocuments.List.Count);
+                Assert.AreEqual(2, loaded.ShipmentInfo[0].Goods[1].GoodyNum);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [TestMethod]
+        public void StatementBoxesAndGoodsSurviveTheFile()
+        {
+            StatementDoc doc = new StatementDoc { Number1 = "55301", G1 = "ДГД по г. Алматы", G6_inoutInx = 1, G9 = 1500m, DocumentType = 2 };
+            doc.Date = new DateTime(2026, 5, 4);
+            doc.G8.Add(new StatementGoody(doc) { Name = "Насос", Tnved = "841370", QtyMain = 2, Cost = 310.5m, CurrencyCode = "EUR" });
+            doc.G7DocList.Add(new DocInfo(doc) { DocName = "Инвойс", DocNumber = "INV-7" });
+            // The page's dictionary pick: the chosen record reaches the page through Assign.
+            StatementSprObject spr = new StatementSprObject { Key = doc.G1 };
+            spr.Assign("rec");
+            Assert.AreEqual("rec", spr.SprRec);
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".st3");
+            try
+            {
+                doc.SaveToFile(file);
+                StatementDoc loaded = new StatementDoc();
+                loaded.LoadFromFile(file);
+                Assert.AreEqual("55301", loaded.Number1);
+                Assert.AreEqual("ДГД по г. Алматы", loaded.G1);
+                Assert.AreEqual(1, loaded.G6_inoutInx);
+                Assert.AreEqual(1500m, loaded.G9);
+                Assert.AreEqual(2, loaded.DocumentType);
+                Assert.AreEqual(doc.Date, loaded.Date);
+                Assert.AreEqual("841370", loaded.G8[0].Tnved);
+                Assert.AreEqual(310.5m, loaded.G8[0].Cost);
+                Assert.AreSame(loaded, loaded.G8[0].MainObject);
+                Assert.AreEqual("INV-7", loaded.G7DocList[0].DocNumber);
+
+                File.WriteAllText(file, "<Root DocumentType=\"0\"><StatementDoc /></Root>");
+                Assert.ThrowsException<Exception>(() => new StatementDoc().LoadFromFile(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+    }
+}
