@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Документ программы (ДТ и др.): владелец записей граф, передаётся им в конструктор.
     /// </summary>
-    public class BrokerSaveObject : SaveObject
+    public partial class BrokerSaveObject : SaveObject
     {
     }
 }
