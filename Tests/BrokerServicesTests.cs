@@ -254,7 +254,7 @@ namespace Tests
             var request = new DeclarationSaveRequest { Declaration = DeclarationCloudMapper.ToCloud(gtd), VersionFrom = 1, VersionTo = 2 };
             using (var http = new HttpClient())
             {
-                var answer = await http.PostAsync(server.BaseUrl + "/api/v1/declaration/save", new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"));
+                var answer = await http.PostAsync(server.BaseUrl + "/api/v1/declaration", new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"));
                 Assert.IsTrue(answer.IsSuccessStatusCode);
             }
             await headers.SyncHeader(gtd.ID);

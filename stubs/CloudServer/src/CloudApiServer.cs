@@ -128,7 +128,7 @@ namespace CloudServer
             }
             switch (method + " " + path)
             {
-                case "POST " + RoutesHelper.Declaration.BASE + "/save":
+                case "POST " + RoutesHelper.Declaration.BASE:
                     return Save(Body<DeclarationSaveRequest>(request));
                 case "GET " + RoutesHelper.Declaration.BASE:
                     return Load(Guid.Parse(request.QueryString["declarationId"]), int.TryParse(request.QueryString["version"], out int v) ? v : 0);

@@ -50,7 +50,7 @@ namespace BrokerDataClasses.DocCloud.Services
                 VersionTo = gtd.DocumentCloudVersion + 1,
                 Action = ToCloud(action)
             });
-            var response = await client.Post<DeclarationResponse>(RoutesHelper.Declaration.BASE + "/save", request);
+            var response = await client.Post<DeclarationResponse>(RoutesHelper.Declaration.BASE, request);
             gtd.DocumentCloudVersion = response.Version;
             gtd.SyncDocumentCloudVersion = response.Version;
             gtd.IsLocalChangedOnly = false;
