@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Sector.Core;
 
 namespace BrokerDataClasses.KTS
@@ -14,5 +15,10 @@ namespace BrokerDataClasses.KTS
         public KTSG47Item(SaveObject mainObject) : base(mainObject)
         {
         }
+
+        /// <summary>
+        /// Платёжные документы, которыми уплачен платёж строки.
+        /// </summary>
+        public BindingList<PaymentDocument> PaymentDocuments { get; set; } = new BindingList<PaymentDocument>();
     }
 }
