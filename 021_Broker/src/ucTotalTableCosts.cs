@@ -14,8 +14,6 @@ using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Grid.LookUp;
 using Sector.Core;
-using Sector.Reflection;
-using Sector.Reflection.Objects.Select;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Курс валюты на дату: Rate - за Quantity единиц, RateForEd - за одну единицу.
     /// </summary>
-    public class CurrencyInfo
+    public partial class CurrencyInfo
     {
         /// <summary>
         /// Состояние курса: действующий, устаревший, введён вручную.

@@ -19,5 +19,12 @@ namespace BrokerDataClasses
 
         /// <summary>Расчёт от таможенной стоимости (гр. 45) к фактурной (гр. 42).</summary>
         cm45to42 = RateEachInvoice + 1,
+
+        // Названия режимов в окнах общей таблицы расходов (ДТ и КТС).
+        ByInvoice = cm42to45,
+        Calculation = cm42to45,
+        ByCustoms = cm45to42,
+        Customs = cm45to42,
+        Manually = dmUserCostValues,
     }
 }

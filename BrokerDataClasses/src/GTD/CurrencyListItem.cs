@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Курс валюты документа за одну единицу.
     /// </summary>
-    public class CurrencyListItem
+    public partial class CurrencyListItem
     {
         public string Code { get; set; }
 

@@ -10,5 +10,11 @@ namespace BrokerDataClasses
         Back,
         ZeroDeclaration,
         Экспорт = Export,
+
+        /// <summary>Вывоз.</summary>
+        В = Export,
+
+        /// <summary>Направление не задано.</summary>
+        None = -1,
     }
 }

@@ -1,7 +1,12 @@
 namespace BrokerDataClasses
 {
-    public partial class GTDGoody
+    public partial class GTDGoody : ITableCostGoody
     {
+        /// <summary>
+        /// Номер товара в таблицах (для товаров списков - "номер итогового.номер в списке").
+        /// </summary>
+        public string GoodyNumForTable { get; set; }
+
         // Доли строк общей таблицы расходов (графы 13а-24 ДТС-1), приходящиеся на товар.
         public decimal TableCostG13a { get; set; }
 

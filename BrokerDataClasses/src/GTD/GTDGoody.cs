@@ -104,11 +104,12 @@ namespace BrokerDataClasses
         public G47 g47 { get; set; } = new G47();
 
         /// <summary>
-        /// Графа 45 не заполнена.
+        /// Графа 45 не заполнена; установка признака очищает графу 45.
         /// </summary>
         public bool Is_g45_clear
         {
             get { return g45 == decimal.Zero; }
+            set { if (value) g45 = decimal.Zero; }
         }
 
         /// <summary>

@@ -5,6 +5,6 @@ namespace BrokerDataClasses
         /// <summary>
         /// Направление процедуры декларации, для которой считается таблица.
         /// </summary>
-        public Direction Regim { get; set; }
+        public Direction Regim { get; set; } = Direction.None;
     }
 }

@@ -20,6 +20,11 @@ namespace BrokerDataClasses
         public string CurrencyCode { get; set; }
 
         /// <summary>
+        /// Валюта суммы (для итога фактурной стоимости - валюта счёта).
+        /// </summary>
+        public TotalCurrency Currency { get; set; } = new TotalCurrency();
+
+        /// <summary>
         /// Курс валюты суммы.
         /// </summary>
         public decimal Rate { get; set; }

@@ -15,6 +15,21 @@ namespace DevExpress.Xpf.Grid
 		public event CustomSummaryEventHandler CustomSummary;
 
 		/// <summary>
+		/// Writes the value into the column's field of the row at the handle and shows the rows again.
+		/// </summary>
+		public void SetCellValue(int rowHandle, GridColumn column, object value)
+		{
+			object row = GetRow(rowHandle);
+			System.ComponentModel.PropertyDescriptor property = row == null || column?.FieldName == null ? null
+				: System.ComponentModel.TypeDescriptor.GetProperties(row).Find(column.FieldName, false);
+			if (property != null && !property.IsReadOnly)
+			{
+				property.SetValue(row, value == null ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType));
+				RefreshData();
+			}
+		}
+
+		/// <summary>
 		/// Computes the total summaries again and stores them in the columns' TotalSummaries.
 		/// </summary>
 		public void UpdateTotalSummary()

@@ -1,0 +1,25 @@
+using System.Linq;
+
+namespace BrokerDataClasses
+{
+    public partial class CurrencyList
+    {
+        public bool CurrencyExists(string code)
+        {
+            return List.Any(i => i.Code == code);
+        }
+
+        /// <summary>
+        /// Курс валюты документа (с его датой); null, если валюты в списке нет.
+        /// </summary>
+        public CurrencyInfo GetCurrencyInfo(string code)
+        {
+            CurrencyListItem item = List.FirstOrDefault(i => i.Code == code);
+            if (item == null)
+            {
+                return null;
+            }
+            return new CurrencyInfo { NameCurrency = item.Code, Date = item.Date, Rate = item.Rate, Quantity = (int)item.Base };
+        }
+    }
+}
