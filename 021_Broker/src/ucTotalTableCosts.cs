@@ -1,8 +1,7 @@
 using BrokerDataClasses;
 using static BrokerDataClasses.AppData;
-using BrokerDataClasses.Dictionary;
 using BrokerDataClasses.KTS;
-using BrokerDataClasses.OTR_DTS1;
+using static BrokerDataClasses.OTR_DTS1;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
 using CommonControl;

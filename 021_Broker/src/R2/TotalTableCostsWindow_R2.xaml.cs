@@ -5,51 +5,56 @@ using BrokerDataClasses;
 namespace Broker.R2
 {
     /// <summary>
-    /// The general cost table of the second resolution: its rows (sum, currency, allocation) are
-    /// edited in the grid; Recalculate and OK allocate them over the goods.
+    /// The general cost table of the second resolution. OK allocates the sums over the goods; a
+    /// changed DTS arrival place is told to the caller.
     /// </summary>
     public partial class TotalTableCostsWindow_R2 : Window
     {
         private readonly Action<string> fPlaceChanged;
-        private TableCosts fDataSource;
+        private string fPlaceOnOpen;
 
-        /// <param name="openCurrencyFirst">The callers open the window from box 23 (true) or box 12 (false); the window shows the same rows either way.</param>
-        /// <param name="placeChanged">Told the new DTS arrival place when it is typed; null when the document has no DTS.</param>
+        /// <param name="openCurrencyFirst">Opens the document's currency rates as soon as the window is shown.</param>
+        /// <param name="placeChanged">Told the new DTS arrival place when it was changed; null when the document has no DTS.</param>
         public TotalTableCostsWindow_R2(bool openCurrencyFirst, Action<string> placeChanged)
         {
             InitializeComponent();
             fPlaceChanged = placeChanged;
-            tbPlace.IsEnabled = placeChanged != null;
+            Loaded += (sender, args) =>
+            {
+                if (openCurrencyFirst && DataSource != null)
+                {
+                    DataSource.OpenCurrencyList();
+                }
+            };
         }
 
         public TableCosts DataSource
         {
-            get { return fDataSource; }
+            get { return ucTotalTableCosts1.DataSource; }
             set
             {
-                fDataSource = value;
-                grid.ItemsSource = value?.TotalCostList;
+                ucTotalTableCosts1.DataSource = value;
+                fPlaceOnOpen = value?.DTSPlaceName;
             }
-        }
-
-        private void tbPlace_LostFocus(object sender, RoutedEventArgs e)
-        {
-            if (fPlaceChanged != null && !string.IsNullOrEmpty(tbPlace.Text))
-            {
-                fPlaceChanged(tbPlace.Text);
-            }
-        }
-
-        private void bRecalc_Click(object sender, RoutedEventArgs e)
-        {
-            DataSource?.RecalcGoodys();
-            grid.RefreshData();
         }
 
         private void bOK_Click(object sender, RoutedEventArgs e)
         {
-            DataSource?.RecalcGoodys();
+            DataSource?.NeedResetCalc();
             Close();
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            if (DataSource == null)
+            {
+                return;
+            }
+            ucTotalTableCosts1.UnhandledCurrencyChanged();
+            if (fPlaceChanged != null && DataSource.DTSPlaceName != fPlaceOnOpen)
+            {
+                fPlaceChanged(DataSource.DTSPlaceName);
+            }
         }
     }
 }

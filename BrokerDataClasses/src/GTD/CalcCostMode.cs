@@ -26,5 +26,8 @@ namespace BrokerDataClasses
         ByCustoms = cm45to42,
         Customs = cm45to42,
         Manually = dmUserCostValues,
+        ValueIsDistributedByQualifier = Manually,
+        CustomsByBroker = ByInvoice,
+        InValute = ByCustoms,
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrokerDataClasses.KTS;
-using BrokerDataClasses.OTR_DTS1;
 using Sector.Core;
 
 namespace BrokerDataClasses
@@ -10,8 +9,9 @@ namespace BrokerDataClasses
     // Общая таблица расходов в окне: валюта счёта, итоги в тенге, проверка итогов, сведения ДТС-1.
     public partial class TableCosts
     {
-        private Dts1 fDts1;
+        private OTR_DTS1 fDts1;
         private int fDtsChangeDisabled;
+        private string fDTSPlaceName;
 
         /// <summary>
         /// Таблица КТС (иначе - ДТ).
@@ -82,6 +82,15 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
+        /// Место прибытия, указываемое в ДТС документа.
+        /// </summary>
+        public string DTSPlaceName
+        {
+            get { return fDTSPlaceName; }
+            set { fDTSPlaceName = value; DoPropertyChanged(nameof(DTSPlaceName)); }
+        }
+
+        /// <summary>
         /// Начисления и вычеты, добавляемые к статистической стоимости.
         /// </summary>
         public decimal SumStatChargesAndDeductions { get; set; }
@@ -99,13 +108,13 @@ namespace BrokerDataClasses
         /// <summary>
         /// Сведения ДТС-1 таблицы.
         /// </summary>
-        public Dts1 Dts1
+        public OTR_DTS1 Dts1
         {
             get
             {
                 if (fDts1 == null)
                 {
-                    fDts1 = new Dts1(this);
+                    fDts1 = new OTR_DTS1(this);
                     fDts1.PropertyChanged += (s, e) =>
                     {
                         if (fDtsChangeDisabled == 0)

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BrokerDataClasses.Dictionary
+namespace BrokerDataClasses
 {
     /// <summary>
     /// Способы расчёта общей таблицы расходов для выбора (Code - режим, Name - его название).

@@ -1,15 +1,16 @@
+using System;
 using System.ComponentModel;
 using Sector.Core;
 
-namespace BrokerDataClasses.OTR_DTS1
+namespace BrokerDataClasses
 {
     /// <summary>
     /// Сведения ДТС-1, вводимые в общей таблице расходов: документы графы 6 и ответы граф 7-9
     /// (да/нет с пояснениями), наименования начислений граф 17 и 18.
     /// </summary>
-    public class Dts1 : SaveObject
+    public class OTR_DTS1 : SaveObject
     {
-        public Dts1(SaveObject mainObject)
+        public OTR_DTS1(SaveObject mainObject)
         {
             MainObject = mainObject;
             List.Add(new G6_item(this));
@@ -54,6 +55,25 @@ namespace BrokerDataClasses.OTR_DTS1
         public void UpdateBinding()
         {
             DoPropertyChanged(null);
+        }
+
+        /// <summary>
+        /// Документ графы 6 ДТС-1.
+        /// </summary>
+        public class G6_item : SaveObject
+        {
+            public G6_item(OTR_DTS1 owner)
+            {
+                MainObject = owner;
+            }
+
+            public string PrDocumentCode { get; set; }
+
+            public string PrDocumentName { get; set; }
+
+            public string PrDocumentNumber { get; set; }
+
+            public DateTime DocumentDate { get; set; }
         }
     }
 }

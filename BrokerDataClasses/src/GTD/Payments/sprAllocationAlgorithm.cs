@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BrokerDataClasses.Dictionary
+namespace BrokerDataClasses
 {
     /// <summary>
     /// Способы распределения строк общей таблицы расходов для выбора (Code - способ, Name - название).
