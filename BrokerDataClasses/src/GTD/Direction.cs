@@ -11,5 +11,11 @@ namespace BrokerDataClasses
         ZeroDeclaration,
         Экспорт = Export,
         export = Export,
+
+        /// <summary>Вывоз.</summary>
+        В = Export,
+
+        /// <summary>Направление не задано.</summary>
+        None = -1,
     }
 }
