@@ -1,5 +1,5 @@
-// Stand-in for DevExpress.Xpf.Printing.PrintHelper (DevExpress WPF printing): the stand-in has no
-// print-preview renderer, so a preview shows nothing.
+// Stand-in for DevExpress.Xpf.Printing.PrintHelper (DevExpress WPF printing): a report of the
+// reporting stand-in (XtraReport) shows in its preview window; other reports show nothing.
 using System.Windows;
 
 namespace DevExpress.Xpf.Printing
@@ -7,10 +7,11 @@ namespace DevExpress.Xpf.Printing
 	public static class PrintHelper
 	{
 		/// <summary>
-		/// Shows the print preview of a report; the stand-in shows none.
+		/// Shows the print preview of a report (an XtraReport of the stand-in; others show nothing).
 		/// </summary>
 		public static void ShowPrintPreview(Window owner, object report)
 		{
+			(report as DevExpress.XtraReports.UI.XtraReport)?.ShowPreview(owner);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.XtraEditors.DXErrorProvider.ErrorType: the kinds of an editor's error mark.
+// Stand-in for DevExpress.XtraEditors.DXErrorProvider.ErrorType: the kind of a validation error.
 namespace DevExpress.XtraEditors.DXErrorProvider
 {
 	public enum ErrorType
