@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Service.Dialogs;

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Broker.DocNumBaseWindow;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
@@ -1166,7 +1165,7 @@ namespace Broker.Statement
         {
             SaveFocusedElement();
 
-            var dlg = new DocNumBaseWindow.CreateTemplateWindow();
+            var dlg = new CreateTemplateWindow();
             dlg.Owner = this;
             dlg.Value = $"{fData.Proc} {DateTime.Today.ToString("dd.MM.yyyy")}";
             if (dlg.ShowDialog() == true)
