@@ -3,11 +3,84 @@ using System.ComponentModel;
 namespace BrokerDataClasses.DTS
 {
     /// <summary>
-    /// Графы ДТС-1, которые правят её страницы.
+    /// Графы ДТС-1, которые правят её страницы (основной лист DtsMain1/DTSMain1Legacy, добавочный dts3).
     /// </summary>
     public partial class DTS1
     {
+        private G44 fG4;
+        private G44 fG6;
+
         /// <summary>Товары ДТС.</summary>
         public BindingList<GoodyCost> Goodys { get; set; } = new BindingList<GoodyCost>();
+
+        /// <summary>Графа А: отметки таможни.</summary>
+        public DTSMarks Marks { get; set; } = new DTSMarks();
+
+        /// <summary>Графы 1, 2а, 2б: декларант, продавец, покупатель.</summary>
+        public DTSParticipant G1 { get; set; } = new DTSParticipant();
+
+        public DTSParticipant G2a { get; set; } = new DTSParticipant();
+
+        public DTSParticipant G2b { get; set; } = new DTSParticipant();
+
+        /// <summary>Графа 3: условия поставки.</summary>
+        public GoodsItemDeliveryTerms G3 { get; set; } = new GoodsItemDeliveryTerms();
+
+        /// <summary>Графы 4 и 6: счёт и иные документы (как графа 44; графа 5 - G5).</summary>
+        public G44 G4 { get { return fG4 ?? (G4 = new G44()); } set { fG4 = Own(value); } }
+
+        public G44 G6 { get { return fG6 ?? (G6 = new G44()); } set { fG6 = Own(value); } }
+
+        /// <summary>Графы 7-9: ответы "да/нет" и их пояснения.</summary>
+        public bool G7a { get; set; }
+
+        public bool G7b { get; set; }
+
+        public bool G7v { get; set; }
+
+        public string G7v_str { get; set; }
+
+        public bool G8a { get; set; }
+
+        public bool G8b { get; set; }
+
+        public string G8b_str { get; set; }
+
+        public bool G9a { get; set; }
+
+        public string G9a_str { get; set; }
+
+        public bool G9b { get; set; }
+
+        public string G9b_str { get; set; }
+
+        public bool G9v { get; set; }
+
+        /// <summary>Графа 10а: число добавочных листов; 10б: лицо, заполнившее ДТС (как графа 54).</summary>
+        public string G10a { get; set; }
+
+        public G54 G10b { get; set; } = new G54();
+
+        /// <summary>Графа 11: валюта и курс пересчёта; валюта договора.</summary>
+        public string g11CurrencyCode { get; set; }
+
+        public decimal g11CurrencyRate { get; set; }
+
+        public CodeInfo CurrencyContractCode { get; set; } = new CodeInfo();
+
+        /// <summary>Место прибытия (графа 17) и его текст для графы 18.</summary>
+        public string MestoPribitia { get; set; }
+
+        public string MestoPribitia18 { get; set; }
+
+        /// <summary>Дополнительные сведения по товарам.</summary>
+        public AdditionalData AdditionalData { get; set; } = new AdditionalData();
+
+        private G44 Own(G44 box)
+        {
+            if (box != null)
+                box.MainObject = this;
+            return box;
+        }
     }
 }
