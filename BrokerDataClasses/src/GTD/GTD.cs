@@ -12,6 +12,7 @@ namespace BrokerDataClasses
         public GTD()
         {
             TableCosts = new TableCosts { MainObject = this };
+            NumberGoodysOnChange();
         }
 
         public GTD(object data, object owner)
@@ -58,12 +59,12 @@ namespace BrokerDataClasses
         /// <summary>
         /// Товары ДТ (для списков - итоговые товары).
         /// </summary>
-        public List<GTDGoody> Goodys { get; set; } = new List<GTDGoody>();
+        public GoodysList<GTDGoody> Goodys { get; set; } = new GoodysList<GTDGoody>();
 
         /// <summary>
         /// Списочные товары.
         /// </summary>
-        public List<GTDGoody> ListGoodys { get; set; } = new List<GTDGoody>();
+        public GoodysList<GTDGoody> ListGoodys { get; set; } = new GoodysList<GTDGoody>();
 
         public int GoodyCount
         {

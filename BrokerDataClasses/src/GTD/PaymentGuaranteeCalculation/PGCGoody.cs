@@ -5,7 +5,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
     /// <summary>
     /// Товар расчёта обеспечения (ПГЦ).
     /// </summary>
-    public partial class PGCGoody : SaveObject
+    public partial class PGCGoody : GTDGoody
     {
     }
 }

@@ -10,7 +10,7 @@ using DevExpress.XtraGrid;
 
 namespace DevExpress.Xpf.Grid
 {
-	public class GridColumn : DependencyObject
+	public partial class GridColumn : DependencyObject
 	{
 		private string fFieldName;
 		private object fHeader;

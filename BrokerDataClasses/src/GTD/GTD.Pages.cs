@@ -1,0 +1,198 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+
+namespace BrokerDataClasses
+{
+    /// <summary>
+    /// Товары ДТ так, как с ними работают страницы товаров: нумерация, списки товаров, итоги.
+    /// </summary>
+    public partial class GTD
+    {
+        /// <summary>
+        /// Идёт удаление списочных товаров; страница списков не перестраивает номера.
+        /// </summary>
+        public bool fClearingList;
+
+        private bool fIsLongOper;
+
+        /// <summary>
+        /// Товары нумеруются при каждом добавлении и удалении.
+        /// </summary>
+        private void NumberGoodysOnChange()
+        {
+            Goodys.ListChanged += Goodys_ListChanged;
+            ListGoodys.ListChanged += Goodys_ListChanged;
+        }
+
+        private void Goodys_ListChanged(object sender, ListChangedEventArgs e)
+        {
+            NumberGoodys();
+            if (!IsDataLoading && !fIsLongOper)
+                CalcG22();
+            DoPropertyChanged(nameof(GoodyCount));
+        }
+
+        /// <summary>
+        /// Номер товара - его место в списке товаров (с 1). Списочный товар получает номер своего
+        /// итогового товара и свой номер в его списке (по порядку списочных товаров).
+        /// </summary>
+        private void NumberGoodys()
+        {
+            for (int i = 0; i < Goodys.Count; i++)
+                Goodys[i].GoodyNum = i + 1;
+            foreach (var list in ListGoodys.GroupBy(s => s.TotalGoodyID))
+            {
+                GTDGoody total = Goodys.FirstOrDefault(s => s.ID == list.Key);
+                int num = 0;
+                foreach (GTDGoody goody in list)
+                {
+                    goody.TotalGoodyNum = total == null ? 0 : total.GoodyNum;
+                    goody.ElGoodyNum = ++num;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Графа 22: общая фактурная стоимость. Итоговые товары не считаются, вместо них
+        /// считаются их списочные товары (как в разделении товаров по ВТО).
+        /// </summary>
+        private void CalcG22()
+        {
+            g22.Count = Goodys.Where(s => !s.IsTotalGoody).Sum(s => s.g42.Count) + ListGoodys.Sum(s => s.g42.Count);
+        }
+
+        /// <summary>
+        /// Итоговый товар получает суммы своих списочных товаров: вес брутто (35), вес нетто (38),
+        /// фактурную стоимость (42) и количество в доп. единицах (41).
+        /// </summary>
+        public void CalcSumListGoodys(Guid totalGoodyID)
+        {
+            GTDGoody total = Goodys.FirstOrDefault(s => s.ID == totalGoodyID);
+            if (total == null)
+                return;
+            var list = ListGoodys.Where(s => s.TotalGoodyID == totalGoodyID).ToList();
+            total.g35 = list.Sum(s => s.g35);
+            total.g38 = list.Sum(s => s.g38);
+            total.g42.Count = list.Sum(s => s.g42.Count);
+            total.g41.CountValue = list.Any(s => s.g41.CountValue.HasValue) ? list.Sum(s => s.g41.CountValue ?? 0) : (decimal?)null;
+            if (!IsDataLoading && !fIsLongOper)
+                CalcG22();
+        }
+
+        /// <summary>
+        /// Удаляет списочные товары итогового товара (перед удалением самого итогового товара).
+        /// </summary>
+        public void DeleteListGoodys(Guid totalGoodyID)
+        {
+            if (!ListGoodys.Any(s => s.TotalGoodyID == totalGoodyID))
+                return;
+            fClearingList = true;
+            try
+            {
+                ListGoodys.RemoveAll(s => s.TotalGoodyID == totalGoodyID);
+            }
+            finally
+            {
+                fClearingList = false;
+            }
+        }
+
+        /// <summary>
+        /// Создаёт список из товаров группы: на месте первого товара группы встаёт итоговый товар
+        /// (копия первого с новым ID), все товары группы становятся его списочными товарами.
+        /// Возвращает ID итогового товара.
+        /// </summary>
+        public Guid CreateListGoodys(GroupGoody group)
+        {
+            var goodys = Goodys.Where(s => !s.IsTotalGoody && IsGroupGoody(group, s)).ToList();
+            if (goodys.Count == 0)
+                return Guid.Empty;
+            GTDGoody total = (GTDGoody)Activator.CreateInstance(goodys[0].GetType());
+            total.Assign(goodys[0]);
+            total.MainObject = this;
+            total.ID = Guid.NewGuid();
+            total.IsTotalGoody = true;
+            total.IsListGoodys = false;
+            total.TotalGoodyID = Guid.Empty;
+            Goodys.Insert(Goodys.IndexOf(goodys[0]), total);
+            foreach (GTDGoody goody in goodys)
+            {
+                if (goody.ID == Guid.Empty)
+                    goody.ID = Guid.NewGuid();
+                goody.IsListGoodys = true;
+                goody.TotalGoodyID = total.ID;
+                Goodys.Remove(goody);
+                ListGoodys.Add(goody);
+            }
+            CalcSumListGoodys(total.ID);
+            return total.ID;
+        }
+
+        /// <summary>
+        /// Товар входит в группу по тем же полям, по которым окно группировки собирает группы;
+        /// признаки ограничения - с даты начала их применения.
+        /// </summary>
+        private bool IsGroupGoody(GroupGoody group, GTDGoody goody)
+        {
+            bool useRestrictionSign = gA.Date.Date >= AppData.Properties.G33Property.StartDateTimeOfUseRestrictionSign.Date;
+            return goody.g33 == group.G33
+                && goody.g33_1_3 == group.G33_1_3
+                && (goody.TnvedDopCode ?? "") == (group.TnvedDopCode ?? "")
+                && (goody.g34.Code ?? "") == (group.G34 ?? "")
+                && goody.g36.Tax.Code == group.PrefSbor
+                && goody.g36.Duty.Code == group.PrefDuty
+                && goody.g36.Excise.Code == group.PrefExcise
+                && goody.g36.NDS.Code == group.PrefNDS
+                && (goody.g31.GoodsGroupDescription.IPORegistryNumber ?? "") == (group.IPORegistryNumber ?? "")
+                && goody.g47.IsCombineDutyAdvalor == group.IsDutyAdvalor
+                && (!useRestrictionSign
+                    || ((goody.RestrictionSign ?? "") == (group.RestrictionSign ?? "")
+                        && (goody.RestrictionSign_lorlavio ?? "") == (group.RestrictionSign_lorlavio ?? "")));
+        }
+
+        /// <summary>
+        /// Начинает длительную операцию над товарами: итоги документа не пересчитываются при каждом
+        /// изменении. Возвращает true, если операцию начал этот вызов.
+        /// </summary>
+        public bool StartLongOperWith47()
+        {
+            if (fIsLongOper)
+                return false;
+            fIsLongOper = true;
+            return true;
+        }
+
+        /// <summary>
+        /// Завершает длительную операцию, начатую вызовом с результатом started, и пересчитывает
+        /// итоги, зависящие от граф 42 и 45 товаров.
+        /// </summary>
+        public void EndLongOperChangeg42g45(bool started)
+        {
+            if (!started)
+                return;
+            fIsLongOper = false;
+            foreach (GTDGoody total in Goodys.Where(s => s.IsTotalGoody).ToList())
+                CalcSumListGoodys(total.ID);
+            CalcG22();
+        }
+
+        /// <summary>
+        /// Пересчёт графы 47 всех товаров и списочных товаров.
+        /// </summary>
+        public void ReCalcG47()
+        {
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys).ToList())
+                goody.CalcG47Lines();
+        }
+
+        /// <summary>
+        /// Запрос пересчёта графы 47 всех товаров (новый механизм пересчёта).
+        /// </summary>
+        public void RequestG47RecalcNew(bool force)
+        {
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys).ToList())
+                goody.RequestG47Recalc(force);
+        }
+    }
+}

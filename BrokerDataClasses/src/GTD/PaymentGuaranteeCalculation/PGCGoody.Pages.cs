@@ -1,0 +1,15 @@
+namespace BrokerDataClasses.PaymentGuaranteeCalculation
+{
+    public partial class PGCGoody
+    {
+        public PGCGoody()
+        {
+        }
+
+        public PGCGoody(PGC pgc)
+            : this()
+        {
+            MainObject = pgc;
+        }
+    }
+}

@@ -1,0 +1,192 @@
+using System;
+using System.Linq;
+using BrokerDataClasses;
+using BrokerDataClasses.KTS;
+using BrokerDataClasses.PaymentGuaranteeCalculation;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace Tests
+{
+    /// <summary>
+    /// Товары декларации так, как с ними работают страницы товаров (GTDGoods, GTDGoodsList, окно
+    /// группировки в списки): нумерация, итоги, списки, документы, построенные по ДТ.
+    /// </summary>
+    [TestClass]
+    public class BrokerPagesTests
+    {
+        private static GTDGoody AddGoody(GTD gtd, string g33, decimal brutto, decimal invoice)
+        {
+            GTDGoody goody = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = g33, g35 = brutto, g38 = brutto - 1 };
+            goody.g34.Code = "CN";
+            goody.g42.Count = invoice;
+            gtd.Goodys.Add(goody);
+            return goody;
+        }
+
+        private static GroupGoody GroupOf(GTDGoody goody)
+        {
+            return new GroupGoody
+            {
+                G33 = goody.g33,
+                G34 = goody.g34.Code,
+                PrefSbor = goody.g36.Tax.Code,
+                PrefDuty = goody.g36.Duty.Code,
+                PrefExcise = goody.g36.Excise.Code,
+                PrefNDS = goody.g36.NDS.Code,
+                Enabled = true
+            };
+        }
+
+        [TestMethod]
+        public void AddedGoodsAreNumberedAndFillTheDeclarationTotals()
+        {
+            GTD gtd = new GTD();
+            AddGoody(gtd, "8471300000", 11, 100);
+            AddGoody(gtd, "8471410000", 21, 250);
+
+            CollectionAssert.AreEqual(new[] { 1, 2 }, gtd.Goodys.Select(s => s.GoodyNum).ToArray());
+            Assert.AreEqual(2, gtd.GoodyCount);
+            Assert.AreEqual(32m, gtd.TableCosts.SumWeightBrutto);
+            Assert.AreEqual(350m, gtd.g22.Count);
+        }
+
+        [TestMethod]
+        public void DeletingATotalGoodyTakesItsListAndRenumbersTheRest()
+        {
+            GTD gtd = new GTD();
+            GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
+            AddGoody(gtd, "8471300000", 21, 250);
+            GTDGoody other = AddGoody(gtd, "6403990000", 5, 40);
+            Guid totalID = gtd.CreateListGoodys(GroupOf(first));
+
+            // As the goods page deletes the goody shown: its list goods first, then the goody.
+            gtd.DeleteListGoodys(totalID);
+            gtd.Goodys.RemoveAt(0);
+
+            Assert.AreEqual(0, gtd.ListGoodys.Count);
+            Assert.AreEqual(1, other.GoodyNum);
+            Assert.AreEqual(40m, gtd.g22.Count);
+        }
+
+        [TestMethod]
+        public void GroupedGoodsBecomeAListUnderANumberedTotal()
+        {
+            GTD gtd = new GTD();
+            GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
+            AddGoody(gtd, "6403990000", 5, 40);
+            AddGoody(gtd, "8471300000", 21, 250);
+
+            Guid totalID = gtd.CreateListGoodys(GroupOf(first));
+
+            GTDGoody total = gtd.Goodys[0];
+            Assert.AreEqual(totalID, total.ID);
+            Assert.IsTrue(total.IsTotalGoody);
+            CollectionAssert.AreEqual(new[] { 1, 2 }, gtd.Goodys.Select(s => s.GoodyNum).ToArray());
+            CollectionAssert.AreEqual(new[] { 1, 2 }, gtd.ListGoodys.Select(s => s.ElGoodyNum).ToArray());
+            Assert.IsTrue(gtd.ListGoodys.All(s => s.IsListGoodys && s.TotalGoodyID == totalID && s.TotalGoodyNum == 1));
+            Assert.AreEqual(32m, total.g35);
+            Assert.AreEqual(350m, total.g42.Count);
+            // The total is not counted twice: its list goods are.
+            Assert.AreEqual(390m, gtd.g22.Count);
+        }
+
+        [TestMethod]
+        public void RemovingAListGoodyRecalculatesItsTotal()
+        {
+            GTD gtd = new GTD();
+            GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
+            AddGoody(gtd, "8471300000", 21, 250);
+            Guid totalID = gtd.CreateListGoodys(GroupOf(first));
+
+            gtd.ListGoodys.RemoveAt(0);
+            gtd.CalcSumListGoodys(totalID);
+
+            Assert.AreEqual(1, gtd.ListGoodys[0].ElGoodyNum);
+            Assert.AreEqual(21m, gtd.Goodys[0].g35);
+            Assert.AreEqual(250m, gtd.g22.Count);
+        }
+
+        [TestMethod]
+        public void GroupingInALongOperationTotalsTheDeclarationAtItsEnd()
+        {
+            GTD gtd = new GTD();
+            GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
+            AddGoody(gtd, "8471300000", 21, 250);
+            bool started = gtd.StartLongOperWith47();
+
+            Assert.IsFalse(gtd.StartLongOperWith47());
+            gtd.CreateListGoodys(GroupOf(first));
+            gtd.g22.Count = 0;
+            gtd.EndLongOperChangeg42g45(false);
+            Assert.AreEqual(0m, gtd.g22.Count);
+            gtd.EndLongOperChangeg42g45(started);
+
+            Assert.AreEqual(350m, gtd.g22.Count);
+        }
+
+        [TestMethod]
+        public void DocumentsBuiltFromADeclarationCarryItsGoods()
+        {
+            GTD gtd = new GTD();
+            GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
+            AddGoody(gtd, "6403990000", 5, 40);
+            AddGoody(gtd, "8471300000", 21, 250);
+            gtd.CreateListGoodys(GroupOf(first));
+
+            BrokerDataClasses.KDT.KDT kdt = new BrokerDataClasses.KDT.KDT();
+            kdt.Assign(gtd);
+            KTS2 kts = new KTS2();
+            kts.Assign(gtd);
+            PGC pgc = new PGC();
+            pgc.Assign(gtd);
+
+            CollectionAssert.AreEqual(gtd.Goodys.Select(s => s.g33).ToArray(), kdt.Goodys.Select(s => s.g33).ToArray());
+            Assert.IsTrue(kdt.Goodys.All(s => s is BrokerDataClasses.KDT.KDTGoody && s.MainObject == kdt));
+            Assert.AreEqual(2, kdt.ListGoodys.Count);
+            CollectionAssert.AreEqual(gtd.Goodys.Select(s => s.g35).ToArray(), kts.Goodys.Select(s => s.g35).ToArray());
+            Assert.IsTrue(kts.ListGoodys.All(s => s.TotalGoodyID == gtd.Goodys[0].ID));
+            CollectionAssert.AreEqual(new[] { 1, 2 }, pgc.Goodys.Select(s => s.GoodyNum).ToArray());
+            Assert.AreEqual(350m, pgc.Goodys[0].g42.Count);
+            // The copies are the document's own: editing one leaves the declaration as it was.
+            kdt.Goodys[0].g42.Count = 1;
+            pgc.Goodys[0].g34.Code = "KZ";
+            Assert.AreEqual(350m, gtd.Goodys[0].g42.Count);
+            Assert.AreEqual("CN", gtd.Goodys[0].g34.Code);
+        }
+
+        [TestMethod]
+        public void RestrictionSignsGroupGoodsOnlyFromTheirStartDate()
+        {
+            DateTime saved = AppData.Properties.G33Property.StartDateTimeOfUseRestrictionSign;
+            try
+            {
+                AppData.Properties.G33Property.StartDateTimeOfUseRestrictionSign = new DateTime(2026, 1, 1);
+                GTD gtd = new GTD();
+                gtd.gA.Date = new DateTime(2025, 12, 31);
+                GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
+                GTDGoody second = AddGoody(gtd, "8471300000", 21, 250);
+                first.RestrictionSign = "A";
+                second.RestrictionSign = "B";
+
+                gtd.CreateListGoodys(GroupOf(first));
+                Assert.AreEqual(2, gtd.ListGoodys.Count);
+
+                gtd = new GTD();
+                gtd.gA.Date = new DateTime(2026, 1, 1);
+                first = AddGoody(gtd, "8471300000", 11, 100);
+                second = AddGoody(gtd, "8471300000", 21, 250);
+                first.RestrictionSign = "A";
+                second.RestrictionSign = "B";
+                GroupGoody group = GroupOf(first);
+                group.RestrictionSign = "A";
+
+                gtd.CreateListGoodys(group);
+                Assert.AreEqual(1, gtd.ListGoodys.Count);
+            }
+            finally
+            {
+                AppData.Properties.G33Property.StartDateTimeOfUseRestrictionSign = saved;
+            }
+        }
+    }
+}
