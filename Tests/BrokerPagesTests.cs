@@ -145,6 +145,9 @@ namespace Tests
             Assert.AreEqual(2, kdt.ListGoodys.Count);
             CollectionAssert.AreEqual(gtd.Goodys.Select(s => s.g35).ToArray(), kts.Goodys.Select(s => s.g35).ToArray());
             Assert.IsTrue(kts.ListGoodys.All(s => s.TotalGoodyID == gtd.Goodys[0].ID));
+            // The declaration's values are the KTS values before correction.
+            Assert.AreEqual(350m, kts.Goodys[0].PreviousInvoicedCost);
+            Assert.AreEqual(350m, kts.Goodys[0].InvoicedCost);
             CollectionAssert.AreEqual(new[] { 1, 2 }, pgc.Goodys.Select(s => s.GoodyNum).ToArray());
             Assert.AreEqual(350m, pgc.Goodys[0].g42.Count);
             // The copies are the document's own: editing one leaves the declaration as it was.

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BrokerDataClasses.Service.GTDService;
+using static BrokerDataClasses.Service.GTDService;
 using BrokerDataClasses.Service.G47Recalc;
 using DevExpress.Xpf.Editors;
 

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using BaseDict;
 using Broker.Converters;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.KDTKTS;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;

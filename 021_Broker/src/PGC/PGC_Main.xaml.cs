@@ -10,7 +10,7 @@ using System.Windows.Input;
 using BrokerDataClasses;
 using System.Linq;
 using Broker.Converters;
-using BrokerDataClasses.Directories;
+using static BrokerDataClasses.Directories;
 using BrokerDataClasses.PaymentGuaranteeCalculation;
 using RepoLibrary;
 using DevExpress.Xpf.Printing;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using Sector.Core;
 
@@ -11,6 +12,32 @@ namespace BrokerDataClasses
         /// Графа 33, подраздел 1, часть 3: дополнительный признак товара.
         /// </summary>
         public string g33_1_3 { get; set; }
+
+        /// <summary>
+        /// Графа 34, часть b: второй код страны происхождения.
+        /// </summary>
+        public CodeInfo g34b { get; set; } = new CodeInfo();
+
+        /// <summary>
+        /// Пересчёты при смене кода ТН ВЭД и доп. кода не выполняются (идёт копирование).
+        /// </summary>
+        public bool DontRecalc { get; set; }
+
+        /// <summary>
+        /// Номер товара в таблицах (Excel): "N" у товара, "N.k" у k-го списочного товара N-го товара.
+        /// </summary>
+        public string GoodyNumForTable { get; set; }
+
+        /// <summary>
+        /// Все меры нетарифного регулирования товара (признаки ограничения и выбранные меры) через ";".
+        /// </summary>
+        public string RestrictionSign_sum
+        {
+            get
+            {
+                return string.Join(";", new[] { RestrictionSign, RestrictionSign_lorlavio }.Where(s => !string.IsNullOrEmpty(s)));
+            }
+        }
 
         /// <summary>
         /// Копирует все свойства товара source (графы - копиями, владелец графы - этот товар);

@@ -14,7 +14,7 @@ namespace BrokerDataClasses
             SetBoxesOwner();
         }
 
-        public GTDGoody(GTD gtd) : this()
+        public GTDGoody(SaveObject gtd) : this()
         {
             MainObject = gtd;
         }

@@ -31,6 +31,15 @@ namespace BrokerDataClasses.KDT
         }
 
         /// <summary>
+        /// Итоговый товар и его списочные товары отмечаются изменёнными (список меняется).
+        /// </summary>
+        public void DoChangeTotalGoody(Guid totalGoodyID)
+        {
+            MarkChangedGoodPart_forGoody(s => s.ID == totalGoodyID);
+            MarkChangedGoodPart_forListGoody(s => s.TotalGoodyID == totalGoodyID);
+        }
+
+        /// <summary>
         /// Отмечает изменёнными (к печати) товары, подходящие под условие.
         /// </summary>
         public void MarkChangedGoodPart_forGoody(Func<GTDGoody, bool> condition)

@@ -8,6 +8,71 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
     {
         private GoodysList<PGCGoody> fGoodys;
         private GoodysList<PGCGoody> fListGoodys;
+        private G29 fg29;
+        private TableCosts fTableCosts;
+
+        /// <summary>
+        /// Графа А: таможенный орган, дата и номер.
+        /// </summary>
+        public GA gA { get; set; } = new GA();
+
+        /// <summary>
+        /// Графа 18: транспортное средство при отправлении (прибытии).
+        /// </summary>
+        public Transit.G18 g18 { get; set; } = new Transit.G18();
+
+        /// <summary>
+        /// Графа 21: активное транспортное средство на границе.
+        /// </summary>
+        public Transit.G18 g21 { get; set; } = new Transit.G18();
+
+        /// <summary>
+        /// Графа 29: таможенный орган на границе.
+        /// </summary>
+        public G29 g29
+        {
+            get { return fg29 ?? (fg29 = new G29(this)); }
+            set { fg29 = value; }
+        }
+
+        /// <summary>
+        /// Графа B: подробности подсчёта.
+        /// </summary>
+        public GB gB { get; set; } = new GB();
+
+        /// <summary>
+        /// Графа 54: место и дата, декларант.
+        /// </summary>
+        public G54 g50_g54 { get; set; } = new G54();
+
+        /// <summary>
+        /// Дата расчёта платежей.
+        /// </summary>
+        public DateTime DateCalculate { get; set; }
+
+        /// <summary>
+        /// Таблица расходов (распределение стоимости по товарам).
+        /// </summary>
+        public TableCosts TableCosts
+        {
+            get { return fTableCosts ?? (fTableCosts = new TableCosts { MainObject = this }); }
+            set { fTableCosts = value; }
+        }
+
+        /// <summary>
+        /// Версия формата, в котором документ загружен.
+        /// </summary>
+        public int LoadedVersion { get; set; }
+
+        /// <summary>
+        /// Версия формата, в котором документ сохраняется.
+        /// </summary>
+        public int VerObject { get; private set; }
+
+        public void SetVerObject(int version)
+        {
+            VerObject = version;
+        }
 
         /// <summary>
         /// Товары расчёта обеспечения; номер товара - его место в списке (с 1).
@@ -75,6 +140,15 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
             copy.Assign(goody);
             copy.MainObject = this;
             return copy;
+        }
+
+        /// <summary>
+        /// Графа 45а товара переносится во все товары и списочные товары.
+        /// </summary>
+        public void CopyG45aToAll(string g45a)
+        {
+            foreach (PGCGoody goody in Goodys.Concat(ListGoodys))
+                goody.G45a = g45a;
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Смена даты расчёта документа: NewDate - новая дата; Cancel отменяет смену.
     /// </summary>
-    public class DateCalculateChangingEventArgs : CancelEventArgs
+    public partial class DateCalculateChangingEventArgs : CancelEventArgs
     {
         public DateCalculateChangingEventArgs(DateTime newDate)
         {

@@ -11,5 +11,10 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         {
             MainObject = pgc;
         }
+
+        /// <summary>
+        /// Графа 45а: виды корректировки, поля через "/".
+        /// </summary>
+        public string G45a { get; set; }
     }
 }
