@@ -2,16 +2,6 @@ namespace BrokerDataClasses.KTS
 {
     public partial class KTS2
     {
-        /// <summary>
-        /// Декларация, таможенная стоимость товаров которой корректируется.
-        /// </summary>
-        public GTD DT { get; set; }
-
-        /// <summary>
-        /// Регистрационный номер ДТ (пост, дата, номер).
-        /// </summary>
-        public GA DTNumber { get; set; } = new GA();
-
         public Regime Regime { get; set; } = new Regime();
 
         /// <summary>
