@@ -1,0 +1,14 @@
+namespace Broker
+{
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// A customs-value correction (KTS) is open beside the declaration: its command stays shown even when the
+        /// settings hide KTS.
+        /// </summary>
+        private bool HasKTS()
+        {
+            return fKTS != null;
+        }
+    }
+}
