@@ -684,11 +684,6 @@ namespace Broker
             idcol.DoImportAPM();
         }
 
-        private void tSqlInfo_Loaded(object sender, RoutedEventArgs e)
-        {
-            (sender as TextBlock).Text = AppData.UserInfoForStatusbar;
-        }
-
         private void bCalc_ItemClick(object sender, ItemClickEventArgs e)
         {
             Metrics.Inc("dt_tools_calc");

@@ -585,54 +585,6 @@ namespace Broker
             fKTS.ClearG43();
         }
 
-        private void tKeyInfo_Loaded(object sender, RoutedEventArgs e)
-        {
-            var run = (Run)sender;
-
-            // Unknown workplace types fall through to the physical key display.
-            switch (AppData.ActiveKey.WorkplaceType)
-            {
-                case Sector.Account.WorkplaceType.Physical:
-                default:
-                    // ToString(2) shows only the major and minor parts of the key version, for
-                    // example 3.1. "N/A" is shown when no version could be read.
-                    string ver = AppData.KeyVersion == null ? "N/A" : AppData.KeyVersion.ToString(2);
-                    run.Text = ver;
-                    if (AppData.IsActualKeyVersion)
-                    {
-                        run.Foreground = Brushes.Black;
-                        run.ToolTip    = null;
-                    }
-                    else
-                    {
-                        run.Foreground = Brushes.Red;
-                        run.ToolTip    = "Устаревшая версия ключа защиты";
-                    }
-                    break;
-
-                case Sector.Account.WorkplaceType.Virtual:
-                    run.Foreground = Brushes.Black;
-                    run.Text       = "виртуальный";
-                    run.ToolTip    = "Используется виртуальное рабочее место";
-                    break;
-            }
-        }
-
-        private void tKeyInfo_PreviewMouseDown(object sender, MouseButtonEventArgs e)
-        {
-            // A click opens the outdated-key warning only when the key is not current. A current
-            // key ignores the click.
-            if (!AppData.IsActualKeyVersion)
-            {
-                string ver = AppData.KeyVersion == null ? "N/A" : AppData.KeyVersion.ToString(2);
-                var    dlg = new CommonLib.OldKeyWarningWindow(ver)
-                             {
-                                Owner = this
-                             };
-                dlg.ShowDialog();
-            }
-        }
-
         #region КДТ, Генерация отчетов
 
         private void BReportKDT_OnItemClick(object sender, ItemClickEventArgs e)

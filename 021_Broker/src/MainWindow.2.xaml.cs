@@ -863,20 +863,6 @@ namespace Broker
 		}
 
 
-		private void bScaleAdd_Click(object sender, RoutedEventArgs e)
-		{
-			// The zoom steps by 0.1 and is allowed to grow only while under 200 percent. The lower
-			// bound is 75 percent.
-			if (ScalePersent < 200)
-				ScaleFactor += 0.1;
-		}
-
-		private void bScaleMinus_Click(object sender, RoutedEventArgs e)
-		{
-			if (ScalePersent > 75)
-				ScaleFactor -= 0.1;
-		}
-
 
 		private void bSprCurrencyRate_ItemClick(object sender, ItemClickEventArgs e)
 		{

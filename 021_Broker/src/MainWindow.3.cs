@@ -727,40 +727,6 @@ namespace Broker
             AutoSaveManager.Clear();
         }
 
-        private void bScale_Click(object sender, RoutedEventArgs e)
-        {
-            (sender as Button).ContextMenu.PlacementTarget = this;
-            (sender as Button).ContextMenu.IsOpen = true;
-        }
-
-        #region MenuItem Scale
-
-        private void menuItemScale75_Click(object sender, RoutedEventArgs e)
-        {
-            ScalePersent = 75;
-        }
-
-        private void menuItemScale100_Click(object sender, RoutedEventArgs e)
-        {
-            ScalePersent = 100;
-        }
-
-        private void menuItemScale150_Click(object sender, RoutedEventArgs e)
-        {
-            ScalePersent = 150;
-        }
-
-        private void menuItemScale200_Click(object sender, RoutedEventArgs e)
-        {
-            ScalePersent = 200;
-        }
-
-        private void menuItemAutoWidth_Click(object sender, RoutedEventArgs e)
-        {
-        }
-
-        #endregion
-
         //провкерка сходимости количества товаров ДТС и ДТ
         private void CheckDTS1()
         {

@@ -291,27 +291,6 @@ namespace Broker
             }
         }
 
-		private void progressBar_Loaded(object sender, RoutedEventArgs e)
-		{
-			progressBar = sender as ProgressBar;
-			if (progressBar != null)
-				progressBar.Visibility = Visibility.Hidden;
-		}
-
-		private void textBar_Loaded(object sender, RoutedEventArgs e)
-		{
-			textBar = sender as TextBlock;
-			if (textBar != null)
-				textBar.Visibility = Visibility.Hidden;
-		}
-
-		private void tG47RecalcInfo_Loaded(object sender, RoutedEventArgs e)
-		{
-			tG47RecalcInfo = sender as TextBlock;
-			if (tG47RecalcInfo != null)
-				tG47RecalcInfo.Text = BrokerDataClasses.Service.G47Recalc.G47RecalcStatus.LastRecalcMessage ?? "";
-		}
-
 		private void OnG47RecalcCompleted(object sender, BrokerDataClasses.Service.G47Recalc.G47RecalcCompletedEventArgs e)
 		{
 			// The recalculation info item is made visible on the first completion. Its text is set
