@@ -10,5 +10,18 @@ namespace Broker
         {
             return fKTS != null;
         }
+
+        /// <summary>
+        /// Stops the autosave of the open documents.
+        /// </summary>
+        public void Dispose()
+        {
+            fGTDAutoSaver?.Stop();
+            fKTSAutoSaver?.Stop();
+            fDTSAutoSaver?.Stop();
+            fKDTAutoSaver?.Stop();
+            fKDTKTSAutoSaver?.Stop();
+            fPGCAutoSaver?.Stop();
+        }
     }
 }
