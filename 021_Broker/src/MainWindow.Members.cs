@@ -1,0 +1,27 @@
+namespace Broker
+{
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// A customs-value correction (KTS) is open beside the declaration: its command stays shown even when the
+        /// settings hide KTS.
+        /// </summary>
+        private bool HasKTS()
+        {
+            return fKTS != null;
+        }
+
+        /// <summary>
+        /// Stops the autosave of the open documents.
+        /// </summary>
+        public void Dispose()
+        {
+            fGTDAutoSaver?.Stop();
+            fKTSAutoSaver?.Stop();
+            fDTSAutoSaver?.Stop();
+            fKDTAutoSaver?.Stop();
+            fKDTKTSAutoSaver?.Stop();
+            fPGCAutoSaver?.Stop();
+        }
+    }
+}
