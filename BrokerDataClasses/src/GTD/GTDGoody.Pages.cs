@@ -24,11 +24,6 @@ namespace BrokerDataClasses
         public bool DontRecalc { get; set; }
 
         /// <summary>
-        /// Номер товара в таблицах (Excel): "N" у товара, "N.k" у k-го списочного товара N-го товара.
-        /// </summary>
-        public string GoodyNumForTable { get; set; }
-
-        /// <summary>
         /// Все меры нетарифного регулирования товара (признаки ограничения и выбранные меры) через ";".
         /// </summary>
         public string RestrictionSign_sum

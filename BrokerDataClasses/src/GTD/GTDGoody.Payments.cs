@@ -3,11 +3,6 @@ namespace BrokerDataClasses
     public partial class GTDGoody
     {
         /// <summary>
-        /// Исходная цена товара (фактурная стоимость до пересчётов).
-        /// </summary>
-        public decimal OriginalInvoiceCost { get; set; }
-
-        /// <summary>
         /// Выбранная ставка акциза (строка графы 47 вида td5100).
         /// </summary>
         public RateInfo SelectedExcise { get; set; }

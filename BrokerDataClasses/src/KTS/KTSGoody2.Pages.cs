@@ -36,12 +36,6 @@ namespace BrokerDataClasses.KTS
             set { g44 = value; }
         }
 
-        public G47 G47
-        {
-            get { return g47; }
-            set { g47 = value; }
-        }
-
         /// <summary>
         /// Страна происхождения (графа 34).
         /// </summary>
@@ -49,15 +43,6 @@ namespace BrokerDataClasses.KTS
         {
             get { return g34; }
             set { g34 = value; }
-        }
-
-        /// <summary>
-        /// Код ТН ВЭД (графа 33).
-        /// </summary>
-        public string GoodsTNVEDCode
-        {
-            get { return g33; }
-            set { g33 = value; }
         }
 
         /// <summary>
