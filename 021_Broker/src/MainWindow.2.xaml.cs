@@ -863,20 +863,6 @@ namespace Broker
 		}
 
 
-		private void bScaleAdd_Click(object sender, RoutedEventArgs e)
-		{
-			// The zoom steps by 0.1 and is allowed to grow only while under 200 percent. The lower
-			// bound is 75 percent.
-			if (ScalePersent < 200)
-				ScaleFactor += 0.1;
-		}
-
-		private void bScaleMinus_Click(object sender, RoutedEventArgs e)
-		{
-			if (ScalePersent > 75)
-				ScaleFactor -= 0.1;
-		}
-
 
 		private void bSprCurrencyRate_ItemClick(object sender, ItemClickEventArgs e)
 		{
@@ -908,18 +894,6 @@ namespace Broker
 			NewGtd();
 			// The resolution chosen in the dialog is applied after the new GTD and its tabs exist.
 			SetResolution(result.IntResolution);
-		}
-		private string GetPath() => Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
-
-		public void SaveFocusedElement()
-		{
-			var focused = FocusManager.GetFocusedElement(this);
-			if (focused != null)
-			{
-				// Raising LostFocus makes the focused editor push its pending value to the binding
-				// source before the document is saved or replaced.
-				focused.RaiseEvent(new RoutedEventArgs(LostFocusEvent));
-			}
 		}
 	}
 }

@@ -10,5 +10,12 @@ namespace BrokerDataClasses
         Back,
         ZeroDeclaration,
         Экспорт = Export,
+        export = Export,
+
+        /// <summary>Вывоз.</summary>
+        В = Export,
+
+        /// <summary>Направление не задано.</summary>
+        None = -1,
     }
 }

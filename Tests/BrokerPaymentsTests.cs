@@ -1,0 +1,124 @@
+using System.Linq;
+using BrokerDataClasses;
+using BrokerDataClasses.KDTKTS;
+using BrokerDataClasses.KTS;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace Tests
+{
+    [TestClass]
+    public class BrokerPaymentsTests
+    {
+        private static GTDGoody Goody(GTD gtd, params (string code, decimal amount)[] lines)
+        {
+            var goody = new GTDGoody();
+            foreach (var line in lines)
+            {
+                goody.g47.List.Add(new G47Item(goody) { PaymentModeCode = line.code, PaymentAmount = line.amount });
+            }
+            gtd.Goodys.Add(goody);
+            return goody;
+        }
+
+        [TestMethod]
+        public void DoCalcGB_SumsBox47ByPaymentCode()
+        {
+            var gtd = new GTD();
+            Goody(gtd, ("1010", 100M), ("2010", 50M));
+            Goody(gtd, ("2010", 25.5M));
+            Goody(gtd, ("2010", 1000M)).IsTotalGoody = true;
+            var duty = new GBItem(gtd) { PaymentModeCode = "2010" };
+            var other = new GBItem(gtd) { PaymentModeCode = "5010", SumDT = 7M };
+            gtd.gB.List.Add(duty);
+            gtd.gB.List.Add(other);
+
+            gtd.DoCalcGB(false, true);
+
+            Assert.AreEqual(75.5M, duty.SumDT);
+            Assert.AreEqual(7M, other.SumDT);
+
+            gtd.IsLockGB = true;
+            duty.SumDT = 0;
+            gtd.DoCalcGB(false, true);
+            Assert.AreEqual(0M, duty.SumDT);
+        }
+
+        [TestMethod]
+        public void CorrectionBox47_ResultListFollowsList()
+        {
+            var g47 = new G47KDTKTS(null);
+            var first = new G47ItemKDTKTS(null);
+            var second = new G47ItemKDTKTS(null);
+            g47.List.Add(first);
+            g47.List.Add(second);
+            g47.ResultList[0] = second;
+            g47.ResultList[1] = first;
+
+            g47.List.Remove(second);
+
+            CollectionAssert.AreEqual(new G47Item[] { first }, g47.ResultList.ToArray());
+        }
+
+        [TestMethod]
+        public void KtsBoxB_TotalIsSumOfLines()
+        {
+            var gb = new KTSGB(null);
+            gb.List.Add(new KTSGBItem(null) { PaymentAmount = 10.25M });
+            gb.List.Add(new KTSGBItem(null) { PaymentAmount = 4.75M });
+
+            gb.CalcTotalAmount();
+
+            Assert.AreEqual(15M, gb.TotalAmount);
+            Assert.IsTrue(gb.HasData);
+        }
+            private static GTD CostsDocument(int resolution, params (decimal g42, decimal g45, decimal g35)[] goods)
+        {
+            var gtd = new GTD { Resolution = resolution };
+            foreach (var g in goods)
+            {
+                var goody = new GTDGoody { g45 = g.g45, g35 = g.g35 };
+                goody.g42.Count = g.g42;
+                gtd.Goodys.Add(goody);
+            }
+            return gtd;
+        }
+
+        [TestMethod]
+        public void TableCosts_ManualRowTotalIsSumOfGoods()
+        {
+            var gtd = CostsDocument(1, (10M, 10M, 1M), (20M, 20M, 2M));
+            gtd.Goodys[0].TableCostG17 = 12.5M;
+            gtd.Goodys[1].TableCostG17 = 7.25M;
+            gtd.TableCosts.TotalG17.AllocationAlgorithm = AllocationAlgorithm.Manually;
+
+            gtd.TableCosts.RecalcGoodys();
+
+            Assert.AreEqual(19.75M, gtd.TableCosts.TotalG17.Value);
+            Assert.AreEqual(12.5M, gtd.Goodys[0].TableCostG17);
+        }
+
+        [TestMethod]
+        public void TableCosts_ByWeight_CentsGoToLastHeaviestGoody()
+        {
+            var gtd = CostsDocument(1, (1M, 1M, 5M), (1M, 1M, 5M), (1M, 1M, 5M));
+            gtd.TableCosts.TotalG15.Value = 10M;
+
+            gtd.TableCosts.RecalcGoodys();
+
+            CollectionAssert.AreEqual(new[] { 3.33M, 3.33M, 3.34M }, gtd.Goodys.Select(g => g.TableCostG15).ToArray());
+        }
+
+        [TestMethod]
+        public void TableCosts_ByCostInResolution2_CentsGoToFirstMaxG42()
+        {
+            var gtd = CostsDocument(2, (101M, 1M, 1M), (100M, 1M, 9M), (100M, 1M, 2M));
+            gtd.TableCosts.CalcCostMode = CalcCostMode.cm42to45;
+            gtd.TableCosts.TotalG17.AllocationAlgorithm = AllocationAlgorithm.CostPrice;
+            gtd.TableCosts.TotalG17.Value = 7M;
+
+            gtd.TableCosts.RecalcGoodys();
+
+            CollectionAssert.AreEqual(new[] { 2.34M, 2.33M, 2.33M }, gtd.Goodys.Select(g => g.TableCostG17).ToArray());
+        }
+    }
+}
