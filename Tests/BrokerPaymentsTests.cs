@@ -120,5 +120,25 @@ namespace Tests
 
             CollectionAssert.AreEqual(new[] { 2.34M, 2.33M, 2.33M }, gtd.Goodys.Select(g => g.TableCostG17).ToArray());
         }
+            [TestMethod]
+        public void Dts2Allocate_CentsGoToFirstMaxG45WhateverTheAlgorithm()
+        {
+            var gtd = CostsDocument(2, (1M, 1M, 1M), (1M, 1M, 1M), (1M, 1M, 1M));
+            var dts = new BrokerDataClasses.DTS2.DTSout_CUType { CustomsCostMethodCode = "6", BaseMethodCode = "1", DT = gtd };
+            decimal[] g45 = { 100M, 300M, 300M };
+            for (int i = 0; i < 3; i++)
+            {
+                gtd.Goodys[i].GoodyNum = i + 1;
+                dts.DTSout_CUGoodsCustomsCost.Add(new BrokerDataClasses.DTS2.GoodsCustomsCostType(dts) { GTDGoodsNumber = i + 1, DT_G45 = g45[i] });
+            }
+            var tc = new BrokerDataClasses.DTS2.TableCosts(dts);
+            tc.List[4].AllocationAlgorithm = BrokerDataClasses.DTS2.AllocationAlgorithm.WeightBrutto;
+            tc.Goods.DTS_CUCustomsCostCalculation.DTSMethod1.Method1AdditionalSum.AgentBonus = 10M;
+
+            tc.Allocate(true);
+
+            CollectionAssert.AreEqual(new[] { 3.33M, 3.34M, 3.33M },
+                dts.DTSout_CUGoodsCustomsCost.Select(g => g.DTS_CUCustomsCostCalculation.DTSMethod1.Method1AdditionalSum.AgentBonus).ToArray());
+        }
     }
 }
