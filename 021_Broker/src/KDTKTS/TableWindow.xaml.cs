@@ -105,7 +105,7 @@ namespace Broker.KDTKTS
                     MessageBox.Show("У вас старая КДТ (без таблицы расходов).\nЧтобы таблица расходов была доступна, пересоздайте КДТ", "Внимание");
                     return;
                 }
-                var wnd = new KTS.TotalTableCostsWindow(false)
+                var wnd = new Broker.TotalTableCostsWindow(false)
                 {
                     Owner = Owner,
                     Title = "Общая таблица расходов (КДТ)",

@@ -3,7 +3,7 @@ namespace BrokerDataClasses.KDTKTS
     /// <summary>
     /// Товар КДТ.
     /// </summary>
-    public class KDTKTSGoody : GTDGoody
+    public partial class KDTKTSGoody : GTDGoody
     {
     }
 }

@@ -51,6 +51,14 @@ namespace DevExpress.Xpf.Grid
 		public event GridMenuEventHandler ShowGridMenu;
 
 		/// <summary>
+		/// The column of the current cell; null when no cell is current.
+		/// </summary>
+		public GridColumn FocusedColumn
+		{
+			get { return ColumnOf(ShownGrid.CurrentColumn); }
+		}
+
+		/// <summary>
 		/// The selected cells: the current cell of each selected row.
 		/// </summary>
 		public IList<GridCell> GetSelectedCells()
