@@ -17,8 +17,11 @@ namespace DevExpress.Xpf.Grid
 		public DefaultBoolean AllowMoving { get; set; }
 
 		/// <summary>
-		/// The totals of the grid's TotalSummary items on this column's field, as the grid last computed them.
+		/// The totals of the grid's TotalSummary items on this column's field, computed from the shown rows when read.
 		/// </summary>
-		public IList<GridTotalSummaryData> TotalSummaries { get; internal set; } = new List<GridTotalSummaryData>();
+		public IList<GridTotalSummaryData> TotalSummaries
+		{
+			get { return Owner == null ? new List<GridTotalSummaryData>() : Owner.TotalsOf(this); }
+		}
 	}
 }

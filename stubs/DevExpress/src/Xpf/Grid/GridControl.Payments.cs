@@ -30,20 +30,20 @@ namespace DevExpress.Xpf.Grid
 		}
 
 		/// <summary>
-		/// Computes the total summaries again and stores them in the columns' TotalSummaries.
+		/// Kept for the callers that ask for fresh totals: the columns' TotalSummaries are computed
+		/// from the shown rows whenever they are read (the stand-in draws no footer).
 		/// </summary>
 		public void UpdateTotalSummary()
 		{
-			foreach (GridColumn column in Columns)
-			{
-				column.TotalSummaries = new List<GridTotalSummaryData>();
-			}
-			foreach (GridSummaryItem item in TotalSummary.ToList())
-			{
-				GridColumn column = Columns.FirstOrDefault(c => c.FieldName == item.FieldName) ?? new GridColumn { FieldName = item.FieldName };
-				object value = CalcTotal(item, column);
-				column.TotalSummaries.Add(new GridTotalSummaryData(item, value));
-			}
+		}
+
+		/// <summary>
+		/// The totals of the TotalSummary items on the column's field.
+		/// </summary>
+		internal IList<GridTotalSummaryData> TotalsOf(GridColumn column)
+		{
+			return TotalSummary.Where(item => item.FieldName == column.FieldName)
+				.Select(item => new GridTotalSummaryData(item, CalcTotal(item, column))).ToList();
 		}
 
 		private object CalcTotal(GridSummaryItem item, GridColumn column)
