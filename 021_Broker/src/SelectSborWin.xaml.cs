@@ -19,7 +19,7 @@ namespace Broker {
 		public SelectSborWin(BrokerDataClasses.GTD _gtd) {
 			gtd = _gtd;
 
-			var factory = new RateSborDtoFactory((Spr.sprCurrency)AppData.Dictionarys.GetDictionary(SprTypes.sprCurrency));
+			var factory = new RateSborDtoFactory((BrokerDataClasses.Spr.sprCurrency)AppData.Dictionarys.GetDictionary(SprTypes.sprCurrency));
 			var sborRates = AppData.UseRatesService(s => s.GetSborRates(factory));
 
 			// Select is deferred: the projection runs when the ListBox enumerates it, and again on

@@ -4,6 +4,11 @@ namespace BrokerDataClasses
 {
     public partial class CurrencyList
     {
+        /// <summary>
+        /// Валюта таможенного сбора (латинский код).
+        /// </summary>
+        public string SborCurCode { get; set; }
+
         public bool CurrencyExists(string code)
         {
             return List.Any(i => i.Code == code);

@@ -42,6 +42,13 @@ namespace BrokerDataClasses
         public bool IsLockGB { get; set; }
 
         /// <summary>
+        /// Валюта выбранной ставки таможенного сбора: латинский код и краткое наименование.
+        /// </summary>
+        public string SborCurCodeLat { get; set; }
+
+        public string SborCurShortName { get; set; }
+
+        /// <summary>
         /// Пени рассчитываются автоматически по периоду и ставкам рефинансирования.
         /// </summary>
         public bool AvtoCalcPeni { get; set; }

@@ -1,7 +1,31 @@
+using System.Threading.Tasks;
+using BrokerDataClasses.Service.G47Recalc;
+
 namespace BrokerDataClasses
 {
     public partial class GTDGoody
     {
+        /// <summary>
+        /// Выбранная ставка таможенного сбора: основная и дополнительная части, как она показывается.
+        /// </summary>
+        public decimal SelectedSborOsn { get; set; }
+
+        public decimal SelectedSborDop { get; set; }
+
+        public string SelectedSborRateDisplay { get; set; }
+
+        /// <summary>
+        /// Пересчёт графы 47 товара новым механизмом; с calcGb затем пересчитывается графа B документа.
+        /// </summary>
+        public async Task RecalcG47NewAsync(bool calcGb = true)
+        {
+            await G47RecalcOrchestrator.CreateWith(null, null).RecalcAsync(new[] { this }, false);
+            if (calcGb)
+            {
+                (MainObject as GTD)?.DoCalcGB(false, false);
+            }
+        }
+
         /// <summary>
         /// Исходная цена товара (фактурная стоимость до пересчётов).
         /// </summary>
