@@ -8,13 +8,14 @@ using System.Windows;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Editors.Settings;
 using BrokerDataClasses.StatementDT;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Service;
 using BrokerDataClasses;
 using Sector.Account;
 using Sector.Core;
 using System.Windows.Data;
 using System.Windows.Input;
+using Key = System.Windows.Input.Key;
 
 namespace Broker.StatementDT
 {
