@@ -123,6 +123,43 @@ namespace Tests
         }
 
         [TestMethod]
+        public void DtsBoxesAndGoodsSurviveItsXml()
+        {
+            BrokerDataClasses.DTS.DTS1 dts = new BrokerDataClasses.DTS.DTS1();
+            dts.Marks.Num = "17";
+            dts.G1.OrganizationName = "Декларант";
+            dts.G1.BIN = "123456789012";
+            dts.G7a = true;
+            dts.G7v_str = "скидка за объём";
+            dts.g11CurrencyCode = "USD";
+            dts.g11CurrencyRate = 470.5m;
+            dts.G4.List.Add(new G44_Data(dts.G4) { DocumentCode = "04021", DocumentNum = "INV-1" });
+            dts.Goodys.Add(new BrokerDataClasses.DTS.GoodyCost(dts) { TNVED = "8471300000" });
+            dts.AdditionalData.List.Add(new BrokerDataClasses.DTS.AdditionalDataItem(dts) { GoodyNum = 2, CVDAdditionalInformationKindCode = "9" });
+            dts.AdditionalData.List.Add(new BrokerDataClasses.DTS.AdditionalDataItem(dts) { GoodyNum = 1, AdditionalInformation = "расчёт" });
+            // The additional-data editor closes its table sorted by goods number.
+            dts.AdditionalData.SortList();
+            Assert.AreEqual(1, dts.AdditionalData.List[0].GoodyNum);
+
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            dts.DoSerialize(text);
+            System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<DTS>" + text + "</DTS>");
+            BrokerDataClasses.DTS.DTS1 loaded = new BrokerDataClasses.DTS.DTS1();
+            loaded.LoadFromXmlNode(xml.DocumentElement);
+            Assert.AreEqual("17", loaded.Marks.Num);
+            Assert.AreEqual("Декларант", loaded.G1.OrganizationName);
+            Assert.AreEqual("123456789012", loaded.G1.BINCommon);
+            Assert.IsTrue(loaded.G7a);
+            Assert.AreEqual("скидка за объём", loaded.G7v_str);
+            Assert.AreEqual(470.5m, loaded.g11CurrencyRate);
+            Assert.AreEqual("INV-1", loaded.G4.List[0].DocumentNum);
+            Assert.AreSame(loaded, loaded.G4.MainObject);
+            Assert.AreEqual("8471300000", loaded.Goodys[0].TNVED);
+            Assert.AreEqual("расчёт", loaded.AdditionalData.List[0].AdditionalInformation);
+        }
+
+        [TestMethod]
         public void StatementBoxesAndGoodsSurviveTheFile()
         {
             StatementDoc doc = new StatementDoc { Number1 = "55301", G1 = "ДГД по г. Алматы", G6_inoutInx = 1, G9 = 1500m, DocumentType = 2 };
