@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Графа 31 ТД: описание товара, упаковка, контейнеры; MainObject - товар.
     /// </summary>
-    public class G31 : SaveObject
+    public partial class G31 : SaveObject
     {
         public GoodsGroupDescription GoodsGroupDescription { get; set; } = new GoodsGroupDescription();
 

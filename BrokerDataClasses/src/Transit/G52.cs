@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Строка графы 52 ТД: код меры (гарантии); MainObject - декларация.
     /// </summary>
-    public class G52 : SaveObject
+    public partial class G52 : SaveObject
     {
         public G52()
         {

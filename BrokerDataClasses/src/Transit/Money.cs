@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Сумма в валюте (графа 22 ТД): код валюты и сумма.
     /// </summary>
-    public class Money : SaveObject
+    public partial class Money : SaveObject
     {
         public CodeInfo Currency { get; set; } = new CodeInfo();
 
