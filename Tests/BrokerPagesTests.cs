@@ -3,6 +3,7 @@ using System.Linq;
 using BrokerDataClasses;
 using BrokerDataClasses.KTS;
 using BrokerDataClasses.PaymentGuaranteeCalculation;
+using BrokerDataClasses.Service;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace Tests
@@ -190,6 +191,17 @@ namespace Tests
             {
                 AppData.Properties.G33Property.StartDateTimeOfUseRestrictionSign = saved;
             }
+        }
+
+        [TestMethod]
+        public void DictionariesOfAGoodsBoxAreTakenAtTheDeclarationDate()
+        {
+            GTD gtd = new GTD();
+            GTDGoody goody = AddGoody(gtd, "8471300000", 11, 100);
+
+            Assert.AreEqual(DateTime.Today, GTDService.GetDocumentDate(goody.g44));
+            gtd.gA.Date = new DateTime(2025, 3, 4, 10, 30, 0);
+            Assert.AreEqual(new DateTime(2025, 3, 4), GTDService.GetDocumentDate(goody.g44));
         }
     }
 }

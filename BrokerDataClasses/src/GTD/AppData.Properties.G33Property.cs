@@ -16,6 +16,11 @@ namespace BrokerDataClasses
                 /// и с учётом признаков ограничения.
                 /// </summary>
                 public static DateTime StartDateTimeOfUseRestrictionSign { get; set; }
+
+                /// <summary>
+                /// Графа 33 (подраздел 2, часть 2) вводится вручную; иначе - выбором из классификатора.
+                /// </summary>
+                public static bool G33PrintC { get; set; }
             }
         }
     }

@@ -5,6 +5,61 @@ namespace BrokerDataClasses.KTS
         public Regime Regime { get; set; } = new Regime();
 
         /// <summary>
+        /// Графа 1, подраздел 1: вид КТС (например "1/0000/1").
+        /// </summary>
+        public string G1_1 { get; set; }
+
+        /// <summary>
+        /// Графа 2: отправитель.
+        /// </summary>
+        public G2 KTSCUConsignor { get; set; } = new G2();
+
+        /// <summary>
+        /// Графа 8: получатель.
+        /// </summary>
+        public G8 KTSCUConsignee { get; set; } = new G8();
+
+        /// <summary>
+        /// Графа 14: декларант.
+        /// </summary>
+        public G14 KTSCUDeclarant { get; set; } = new G14();
+
+        /// <summary>
+        /// Графа 7: справочный номер.
+        /// </summary>
+        public string G7 { get; set; }
+
+        /// <summary>
+        /// Графа 20: условия поставки.
+        /// </summary>
+        public G20 DeliveryTerms { get; set; } = new G20();
+
+        /// <summary>
+        /// Графа 22: валюта и общая фактурная стоимость.
+        /// </summary>
+        public G22 G22 { get; set; } = new G22();
+
+        /// <summary>
+        /// Графа 24: характер сделки.
+        /// </summary>
+        public G24 DealFeature { get; set; } = new G24();
+
+        /// <summary>
+        /// Графа B: подробности подсчёта платежей.
+        /// </summary>
+        public GB GB { get; set; } = new GB();
+
+        /// <summary>
+        /// Общая таможенная стоимость после корректировки.
+        /// </summary>
+        public decimal TotalCustomsAmount { get; set; }
+
+        /// <summary>
+        /// Версия формата, в котором документ загружен.
+        /// </summary>
+        public int LoadedVersion { get; set; }
+
+        /// <summary>
         /// КТС к ДТ, выпущенной под обеспечение уплаты платежей.
         /// </summary>
         public bool IsObespech { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using Sector.Core;
 
 namespace BrokerDataClasses.KTS
@@ -11,8 +12,8 @@ namespace BrokerDataClasses.KTS
     {
         public DateTime DateCalculate { get; set; }
 
-        public List<KTSGoody2> Goodys { get; set; } = new List<KTSGoody2>();
+        public BindingList<KTSGoody2> Goodys { get; set; } = new BindingList<KTSGoody2>();
 
-        public List<KTSGoody2> ListGoodys { get; set; } = new List<KTSGoody2>();
+        public BindingList<KTSGoody2> ListGoodys { get; set; } = new BindingList<KTSGoody2>();
     }
 }

@@ -87,6 +87,15 @@ namespace BrokerDataClasses.KTS
             set { g38 = value; }
         }
 
+        /// <summary>
+        /// Статистическая стоимость после корректировки (графа 46).
+        /// </summary>
+        public decimal StatisticalCost
+        {
+            get { return g46; }
+            set { g46 = value; }
+        }
+
         public decimal PreviousInvoicedCost { get; set; }
 
         public decimal PreviousCustomsCost { get; set; }
