@@ -1,8 +1,7 @@
 using BrokerDataClasses;
 using static BrokerDataClasses.AppData;
-using BrokerDataClasses.Dictionary;
 using BrokerDataClasses.KTS;
-using BrokerDataClasses.OTR_DTS1;
+using static BrokerDataClasses.OTR_DTS1;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
 using CommonControl;
@@ -14,8 +13,6 @@ using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Grid.LookUp;
 using Sector.Core;
-using Sector.Reflection;
-using Sector.Reflection.Objects.Select;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

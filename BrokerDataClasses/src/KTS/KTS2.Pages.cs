@@ -35,19 +35,9 @@ namespace BrokerDataClasses.KTS
         public G20 DeliveryTerms { get; set; } = new G20();
 
         /// <summary>
-        /// Графа 22: валюта и общая фактурная стоимость.
-        /// </summary>
-        public G22 G22 { get; set; } = new G22();
-
-        /// <summary>
         /// Графа 24: характер сделки.
         /// </summary>
         public G24 DealFeature { get; set; } = new G24();
-
-        /// <summary>
-        /// Графа B: подробности подсчёта платежей.
-        /// </summary>
-        public GB GB { get; set; } = new GB();
 
         /// <summary>
         /// Общая таможенная стоимость после корректировки.
