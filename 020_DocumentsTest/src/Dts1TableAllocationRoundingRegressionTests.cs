@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.DTS2;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using UnitTests;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 using UnitTests;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Broker;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.DTS2;
 using BrokerDataClasses.KDTKTS;

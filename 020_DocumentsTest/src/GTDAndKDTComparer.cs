@@ -28,7 +28,7 @@ namespace DocumentsTest
             CompareG47ItemsKDTKTS(kdtkts, gtd);
         }
 
-        public static void CompareKDTAndGTD(KDT kdt, GTD gtd)
+        public static void CompareKDTAndGTD(BrokerDataClasses.KDT.KDT kdt, GTD gtd)
         {
             GTDComparer.CompareGoodysCount(kdt, gtd);
             CompareGBWoDate(kdt, gtd);
@@ -36,7 +36,7 @@ namespace DocumentsTest
             CompareG47ItemsKDT(kdt, gtd);
         }
 
-        private static void CompareG47ItemsKDT(KDT kdt, GTD dt)
+        private static void CompareG47ItemsKDT(BrokerDataClasses.KDT.KDT kdt, GTD dt)
         {
             // Goods are paired by position, so both declarations must keep their goods in the same
             // order.

@@ -1,5 +1,5 @@
 using BrokerDataClasses;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.DTS2;
 using global::Core;

@@ -11,8 +11,8 @@ using System.Text;
 using System.Xml.Linq;
 using System.Linq;
 using BrokerDataClasses.Transit;
-using BrokerDataClasses.AppData;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.KDTKTS;
 
 namespace DocumentsTest.ElCopy

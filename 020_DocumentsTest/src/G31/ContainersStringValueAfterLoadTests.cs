@@ -4,7 +4,7 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Sector.Core;
 using UnitTests;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using DocumentsTest.ElCopy;
 
 namespace DocumentsTest.G31

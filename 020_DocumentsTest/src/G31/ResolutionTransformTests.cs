@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Service;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using UnitTests;

@@ -1,5 +1,5 @@
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using UnitTests;
 using System;

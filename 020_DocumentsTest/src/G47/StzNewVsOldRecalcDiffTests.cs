@@ -13,7 +13,7 @@ using UnitTests;
 
 namespace DocumentsTest.G47
 {
-	using BrokerDataClasses.AppData.Properties;
+	using static BrokerDataClasses.AppData.Properties;
 
 	/// <summary>
 	/// White-box регрессия gr.47 для СТЗ-товаров: старый механизм (GTD.ReCalcG47)

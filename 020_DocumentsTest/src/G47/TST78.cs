@@ -3,7 +3,7 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 using UnitTests;
 using BrokerDataClasses;
 using Broker.GTD;
-using BrokerDataClasses.AppData.Properties;
+using static BrokerDataClasses.AppData.Properties;
 
 namespace DocumentsTest.G47
 {

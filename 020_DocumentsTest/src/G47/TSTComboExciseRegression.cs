@@ -189,7 +189,7 @@ namespace DocumentsTest.G47
             // Code "П" with Koef 0.5 is a partial excise preference. Both main lines are then
             // expected to carry "УН".
             goods.g36.Excise.Code = "П";
-            goods.g36.Excise.Koef = 0.5;
+            goods.g36.Excise.Koef = 0.5m;
 
             goods.CalcG47Lines(true);
 
@@ -388,7 +388,7 @@ namespace DocumentsTest.G47
             goods1.g36.Excise.Code = "П";
             // Koef 0 means full exemption. This gives two main lines plus two PREFERENCE lines,
             // one for each part.
-            goods1.g36.Excise.Koef = 0.0;
+            goods1.g36.Excise.Koef = 0.0m;
             goods1.CalcG47Lines(true);
 
             var mainExcise1 = goods1.g47.List.Where(s => s.ItemType == G47ItemType.FILLED && s.PaymentType == PaymentType.okAkz).ToList();
@@ -492,7 +492,7 @@ namespace DocumentsTest.G47
 
             // Настройка регулярной ставки акциза (не комбо)
             goods.g36.Excise.Code = "О";
-            goods.g36.Excise.Koef = 1.0;
+            goods.g36.Excise.Koef = 1.0m;
             // TaxSign 0 with both parts present still gives a single line holding both amounts:
             // RateTotal 1000 * 10% = 100 and RateTotal2 5 * 100 kg = 500.
             goods.SelectedExcise = CreateExciseRate(goods, 10m, 5m, 0, "4320");
@@ -529,7 +529,7 @@ namespace DocumentsTest.G47
             goods1.g36.Excise.Code = "П";
             // Full exemption on a single excise gives one main line with the regime-based code and
             // one PREFERENCE line "УМ".
-            goods1.g36.Excise.Koef = 0.0;
+            goods1.g36.Excise.Koef = 0.0m;
             goods1.CalcG47Lines(true);
 
             var mainExcise1 = goods1.g47.List.Where(s => s.ItemType == G47ItemType.FILLED && s.PaymentType == PaymentType.okAkz).ToList();
@@ -558,7 +558,7 @@ namespace DocumentsTest.G47
             goods2.g36.Excise.Code = "П";
             // Koef 0.5 is a partial exemption: the main line gets "УН" and there is still one
             // PREFERENCE line.
-            goods2.g36.Excise.Koef = 0.5;
+            goods2.g36.Excise.Koef = 0.5m;
             goods2.CalcG47Lines(true);
 
             var mainExcise2 = goods2.g47.List.Where(s => s.ItemType == G47ItemType.FILLED && s.PaymentType == PaymentType.okAkz).ToList();
@@ -643,7 +643,7 @@ namespace DocumentsTest.G47
             // The VAT exemption with Koef 0 is expected to turn the VAT line code into "УН". The
             // base must still include the customs value, the fee and both excise parts.
             goods.g36.NDS.Code = "ОО";  // Полное освобождение НДС -> Koef = 0.0 -> PaymentCode = "УН".
-            goods.g36.NDS.Koef = 0.0;
+            goods.g36.NDS.Koef = 0.0m;
 
             // No SelectedNDS is set here, so the VAT line comes only from the exemption settings.
             goods.SelectedExcise = CreateExciseRate(goods, 10, 5, 2, "4320");
