@@ -26,6 +26,7 @@ namespace BrokerDataClasses
             }
         }
 
+        /// <summary>
         /// Выбранная ставка акциза (строка графы 47 вида td5100).
         /// </summary>
         public RateInfo SelectedExcise { get; set; }
