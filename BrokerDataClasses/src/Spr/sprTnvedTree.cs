@@ -7,7 +7,7 @@ namespace BrokerDataClasses.Spr
     /// Узел дерева «ТН ВЭД»: то, что выбирают в диалоге дерева и что отдаёт GetTnvedRecByCode.
     /// Записи справочника (sprTnvedRec) - его узлы; связи ставит sprTnved при загрузке.
     /// </summary>
-    public abstract class sprTnvedTree : DateRangeDictionaryRecord
+    public abstract partial class sprTnvedTree : DateRangeDictionaryRecord
     {
         public abstract string Code { get; set; }
 
