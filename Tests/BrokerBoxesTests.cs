@@ -65,6 +65,19 @@ namespace Tests
         }
 
         [TestMethod]
+        public void DocumentCodePickedFromDictionaryFillsCodeAndName()
+        {
+            G44_Data row = AddRow(GoodyG44());
+            row.DocumentNum = "12";
+
+            row.Assign(new BrokerDataClasses.Spr.sprDocumentCodeRec { Code = "04021", Name = "Инвойс" });
+
+            Assert.AreEqual("04021", row.DocumentCode);
+            Assert.AreEqual("Инвойс", row.DocumentName);
+            Assert.AreEqual("12", row.DocumentNum);
+        }
+
+        [TestMethod]
         public void BlankRowsAreRemoved()
         {
             G44 g44 = GoodyG44();

@@ -141,10 +141,17 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Копирует поля документа, вместе с адресами и удостоверением организации.
+        /// Копирует поля документа, вместе с адресами и удостоверением организации. Запись справочника кодов
+        /// документов (выбор кода в редакторе графы) даёт код и наименование документа.
         /// </summary>
         public override void Assign(object source)
         {
+            if (source is Spr.sprDocumentCodeRec rec)
+            {
+                DocumentCode = rec.Code;
+                DocumentName = rec.Name;
+                return;
+            }
             base.Assign(source);
             if (source is G44_Data data)
             {
