@@ -60,6 +60,24 @@ namespace Tests
         }
 
         [TestMethod]
+        public void KtsFillGB_OneLinePerPaymentCodeOfBox47()
+        {
+            var kts = new KTS2();
+            foreach (var amount in new[] { 40M, 2.5M })
+            {
+                var goody = new KTSGoody2();
+                goody.G47.List.Add(new KTSG47Item(goody) { PaymentModeCode = "1010", PaymentAmount = amount });
+                kts.Goodys.Add(goody);
+            }
+            kts.Goodys[1].G47.List.Add(new KTSG47Item(kts.Goodys[1]) { PaymentModeCode = "5010", PaymentAmount = 3M });
+
+            kts.DoFillGB();
+
+            CollectionAssert.AreEqual(new[] { "1010:42.5", "5010:3" }, kts.GB.List.Select(i => i.PaymentModeCode + ":" + i.PaymentAmount).ToArray());
+            Assert.AreEqual(45.5M, kts.GB.TotalAmount);
+        }
+
+        [TestMethod]
         public void KtsBoxB_TotalIsSumOfLines()
         {
             var gb = new KTSGB(null);
