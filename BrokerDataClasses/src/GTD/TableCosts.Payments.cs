@@ -79,12 +79,45 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Товары, по которым распределяются суммы: товары документа без итоговых товаров списков.
+        /// Строки таблицы по товарам: товары документа (ДТ или КТС) по порядку, за итоговым товаром -
+        /// его списочные товары.
         /// </summary>
         public List<GTDGoody> GetTableCostGoodyList()
         {
+            List<GTDGoody> rows = new List<GTDGoody>();
             GTD gtd = MainObject as GTD;
-            return gtd == null ? new List<GTDGoody>() : gtd.VirtualGoodys.Where(g => !g.IsTotalGoody).ToList();
+            BrokerDataClasses.KTS.KTS2 kts = MainObject as BrokerDataClasses.KTS.KTS2;
+            if (gtd != null)
+            {
+                foreach (GTDGoody goody in gtd.Goodys)
+                {
+                    rows.Add(goody);
+                    if (goody.IsTotalGoody)
+                    {
+                        rows.AddRange(gtd.ListGoodys.Where(g => g.TotalGoodyID.Equals(goody.ID)));
+                    }
+                }
+            }
+            else if (kts != null)
+            {
+                foreach (BrokerDataClasses.KTS.KTSGoody2 goody in kts.Goodys)
+                {
+                    rows.Add(goody);
+                    if (goody.IsTotalGoody)
+                    {
+                        rows.AddRange(kts.ListGoodys.Where(g => g.TotalGoodyID.Equals(goody.ID)));
+                    }
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// Товары, по которым распределяются суммы: строки таблицы без итоговых товаров списков.
+        /// </summary>
+        private List<GTDGoody> AllocationGoods()
+        {
+            return GetTableCostGoodyList().Where(g => !g.IsTotalGoody).ToList();
         }
 
         /// <summary>
@@ -92,7 +125,7 @@ namespace BrokerDataClasses
         /// </summary>
         public void CalcSumOnTable(ChargesAndDeductionsType type)
         {
-            Total(type).Value = GetTableCostGoodyList().Sum(g => GetGoodyValue(g, type));
+            Total(type).Value = AllocationGoods().Sum(g => GetGoodyValue(g, type));
         }
 
         /// <summary>
@@ -101,7 +134,7 @@ namespace BrokerDataClasses
         public void SetDefaultValue(ChargesAndDeductionsType type)
         {
             Total(type).AllocationAlgorithm = AllocationAlgorithm.WeightBrutto;
-            foreach (GTDGoody goody in GetTableCostGoodyList())
+            foreach (GTDGoody goody in AllocationGoods())
             {
                 SetGoodyValue(goody, type, 0M);
             }
@@ -116,7 +149,7 @@ namespace BrokerDataClasses
         /// </summary>
         public void RecalcGoodys()
         {
-            List<GTDGoody> goods = GetTableCostGoodyList();
+            List<GTDGoody> goods = AllocationGoods();
             if (goods.Count == 0)
             {
                 return;
