@@ -9,9 +9,11 @@ namespace BrokerDataClasses.KTS
     /// </summary>
     public class KTSG47 : G47
     {
+        private decimal fTotalAmount;
+
         public KTSG47()
         {
-            List.ListChanged += (s, e) => DoPropertyChanged(nameof(TotalAmount));
+            List.ListChanged += (s, e) => TotalAmount = List.Sum(i => i.PaymentAmount);
         }
 
         public KTSG47(SaveObject mainObject) : this()
@@ -20,11 +22,12 @@ namespace BrokerDataClasses.KTS
         }
 
         /// <summary>
-        /// Сумма платежей всех строк.
+        /// Итог графы: сумма платежей строк, пересчитывается при их изменении; его можно и ввести.
         /// </summary>
         public decimal TotalAmount
         {
-            get { return List.Sum(i => i.PaymentAmount); }
+            get { return fTotalAmount; }
+            set { fTotalAmount = value; DoPropertyChanged(nameof(TotalAmount)); }
         }
     }
 }
