@@ -64,9 +64,9 @@ namespace DevExpress.Xpf.Grid
 		public IList<GridCell> GetSelectedCells()
 		{
 			DataGrid shown = ShownGrid;
-			return shown.SelectedCells.Where(c => c.IsValid)
-				.Select(c => new GridCell(GetRowHandle(c.Item), ColumnOf(c.Column)))
-				.Where(c => c.RowHandle >= 0 && c.Column != null).ToList();
+			GridColumn column = ColumnOf(shown.CurrentColumn);
+			return column == null ? new List<GridCell>()
+				: shown.SelectedItems.Cast<object>().Select(row => new GridCell(GetRowHandle(row), column)).Where(c => c.RowHandle >= 0).ToList();
 		}
 
 		private void HookEditEvents()
