@@ -6,7 +6,7 @@ namespace BrokerDataClasses.DTS
     /// <summary>
     /// Общее для форм ДТС (ДТС-1 ...): к какому документу она привязана.
     /// </summary>
-    public partial class DTS : SaveObject
+    public partial class DTS : BrokerSaveObject
     {
         /// <summary>
         /// Владелец ДТС: 1 - декларация на товары (OwnerID - её ID).
