@@ -87,8 +87,11 @@ namespace Tests
             goods.PrecedingDocuments.List.Add(new BrokerDataClasses.MDP.PrecedingDocumentItem(mdp));
             mdp.ShipmentInfo[0].Goods.Add(new BrokerDataClasses.MDP.MDPGoods(mdp));
             // The goods page's "for all goods": the document goes to every other goods item.
+            goods.PresenredDocuments.List.Add(new BrokerDataClasses.ExpresDT.PresentedDocumentsItem(mdp) { PrDocumentNumber = "CMR-5" });
             mdp.DocumentItemForAll(goods.PrecedingDocuments.List[0], 0, 0);
+            mdp.DocumentItemForAll(goods.PresenredDocuments.List[0], 0, 0);
             Assert.AreEqual("10702020/010126/0000001", mdp.ShipmentInfo[0].Goods[1].PrecedingDocuments.List[0].PrecedingDocumentNumber);
+            Assert.AreEqual("CMR-5", mdp.ShipmentInfo[0].Goods[1].PresenredDocuments.List[0].PrDocumentNumber);
             // Blank rows go; filled ones stay.
             mdp.ShipmentInfo[0].RemoveBlankRows();
             Assert.AreEqual(1, goods.PrecedingDocuments.List.Count);

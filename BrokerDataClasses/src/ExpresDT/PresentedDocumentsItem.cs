@@ -6,7 +6,7 @@ namespace BrokerDataClasses.ExpresDT
     /// <summary>
     /// Представленный документ: код вида представления, номер и дата.
     /// </summary>
-    public class PresentedDocumentsItem : SaveObject
+    public partial class PresentedDocumentsItem : SaveObject
     {
         public PresentedDocumentsItem()
         {
