@@ -28,9 +28,25 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
+        /// Графу 12 можно не включать в расчёт (очищать графы 45 и 12 у выбранных товаров). Правила
+        /// выбора процедур в репозитории нет: предлагается всегда (окно показывает это с 01.04.2017).
+        /// </summary>
+        public bool IsG12Clear()
+        {
+            return true;
+        }
+
+        /// <summary>
         /// Пока установлен, графа B не пересчитывается (DoCalcGB ничего не делает).
         /// </summary>
         public bool IsLockGB { get; set; }
+
+        /// <summary>
+        /// Валюта выбранной ставки таможенного сбора: латинский код и краткое наименование.
+        /// </summary>
+        public string SborCurCodeLat { get; set; }
+
+        public string SborCurShortName { get; set; }
 
         /// <summary>
         /// Пени рассчитываются автоматически по периоду и ставкам рефинансирования.

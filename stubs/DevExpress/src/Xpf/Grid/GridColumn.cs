@@ -10,7 +10,7 @@ using DevExpress.XtraGrid;
 
 namespace DevExpress.Xpf.Grid
 {
-	public partial class GridColumn : DependencyObject
+	public partial class GridColumn : GridColumnBase
 	{
 		private string fFieldName;
 		private object fHeader;
