@@ -52,6 +52,20 @@ namespace Tests
         }
 
         [TestMethod]
+        public void GoodsOfALoadedListAreNumberedByTheDocumentTheyAreGivenTo()
+        {
+            GTD gtd = new GTD();
+            GTD loaded = new GTD();
+            AddGoody(loaded, "1", 1, 10);
+            gtd.Goodys = loaded.Goodys;
+
+            AddGoody(gtd, "2", 2, 20);
+
+            Assert.AreEqual(2, gtd.Goodys[1].GoodyNum);
+            Assert.AreEqual(30m, gtd.g22.Count);
+        }
+
+        [TestMethod]
         public void DeletingATotalGoodyTakesItsListAndRenumbersTheRest()
         {
             GTD gtd = new GTD();

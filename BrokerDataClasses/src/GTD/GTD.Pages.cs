@@ -16,13 +16,20 @@ namespace BrokerDataClasses
 
         private bool fIsLongOper;
 
+        private GoodysList<GTDGoody> fGoodys;
+        private GoodysList<GTDGoody> fListGoodys;
+
         /// <summary>
-        /// Товары нумеруются при каждом добавлении и удалении.
+        /// Товары нумеруются при каждом добавлении и удалении: документ следит за списком, который
+        /// ему присвоен (и после загрузки из XML).
         /// </summary>
-        private void NumberGoodysOnChange()
+        private GoodysList<GTDGoody> NumberedOnChange(GoodysList<GTDGoody> old, GoodysList<GTDGoody> list)
         {
-            Goodys.ListChanged += Goodys_ListChanged;
-            ListGoodys.ListChanged += Goodys_ListChanged;
+            if (old != null)
+                old.ListChanged -= Goodys_ListChanged;
+            if (list != null)
+                list.ListChanged += Goodys_ListChanged;
+            return list;
         }
 
         private void Goodys_ListChanged(object sender, ListChangedEventArgs e)

@@ -12,7 +12,6 @@ namespace BrokerDataClasses
         public GTD()
         {
             TableCosts = new TableCosts { MainObject = this };
-            NumberGoodysOnChange();
         }
 
         public GTD(object data, object owner)
@@ -59,12 +58,20 @@ namespace BrokerDataClasses
         /// <summary>
         /// Товары ДТ (для списков - итоговые товары).
         /// </summary>
-        public GoodysList<GTDGoody> Goodys { get; set; } = new GoodysList<GTDGoody>();
+        public GoodysList<GTDGoody> Goodys
+        {
+            get { return fGoodys ?? (Goodys = new GoodysList<GTDGoody>()); }
+            set { fGoodys = NumberedOnChange(fGoodys, value); }
+        }
 
         /// <summary>
         /// Списочные товары.
         /// </summary>
-        public GoodysList<GTDGoody> ListGoodys { get; set; } = new GoodysList<GTDGoody>();
+        public GoodysList<GTDGoody> ListGoodys
+        {
+            get { return fListGoodys ?? (ListGoodys = new GoodysList<GTDGoody>()); }
+            set { fListGoodys = NumberedOnChange(fListGoodys, value); }
+        }
 
         public int GoodyCount
         {
