@@ -21,6 +21,32 @@ namespace UnitTests
 		/// </summary>
 		public static readonly HashSet<string> DbTests = new HashSet<string>
 		{
+			"ReducedNdsRatesContextTests",
+			"TSTComboExcise",
+			"TSTComboExciseIntegration",
+			"TSTComboExciseRegression",
+			"G16FromG34SyncTests",
+			"G40ExciseRatesTests",
+			"TST79",
+			"TST84",
+			"GTDJournalPerformanceTests",
+			"DbCorpusBaselineTests",
+			"DbCorpusTableAllocationTests",
+			"ExciseCountryDivergenceDiagnosticsTests",
+			"ProcedureDefaultsTests.Im40_DutyZZ_IsRestoredByCalcG47Lines",
+			"ProcedureDefaultsTests.Im70_AfterFileLoad_OverridesSavedCodes",
+			"ProcedureDefaultsTests.Im70_DutyZZ_SurvivesCalcG47Lines",
+			"ProcedureDefaultsTests.Im70_ManualDutyCode_ReturnsDutyLine",
+			"ProcedureDefaultsTests.Im70_ZZCodes_G47HasOnlySbor",
+			"ProcedureDefaultsTests.Im90_93_94_SetG43Only",
+			"ProcedureDefaultsTests.LeavingIm70_ViaAssign_ClearsAutoG43",
+			"ProcedureDefaultsTests.ProceduresOutsideList_DoNotFillG43",
+			"NdsRefactorDiffTests.CurrentNdsLogic_MatchesLegacyOracle_OnRealDocuments_AndScenarioMatrix",
+			"NdsRefactorDiffTests.CurrentNdsLogic_MatchesLegacyProductionBaselineFromCommit_OnRealDocuments_AndScenarioMatrix",
+			"G40NdsRatesTests.CurrentG40NdsScenarios_MatchLegacyProductionBaselineFromCommit",
+			"G40NdsRatesTests.RecalcG47_WhenG7ChangesToVdt_UsesG40Rate",
+			"NdsRateInitializationWithoutTnvedTests.CalcG47Lines_WhenTnvedIsEmpty_MatchesLegacyProductionBaseline",
+			"TST85_AutoSaveTest.TST85_AutoSaver_ForceRun",
 		};
 
 		/// <summary>Rates are logged while calculating (TST100).</summary>
