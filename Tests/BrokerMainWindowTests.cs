@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using BrokerDataClasses;
 using BrokerDataClasses.Reports;
 using BrokerDataClasses.Service;
@@ -91,6 +92,72 @@ namespace Tests
             Assert.AreEqual("а", blocks[0].Subpoint);
             Assert.AreEqual(3, blocks[0].Goods[0].Num);
             Assert.AreEqual("0000000000", blocks[1].Goods[0].Code);
+        }
+
+        private static GTDGoody AddGoody(GTD gtd, string g33, decimal netto, decimal invoice)
+        {
+            GTDGoody goody = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = g33, g35 = netto + 1, g38 = netto, g45 = invoice };
+            goody.g34.Code = "CN";
+            goody.g42.Count = invoice;
+            goody.g47.List.Add(new G47Item(goody.g47) { PaymentCode = "2010", PaymentAmount = invoice / 10 });
+            gtd.Goodys.Add(goody);
+            return goody;
+        }
+
+        /// <summary>
+        /// A declaration with two goods, written to an .xd3 file and opened again, is the same declaration.
+        /// </summary>
+        [TestMethod]
+        public void DeclarationSavedAsXd3OpensEqual()
+        {
+            var gtd = new GTD { ID = Guid.NewGuid(), NumID = "DT-1", Resolution = 2 };
+            AddGoody(gtd, "8471300000", 10, 100);
+            AddGoody(gtd, "6403990000", 4, 40);
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xd3");
+            try
+            {
+                gtd.SaveToFileFromXmlProperties(file).Wait();
+                var opened = new GTD();
+                opened.LoadFromFile(file);
+
+                Assert.AreEqual(gtd.BuildXmlProperties(), opened.BuildXmlProperties());
+                Assert.AreEqual(2, opened.GoodyCount);
+                Assert.AreSame(opened, opened.Goodys[1].MainObject);
+                Assert.AreEqual(2, opened.Goodys[1].GoodyNum);
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// A KDT made from a declaration carries its goods; merged into a copy of the declaration it gives the
+        /// corrected goods and payments, and the declaration itself stays as it was.
+        /// </summary>
+        [TestMethod]
+        public void KdtFromDeclarationMergesIntoCopy()
+        {
+            var gtd = new GTD { ID = Guid.NewGuid() };
+            AddGoody(gtd, "8471300000", 10, 100);
+            AddGoody(gtd, "6403990000", 4, 40);
+            var kdt = new BrokerDataClasses.KDT.KDT();
+            kdt.Assign(gtd);
+            kdt.Goodys[1].g42.Count = 55;
+            var g47 = new BrokerDataClasses.KDT.G47Kdt(kdt.Goodys[1]);
+            g47.List.Add(new G47Item { PaymentCode = "5010", PaymentAmount = 7 });
+            kdt.Goodys[1].g47 = g47;
+
+            GTD merged = GTDService.GetClone(gtd, false);
+            GTDService.MergeWithKDT(merged, kdt);
+
+            Assert.AreNotEqual(gtd.ID, merged.ID);
+            Assert.AreEqual("6403990000", merged.Goodys[1].g33);
+            Assert.AreEqual(55m, merged.Goodys[1].g42.Count);
+            Assert.AreEqual("5010", merged.Goodys[1].g47.List.Single().PaymentCode);
+            Assert.AreEqual(typeof(G47), merged.Goodys[1].g47.GetType());
+            Assert.AreEqual(40m, gtd.Goodys[1].g42.Count);
+            merged.BuildXmlProperties();
         }
     }
 }
