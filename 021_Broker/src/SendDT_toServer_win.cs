@@ -13,6 +13,7 @@ using Core;
 using DevExpress.Xpf.Editors;
 using Microsoft.Win32;
 using RepoLibrary;
+using XpsToPdf;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections;

@@ -9,7 +9,7 @@ using RepoLibrary;
 
 namespace XpsToPdf
 {
-    public static class PdfBuilder
+    public static partial class PdfBuilder
     {
         /// <summary>
         /// Sends the pages to the queue as one XPS job with the given ticket. The pages are placed

@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Контакты участника: телефоны, адреса e-mail (общие и бухгалтерии), факс, телекс.
     /// </summary>
-    public class AddressContacts : SaveObject
+    public partial class AddressContacts : SaveObject
     {
         public string ContactPhonesStr { get; set; }
 

@@ -5,7 +5,7 @@ using System.Windows.Media;
 
 namespace DevExpress.Xpf.Editors
 {
-	public class BaseEdit : Control
+	public partial class BaseEdit : Control
 	{
 		public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BaseEdit),
 			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((BaseEdit)d).ChangeEditValue(e.OldValue, e.NewValue)));

@@ -106,9 +106,11 @@ namespace DevExpress.Xpf.Editors
 			set { fComboBox.ItemsSource = value; }
 		}
 
-		public ItemCollection Items
+		private ListItemCollection fItems;
+
+		public ListItemCollection Items
 		{
-			get { return fComboBox.Items; }
+			get { return fItems ?? (fItems = new ListItemCollection(fComboBox.Items)); }
 		}
 
 		public object SelectedItem
