@@ -50,7 +50,7 @@ namespace BrokerDataClasses
         {
             Goodys = new GoodysList<GTDGoody>(Goodys);
             ListGoodys = new GoodysList<GTDGoody>(ListGoodys);
-            NumberGoodysOnChange();
+            NumberGoodys();
             foreach (GTDGoody goody in Goodys)
                 goody.MainObject = this;
             foreach (GTDGoody goody in ListGoodys)
