@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Xml;
 
@@ -51,10 +52,11 @@ namespace BrokerDataClasses
             Goodys = new GoodysList<GTDGoody>(Goodys);
             ListGoodys = new GoodysList<GTDGoody>(ListGoodys);
             NumberGoodys();
-            foreach (GTDGoody goody in Goodys)
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys))
+            {
                 goody.MainObject = this;
-            foreach (GTDGoody goody in ListGoodys)
-                goody.MainObject = this;
+                goody.SetBoxesOwner();
+            }
             if (TableCosts != null)
                 TableCosts.MainObject = this;
         }

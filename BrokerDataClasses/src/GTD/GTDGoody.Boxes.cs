@@ -13,7 +13,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Графы 36 и 44 знают свой товар (MainObject): их редакторы и пересчёты идут от товара.
         /// </summary>
-        private void SetBoxesOwner()
+        internal void SetBoxesOwner()
         {
             g31.MainObject = this;
             g36.MainObject = this;
