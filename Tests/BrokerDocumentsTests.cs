@@ -37,6 +37,10 @@ namespace Tests
             Assert.AreEqual(2, goody.MDP_PartNumber);
             td.Goodys.Add(new TDGoody { MainObject = td, GoodyNum = 2 });
             Assert.IsFalse(new TD((SaveObject)null) { MdpPartCount = 2 }.IsAllowAddMdpNumPart());
+            // Deleting goods item 2 (the goods panel) drops it from the guarantee and renumbers the rest.
+            td.g52_r2.Documents.Add(new TransitGuaranteeDoc { GoodsNumbers = { "1", "2", "3" } });
+            td.g52_r2.DeleteGoodsNumber("2");
+            Assert.AreEqual("1, 2", td.g52_r2.Documents[0].GoodsNumbersStr);
 
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xt3");
             try
