@@ -14,7 +14,7 @@ using System.Windows.Media;
 using DevExpress.Xpf.Grid;
 using Sector.Core;
 using BrokerDataClasses;
-using BrokerDataClasses.AppData;
+using static BrokerDataClasses.AppData;
 using BrokerDataClasses.CostCalculation;
 
 namespace Broker.DTS {
