@@ -7,7 +7,7 @@ namespace CommonLib
     /// Окно хода долгой операции: сообщение и полоса хода (0-100). Показывается немодально и закрывается вызывающим.
     /// isAsync: работа идёт без отчёта о проценте, полоса бежит сама.
     /// </summary>
-    public class ProgressWindow : Window
+    public partial class ProgressWindow : Window
     {
         private readonly TextBlock fText;
         private readonly ProgressBar fBar;
