@@ -217,5 +217,20 @@ namespace Tests
             gtd.gA.Date = new DateTime(2025, 3, 4, 10, 30, 0);
             Assert.AreEqual(new DateTime(2025, 3, 4), GTDService.GetDocumentDate(goody.g44));
         }
+
+        [TestMethod]
+        public void Box16IsEmptiedWhenNoGoodsLeftHaveAnOrigin()
+        {
+            GTD gtd = new GTD();
+            GTDGoody goody = AddGoody(gtd, "8471300000", 11, 100);
+            goody.g34.Code = "";
+            gtd.g16.Code = "CN";
+            gtd.g16.Name = "КИТАЙ";
+
+            gtd.DoAfterMultipleGoodsRemoval();
+
+            Assert.IsNull(gtd.g16.Code);
+            Assert.IsNull(gtd.g16.Name);
+        }
     }
 }
