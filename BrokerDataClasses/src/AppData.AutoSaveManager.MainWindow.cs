@@ -5,17 +5,17 @@ namespace BrokerDataClasses
         public static partial class AutoSaveManager
         {
             // Автосохранение документов главного окна: декларация и документы при ней.
-            public static AutoSaveFileInfo GTD { get; } = new AutoSaveFileInfo("GTD.xd3");
+            public static AutoSaveItem GTD { get; } = new AutoSaveItem("GTD.xd3");
 
-            public static AutoSaveFileInfo KDT { get; } = new AutoSaveFileInfo("KDT.xd3");
+            public static AutoSaveItem KDT { get; } = new AutoSaveItem("KDT.xd3");
 
-            public static AutoSaveFileInfo KDTKTS { get; } = new AutoSaveFileInfo("KDTKTS.xd3");
+            public static AutoSaveItem KDTKTS { get; } = new AutoSaveItem("KDTKTS.xd3");
 
-            public static AutoSaveFileInfo KTS { get; } = new AutoSaveFileInfo("KTS.xd3");
+            public static AutoSaveItem KTS { get; } = new AutoSaveItem("KTS.xd3");
 
-            public static AutoSaveFileInfo DTS { get; } = new AutoSaveFileInfo("DTS.xd3");
+            public static AutoSaveItem DTS { get; } = new AutoSaveItem("DTS.xd3");
 
-            public static AutoSaveFileInfo PGC { get; } = new AutoSaveFileInfo("PGC.xd3");
+            public static AutoSaveItem PGC { get; } = new AutoSaveItem("PGC.xd3");
 
             /// <summary>
             /// Удаляет файлы автосохранения документов главного окна.

@@ -15,12 +15,12 @@ namespace BrokerDataClasses
             /// <summary>
             /// Акт кассового блока.
             /// </summary>
-            public static AutoSaveFileInfo ACT { get; } = new AutoSaveFileInfo("ACT.cb3");
+            public static AutoSaveItem ACT { get; } = new AutoSaveItem("ACT.cb3");
 
             /// <summary>
             /// Книжка МДП.
             /// </summary>
-            public static AutoSaveFileInfo MDP { get; } = new AutoSaveFileInfo("MDP.xd3");
+            public static AutoSaveItem MDP { get; } = new AutoSaveItem("MDP.xd3");
         }
     }
 }

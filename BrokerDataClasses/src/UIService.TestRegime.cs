@@ -12,17 +12,17 @@ namespace BrokerDataClasses
         /// <summary>
         /// Выбор одной ставки из предложенных (вид ставки, номер товара, код ТН ВЭД, ставки).
         /// </summary>
-        public static Func<RateType, int, string, BindingList<RateInfo>, RateInfo> SelectRatesDelegate { get; set; }
+        public static SelectRates SelectRatesDelegate { get; set; }
 
         /// <summary>
         /// Ответ на вопрос об очистке платежей.
         /// </summary>
-        public static Func<string, string, MessageBoxButton, MessageBoxImage, MessageBoxResult> NeedClearPaymentsDelegate { get; set; }
+        public static NeedClearPayments NeedClearPaymentsDelegate { get; set; }
 
         /// <summary>
         /// Ответ на вопрос о загрузке ставок из базы данных.
         /// </summary>
-        public static Func<string, string, MessageBoxButton, MessageBoxImage, MessageBoxResult> IsNeedLoadRatesFromDBDelegate { get; set; }
+        public static IsNeedLoadRatesFromDB IsNeedLoadRatesFromDBDelegate { get; set; }
 
         /// <summary>
         /// Режим без интерфейса: к пользователю не обращаться.

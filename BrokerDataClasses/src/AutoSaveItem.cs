@@ -5,11 +5,11 @@ namespace BrokerDataClasses
     /// <summary>
     /// Файл автосохранения одного вида документа.
     /// </summary>
-    public class AutoSaveFileInfo
+    public class AutoSaveItem
     {
         private readonly string fName;
 
-        public AutoSaveFileInfo(string name)
+        public AutoSaveItem(string name)
         {
             fName = name;
         }
