@@ -1,35 +1,29 @@
-using System;
 using System.IO;
 using System.Threading.Tasks;
-using System.Xml;
 
 namespace BrokerDataClasses
 {
     /// <summary>
     /// Файл ДТ (.xd3): корень Root с заголовком DocumentType/Date/Version/FileType, в нём элементы
     /// XmlProperties декларации и (при выгрузке из базы) связанные документы в RelationsDocuments.
+    /// КДТ и КДТ/КТС пишут и читают так же, со своим видом документа.
     /// </summary>
     public partial class GTD
     {
         /// <summary>
-        /// Заполняет декларацию из файла .xd3 (связанные документы файла берёт FileService).
+        /// Вид документа в заголовке его файла.
+        /// </summary>
+        protected virtual DocumentType FileDocumentType
+        {
+            get { return DocumentType.Declaration; }
+        }
+
+        /// <summary>
+        /// Заполняет документ из его файла (связанные документы файла берёт FileService).
         /// </summary>
         public void LoadFromFile(string fileName)
         {
-            var doc = new XmlDocument { XmlResolver = null };
-            string text = Core.FileUtils.ReadXD3(fileName);
-            if (string.IsNullOrEmpty(text))
-                doc.Load(fileName);
-            else
-                doc.LoadXml(text);
-            XmlElement root = doc.DocumentElement;
-            if (root == null || !root.HasAttribute("DocumentType"))
-                throw new Exception("У открываемого файла не найден заголовок");
-            if ((DocumentType)Convert.ToInt32(root.GetAttribute("DocumentType")) != DocumentType.Declaration)
-                throw new Exception("Открываемый файл не является файлом ДТ");
-            XmlNode relations = root.SelectSingleNode("RelationsDocuments");
-            if (relations != null)
-                root.RemoveChild(relations);
+            var root = DocumentFile.Read(fileName, FileDocumentType);
             bool loading = IsDataLoading;
             IsDataLoading = true;
             try
@@ -41,6 +35,14 @@ namespace BrokerDataClasses
             {
                 IsDataLoading = loading;
             }
+        }
+
+        /// <summary>
+        /// Пишет файл документа по текущим данным (так его пишет автосохранение).
+        /// </summary>
+        public void SaveToFile(string fileName)
+        {
+            DocumentFile.Write(fileName, FileDocumentType, BuildXmlProperties());
         }
 
         /// <summary>
@@ -66,13 +68,11 @@ namespace BrokerDataClasses
         public Task<string> SaveToFileFromXmlProperties(string fileName, bool inTempFolder = false)
         {
             string xml = string.IsNullOrEmpty(XmlProperties) ? BuildXmlProperties() : XmlProperties;
+            DocumentType type = FileDocumentType;
             return Task.Run(() =>
             {
                 string path = inTempFolder && !Path.IsPathRooted(fileName) ? Path.Combine(Path.GetTempPath(), fileName) : fileName;
-                string text = string.Format("<Root DocumentType=\"{0}\" Date=\"{1}\" Version=\"{2}\" FileType=\"{3}\">\r\n{4}\r\n</Root>",
-                    (int)DocumentType.Declaration, DateTime.Today.ToString("dd.MM.yyyy", Core.FormatInfo.DateTimeFormat), 4,
-                    (int)Sector.Core.FileType.Xml, xml);
-                Core.FileUtils.WriteXD3(path, text);
+                DocumentFile.Write(path, type, xml);
                 return path;
             });
         }

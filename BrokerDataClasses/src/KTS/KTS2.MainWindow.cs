@@ -11,5 +11,43 @@ namespace BrokerDataClasses.KTS
         /// Общая таблица расходов КТС (null у КТС, созданных до появления таблиц расходов).
         /// </summary>
         public TableCosts TableCosts { get; set; }
+
+        /// <summary>
+        /// Весь документ для столбца XmlProperties (строится BuilXmlProperties).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public string xmlProperties { get; set; }
+
+        public string BuilXmlProperties()
+        {
+            xmlProperties = DocumentXml.Build(this);
+            return xmlProperties;
+        }
+
+        /// <summary>
+        /// Документ изменён после последнего сохранения (по XML последнего BuilXmlProperties).
+        /// </summary>
+        public bool isNeedSave()
+        {
+            return DocumentXml.IsChanged(this);
+        }
+
+        /// <summary>
+        /// ДТ, к которой относится документ, как её пишет файл документа (автосохранение).
+        /// </summary>
+        public System.Guid OwnerID_forxml
+        {
+            get { return OwnerID; }
+        }
+
+        public void SaveToFile(string fileName)
+        {
+            DocumentFile.Write(fileName, DocumentType.KTS, BuilXmlProperties());
+        }
+
+        public void LoadFromFile(string fileName)
+        {
+            LoadFromXmlNode(DocumentFile.Read(fileName, DocumentType.KTS));
+        }
     }
 }
