@@ -11,6 +11,16 @@ namespace Broker
             return fKTS != null;
         }
 
+        private Services.DeclarationSyncService fSyncService;
+
+        /// <summary>
+        /// The cloud sync of the open declaration; its conflict and error dialogs belong to this window.
+        /// </summary>
+        private Services.DeclarationSyncService _syncService
+        {
+            get { return fSyncService ?? (fSyncService = new Services.DeclarationSyncService(this)); }
+        }
+
         /// <summary>
         /// Stops the autosave of the open documents.
         /// </summary>

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace BrokerDataClasses
 {
-    public abstract partial class DataShowBase
+    public partial class DataShowBase
     {
         /// <summary>
         /// Открывает документ из облака (version = null - последнюю версию); по умолчанию - как документ каталога.
