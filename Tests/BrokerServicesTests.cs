@@ -174,6 +174,41 @@ namespace Tests
         }
 
         [TestMethod]
+        public async Task ShareService_DeclarationFilesArriveAtCloudAndLoadBack()
+        {
+            // Файлы пакета, которые ShareService строит без WPF (xd3 и отчёт .cc), уходят в облако, как в ShareGTD.
+            GTD gtd = LocalDeclaration();
+            var builder = new Broker.Services.ShareService(null);
+            var share = Resolve<IShareService>();
+            var files = new Dictionary<string, Stream> { ["DT_17.xd3"] = await builder.GetGTDXD3Stream(gtd), ["DT_17.cc"] = await builder.GetGTDFreeStoreStream(gtd) };
+            var ids = new List<Guid>();
+            foreach (KeyValuePair<string, Stream> file in files)
+            {
+                byte[] hash = HashHelper.GetSha256(file.Value);
+                TicketFileUploadUrl url = await share.CreateFileUploadUrl(new TicketFileUploadInfo
+                    { FileName = file.Key, ContentType = "gtd/xd3", Length = file.Value.Length, SHA256 = HashHelper.Sha256ToHex(hash) });
+                await share.UploadS3File(url.Url, file.Value, HashHelper.Sha256ToBase64(hash));
+                await share.AcceptFile(url.Id);
+                ids.Add(url.Id);
+            }
+            Guid ticketId = await share.CreateTicket(false, gtd.GetDescription(), ShareDocumentType.DT, gtd.GetNumID(), gtd.ID, false, 0, ids.ToArray());
+
+            using (var http = new HttpClient())
+            {
+                var ticket = JsonConvert.DeserializeObject<TicketResponse>(await http.GetStringAsync(server.BaseUrl + "/api/v1/ticket?id=" + ticketId)).Ticket;
+                string xd3 = Path.GetTempFileName();
+                File.WriteAllBytes(xd3, await http.GetByteArrayAsync(server.BaseUrl + "/s3/" + ticket.Files.Single(f => f.FileName == "DT_17.xd3").Id));
+                var loaded = new GTD();
+                loaded.LoadFromFile(xd3);
+                File.Delete(xd3);
+                Assert.AreEqual("0012345", loaded.gA.Num);
+                Assert.AreEqual("0101210000", loaded.Goodys.Single().g33);
+                string cc = await http.GetStringAsync(server.BaseUrl + "/s3/" + ticket.Files.Single(f => f.FileName == "DT_17.cc").Id);
+                StringAssert.Contains(cc, "0101210000");
+            }
+        }
+
+        [TestMethod]
         public async Task Catalogs_FacadeFindsMeasuresOfCodeOnDate()
         {
             SqliteTypesInitializer.Initialize();

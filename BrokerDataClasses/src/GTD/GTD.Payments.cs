@@ -8,6 +8,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Товары, которые несут данные: списочные товары для ДТ со списками, иначе товары ДТ.
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public List<GTDGoody> VirtualGoodys
         {
             get { return IsListGoodys ? ListGoodys : Goodys; }
