@@ -3,7 +3,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Валюта суммы обеспечения (графа 52 ТД по решению 2).
     /// </summary>
-    public class GuaranteeCurrency
+    public partial class GuaranteeCurrency
     {
         /// <summary>Буквенный код валюты.</summary>
         public string CurrencyCode { get; set; }

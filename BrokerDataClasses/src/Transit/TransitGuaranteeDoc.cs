@@ -8,7 +8,7 @@ namespace BrokerDataClasses.Transit
     /// Документ графы 52 ТД по решению 2: подтверждает предоставление обеспечения (сертификат,
     /// сумма, валюта, способ, товары) или его непредоставление; MainObject - декларация.
     /// </summary>
-    public class TransitGuaranteeDoc : SaveObject
+    public partial class TransitGuaranteeDoc : SaveObject
     {
         public TransitGuaranteeDoc()
         {
