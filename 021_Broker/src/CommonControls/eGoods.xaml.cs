@@ -15,7 +15,6 @@ using Broker.GTD.R2.G33Components;
 using Broker.GTD.R2.G33Components.ViewModels;
 using BrokerDataClasses;
 using BrokerDataClasses.Service;
-using BrokerDataClasses.Service.GTD.Printing;
 using BrokerDataClasses.Spr;
 using Broker.GTD.R2.G44Components;
 using CommonControl;

@@ -19,6 +19,16 @@ namespace BrokerDataClasses
         public CodeInfo g34b { get; set; } = new CodeInfo();
 
         /// <summary>
+        /// Графа 33.3 (решение 2): код GTIN маркировки товара.
+        /// </summary>
+        public string G33_3MarkingGtin { get; set; }
+
+        /// <summary>
+        /// Графа 33.3 (решение 2): коды NTIN маркировки, по одному в строке.
+        /// </summary>
+        public string G33_3MarkingNtins { get; set; }
+
+        /// <summary>
         /// Пересчёты при смене кода ТН ВЭД и доп. кода не выполняются (идёт копирование).
         /// </summary>
         public bool DontRecalc { get; set; }
