@@ -7,6 +7,14 @@ namespace BrokerDataClasses
     public partial class GTD
     {
         /// <summary>
+        /// Новая декларация по данным (без владельца).
+        /// </summary>
+        public GTD(object data)
+            : this(data, null)
+        {
+        }
+
+        /// <summary>
         /// Готовит XML декларации для отчёта свободного склада (SaveFreeStoreFile): у каждой строки
         /// товарной части без исходной стоимости (OriginalInvoiceCost пуст или 0) она берётся из данных
         /// спецификации GTM (тег SpecificationData): атрибут InvoiceCostTS, иначе сумма InvoiceCost
