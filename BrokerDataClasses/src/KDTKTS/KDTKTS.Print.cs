@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using RepoLibrary;
 
@@ -7,8 +8,7 @@ namespace BrokerDataClasses.KDTKTS
     public partial class KDTKTS
     {
         /// <summary>
-        /// Печатная форма КДТ/КТС по шаблонам ДТ (DocumentPrint): заголовок и отмеченные к печати
-        /// (изменённые) товары.
+        /// Печатная форма КДТ/КТС по шаблонам ДТ (DocumentPrint): заголовок и товары к печати.
         /// </summary>
         public new PrintDocument Print()
         {
@@ -20,7 +20,15 @@ namespace BrokerDataClasses.KDTKTS
         /// </summary>
         public new PrintDocument PrintWithProgress(IProgress<double> progress)
         {
-            return DocumentPrint.Declaration(this, "Корректировка декларации на товары", Goodys.Where(g => g.NeedPrint).Cast<GTDGoody>().ToList(), progress);
+            return DocumentPrint.Declaration(this, "Корректировка декларации на товары", GetPrintGoodys().Cast<GTDGoody>().ToList(), progress);
+        }
+
+        /// <summary>
+        /// Товары к печати: отмеченные изменёнными (NeedPrint).
+        /// </summary>
+        public List<KDTKTSGoody> GetPrintGoodys()
+        {
+            return Goodys.Where(g => g.NeedPrint).ToList();
         }
 
         /// <summary>
