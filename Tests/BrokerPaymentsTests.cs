@@ -158,5 +158,30 @@ namespace Tests
             CollectionAssert.AreEqual(new[] { 3.33M, 3.34M, 3.33M },
                 dts.DTSout_CUGoodsCustomsCost.Select(g => g.DTS_CUCustomsCostCalculation.DTSMethod1.Method1AdditionalSum.AgentBonus).ToArray());
         }
+
+        [TestMethod]
+        public void G36_ReferenceBookDateIsTheDeclarationDate()
+        {
+            var gtd = new GTD();
+            gtd.gA.Date = new System.DateTime(2021, 3, 5, 14, 30, 0);
+            var goody = new GTDGoody(gtd);
+            gtd.Goodys.Add(goody);
+
+            Assert.AreEqual(new System.DateTime(2021, 3, 5), goody.g36.FDate);
+        }
+
+        [TestMethod]
+        public void GBFullList_ReplacesALineByItsBreakdown()
+        {
+            var gtd = new GTD();
+            var whole = new GBItem(gtd) { PaymentModeCode = "1010", PaymentAmount = 10M };
+            var split = new GBItem(gtd) { PaymentModeCode = "2010", PaymentAmount = 30M };
+            split.Details.Add(new GBItem(gtd) { PaymentModeCode = "2010", PaymentAmount = 20M });
+            split.Details.Add(new GBItem(gtd) { PaymentModeCode = "2010", PaymentAmount = 10M });
+            gtd.gB.List.Add(whole);
+            gtd.gB.List.Add(split);
+
+            CollectionAssert.AreEqual(new[] { 10M, 20M, 10M }, gtd.gB.FullList.Select(i => i.PaymentAmount).ToArray());
+        }
     }
 }

@@ -10,6 +10,7 @@ using BrokerDataClasses;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using Broker.CommonControls;
+using Broker.Transit;
 
 namespace Broker
 {

@@ -207,7 +207,7 @@ namespace Broker.Stat
                     G8 = GetDecl(gtd.g8),
                     G14 = GetDecl(gtd.g50.Declarer),
                     GTDDate = DateTime.Now,
-                    TotalInvoiceCost = ((Money)gtd.g22).Count,
+                    TotalInvoiceCost = ((BrokerDataClasses.Transit.Money)gtd.g22).Count,
                     TotalWeightBrutto = gtd.SumG35,
                     CustomsPost = gtd.gA.TO,
                     g50FillerFIO = gtd.g50.FillerFIO,

@@ -3,7 +3,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Номера справочников по назначению (AppData.Dictionarys.GetDictionary).
     /// </summary>
-    public static class DictionaryEnum
+    public static partial class DictionaryEnum
     {
         /// <summary>Валюты.</summary>
         public const int CURRENCY = (int)DictionarysID.sprValuta;

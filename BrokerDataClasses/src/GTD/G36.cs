@@ -7,7 +7,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 36: преференции по пошлине, акцизу и НДС.
     /// </summary>
-    public class G36 : SaveObject
+    public partial class G36 : SaveObject
     {
         public g36Item Tax { get; set; } = new g36Item();
 

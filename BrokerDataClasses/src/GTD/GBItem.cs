@@ -25,6 +25,9 @@ namespace BrokerDataClasses
 
         public decimal PaymentAmount { get; set; }
 
+        /// <summary>Способ уплаты (PaymentWayCode).</summary>
+        public string PaymentWayCode { get; set; }
+
         public string BIN { get; set; }
 
         public bool IsBIN { get; set; } = true;

@@ -88,5 +88,55 @@ namespace BrokerDataClasses
             }
             gB.ReCalcStringValue();
         }
+
+        /// <summary>
+        /// Графа 48: отсрочка платежей.
+        /// </summary>
+        public G48 g48 { get; set; } = new G48();
+
+        /// <summary>
+        /// Число товаров документа (столбец реестра CountGoody).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int CountGoody
+        {
+            get { return Goodys.Count; }
+        }
+
+        /// <summary>
+        /// Направление документа, как в реестре: "ЭК" для экспорта, иначе "ИМ".
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public string Direction
+        {
+            get { return Regime.Direction == BrokerDataClasses.Direction.Export ? "ЭК" : "ИМ"; }
+        }
+
+        /// <summary>
+        /// Код процедуры документа (столбец реестра Proc).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public string Proc
+        {
+            get { return Regime.RegimeCode; }
+        }
+
+        /// <summary>
+        /// Таможенная стоимость документа: сумма граф 45 товаров.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public decimal TotalCustomsCost
+        {
+            get { return Goodys.Sum(g => g.g45); }
+        }
+
+        /// <summary>
+        /// Вес нетто документа: сумма граф 38 товаров.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public decimal TotalWeightNetto
+        {
+            get { return Goodys.Sum(g => g.g38); }
+        }
     }
 }

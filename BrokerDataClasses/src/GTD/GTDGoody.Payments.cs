@@ -50,5 +50,19 @@ namespace BrokerDataClasses
         /// Выбранная ставка защитной пошлины.
         /// </summary>
         public RateInfo SelectedSafeDuty { get; set; }
+
+        /// <summary>
+        /// Признак акциза при вывозе (графа 36): его смена пересчитывает ставки товара.
+        /// </summary>
+        public bool ExpExciseFlag { get; set; }
+
+        /// <summary>
+        /// Подбор ставок старым механизмом: каталога ставок в репозитории нет, ставки не меняются;
+        /// строки графы 47 пересчитываются (CalcG47Lines).
+        /// </summary>
+        public void GetRates(bool force)
+        {
+            CalcG47Lines(force);
+        }
     }
 }
