@@ -11,6 +11,7 @@ using BrokerDataClasses.Service;
 using CommonControl;
 using DevExpress.Xpf.Grid;
 using Sector.Core;
+using DictionarysTable = BaseDict.BaseDictionary;
 
 namespace Broker.PGC
 {
@@ -84,7 +85,7 @@ namespace Broker.PGC
             if (grid.GetFocusedRow() == null) return;
             // The unit lookup here is dated by the main document's gA.Date; the other lookups use
             // GTDService.GetDocumentDate.
-            DictionarysTable dt = AppData.Dictionarys.GetDictionary(2, new object[]{((BrokerDataClasses.GTD)(((SaveObject)DataSource).MainObject.MainObject as BrokerDataClasses.PaymentGuaranteeCalculation.PGC)).gA.Date});
+            DictionarysTable dt = AppData.Dictionarys.GetDictionary(2, new object[]{(((SaveObject)DataSource).MainObject.MainObject as BrokerDataClasses.PaymentGuaranteeCalculation.PGC).gA.Date});
 
             dt.Exec(grid.GetFocusedRow(), null);
         }
