@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using Cat.Desktop.SDK.Dtos;
 using BrokerDataClasses;
 using BrokerDataClasses.KDTKTS;
 using BrokerDataClasses.KTS;
@@ -182,6 +186,46 @@ namespace Tests
             gtd.gB.List.Add(split);
 
             CollectionAssert.AreEqual(new[] { 10M, 20M, 10M }, gtd.gB.FullList.Select(i => i.PaymentAmount).ToArray());
+        }
+
+        private class Measures : ICatalogsFacade, IKzntmService
+        {
+            public IKzntmService Kzntm => this;
+
+            public Task<IEnumerable<(KEDEN_NTMTARDto tar, KEDEN_NTMTABDto tab, KEDEN_NTMCATDto cat)>> GetFilteredData(string tnved, DateTime date)
+            {
+                IEnumerable<(KEDEN_NTMTARDto tar, KEDEN_NTMTABDto tab, KEDEN_NTMCATDto cat)> list = new[]
+                {
+                    (new KEDEN_NTMTARDto { NTM_COD = "C1", B37 = "40" }, new KEDEN_NTMTABDto(), new KEDEN_NTMCATDto()),
+                    (new KEDEN_NTMTARDto { NTM_COD = "A1", B37 = "40, 51" }, new KEDEN_NTMTABDto(), new KEDEN_NTMCATDto()),
+                    (new KEDEN_NTMTARDto { NTM_COD = "A1", B37 = "40" }, new KEDEN_NTMTABDto(), new KEDEN_NTMCATDto()),
+                    (new KEDEN_NTMTARDto { NTM_COD = "B1", B37 = "10" }, new KEDEN_NTMTABDto(), new KEDEN_NTMCATDto())
+                };
+                return Task.FromResult(list);
+            }
+        }
+
+        [TestMethod]
+        public void GoodyNTR_ListsTheRegimesMeasuresAndTicksTheSign()
+        {
+            var gtd = new GTD();
+            gtd.Regime.Feature = "4000";
+            var goody = new GTDGoody(gtd) { g33 = "0101210000", RestrictionSign_lorlavio = "C1" };
+            gtd.Goodys.Add(goody);
+            ICatalogsFacade saved = AppData.CatalogsFacade;
+            AppData.CatalogsFacade = new Measures();
+            try
+            {
+                var ntr = new Broker.CommonControls.GoodyNTR(goody);
+                ntr.GetData();
+
+                CollectionAssert.AreEqual(new[] { "A1", "C1" }, ntr.ListKZNTM.Select(m => m.NTM_code).ToArray());
+                CollectionAssert.AreEqual(new[] { false, true }, ntr.ListKZNTM.Select(m => m.IsSelected).ToArray());
+            }
+            finally
+            {
+                AppData.CatalogsFacade = saved;
+            }
         }
     }
 }

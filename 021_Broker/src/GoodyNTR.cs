@@ -42,7 +42,7 @@ namespace Broker.CommonControls
         public async void GetData()
         {
             BrokerDataClasses.GTD gtd = GtdGoody?.MainObject as BrokerDataClasses.GTD;
-            if (string.IsNullOrEmpty(GtdGoody?.g33) || gtd == null)
+            if (string.IsNullOrEmpty(GtdGoody?.g33) || gtd == null || AppData.CatalogsFacade == null)
             {
                 return;
             }
