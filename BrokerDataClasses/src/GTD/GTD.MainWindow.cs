@@ -98,5 +98,65 @@ namespace BrokerDataClasses
         {
             return NumID ?? string.Empty;
         }
+
+        /// <summary>
+        /// БИН владельца документа (null, если не задан).
+        /// </summary>
+        public string GetOwnerBIN()
+        {
+            return string.IsNullOrEmpty(OwnerBIN) ? null : OwnerBIN;
+        }
+
+        /// <summary>
+        /// Число товаров, которые несут данные (списочных - у ДТ со списками).
+        /// </summary>
+        [XmlIgnore]
+        public int CountGoody
+        {
+            get { return VirtualGoodys.Count; }
+        }
+
+        /// <summary>
+        /// Сообщения о курсах валют не показываются (идёт пересчёт без участия пользователя).
+        /// </summary>
+        [XmlIgnore]
+        public bool DontShowMessageRates { get; set; }
+
+        /// <summary>
+        /// Заполняет декларацию из документа файла .xd3 (связанные документы файла в нём пропускаются).
+        /// </summary>
+        public void LoadFromXmlDocument(System.Xml.XmlDocument doc)
+        {
+            bool loading = IsDataLoading;
+            IsDataLoading = true;
+            try
+            {
+                DocumentXml.Load(this, doc.DocumentElement.InnerXml);
+                LinkLoadedGoodys();
+            }
+            finally
+            {
+                IsDataLoading = loading;
+            }
+        }
+
+        /// <summary>
+        /// Списочные товары итогового товара totalGoodyID.
+        /// </summary>
+        public System.Collections.Generic.List<GTDGoody> GetListGoodysByTotalID(Guid totalGoodyID)
+        {
+            return ListGoodys.FindAll(s => s.TotalGoodyID == totalGoodyID);
+        }
+
+        /// <summary>
+        /// После перестройки списков товаров все товары снова принадлежат документу.
+        /// </summary>
+        public void ReloadHandlers()
+        {
+            foreach (GTDGoody goody in Goodys)
+                goody.MainObject = this;
+            foreach (GTDGoody goody in ListGoodys)
+                goody.MainObject = this;
+        }
     }
 }

@@ -14,5 +14,18 @@ namespace BrokerDataClasses.KDT
         {
             get { return OwnerID; }
         }
+
+        public int GoodysCount
+        {
+            get { return Goodys.Count; }
+        }
+
+        /// <summary>
+        /// Отписывает КДТ от событий перед тем, как она отбрасывается. Как и ДТ, она на события своих
+        /// граф не подписывается, поэтому отписывать нечего.
+        /// </summary>
+        public void UnregisterEventHandlersKDT()
+        {
+        }
     }
 }
