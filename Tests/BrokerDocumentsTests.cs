@@ -37,6 +37,10 @@ namespace Tests
             Assert.AreEqual(2, goody.MDP_PartNumber);
             td.Goodys.Add(new TDGoody { MainObject = td, GoodyNum = 2 });
             Assert.IsFalse(new TD((SaveObject)null) { MdpPartCount = 2 }.IsAllowAddMdpNumPart());
+            // Deleting goods item 2 (the goods panel) drops it from the guarantee and renumbers the rest.
+            td.g52_r2.Documents.Add(new TransitGuaranteeDoc { GoodsNumbers = { "1", "2", "3" } });
+            td.g52_r2.DeleteGoodsNumber("2");
+            Assert.AreEqual("1, 2", td.g52_r2.Documents[0].GoodsNumbersStr);
 
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xt3");
             try
@@ -87,8 +91,11 @@ namespace Tests
             goods.PrecedingDocuments.List.Add(new BrokerDataClasses.MDP.PrecedingDocumentItem(mdp));
             mdp.ShipmentInfo[0].Goods.Add(new BrokerDataClasses.MDP.MDPGoods(mdp));
             // The goods page's "for all goods": the document goes to every other goods item.
+            goods.PresenredDocuments.List.Add(new BrokerDataClasses.ExpresDT.PresentedDocumentsItem(mdp) { PrDocumentNumber = "CMR-5" });
             mdp.DocumentItemForAll(goods.PrecedingDocuments.List[0], 0, 0);
+            mdp.DocumentItemForAll(goods.PresenredDocuments.List[0], 0, 0);
             Assert.AreEqual("10702020/010126/0000001", mdp.ShipmentInfo[0].Goods[1].PrecedingDocuments.List[0].PrecedingDocumentNumber);
+            Assert.AreEqual("CMR-5", mdp.ShipmentInfo[0].Goods[1].PresenredDocuments.List[0].PrDocumentNumber);
             // Blank rows go; filled ones stay.
             mdp.ShipmentInfo[0].RemoveBlankRows();
             Assert.AreEqual(1, goods.PrecedingDocuments.List.Count);

@@ -52,6 +52,20 @@ namespace Tests
         }
 
         [TestMethod]
+        public void GoodsOfALoadedListAreNumberedByTheDocumentTheyAreGivenTo()
+        {
+            GTD gtd = new GTD();
+            GTD loaded = new GTD();
+            AddGoody(loaded, "1", 1, 10);
+            gtd.Goodys = loaded.Goodys;
+
+            AddGoody(gtd, "2", 2, 20);
+
+            Assert.AreEqual(2, gtd.Goodys[1].GoodyNum);
+            Assert.AreEqual(30m, gtd.g22.Count);
+        }
+
+        [TestMethod]
         public void DeletingATotalGoodyTakesItsListAndRenumbersTheRest()
         {
             GTD gtd = new GTD();
@@ -202,6 +216,21 @@ namespace Tests
             Assert.AreEqual(DateTime.Today, GTDService.GetDocumentDate(goody.g44));
             gtd.gA.Date = new DateTime(2025, 3, 4, 10, 30, 0);
             Assert.AreEqual(new DateTime(2025, 3, 4), GTDService.GetDocumentDate(goody.g44));
+        }
+
+        [TestMethod]
+        public void Box16IsEmptiedWhenNoGoodsLeftHaveAnOrigin()
+        {
+            GTD gtd = new GTD();
+            GTDGoody goody = AddGoody(gtd, "8471300000", 11, 100);
+            goody.g34.Code = "";
+            gtd.g16.Code = "CN";
+            gtd.g16.Name = "КИТАЙ";
+
+            gtd.DoAfterMultipleGoodsRemoval();
+
+            Assert.IsNull(gtd.g16.Code);
+            Assert.IsNull(gtd.g16.Name);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace BrokerDataClasses
@@ -52,11 +53,12 @@ namespace BrokerDataClasses
         {
             Goodys = new GoodysList<GTDGoody>(Goodys);
             ListGoodys = new GoodysList<GTDGoody>(ListGoodys);
-            NumberGoodysOnChange();
-            foreach (GTDGoody goody in Goodys)
+            NumberGoodys();
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys))
+            {
                 goody.MainObject = this;
-            foreach (GTDGoody goody in ListGoodys)
-                goody.MainObject = this;
+                goody.SetBoxesOwner();
+            }
             if (TableCosts != null)
                 TableCosts.MainObject = this;
         }
