@@ -755,7 +755,7 @@ namespace Broker
 				{
 					fKDT.CreateDobavLists();
 					if (fKDT.Goodys.Count > 1)
-						OpenKDTGoodys();
+						OpenKDTGoody();
 					ReLinkKDT();
 				}
 				return;

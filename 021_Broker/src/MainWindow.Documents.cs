@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
+using System.Windows.Controls;
 using BrokerDataClasses.DTS;
+using DevExpress.Xpf.Core;
 
 namespace Broker
 {
@@ -134,6 +136,103 @@ namespace Broker
                 SaveDTS();
                 OpenDTS2Forms();
             }
+        }
+
+        /// <summary>
+        /// Selects the tab of the page type, or opens it: the page made by createPage on a scaled canvas, as the KTS
+        /// pages open. Returns the page.
+        /// </summary>
+        private UserControl OpenDocumentPage(PageInfo.PageType type, string header, bool allowHide, double width, double height,
+            Func<LayerManager, UserControl> createPage)
+        {
+            foreach (DXTabItem item in Tabs.Items)
+                if ((item.Tag as PageInfo).Type == type)
+                {
+                    Tabs.SelectedItem = item;
+                    SetPageScale(item);
+                    return (item.Tag as PageInfo).UC as UserControl;
+                }
+
+            DXTabItem tab = new DXTabItem();
+            tab.IsVisibleChanged += new DependencyPropertyChangedEventHandler(page_IsVisibleChanged);
+            tab.AllowHide = allowHide ? DevExpress.Utils.DefaultBoolean.True : DevExpress.Utils.DefaultBoolean.False;
+            tab.Header = header;
+            Tabs.Items.Add(tab);
+
+            ScrollViewer scrollViewer = new ScrollViewer();
+            scrollViewer.Tag = fScaleFactor;
+            scrollViewer.HorizontalAlignment = HorizontalAlignment.Stretch;
+            scrollViewer.VerticalAlignment = VerticalAlignment.Stretch;
+            scrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
+            scrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
+            Canvas canvas = new Canvas();
+            canvas.Height = 10;
+            scrollViewer.Content = canvas;
+
+            PageInfo pageInfo = new PageInfo();
+            pageInfo.Type = type;
+            pageInfo.Index = 0;
+            pageInfo.LayerManager = new LayerManager(canvas);
+            pageInfo.LayerManager.Owner = this;
+            UserControl page = createPage(pageInfo.LayerManager);
+            pageInfo.UC = page;
+            pageInfo.LayerManager.AddLayer(0, 0, page);
+            pageInfo.Width = width;
+            pageInfo.Height = height;
+            tab.Tag = pageInfo;
+            tab.Content = scrollViewer;
+
+            SetPageScale(tab);
+            Tabs.SelectedItem = tab;
+            return page;
+        }
+
+        /// <summary>
+        /// The KDT's main sheet.
+        /// </summary>
+        public void OpenKDTForm()
+        {
+            OpenDocumentPage(PageInfo.PageType.KDT, "КДТ-1", false, 953, 1225,
+                layers => new Broker.KDT.KDTMain { LayerManager = layers, DataSource = fKDT });
+        }
+
+        /// <summary>
+        /// The KDT's goods sheet.
+        /// </summary>
+        public void OpenKDTGoody()
+        {
+            OpenDocumentPage(PageInfo.PageType.KDTGoodys, "КДТ-2", true, 953, 600,
+                layers => new Broker.KDT.KDTGoods { LayerManager = layers, DataSource = fKDT });
+        }
+
+        public void OpenKDTKTSMain()
+        {
+            OpenDocumentPage(PageInfo.PageType.KDTKTSMain, "КДТ/КТС-1", false, 953, 1225,
+                layers => new Broker.KDTKTS.KDTKTS_Main { LayerManager = layers, DataSource = fKdtkts });
+        }
+
+        public void OpenKDTKTSGoody()
+        {
+            OpenDocumentPage(PageInfo.PageType.KDTKTSGoodys, "КДТ/КТС-2", true, 953, 600,
+                layers => new Broker.KDTKTS.KDTGoods { LayerManager = layers, DataSource = fKdtkts });
+        }
+
+        public void OpenKDTKTSListGoodys()
+        {
+            OpenDocumentPage(PageInfo.PageType.KDTKTSListGoodys, "КДТ/КТС (списки товаров)", true, 927, 320,
+                layers => new Broker.KDTKTS.KDTGoodsList { LayerManager = layers, DataSource = fKdtkts });
+        }
+
+        public void OpenPGCMain()
+        {
+            OpenDocumentPage(PageInfo.PageType.PGC, "РОП-1", false, 953, 1225,
+                layers => new Broker.PGC.PGC_Main { LayerManager = layers, DataSource = fPGC });
+        }
+
+        public void OpenPGCGoody()
+        {
+            OpenDocumentPage(PageInfo.PageType.PGCGoodys, "РОП-2", true, 953, 600,
+                layers => new Broker.PGC.PGCGoods { LayerManager = layers, DataSource = fPGC });
         }
     }
 }
