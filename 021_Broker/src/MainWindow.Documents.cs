@@ -234,5 +234,72 @@ namespace Broker
             OpenDocumentPage(PageInfo.PageType.PGCGoodys, "РОП-2", true, 953, 600,
                 layers => new Broker.PGC.PGCGoods { LayerManager = layers, DataSource = fPGC });
         }
+
+        /// <summary>
+        /// The open KDT (or KDT/KTS) goes to the trash and its tabs close, as the KTS is deleted.
+        /// </summary>
+        private void bDeleteKDT_ItemClick(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)
+        {
+            CommonLib.Services.Metrics.Inc("dt_tools_delete_kdt");
+            SaveFocusedElement();
+            if (fKDT == null && fKdtkts == null)
+                return;
+            if (MessageBox.Show("Вы действительно хотите удалить КДТ?", "Внимание!", MessageBoxButton.YesNoCancel, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                return;
+            if (fKDT != null)
+            {
+                fKDTAutoSaver.Stop();
+                BrokerDataClasses.KDT.KDT.DeleteKDTToTrash(fKDT.ID);
+                fKDT.UnregisterEventHandlersKDT();
+                fKDT = null;
+            }
+            if (fKdtkts != null)
+            {
+                fKDTKTSAutoSaver.Stop();
+                BrokerDataClasses.KDT.KDT.DeleteKDTToTrash(fKdtkts.ID);
+                fKdtkts.UnregisterEventHandlersKDT();
+                fKdtkts = null;
+            }
+            RemovePages(PageInfo.PageType.KDT, PageInfo.PageType.KDTGoodys, PageInfo.PageType.KDTListGoodys,
+                PageInfo.PageType.KDTKTSMain, PageInfo.PageType.KDTKTSGoodys, PageInfo.PageType.KDTKTSListGoodys);
+            RefreshStateButtons();
+        }
+
+        private void bDeletePGC_ItemClick(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)
+        {
+            CommonLib.Services.Metrics.Inc("dt_tools_delete_pgc");
+            SaveFocusedElement();
+            if (fPGC == null)
+                return;
+            if (MessageBox.Show("Вы действительно хотите удалить РОП?", "Внимание!", MessageBoxButton.YesNoCancel, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                return;
+            fPGCAutoSaver.Stop();
+            BrokerDataClasses.PaymentGuaranteeCalculation.PGC.DeletePGCToTrash(fPGC.ID);
+            fPGC.UnregisterEventHandlersKDT();
+            fPGC = null;
+            RemovePages(PageInfo.PageType.PGC, PageInfo.PageType.PGCGoodys, PageInfo.PageType.PGCListGoodys);
+            RefreshStateButtons();
+        }
+
+        /// <summary>
+        /// Closes the tabs of the page types, from the end; isLock is held meanwhile.
+        /// </summary>
+        private void RemovePages(params PageInfo.PageType[] types)
+        {
+            isLock = true;
+            try
+            {
+                for (int i = Tabs.Items.Count - 1; i >= 0; i--)
+                {
+                    PageInfo p = (Tabs.Items[i] as DXTabItem).Tag as PageInfo;
+                    if (Array.IndexOf(types, p.Type) >= 0)
+                        Tabs.Items.RemoveAt(i);
+                }
+            }
+            finally
+            {
+                isLock = false;
+            }
+        }
     }
 }

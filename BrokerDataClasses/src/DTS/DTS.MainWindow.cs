@@ -22,5 +22,10 @@ namespace BrokerDataClasses.DTS
         {
             LoadFromXmlNode(DocumentFile.Read(fileName, DocumentType.DTS));
         }
+
+        public static void DeleteDTSToTrash(System.Guid id)
+        {
+            TrashSql.Execute(TrashSql.ToTrash, "DTS", id);
+        }
     }
 }

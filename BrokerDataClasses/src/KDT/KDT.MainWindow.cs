@@ -27,5 +27,13 @@ namespace BrokerDataClasses.KDT
         public void UnregisterEventHandlersKDT()
         {
         }
+
+        /// <summary>
+        /// КДТ (и КДТ/КТС, они в той же таблице) - в корзину.
+        /// </summary>
+        public static void DeleteKDTToTrash(System.Guid id)
+        {
+            TrashSql.Execute(TrashSql.ToTrash, "KDT", id);
+        }
     }
 }

@@ -49,5 +49,10 @@ namespace BrokerDataClasses.KTS
         {
             LoadFromXmlNode(DocumentFile.Read(fileName, DocumentType.KTS));
         }
+
+        public static void DeleteKTSToTrash(System.Guid id)
+        {
+            TrashSql.Execute(TrashSql.ToTrash, "KTS", id);
+        }
     }
 }

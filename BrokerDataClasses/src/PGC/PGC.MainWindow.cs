@@ -19,5 +19,10 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         {
             LoadFromXmlNode(DocumentFile.Read(fileName, DocumentType.KDT));
         }
+
+        public static void DeletePGCToTrash(System.Guid id)
+        {
+            TrashSql.Execute(TrashSql.ToTrash, "PGC", id);
+        }
     }
 }

@@ -7,7 +7,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Запросы корзины (восстановление и окончательное удаление документов) с ключом документа @id.
     /// </summary>
-    internal static class TrashSql
+    internal static partial class TrashSql
     {
         public const string Recover = "update [{0}] set [IsDeleted] = 0, [DeleteDate] = null where [ID] = @id";
 
