@@ -108,15 +108,6 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Число товаров, которые несут данные (списочных - у ДТ со списками).
-        /// </summary>
-        [XmlIgnore]
-        public int CountGoody
-        {
-            get { return VirtualGoodys.Count; }
-        }
-
-        /// <summary>
         /// Сообщения о курсах валют не показываются (идёт пересчёт без участия пользователя).
         /// </summary>
         [XmlIgnore]
