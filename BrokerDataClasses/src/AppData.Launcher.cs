@@ -1,20 +1,42 @@
+using System.ComponentModel;
+
 namespace BrokerDataClasses
 {
     public static partial class AppData
     {
         /// <summary>
-        /// Программа запущена диспетчером программ (лаунчером) для одной из его инстанций.
+        /// Папка программы отправки электронных копий (senddtxml.exe лежит рядом с программой).
         /// </summary>
-        public static bool IsStartingFromLauncher { get; set; }
+        public static string GetSendXmlDir()
+        {
+            return Core.FileUtils.GetPath();
+        }
 
         /// <summary>
-        /// Ключ реестра инстанции, как его передал лаунчер, например HKLM\Software\Sector\Inst2.
-        /// </summary>
-        public static string RegistryKeyFromLauncher { get; set; }
-
-        /// <summary>
-        /// Имя инстанции под ключом Sector, например Inst2: по нему инстанцию знает диспетчер программ.
+        /// Имя экземпляра программы в реестре (часть ключа после "Sector\"), с которым делаются резервные копии.
         /// </summary>
         public static string InstanceRegistry { get; set; }
+
+        public static partial class Properties
+        {
+            public static partial class SaveProperty
+            {
+                /// <summary>
+                /// Окна документов подписываются на изменение настроек сохранения.
+                /// </summary>
+                public static event PropertyChangedEventHandler PropertyChanged;
+            }
+
+            public static partial class TransitionPeriodProperty
+            {
+                /// <summary>
+                /// XML-шаблон электронной копии книжки МДП.
+                /// </summary>
+                public static string GetPathMDP()
+                {
+                    return Core.FileUtils.GetPath() + @"Templates\MDP.xml";
+                }
+            }
+        }
     }
 }
