@@ -10,7 +10,7 @@ using BrokerDataClasses.CashBlock;
 using BrokerDataClasses.Service;
 using System.Linq;
 using System.Windows.Media;
-using CommonControls;
+using CommonControl;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
 using Microsoft.Win32;
@@ -902,7 +902,7 @@ namespace CashBlock
 
                 SendDT_toServer_win win = new SendDT_toServer_win(
                     fData,
-                    SendDT_toServer_win.DocTypeEnum.Акт, type, name, fData.Print);
+                    SendDT_toServer_win.DocTypeEnum.CashBlock, type, name, fData.Print);
 
                 win.Owner = this;
                 win.ShowDialog();
@@ -911,12 +911,12 @@ namespace CashBlock
 
         private void BSEND_DT_OnItemClick_OnItemClick(object sender, ItemClickEventArgs e)
         {
-            OpenSendDT_win(SendDT_toServer_win.SendTypeEnum.Handle);
+            OpenSendDT_win(SendDT_toServer_win.SendTypeEnum.Email);
         }
 
         private void bSEND_DT_Support_OnItemClick_OnItemClick(object sender, ItemClickEventArgs e)
         {
-            OpenSendDT_win(SendDT_toServer_win.SendTypeEnum.Maintenance);
+            OpenSendDT_win(SendDT_toServer_win.SendTypeEnum.Sector);
         }
 
 
