@@ -15,14 +15,6 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Число товаров декларации (графа 5).
-        /// </summary>
-        public int CountGoody
-        {
-            get { return Goodys.Count; }
-        }
-
-        /// <summary>
         /// Готовит XML декларации для отчёта свободного склада (SaveFreeStoreFile): у каждой строки
         /// товарной части без исходной стоимости (OriginalInvoiceCost пуст или 0) она берётся из данных
         /// спецификации GTM (тег SpecificationData): атрибут InvoiceCostTS, иначе сумма InvoiceCost
