@@ -95,6 +95,15 @@ namespace BrokerDataClasses
         public G48 g48 { get; set; } = new G48();
 
         /// <summary>
+        /// Число товаров документа (столбец реестра CountGoody).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int CountGoody
+        {
+            get { return Goodys.Count; }
+        }
+
+        /// <summary>
         /// Направление документа, как в реестре: "ЭК" для экспорта, иначе "ИМ".
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
