@@ -1,3 +1,8 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using BrokerDataClasses;
+using BrokerDataClasses.Service;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -11,7 +16,8 @@ namespace Broker
     /// The members of the MainWindow partials that the pages call and that need no other partial:
     /// PageInfo and Resolution2ConversionCopyMarker (moved whole from MainWindow.15.xaml.cs), the
     /// progress bar of the status bar (moved whole from MainWindow.9.xaml.cs), GetPath and
-    /// SaveFocusedElement (moved whole from MainWindow.2.xaml.cs, for MainWindow.1 and .8).
+    /// SaveFocusedElement (moved whole from MainWindow.2.xaml.cs, for MainWindow.1 and .8), OpenNR
+    /// (moved whole from MainWindow.cs, for CommonControls/eGoods).
     /// </summary>
     public partial class MainWindow
     {
@@ -145,5 +151,96 @@ namespace Broker
 				focused.RaiseEvent(new RoutedEventArgs(LostFocusEvent));
 			}
 		}
+
+        /// <summary>
+        /// goodsnumber is 1-based. A negative value collects the non-tariff rules for every good
+        /// into NRWindow. A positive value opens GoodsInfoWindow for that single good or list item.
+        /// Zero, or a number past the end, is not guarded and fails on indexing.
+        /// </summary>
+        public void OpenNR(int goodsnumber, bool isListGoody = false)
+        {
+            if (fData == null) throw new Exception("OpenNR fData = null");
+
+            if (string.IsNullOrEmpty(fData.Regime.RegimeCode))
+            {
+                MessageBox.Show("Не выбран режим декларации!", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            var sw = Stopwatch.StartNew();
+
+            var temp = new BindingList<NRGoody>();
+            // 1 means export and 2 means any other direction, which is the value SelectNR expects
+            // here.
+            var direction = (fData.Regime.Direction == Direction.Экспорт) ? 1 : 2;
+
+            if (!string.IsNullOrEmpty(fData.Regime.RegimeCode))
+            {
+                #region [+] Все товары ...
+
+                // Goods with an empty g33 code are skipped, so they produce no rows. Each row
+                // stores the 1-based goods number.
+                if (goodsnumber < 0)
+                {
+                    // Все товары ...
+                    for (int q1 = 0; q1 < fData.Goodys.Count; q1++)
+                    {
+                        if (!string.IsNullOrEmpty(fData.Goodys[q1].g33))
+                        {
+                            var items = NonTarifRegulation.SelectNR(direction, fData.Regime.RegimeCode, fData.Goodys[q1].g33, fData.DateCalculate, true);
+                            foreach (var nrItem in items)
+                            {
+                                var item = new NRGoody();
+                                item.NRItem = nrItem;
+                                item.Goody.GoodyNumList.Add(q1 + 1);
+                                item.Goody.GoodyCode = fData.Goodys[q1].g33;
+                                temp.Add(item);
+                            }
+                        }
+                    }
+                }
+
+                #endregion
+                #region [+] Конкретный товар ...
+                else
+                {
+                    if (isListGoody)
+                    {
+                        // Список товаров
+                        if (!string.IsNullOrEmpty(fData.ListGoodys[goodsnumber - 1].g33))
+                        {
+                            var wnd = new GoodsInfoWindow(fData.DateCalculate, fData.ListGoodys[goodsnumber - 1].g33, (fData.Regime.Direction == Direction.Экспорт) ? GoodsHelpDirection.Export : GoodsHelpDirection.Import, fData.Regime.RegimeCode);
+                            wnd.Owner = this;
+                            GTDService.Logger.GetLogger().LogText($"NR_OPEN_PREP_MS={sw.ElapsedMilliseconds}; mode=singleList");
+                            wnd.ShowDialog();
+                        }
+                        // The single-good paths return before NRWindow, so the window for all
+                        // goods opens only for a negative goodsnumber.
+                        return;
+                    }
+                    else
+                    {
+                        // Обычный товар
+                        if (!string.IsNullOrEmpty(fData.Goodys[goodsnumber - 1].g33))
+                        {
+                            var wnd = new GoodsInfoWindow(fData.DateCalculate, fData.Goodys[goodsnumber - 1].g33, (fData.Regime.Direction == Direction.Экспорт) ? GoodsHelpDirection.Export : GoodsHelpDirection.Import, fData.Regime.RegimeCode);
+                            wnd.Owner = this;
+                            GTDService.Logger.GetLogger().LogText($"NR_OPEN_PREP_MS={sw.ElapsedMilliseconds}; mode=single");
+                            wnd.ShowDialog();
+                        }
+                        return;
+                    }
+                }
+
+                #endregion
+            }
+
+            GTDService.Logger.GetLogger().LogText($"NR_OPEN_PREP_MS={sw.ElapsedMilliseconds}; mode=allGoods; goods={fData.Goodys.Count}; rows={temp.Count}");
+            var wfrom = new NRWindow(temp);
+            wfrom.Owner = this;
+            wfrom.ShowInTaskbar = false;
+            wfrom.DirectionEnabled = false;
+            wfrom.ShowDialog();
+        }
     }
 }
