@@ -65,6 +65,21 @@ namespace Tests
         }
 
         [TestMethod]
+        public void Box36PreferencesCopiedToAnotherGoody()
+        {
+            GTDGoody total = new GTDGoody(new GTD());
+            total.g36.Duty.Code = "ОО";
+            total.g36.NDS.Koef = 0.5m;
+            GTDGoody listGoody = new GTDGoody(new GTD());
+
+            listGoody.g36.Assign(total.g36);
+            total.g36.Duty.Code = "ЛЛ";
+
+            Assert.AreEqual("ОО", listGoody.g36.Duty.Code);
+            Assert.AreEqual(0.5m, listGoody.g36.NDS.Koef);
+        }
+
+        [TestMethod]
         public void DocumentCodePickedFromDictionaryFillsCodeAndName()
         {
             G44_Data row = AddRow(GoodyG44());

@@ -158,6 +158,21 @@ namespace Tests
             Assert.AreEqual(typeof(G47), merged.Goodys[1].g47.GetType());
             Assert.AreEqual(40m, gtd.Goodys[1].g42.Count);
             merged.BuildXmlProperties();
+
+            var loaded = new BrokerDataClasses.KDT.KDT();
+            loaded.LoadFromXmlDocument(ToXml(kdt.BuildXmlProperties()));
+            Assert.IsInstanceOfType(loaded.Goodys[1], typeof(BrokerDataClasses.KDT.KDTGoody));
+            Assert.AreEqual(55m, loaded.Goodys[1].g42.Count);
+            var loadedG47 = (BrokerDataClasses.KDT.G47Kdt)loaded.Goodys[1].g47;
+            Assert.AreEqual("5010", loadedG47.List.Single().PaymentCode);
+            Assert.AreSame(loadedG47.List[0], loadedG47.ResultList.Single());
+        }
+
+        private static System.Xml.XmlDocument ToXml(string innerXml)
+        {
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<Root>" + innerXml + "</Root>");
+            return doc;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace BrokerDataClasses
     /// типа object, сам столбец XmlProperties свойства, которые XmlSerializer не может создать,
     /// и свойства базового класса, скрытые свойством производного, не пишутся), и XML, с которым документ был сохранён последний раз (по событию Saved).
     /// </summary>
-    internal static class DocumentXml
+    internal static partial class DocumentXml
     {
         private static readonly ConcurrentDictionary<Type, XmlSerializer> Serializers = new ConcurrentDictionary<Type, XmlSerializer>();
         private static readonly ConditionalWeakTable<SaveObject, SavedState> States = new ConditionalWeakTable<SaveObject, SavedState>();
@@ -37,7 +37,7 @@ namespace BrokerDataClasses
                 d.Saved += delegate { created.Saved = created.Current; };
                 return created;
             });
-            XmlSerializer serializer = Serializers.GetOrAdd(document.GetType(), t => new XmlSerializer(t, IgnoreOwnerLinks(t), new Type[0], new XmlRootAttribute("Root"), null));
+            XmlSerializer serializer = Serializers.GetOrAdd(document.GetType(), t => new XmlSerializer(t, IgnoreOwnerLinks(t), IncludedTypes(t), new XmlRootAttribute("Root"), null));
             var text = new StringBuilder();
             using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
             {
@@ -55,7 +55,7 @@ namespace BrokerDataClasses
         public static void Load(SaveObject document, string innerXml)
         {
             Type type = document.GetType();
-            XmlSerializer serializer = Serializers.GetOrAdd(type, t => new XmlSerializer(t, IgnoreOwnerLinks(t), new Type[0], new XmlRootAttribute("Root"), null));
+            XmlSerializer serializer = Serializers.GetOrAdd(type, t => new XmlSerializer(t, IgnoreOwnerLinks(t), IncludedTypes(t), new XmlRootAttribute("Root"), null));
             object loaded;
             using (var reader = new System.IO.StringReader("<Root>" + innerXml + "</Root>"))
             {
@@ -122,6 +122,8 @@ namespace BrokerDataClasses
             var seen = new HashSet<Type>();
             var queue = new Queue<Type>();
             queue.Enqueue(documentType);
+            foreach (Type included in IncludedTypes(documentType))
+                queue.Enqueue(included);
             while (queue.Count > 0)
             {
                 Type type = queue.Dequeue();

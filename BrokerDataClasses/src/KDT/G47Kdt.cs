@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Xml.Serialization;
 using Sector.Core;
 
 namespace BrokerDataClasses.KDT
@@ -21,6 +22,7 @@ namespace BrokerDataClasses.KDT
 
         public BindingList<G47Item> PreviousList { get; set; } = new BindingList<G47Item>();
 
+        [XmlIgnore]
         public BindingList<G47Item> ResultList { get; set; } = new BindingList<G47Item>();
     }
 }

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Xml.Serialization;
 using Sector.Core;
 
 namespace BrokerDataClasses.KDT
@@ -19,6 +20,7 @@ namespace BrokerDataClasses.KDT
             MainObject = mainObject;
         }
 
+        [XmlIgnore]
         public BindingList<GBItem> ResultList { get; set; } = new BindingList<GBItem>();
 
         public decimal ReturnAmount { get; set; }
