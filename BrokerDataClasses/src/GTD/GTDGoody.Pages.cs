@@ -9,6 +9,12 @@ namespace BrokerDataClasses
     public partial class GTDGoody
     {
         /// <summary>
+        /// Ценовая информация товара (условные цены и строки цен); страницы товара заполняют её
+        /// PriceInformation.Select(g34.Code, g33) при показе товара.
+        /// </summary>
+        public PriceInformaion PriceInformation { get; } = new PriceInformaion();
+
+        /// <summary>
         /// Графа 33, подраздел 1, часть 3: дополнительный признак товара.
         /// </summary>
         public string g33_1_3 { get; set; }

@@ -9,7 +9,7 @@ namespace BrokerDataClasses
     /// Ценовая информация товара: условные цены, группы ценовой информации, к которым он относится,
     /// и строки цен этих групп (PriceList, столбец Group - код группы).
     /// </summary>
-    public class PriceInformaion
+    public partial class PriceInformaion
     {
         public PriceInformaion()
         {
