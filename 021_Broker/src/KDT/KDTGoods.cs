@@ -6,6 +6,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using static BrokerDataClasses.Service.GTDService;
+using BrokerDataClasses.Service;
+using eG47 = Broker.GTD.eG47;
 using BrokerDataClasses.Service.G47Recalc;
 using DevExpress.Xpf.Editors;
 

@@ -15,6 +15,14 @@ namespace BrokerDataClasses
         public PriceInformaion PriceInformation { get; } = new PriceInformaion();
 
         /// <summary>
+        /// Все свойства товара изменились (после пересчёта графы 47): привязки перечитывают их.
+        /// </summary>
+        public void SetAllChanged()
+        {
+            DoPropertyChanged(string.Empty);
+        }
+
+        /// <summary>
         /// Графа 33, подраздел 1, часть 3: дополнительный признак товара.
         /// </summary>
         public string g33_1_3 { get; set; }
