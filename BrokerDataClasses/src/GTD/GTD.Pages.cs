@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
@@ -46,13 +47,21 @@ namespace BrokerDataClasses
         /// </summary>
         private void NumberGoodys()
         {
-            for (int i = 0; i < Goodys.Count; i++)
-                Goodys[i].GoodyNum = i + 1;
-            foreach (var list in ListGoodys.GroupBy(s => s.TotalGoodyID))
+            NumberGoodys(Goodys, ListGoodys);
+        }
+
+        /// <summary>
+        /// Нумерация товаров и списочных товаров документа (ДТ, расчёт обеспечения) по тому же правилу.
+        /// </summary>
+        internal static void NumberGoodys<T>(List<T> goodys, List<T> listGoodys) where T : GTDGoody
+        {
+            for (int i = 0; i < goodys.Count; i++)
+                goodys[i].GoodyNum = i + 1;
+            foreach (var list in listGoodys.GroupBy(s => s.TotalGoodyID))
             {
-                GTDGoody total = Goodys.FirstOrDefault(s => s.ID == list.Key);
+                T total = goodys.FirstOrDefault(s => s.ID == list.Key);
                 int num = 0;
-                foreach (GTDGoody goody in list)
+                foreach (T goody in list)
                 {
                     goody.TotalGoodyNum = total == null ? 0 : total.GoodyNum;
                     goody.ElGoodyNum = ++num;

@@ -103,18 +103,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
 
         private void Goodys_ListChanged(object sender, ListChangedEventArgs e)
         {
-            for (int i = 0; i < Goodys.Count; i++)
-                Goodys[i].GoodyNum = i + 1;
-            foreach (var list in ListGoodys.GroupBy(s => s.TotalGoodyID))
-            {
-                PGCGoody total = Goodys.FirstOrDefault(s => s.ID == list.Key);
-                int num = 0;
-                foreach (PGCGoody goody in list)
-                {
-                    goody.TotalGoodyNum = total == null ? 0 : total.GoodyNum;
-                    goody.ElGoodyNum = ++num;
-                }
-            }
+            GTD.NumberGoodys(Goodys, ListGoodys);
         }
 
         /// <summary>
