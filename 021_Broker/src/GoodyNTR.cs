@@ -39,17 +39,14 @@ namespace Broker.CommonControls
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public async void GetData()
+        /// <summary>
+        /// Меры каталога для кода ТН ВЭД на дату декларации, отобранные по особенности её процедуры (по одной на код).
+        /// </summary>
+        internal static async System.Threading.Tasks.Task<List<KZNTM>> Measures(string tnved, BrokerDataClasses.GTD gtd)
         {
-            BrokerDataClasses.GTD gtd = GtdGoody?.MainObject as BrokerDataClasses.GTD;
-            if (string.IsNullOrEmpty(GtdGoody?.g33) || gtd == null || AppData.CatalogsFacade == null)
-            {
-                return;
-            }
             string regcode = (gtd.Regime.Feature ?? string.Empty).ToLower();
-            string sign = GtdGoody.RestrictionSign_lorlavio;
-            var rows = await AppData.CatalogsFacade.Kzntm.GetFilteredData(GtdGoody.g33, gtd.gA.Date);
-            List<KZNTM> picked = rows.Select(item => new KZNTM
+            var rows = await AppData.CatalogsFacade.Kzntm.GetFilteredData(tnved, gtd.gA.Date);
+            return rows.Select(item => new KZNTM
             {
                 NTM_code = item.tar.NTM_COD,
                 Name = $"{item.tab.NTM_COD} - {item.tab.NTM_NAM}",
@@ -61,6 +58,17 @@ namespace Broker.CommonControls
                 .GroupBy(s => s.NTM_code)
                 .Select(g => g.First())
                 .OrderBy(s => s.NTM_code).ToList();
+        }
+
+        public async void GetData()
+        {
+            BrokerDataClasses.GTD gtd = GtdGoody?.MainObject as BrokerDataClasses.GTD;
+            if (string.IsNullOrEmpty(GtdGoody?.g33) || gtd == null || AppData.CatalogsFacade == null)
+            {
+                return;
+            }
+            string sign = GtdGoody.RestrictionSign_lorlavio;
+            List<KZNTM> picked = await Measures(GtdGoody.g33, gtd);
             if (!string.IsNullOrEmpty(sign))
             {
                 string[] codes = sign.Split(';');

@@ -55,20 +55,7 @@ namespace Broker.CommonControls
             Grid_prg.Visibility = Visibility.Visible;
             try
             {
-                string regcode = (gtd.Regime.Feature ?? string.Empty).ToLower();
-                var rows = await AppData.CatalogsFacade.Kzntm.GetFilteredData(Goody.g33, gtd.gA.Date);
-                List<KZNTM> picked = rows.Select(item => new KZNTM
-                {
-                    NTM_code = item.tar.NTM_COD,
-                    Name = $"{item.tab.NTM_COD} - {item.tab.NTM_NAM}",
-                    FullName = string.IsNullOrEmpty(item.tab.FNAME_PR) ? item.tab.NTM_FNAM1 : item.tab.FNAME_PR,
-                    G37 = item.tar.B37,
-                    NTM_MUL = item.tab.NTM_MUL == 1,
-                    NTM_CAT = "Категория " + item.cat.NTM_CAT + " - " + item.cat.CAT_NAM
-                }).Where(s => s.G37List?.Any(d => regcode.StartsWith(d)) == true)
-                    .GroupBy(s => s.NTM_code)
-                    .Select(g => g.First())
-                    .OrderBy(s => s.NTM_code).ToList();
+                List<KZNTM> picked = await GoodyNTR.Measures(Goody.g33, gtd);
                 Grid_prg.Visibility = Visibility.Collapsed;
                 if (!picked.Any())
                 {
