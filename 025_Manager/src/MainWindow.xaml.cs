@@ -1353,7 +1353,7 @@ ORDER BY ch.HistoryDate DESC";
 
         private void btn1_Click(object sender, RoutedEventArgs e)
         {
-            Broker.GoodsInfoWindow gi = new Broker.GoodsInfoWindow(DateTime.Today, "", Broker.Service.GoodsHelpDirection.Export, "");
+            Broker.GoodsInfoWindow gi = new Broker.GoodsInfoWindow(DateTime.Today, "", BrokerDataClasses.Service.GoodsHelpDirection.Export, "");
             gi.Owner = this;
             gi.Show();
         }

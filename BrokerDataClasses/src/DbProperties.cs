@@ -3,7 +3,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Настройки базы данных программы (таблица DB_PROPERTY) через её соединение.
     /// </summary>
-    public static class DbProperties
+    public static partial class DbProperties
     {
         public static string GetValue(string name)
         {

@@ -14,7 +14,7 @@ namespace BrokerDataClasses
     /// ФЛК электронной копии: функции контроля (таблица ELFunctions) собраны в шаблоны
     /// (ELTemplates, связи в ELTemplateFunctions); Exec запускает функции шаблона на XML документа.
     /// </summary>
-    public class ELFLK
+    public partial class ELFLK
     {
         private readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
