@@ -1,4 +1,4 @@
-namespace Core
+namespace BrokerDataClasses
 {
 	/// <summary>
 	/// Настройки журнала программы (LoggerFactory.Initialize); журнал пишется в файл LoggerFactory.
