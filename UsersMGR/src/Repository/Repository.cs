@@ -7,7 +7,7 @@ namespace UsersMGR.Repository
     /// <summary>
     /// Users of the SQL Server table users, over the module's own connection (InitConnection).
     /// </summary>
-    public static class Repository
+    public static partial class Repository
     {
         private static SqlConnection _connection;
 
