@@ -16,6 +16,7 @@ using CommonLib.Services;
 using static Core.Ambient;
 using System.Text.RegularExpressions;
 using BrokerDataClasses.DocCloud.Models;
+using Metrics = Broker.Services.Metrics;
 
 namespace Broker;
 

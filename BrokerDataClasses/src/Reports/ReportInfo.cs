@@ -3,7 +3,7 @@ namespace BrokerDataClasses.Reports
     /// <summary>
     /// Отчёт: наименование и описание.
     /// </summary>
-    public class ReportInfo
+    public partial class ReportInfo
     {
         public string Name { get; set; }
 

@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Reports
     /// <summary>
     /// Пользователь в выборе для отчёта; Checked - его данные попадают в отчёт.
     /// </summary>
-    public class ReportUser : INotifyPropertyChanged
+    public partial class ReportUser : INotifyPropertyChanged
     {
         private bool fChecked;
 

@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Reports
     /// <summary>
     /// Пользователи для выбора в отчёте.
     /// </summary>
-    public class ReportUserList : BindingList<ReportUser>
+    public partial class ReportUserList : BindingList<ReportUser>
     {
     }
 }

@@ -144,6 +144,8 @@ namespace CloudServer
                     return SetDeleted(Body<DeclarationDeleteRequest>(request).Id, true);
                 case "POST " + RoutesHelper.Declaration.BASE + "/recover":
                     return SetDeleted(Body<DeclarationRecoveryRequest>(request).Id, false);
+                case "POST " + RoutesHelper.Declaration.BASE + "/checknumber":
+                    return CheckNumber(Body<DeclarationCheckNumberRequest>(request));
                 case "POST " + RoutesHelper.Validator.EXECUTE:
                     return Validate(Body<ValidationRequest>(request));
                 case "POST " + RoutesHelper.Ticket.BASE + "/file/upload":
@@ -425,6 +427,40 @@ namespace CloudServer
                 ticket.EmailTo = request.Email;
                 ticket.IsBuhMailSent = true;
                 return new BaseResponse { Success = true };
+            }
+        }
+
+        /// <summary>
+        /// Неудалённая декларация организации (BIN) с этим регистрационным номером в последней версии.
+        /// </summary>
+        private object CheckNumber(DeclarationCheckNumberRequest request)
+        {
+            lock (sync)
+            {
+                foreach (StoredDeclaration stored in declarations.Values)
+                {
+                    if (stored.IsDeleted || (request.BIN != null && stored.OwnerBIN != request.BIN))
+                        continue;
+                    DeclarationType last = stored.Versions.Last().Declaration();
+                    RegistrationNumberType number = last.Body?.RegistrationNumber;
+                    if (number != null && number.CustomsCode == request.RegNum1 && number.GTDNumber == request.RegNum3
+                        && number.RegistrationDate.Date == request.RegNum2.Date)
+                    {
+                        return new DeclarationCheckNumberResponse
+                        {
+                            Success = true,
+                            Exists = true,
+                            ConflictDeclaration = new DeclarationHeader
+                            {
+                                Id = stored.Id,
+                                Number = last.Body.DocumentID,
+                                RegistrationNumber = $"{number.CustomsCode}/{number.RegistrationDate:ddMMyy}/{number.GTDNumber}",
+                                Version = stored.LastVersion
+                            }
+                        };
+                    }
+                }
+                return new DeclarationCheckNumberResponse { Success = true, Exists = false };
             }
         }
 

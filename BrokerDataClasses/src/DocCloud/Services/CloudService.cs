@@ -13,7 +13,7 @@ namespace BrokerDataClasses.DocCloud.Services
     /// Облако документов через CloudAPI v1 (адрес - CloudApiSettings.CloudUrl). После выгрузки версия облака
     /// пишется в документ и в его локальную строку (IDeclarationSyncHeaderStore).
     /// </summary>
-    public class CloudService : ICloudService
+    public partial class CloudService : ICloudService
     {
         public const string DeleteRoute = RoutesHelper.Declaration.BASE + "/delete";
 

@@ -5,13 +5,14 @@ namespace BrokerDataClasses.Service.Dialogs
     /// </summary>
     public class DialogOption<T>
     {
-        public DialogOption(string label, T value, bool isDefault = false, bool isDestructive = false, bool emphasis = false, bool isCancel = false, string hotkey = null)
+        public DialogOption(string label, T value, bool isDefault = false, bool isDestructive = false, DialogOptionEmphasis emphasis = DialogOptionEmphasis.Normal, bool isCancel = false, string hotkey = null, bool isThemed = false)
         {
             Label = label;
             Value = value;
             IsDefault = isDefault;
             IsDestructive = isDestructive;
-            Emphasis = emphasis;
+            // Выделяется основная кнопка и кнопка в цветах темы; второстепенная - как обычная.
+            Emphasis = emphasis == DialogOptionEmphasis.Primary || isThemed;
             IsCancel = isCancel;
             Hotkey = hotkey;
         }
@@ -33,9 +34,9 @@ namespace BrokerDataClasses.Service.Dialogs
         /// <summary>
         /// Кнопка отмены (Escape).
         /// </summary>
-        public static DialogOption<T> Cancel(string label, T value, bool isDefault = false)
+        public static DialogOption<T> Cancel(string label, T value, bool isDefault = false, DialogOptionEmphasis emphasis = DialogOptionEmphasis.Normal)
         {
-            return new DialogOption<T>(label, value, isDefault, isCancel: true);
+            return new DialogOption<T>(label, value, isDefault, emphasis: emphasis, isCancel: true);
         }
 
         /// <summary>
