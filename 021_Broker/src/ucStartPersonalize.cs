@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Input;
 using BrokerDataClasses;
+using BrokerDataClasses.DocCloud;
+using BrokerDataClasses.DocSync;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 
@@ -29,11 +31,28 @@ namespace Broker
             Loaded += (s, e) => FillMyDocuments();
         }
 
-        private void FillMyDocuments()
+        private async void FillMyDocuments()
         {
             if (DataSource == null)
                 return;
             fMyGrid.ItemsSource = null;
+            // The cloud headers are synced first, so the rows' states show newer cloud versions; without
+            // the cloud the states come from the local database only.
+            if (AppData.IsAuthorized)
+            {
+                try
+                {
+                    using (var scope = Bootstrap.Container.CreateScope())
+                    {
+                        await scope.Resolve<IDeclarationHeaderSyncService>().SyncHeaders();
+                    }
+                    DataSource.MyDocState = MyDocumentsState.Online;
+                }
+                catch (Exception ex) when (ex is InternetException || ex is ServiceUnavailableException)
+                {
+                    DataSource.MyDocState = MyDocumentsState.NoInternet;
+                }
+            }
             DataSource.FillMyDocDataList();
             fMyGrid.ItemsSource = DataSource.MyDocList;
         }
