@@ -379,7 +379,7 @@ namespace Broker
             DoProgressBar(10, "Сохранение ДТ");
             // A declaration in the SignaturePart_1 state is not saved here. Its linked documents
             // are still saved below.
-            if (fData != null && fData.Status != DocState.SignaturePart_1)
+            if (fData != null && fData.Status != (int)DocState.SignaturePart_1)
             {
                 // If saving the declaration throws, the progress bar is closed before the
                 // exception is passed on. The later documents are then not saved.

@@ -12,7 +12,7 @@ using Sector.Core;
 
 namespace STS.Info
 {
-    public class KeyInfo : INotifyPropertyChanged
+    public partial class KeyInfo : INotifyPropertyChanged
     {
         private readonly bool isTest;
 

@@ -9,7 +9,7 @@ namespace BrokerDataClasses
     /// пользователя и компьютер, открывшие его. Другой пользователь или компьютер документ не
     /// откроет и не удалит, пока блокировку не снимут (Close).
     /// </summary>
-    public static class DocLocker
+    public static partial class DocLocker
     {
         /// <summary>
         /// Блокирует документ за текущим пользователем на этом компьютере. Ложь, если документ

@@ -8,9 +8,12 @@ namespace BrokerDataClasses
     {
         Design,
         Template,
+        /// <summary>
+        /// Декларация сформирована и подписывается (GTD.Status 2): её больше не сохраняют.
+        /// </summary>
+        SignaturePart_1,
         Mine,
         Load,
-        Signed,
-        SignaturePart_1
+        Signed
     }
 }

@@ -1,7 +1,8 @@
 using System;
 using System.IO;
+using Core;
 
-namespace Core
+namespace STS.Info
 {
 	/// <summary>
 	/// Выдаёт журнал программы: файл %LOCALAPPDATA%\Sector\Logs\yyyy-MM-dd.log.

@@ -698,7 +698,7 @@ namespace RepoLibrary
         /// <param name="name"></param>
         /// <param name="description"></param>
         /// <param name="isChecked"></param>
-        public void AddOtherDocument(IOtherDocument otherDocument, string name, string description, bool isChecked)
+        public void AddOtherDocument(IOtherDocument otherDocument, string name, string description, bool isChecked = false)
         {
 
 

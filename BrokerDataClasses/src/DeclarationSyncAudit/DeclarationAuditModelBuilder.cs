@@ -85,7 +85,7 @@ namespace BrokerDataClasses.DeclarationSyncAudit
             }
             catch (Exception ex)
             {
-                LoggerFactory.GetLogger().LogException(ex);
+                STS.Info.LoggerFactory.GetLogger().LogException(ex);
             }
         }
 

@@ -25,7 +25,7 @@ namespace BrokerDataClasses
         {
             EuroSborStatus = source.EuroSborStatus;
             EuroSbor = source.EuroSbor;
-            List = source.List.Select(i => new CurrencyListItem { Code = i.Code, RateForEd = i.RateForEd, Rate = i.Rate, Base = i.Base }).ToList();
+            List = new System.ComponentModel.BindingList<CurrencyInfo>(source.List.Select(i => new CurrencyInfo { Code = i.Code, NameCurrency = i.NameCurrency, Date = i.Date, Rate = i.Rate, Quantity = i.Quantity, Status = i.Status }).ToList());
         }
     }
 }

@@ -19,12 +19,12 @@ namespace BrokerDataClasses
         /// </summary>
         public CurrencyInfo GetCurrencyInfo(string code)
         {
-            CurrencyListItem item = List.FirstOrDefault(i => i.Code == code);
+            CurrencyInfo item = List.FirstOrDefault(i => i.Code == code);
             if (item == null)
             {
                 return null;
             }
-            return new CurrencyInfo { NameCurrency = item.Code, Date = item.Date, Rate = item.Rate, Quantity = (int)item.Base };
+            return new CurrencyInfo { Code = item.Code, NameCurrency = item.NameCurrency ?? item.Code, Date = item.Date, Rate = item.Rate, Quantity = item.Quantity, Status = item.Status };
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace BrokerDataClasses
 {
@@ -13,6 +14,9 @@ namespace BrokerDataClasses
         /// </summary>
         public CurrencyInfo.RateType EuroSborStatus { get; set; }
 
-        public List<CurrencyListItem> List { get; set; } = new List<CurrencyListItem>();
+        /// <summary>
+        /// Курсы валют документа; окно курсов показывает и правит этот список.
+        /// </summary>
+        public BindingList<CurrencyInfo> List { get; set; } = new BindingList<CurrencyInfo>();
     }
 }

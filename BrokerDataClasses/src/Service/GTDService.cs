@@ -12,7 +12,7 @@ namespace BrokerDataClasses.Service
         {
             public static Core.Logger GetLogger()
             {
-                return Core.LoggerFactory.GetLogger();
+                return STS.Info.LoggerFactory.GetLogger();
             }
         }
     }

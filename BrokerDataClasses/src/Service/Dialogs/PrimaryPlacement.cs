@@ -6,6 +6,10 @@ namespace BrokerDataClasses.Service.Dialogs
     public enum PrimaryPlacement
     {
         Right,
-        Left
+        Left,
+        /// <summary>
+        /// Основная кнопка стоит на стороне кнопки отмены (справа).
+        /// </summary>
+        Cancel
     }
 }

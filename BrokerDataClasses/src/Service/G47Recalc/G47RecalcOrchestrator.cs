@@ -8,7 +8,7 @@ namespace BrokerDataClasses.Service.G47Recalc
     /// Заглушка нового механизма пересчёта гр.47: его правил (стратегии расчёта платежей, выбор ставок)
     /// в репозитории нет. Пересчёт ничего не считает и строки гр.47 товаров не меняет.
     /// </summary>
-    public sealed class G47RecalcOrchestrator
+    public sealed partial class G47RecalcOrchestrator
     {
         private G47RecalcOrchestrator(IRateConflictResolver resolver)
         {

@@ -17,9 +17,9 @@ namespace DevExpress.Xpf.Ribbon
 		}
 
 		// The group's item links (its children).
-		public System.Collections.Generic.IEnumerable<System.Windows.UIElement> ItemLinks
+		public RibbonPageGroupItemLinks ItemLinks
 		{
-			get { return System.Linq.Enumerable.OfType<System.Windows.UIElement>(Items); }
+			get { return new RibbonPageGroupItemLinks(this); }
 		}
 
 		public new bool IsVisible

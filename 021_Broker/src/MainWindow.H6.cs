@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using BrokerDataClasses;
+using BrokerDataClasses.ElDoc;
+using Broker.Services;
+using Sector.Core;
+
+namespace Broker
+{
+    /// <summary>
+    /// The main window's currency-rates window, the opening of a file handed over by GTM and the
+    /// short form of the check (ExecFLK) its value-declaration and merged checks use.
+    /// </summary>
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// Shows the rates window: any open one is replaced. It shows the rates of the document of
+        /// the selected tab (as a tab switch does) and reloads them from the catalogue on request.
+        /// </summary>
+        private void ShowCurrency()
+        {
+            if (fCurrencyWindow != null)
+            {
+                fCurrencyWindow.Close();
+                fCurrencyWindow = null;
+            }
+            if (fData == null && fKTS == null && fKDT == null && fKdtkts == null && fPGC == null && fDTS2 == null)
+                return;
+
+            var window = new CommonLib.FormViewMainCurrencyRate { Owner = this, Title = "Курсы валют (ДТ)" };
+            window.Closed += (sender, args) =>
+            {
+                if (fCurrencyWindow == window)
+                    fCurrencyWindow = null;
+            };
+            window.RefreshCurrencyRates += async (sender, args) =>
+            {
+                var rates = window.DataSource as BindingList<CurrencyInfo>;
+                if (rates == null)
+                    return;
+                DateTime date = (window.Document as GTD)?.CurrencyDate ?? DateTime.Today;
+                window.IsBusy = true;
+                try
+                {
+                    var loaded = await Task.Run(() => ReadCurrencyRates(rates, date));
+                    for (int i = 0; i < rates.Count && i < loaded.Length; i++)
+                    {
+                        if (loaded[i] == null)
+                            continue;
+                        rates[i].Rate = loaded[i].Rate;
+                        rates[i].Quantity = loaded[i].Quantity;
+                        rates[i].Date = loaded[i].Date;
+                        rates[i].Status = loaded[i].Date.Date == date.Date ? CurrencyInfo.RateType.MAIN : CurrencyInfo.RateType.OUTDATED;
+                    }
+                    rates.ResetBindings();
+                }
+                finally
+                {
+                    window.IsBusy = false;
+                }
+            };
+            fCurrencyWindow = window;
+            if (fData != null)
+            {
+                window.DataSource = fData.CurrencyList.List;
+                window.Document = fData;
+            }
+            // The tab switch points the window at the rates of the selected tab's document.
+            Tabs_SelectionChanged(Tabs, null);
+            window.Show();
+        }
+
+        /// <summary>
+        /// The catalogue rate (in tenge, code 398) of each currency of the list on the date; null
+        /// where the catalogue has none.
+        /// </summary>
+        private static CurrencyInfo[] ReadCurrencyRates(IList<CurrencyInfo> rates, DateTime date)
+        {
+            var result = new CurrencyInfo[rates.Count];
+            for (int i = 0; i < result.Length; i++)
+            {
+                if (!string.IsNullOrEmpty(rates[i].Code))
+                    result[i] = CurrencyRate.GetCurrencyRate("398", rates[i].Code, date);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Opens a declaration file handed over by GTM (at start or once the open declaration is
+        /// closed) as a new unsaved declaration, keeping the file's own resolution.
+        /// </summary>
+        private void OpenFileFromGTM(string fileName)
+        {
+            FileService file = new FileService();
+            file.LoadFile(fileName);
+            IsLardgeDocument = file.IsLargeFile;
+            LoadGTDFromFile(file.doc, file.IsLargeFile);
+            Tabs.SelectedIndex = 0;
+            RefreshStateButtons();
+        }
+
+        /// <summary>
+        /// The check with every step (not only the electronic-template ones). makeCommand2: the
+        /// declaration merged with the checked document (mergedDocumentXml) is checked as well.
+        /// </summary>
+        public void ExecFLK(FunctionsID fId, ELTemplateID tId, string XMLValue, SaveObject obj,
+            bool makeCommand2, string mergedDocumentXml, List<ElDocError> mergedElDocErrors, List<ElDocError> errors)
+        {
+            ExecFLK(fId, tId, XMLValue, obj, makeCommand2, mergedDocumentXml, mergedElDocErrors, errors, false);
+        }
+    }
+}
