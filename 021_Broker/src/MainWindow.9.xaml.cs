@@ -18,6 +18,7 @@ using System.IO;
 using static BrokerDataClasses.AppData;
 using BrokerDataClasses;
 using static BrokerDataClasses.AppData.Properties;
+using Sector.Core;
 
 namespace Broker
 {

@@ -40,7 +40,7 @@ namespace Broker
                 var rates = window.DataSource as BindingList<CurrencyInfo>;
                 if (rates == null)
                     return;
-                DateTime date = (window.Document as GTD)?.CurrencyDate ?? DateTime.Today;
+                DateTime date = (window.Document as BrokerDataClasses.GTD)?.CurrencyDate ?? DateTime.Today;
                 window.IsBusy = true;
                 try
                 {

@@ -1,6 +1,7 @@
 using System;
+using Broker.Common;
 
-namespace Broker.Common
+namespace Broker
 {
 	/// <summary>
 	/// Lets one module ask the launcher, which holds every module's window, for another module's

@@ -203,12 +203,13 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Запрос пересчёта графы 47 всех товаров (новый механизм пересчёта).
+        /// Запрос пересчёта графы 47 всех товаров (новый механизм пересчёта); forceFullReassign -
+        /// пересчитать и заново назначить все строки, а не только изменившиеся.
         /// </summary>
-        public void RequestG47RecalcNew(bool force)
+        public void RequestG47RecalcNew(bool forceFullReassign)
         {
             foreach (GTDGoody goody in Goodys.Concat(ListGoodys).ToList())
-                goody.RequestG47Recalc(force);
+                goody.RequestG47Recalc(forceFullReassign);
         }
     }
 }
