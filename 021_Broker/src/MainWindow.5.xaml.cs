@@ -485,6 +485,13 @@ namespace Broker
             RefreshStateButtons();
             SaveObject.GCCollect();
 
+            // A file from GTM that waited for this declaration to close is opened now.
+            if (waitclosefdata)
+            {
+                waitclosefdata = false;
+                OpenFileFromGTM(waitingfilefromgtm);
+            }
+
             // With a stopped license the window closes after cleanup. Because the document fields
             // are now null, the Closing handler lets it close.
             if (AppData.ActiveKey.IsLicenseStop)
