@@ -211,6 +211,6 @@ namespace Broker
     {
         public string UnitName { get; set; }
 
-        public double Amount { get; set; }
+        public decimal Amount { get; set; }
     }
 }

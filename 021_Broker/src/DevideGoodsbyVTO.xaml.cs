@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.ComponentModel;
 using DevExpress.Xpf.Editors.Helpers;
-using Broker.ViewModels;
 using BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using BrokerDataClasses.Service;

@@ -183,7 +183,7 @@ namespace Broker
         {
             Metrics.Inc("dt_tools_table_costs_dts2");
 
-            var tc = new TableCosts(fDTS2);
+            var tc = new BrokerDataClasses.DTS2.TableCosts(fDTS2);
             var w = new TableCostsWindow(tc) { Owner = this };
             w.ShowDialog();
         }

@@ -8,6 +8,7 @@ namespace BrokerDataClasses.DTS
         /// <summary>
         /// Форма ДТС (1 - ДТС-1).
         /// </summary>
+        [Sector.Core.NeedSave]
         public int Method { get; set; }
 
         public void DoSerialize(StringBuilder text)

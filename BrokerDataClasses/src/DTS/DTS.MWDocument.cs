@@ -11,11 +11,13 @@ namespace BrokerDataClasses.DTS
         /// <summary>
         /// Владелец ДТС: 1 - декларация на товары (OwnerID - её ID).
         /// </summary>
+        [NeedSave]
         public int Owner { get; set; }
 
         /// <summary>
         /// ID документа-владельца.
         /// </summary>
+        [NeedSave]
         public Guid OwnerID { get; set; }
     }
 }

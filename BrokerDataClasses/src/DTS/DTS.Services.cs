@@ -5,6 +5,7 @@ namespace BrokerDataClasses.DTS
 {
     public partial class DTS
     {
+        [Sector.Core.NeedSave]
         public Guid ID { get; set; }
 
         /// <summary>

@@ -8,6 +8,7 @@ namespace BrokerDataClasses.DTS
         /// Весь документ для столбца XMLProperties (строится BuilXmlProperties).
         /// </summary>
         [XmlIgnore]
+        [Sector.Core.NeedSave]
         public string XMLProperties { get; set; }
 
         public string BuilXmlProperties()

@@ -10,8 +10,31 @@ namespace BrokerDataClasses.DTS
         private G44 fG4;
         private G44 fG6;
 
-        /// <summary>Товары ДТС.</summary>
-        public BindingList<GoodyCost> Goodys { get; set; } = new BindingList<GoodyCost>();
+        private BindingList<GoodyCost> fGoodys;
+
+        /// <summary>Товары ДТС (каждый принадлежит ДТС: по её курсу считается графа 11а).</summary>
+        public BindingList<GoodyCost> Goodys
+        {
+            get { return fGoodys ?? (Goodys = new BindingList<GoodyCost>()); }
+            set
+            {
+                if (fGoodys != null)
+                    fGoodys.ListChanged -= Goodys_ListChanged;
+                fGoodys = value;
+                if (fGoodys != null)
+                {
+                    foreach (GoodyCost goody in fGoodys)
+                        goody.MainObject = this;
+                    fGoodys.ListChanged += Goodys_ListChanged;
+                }
+            }
+        }
+
+        private void Goodys_ListChanged(object sender, ListChangedEventArgs e)
+        {
+            if (e.ListChangedType == ListChangedType.ItemAdded)
+                fGoodys[e.NewIndex].MainObject = this;
+        }
 
         /// <summary>Графа А: отметки таможни.</summary>
         public DTSMarks Marks { get; set; } = new DTSMarks();

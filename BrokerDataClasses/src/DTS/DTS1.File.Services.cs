@@ -10,11 +10,12 @@ namespace BrokerDataClasses.DTS
         }
 
         /// <summary>
-        /// ДТС формы method к декларации fdt; progress - ход загрузки (isCopy и owner вызывающие передают пустыми).
+        /// ДТС формы method к документу owner (декларация - fdt); progress - ход загрузки (isCopy и
+        /// последний аргумент вызывающие передают пустыми).
         /// </summary>
-        public DTS1(GTD fdt, int method, bool isCopy, IProgress progress, object owner)
+        public DTS1(BrokerSaveObject owner, int method, bool isCopy, IProgress progress, object ownerWindow)
         {
-            this.fdt = fdt;
+            fdt = owner as GTD;
             Method = method;
         }
     }

@@ -12,6 +12,7 @@ namespace BrokerDataClasses.DTS
         /// <summary>
         /// ДТ, к которой составлена ДТС.
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public GTD fdt { get; set; }
     }
 }

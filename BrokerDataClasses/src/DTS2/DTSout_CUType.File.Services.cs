@@ -19,6 +19,7 @@ namespace BrokerDataClasses.DTS2
         /// Весь документ для столбца XMLProperties.
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
+        [NeedSave]
         public string XMLProperties { get; set; }
 
         public void DoSerialize(StringBuilder text)

@@ -7,6 +7,7 @@ namespace BrokerDataClasses.DTS2
         /// <summary>
         /// ID декларации, к которой относится документ.
         /// </summary>
+        [Sector.Core.NeedSave]
         public Guid OwnerID { get; set; }
 
         /// <summary>
@@ -17,6 +18,7 @@ namespace BrokerDataClasses.DTS2
         /// <summary>
         /// Декларация, из которой форма дополняется данными.
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public GTD DT { get; set; }
     }
 }

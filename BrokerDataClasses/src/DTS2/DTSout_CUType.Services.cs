@@ -4,6 +4,7 @@ namespace BrokerDataClasses.DTS2
 {
     public partial class DTSout_CUType
     {
+        [Sector.Core.NeedSave]
         public Guid ID { get; set; }
     }
 }

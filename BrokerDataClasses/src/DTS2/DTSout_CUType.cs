@@ -5,7 +5,7 @@ namespace BrokerDataClasses.DTS2
     /// <summary>
     /// Декларация таможенной стоимости, форма ДТС-2: метод (и базовый метод для метода 6), G8 - сведения о прошлой ДТ.
     /// </summary>
-    public partial class DTSout_CUType : SaveObject
+    public partial class DTSout_CUType : BrokerSaveObject
     {
         public string CustomsCostMethodCode { get; set; }
 

@@ -5,13 +5,9 @@ namespace BrokerDataClasses
         public static partial class Properties
         {
             /// <summary>
-            /// Настройки защищённой метки.
+            /// Настройки защищённой метки (источник привязок страницы ДТ).
             /// </summary>
-            public static partial class ProtectedLabelProperty
-            {
-                /// <summary>Код защищённой метки декларанта.</summary>
-                public static string ProtectedLabelCode { get; set; }
-            }
+            public static ProtectedLabelSettings ProtectedLabelProperty { get; } = new ProtectedLabelSettings();
         }
     }
 }

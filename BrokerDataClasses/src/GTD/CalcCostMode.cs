@@ -29,5 +29,19 @@ namespace BrokerDataClasses
         ValueIsDistributedByQualifier = Manually,
         CustomsByBroker = ByInvoice,
         InValute = ByCustoms,
+
+        /// <summary>Расчёт графы 45 (от фактурной стоимости) - КДТ, КДТ/КТС.</summary>
+        CalcG45 = cm42to45,
+
+        /// <summary>Расчёт от таможенной стоимости, принятой в ДТС (пересчёт гр. 45 ДТ по ДТС-1).</summary>
+        CalcFromCustomsValue = cm45to42,
+
+        // Режимы граф 12 и 22 страницы ДТ: вручную - обе графы вводятся; Auto_G9 - графа 22
+        // считается (таможенная стоимость вводится, фактурная из неё); Auto_G54 - графа 12
+        // считается (фактурная стоимость вводится, таможенная из неё).
+        Manual = Manually,
+        Ручной = Manually,
+        Auto_G9 = cm45to42,
+        Auto_G54 = cm42to45,
     }
 }

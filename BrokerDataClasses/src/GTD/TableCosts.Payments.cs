@@ -171,10 +171,15 @@ namespace BrokerDataClasses
 
         /// <summary>
         /// База распределения товара: вес брутто (гр. 35) или стоимость - фактурная (гр. 42), а при
-        /// расчёте от таможенной стоимости (cm45to42) - таможенная (гр. 45).
+        /// расчёте от таможенной стоимости (cm45to42) - таможенная (гр. 45); по единице измерения -
+        /// количество товара (графа 31, подраздел 1).
         /// </summary>
         private decimal AllocationBase(GTDGoody goody, AllocationAlgorithm algorithm)
         {
+            if (algorithm == AllocationAlgorithm.ЕдиницаИзмерения)
+            {
+                return goody.g31.Count1.QuantityGoods;
+            }
             if (algorithm == AllocationAlgorithm.CostPrice)
             {
                 return CalcCostMode == CalcCostMode.cm45to42 ? goody.g45 : goody.g42.Count;

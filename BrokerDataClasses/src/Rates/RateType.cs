@@ -6,6 +6,10 @@ namespace BrokerDataClasses
     public enum RateType
     {
         SBOR,
-        SborAutoIn
+        SborAutoIn,
+
+        /// <summary>Ставки ВТО (пониженные) на импорт и на экспорт.</summary>
+        ВТО_И,
+        ВТО_Э
     }
 }

@@ -15,5 +15,8 @@ namespace BrokerDataClasses
         Manually = Table,
         ManualAllocation = Table,
         Вручную = Table,
+
+        /// <summary>По количеству товара в единице измерения.</summary>
+        ЕдиницаИзмерения = 4,
     }
 }

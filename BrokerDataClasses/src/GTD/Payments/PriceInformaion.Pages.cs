@@ -10,7 +10,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Ценовая информация товара с кодом ТН ВЭД tnvedCode из страны countryCode: условные цены
         /// последнего периода (Usl_Price), строки цен (PricingInformation) и их группы (PricingGroups).
-        /// Без кода или без соединения с базой списки пусты.
+        /// Без кода или без соединения с базой списки пусты. По окончании - событие HasDataChanged.
         /// </summary>
         public void Select(string countryCode, string tnvedCode)
         {
@@ -19,7 +19,10 @@ namespace BrokerDataClasses
             PriceList.Rows.Clear();
             SqlConnection connection = AppData.Connection;
             if (string.IsNullOrEmpty(tnvedCode) || connection == null || connection.State != ConnectionState.Open)
+            {
+                OnHasDataChanged();
                 return;
+            }
 
             using (SqlCommand command = new SqlCommand("select up.tnvedcode, up.name, up.edizm, up.price, up.countrycode from Usl_Price up " +
                 "where up.periodid = (select max(periodid) from Usl_Period) and up.tnvedcode = @Code and (up.countrycode = @Country or isnull(up.countrycode, '') = '')", connection))
@@ -33,7 +36,7 @@ namespace BrokerDataClasses
                             TnvedCode = reader["tnvedcode"] as string,
                             Name = reader["name"] as string,
                             UnitCode = reader["edizm"] as string,
-                            Price = reader["price"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["price"]),
+                            Price = reader["price"] == DBNull.Value ? 0 : Convert.ToDouble(reader["price"]),
                             CountryCode = reader["countrycode"] as string
                         });
             }
@@ -61,6 +64,7 @@ namespace BrokerDataClasses
                     while (reader.Read())
                         Groups.Add(new sprPricingGroupsRec { ID = Convert.ToInt32(reader["ID"]), Name = reader["Name"] as string });
             }
+            OnHasDataChanged();
         }
     }
 }

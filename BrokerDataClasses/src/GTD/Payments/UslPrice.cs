@@ -11,7 +11,7 @@ namespace BrokerDataClasses
 
         public string CountryCode { get; set; }
 
-        public decimal Price { get; set; }
+        public double Price { get; set; }
 
         public string UnitCode { get; set; }
 

@@ -3,7 +3,7 @@ using System.Windows.Input;
 
 namespace DevExpress.Xpf.Grid
 {
-	public static class GridCommands
+	public static partial class GridCommands
 	{
 		/// <summary>Focuses the next row of the view that holds the keyboard focus.</summary>
 		public static readonly RoutedCommand MoveNextRow = new RoutedCommand("MoveNextRow", typeof(GridCommands));
