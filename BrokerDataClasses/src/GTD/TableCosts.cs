@@ -16,7 +16,16 @@ namespace BrokerDataClasses
 
         public decimal TotalWeightNetto { get; set; }
 
-        public CalcCostMode CalcCostMode { get; set; }
+        /// <summary>
+        /// Режим расчёта; его смену видят страницы документа (стиль граф 12 и 22).
+        /// </summary>
+        public CalcCostMode CalcCostMode
+        {
+            get { return fCalcCostMode; }
+            set { fCalcCostMode = value; DoPropertyChanged(nameof(CalcCostMode)); }
+        }
+
+        private CalcCostMode fCalcCostMode;
 
         public decimal SumInvoiceValue
         {
