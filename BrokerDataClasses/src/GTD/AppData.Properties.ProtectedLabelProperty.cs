@@ -5,12 +5,21 @@ namespace BrokerDataClasses
         public static partial class Properties
         {
             /// <summary>
-            /// Настройки защищённой метки.
+            /// Настройки защищённой метки (источник привязок страницы ДТ).
             /// </summary>
-            public static partial class ProtectedLabelProperty
+            public static ProtectedLabelSettings ProtectedLabelProperty { get; } = new ProtectedLabelSettings();
+
+            /// <summary>
+            /// Код защищённой метки в хранилище настроек (PropertyIdentifier.ProtectedLabelCode): он же
+            /// код ProtectedLabelProperty.
+            /// </summary>
+            public static partial class ProtectedLabelStore
             {
-                /// <summary>Код защищённой метки декларанта.</summary>
-                public static string ProtectedLabelCode { get; set; }
+                public static string ProtectedLabelCode
+                {
+                    get { return ProtectedLabelProperty.ProtectedLabelCode; }
+                    set { ProtectedLabelProperty.ProtectedLabelCode = value; }
+                }
             }
         }
     }
