@@ -15,12 +15,6 @@ namespace Broker
     /// </summary>
     public static class ExcelImportDlg
     {
-        private static readonly Type[] ImportTypes =
-        {
-            typeof(string), typeof(int), typeof(long), typeof(double), typeof(decimal), typeof(DateTime), typeof(DateTimeOffset), typeof(bool),
-            typeof(int?), typeof(long?), typeof(double?), typeof(decimal?), typeof(DateTime?), typeof(DateTimeOffset?), typeof(bool?)
-        };
-
         /// <summary>
         /// Отмечено «Очистить список перед импортом» при последнем импорте с выбором.
         /// </summary>
@@ -33,8 +27,8 @@ namespace Broker
 
         /// <summary>
         /// Adds the imported rows to list. A new row is built with the constructor taking owner, or
-        /// without arguments. properties limits the offered properties (null: every writable one of
-        /// an importable type, SaveObject's own flags left out). With showOptions the clear / all-goods choice is left to the caller
+        /// without arguments. properties limits the offered properties (null: all that
+        /// ExcelImport.GetPropertyToLoad offers). With showOptions the clear / all-goods choice is left to the caller
         /// (IsClear, IsAllGoodys); without it a checked "clear" empties the list here.
         /// </summary>
         public static bool? ShowExcelImportDialog<T>(IList<T> list, object owner, IEnumerable<string> properties = null, bool showOptions = false)
@@ -42,9 +36,8 @@ namespace Broker
             IsClear = false;
             IsAllGoodys = false;
 
-            var props = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.GetSetMethod() != null && p.GetIndexParameters().Length == 0 && p.DeclaringType != typeof(Sector.Core.SaveObject) && ImportTypes.Contains(p.PropertyType))
-                .Where(p => properties == null || properties.Contains(p.Name))
+            var props = BrokerDataClasses.Excel.ExcelImport.GetPropertyToLoad(typeof(T))
+                .Where(p => properties == null || properties.Contains(p.Property))
                 .ToList();
 
             var parameters = ExcelImportParametersBuilder.Init().AvaliableNotSelectedParamEmptyReturn();
@@ -52,8 +45,7 @@ namespace Broker
                 .Single(m => m.Name == nameof(ExcelImportParametersBuilder.AddParameter) && m.GetParameters().Length == 2 && m.GetParameters()[1].ParameterType == typeof(string));
             foreach (var p in props)
             {
-                var name = p.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? p.GetCustomAttribute<DescriptionAttribute>()?.Description ?? p.Name;
-                addParameter.MakeGenericMethod(p.PropertyType).Invoke(parameters, new object[] { p.Name, name });
+                addParameter.MakeGenericMethod(typeof(T).GetProperty(p.Property).PropertyType).Invoke(parameters, new object[] { p.Property, p.Name });
             }
 
             if (!ImportFromExcelProvider.TryImportFromExcel(parameters, out var data))
