@@ -20,7 +20,7 @@ namespace Tests
         {
             GTD gtd = new GTD();
             gtd.g22.Currency.Code = "USD";
-            gtd.CurrencyList.List.Add(new CurrencyListItem { Code = "USD", Rate = 470M });
+            gtd.CurrencyList.List.Add(new CurrencyInfo { Code = "USD", Rate = 470M });
             GTDGoody goody = new GTDGoody { g33 = "8471300000", g45 = 50000M, TableCostG17 = 1000M, TableCostG21 = 200M };
             goody.g42.Count = 100M;
             gtd.Goodys.Add(goody);
