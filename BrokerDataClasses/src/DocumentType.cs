@@ -41,6 +41,7 @@ namespace BrokerDataClasses
         DT_KDT = KDT,
         DT_MDP = MDP,
         DT_STATEMENT = Statement,
+        StatementDoc = Statement,
         DT_STATEMENT_DT = StatementDT,
         DT_EXPRESS_DT = ExpresDT,
         DT_TD_TR = TDTransport

@@ -142,7 +142,7 @@ namespace Broker.Statement
 
             StatementDocNames.Load();
 
-            var catalog = Catalog.GetItems();
+            var catalog = BrokerDataClasses.Statement.Catalog.GetItems();
             var list1 = catalog.Where(a => !String.IsNullOrEmpty(a.G11)).Select(a => a.G11).Distinct().OrderBy(a => a).ToList();
             var list2 = catalog.Where(a => !String.IsNullOrEmpty(a.G12)).Select(a => a.G12).Distinct().OrderBy(a => a).ToList();
             obj.g11.ItemsSource = list1;

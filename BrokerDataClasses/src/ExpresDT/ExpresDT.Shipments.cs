@@ -9,6 +9,7 @@ namespace BrokerDataClasses.ExpresDT
         public BindingList<ShipmentInfo> ShipmentInfo { get; set; } = new BindingList<ShipmentInfo>();
 
         /// <summary>Число товаров во всех отправках.</summary>
+        [Sector.Core.NeedSave]
         public int GoodsQuantity
         {
             get { return ShipmentInfo.Sum(s => s.Goods.Count); }

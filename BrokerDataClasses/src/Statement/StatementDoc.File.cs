@@ -14,6 +14,9 @@ namespace BrokerDataClasses.Statement
     {
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(StatementDoc));
 
+        /// <summary>Вид документа в заголовке файла .st3 (его же пишет выгрузка из списка заявлений).</summary>
+        private const int FileDocumentType = 9;
+
         /// <summary>Документ как XML (элемент StatementDoc без заголовка).</summary>
         public string ToXml()
         {
@@ -44,7 +47,7 @@ namespace BrokerDataClasses.Statement
         public void SaveToFile(string fileName)
         {
             string text = string.Format("<Root DocumentType=\"{1}\" Date=\"{2}\" Version=\"{3}\" FileType=\"{4}\">\r\n{0}\r\n</Root>",
-                ToXml(), (int)BrokerDataClasses.DocumentType.Statement, DateTime.Today.ToString("dd.MM.yyyy", Core.FormatInfo.DateTimeFormat), 1, 1);
+                ToXml(), FileDocumentType, DateTime.Today.ToString("dd.MM.yyyy", Core.FormatInfo.DateTimeFormat), 1, 2);
             Core.FileUtils.WriteXD3(fileName, text);
         }
 
@@ -56,9 +59,14 @@ namespace BrokerDataClasses.Statement
             document.Load(fileName);
             XmlElement root = document.DocumentElement;
             XmlNode node = root?.SelectSingleNode("StatementDoc");
-            if (root == null || root.GetAttribute("DocumentType") != ((int)BrokerDataClasses.DocumentType.Statement).ToString() || node == null)
+            if (root == null || root.GetAttribute("DocumentType") != FileDocumentType.ToString() || node == null)
                 throw new Exception("Открываемый файл не является файлом заявления");
-            StatementDoc source = FromXml(node.OuterXml);
+            CopyFrom(FromXml(node.OuterXml));
+        }
+
+        /// <summary>Берёт все сериализуемые свойства другого заявления; товары и документы снова принадлежат этому.</summary>
+        private void CopyFrom(StatementDoc source)
+        {
             foreach (System.Reflection.PropertyInfo property in typeof(StatementDoc).GetProperties())
             {
                 if (property.CanWrite && property.GetSetMethod() != null && property.GetIndexParameters().Length == 0

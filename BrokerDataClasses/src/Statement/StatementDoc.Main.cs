@@ -6,9 +6,9 @@ namespace BrokerDataClasses.Statement
 {
     public partial class StatementDoc
     {
-        private DateTime? fDate;
+        private DateTime fDate;
         /// <summary>Дата заявления.</summary>
-        public DateTime? Date
+        public DateTime Date
         {
             get { return fDate; }
             set { fDate = value; DoPropertyChanged(nameof(Date)); }
@@ -18,14 +18,14 @@ namespace BrokerDataClasses.Statement
         public string Number1
         {
             get { return fNumber1; }
-            set { fNumber1 = value; DoPropertyChanged(nameof(Number1)); }
+            set { fNumber1 = value; DoPropertyChanged(nameof(Number1)); DoPropertyChanged(nameof(HeaderName)); }
         }
 
         private string fNumber2;
         public string Number2
         {
             get { return fNumber2; }
-            set { fNumber2 = value; DoPropertyChanged(nameof(Number2)); }
+            set { fNumber2 = value; DoPropertyChanged(nameof(Number2)); DoPropertyChanged(nameof(HeaderName)); }
         }
 
         private string fG1;
@@ -199,6 +199,7 @@ namespace BrokerDataClasses.Statement
 
         private int fDocumentType;
         /// <summary>Вид заявления (StatementDocType).</summary>
+        [NeedSave]
         public int DocumentType
         {
             get { return fDocumentType; }

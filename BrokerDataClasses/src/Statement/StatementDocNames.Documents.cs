@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 
 namespace BrokerDataClasses.Statement
@@ -9,7 +10,21 @@ namespace BrokerDataClasses.Statement
         /// </summary>
         public static void Load()
         {
-            var names = Catalog.GetItems().SelectMany(d => d.G7DocList).Select(i => i.DocName)
+            Load(Guid.Empty);
+        }
+
+        /// <summary>
+        /// Наименования заявления id остаются в списке (visible) или уходят из него (заявление
+        /// удалено): список перечитывается, скрытое заявление в него не входит.
+        /// </summary>
+        public static void SetVisible(Guid id, bool visible)
+        {
+            Load(visible ? Guid.Empty : id);
+        }
+
+        private static void Load(Guid hiddenId)
+        {
+            var names = Catalog.GetItems().Where(d => hiddenId == Guid.Empty || d.ID != hiddenId).SelectMany(d => d.G7DocList).Select(i => i.DocName)
                 .Where(n => !string.IsNullOrWhiteSpace(n)).Distinct().OrderBy(n => n).ToList();
             DocNames.Clear();
             DocNames.AddRange(names.Select(n => new DocName { Name = n }));
