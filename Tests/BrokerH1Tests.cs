@@ -22,8 +22,8 @@ namespace Tests
             doc.G8.Add(new StatementGoody(doc) { Cost = 100m, CurrencyCode = "KZT" });
             doc.G8.Add(new StatementGoody(doc) { Cost = 7m, CurrencyCode = "CNY" });
             CollectionAssert.AreEqual(new[] { "USD", "EUR", "KZT", "CNY" }, doc.CreateCurrenyCodesList());
-            doc.CurrencyList.List.Add(new CurrencyListItem { Code = "USD", RateForEd = 470.123m });
-            doc.CurrencyList.List.Add(new CurrencyListItem { Code = "EUR", RateForEd = 510m });
+            doc.CurrencyList.List.Add(new CurrencyInfo { Code = "USD", Rate = 4701.23m, Quantity = 10 });
+            doc.CurrencyList.List.Add(new CurrencyInfo { Code = "EUR", Rate = 510m, Quantity = 1 });
 
             doc.CalcG9();
             // CNY has no rate and is left out; KZT counts at face value.

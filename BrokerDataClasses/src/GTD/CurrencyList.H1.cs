@@ -29,21 +29,26 @@ namespace BrokerDataClasses
             Fill(await Task.Run(() => LoadRates(list, date)));
         }
 
-        private void Fill(List<CurrencyListItem> items)
+        private void Fill(List<CurrencyInfo> items)
         {
             List.Clear();
-            foreach (CurrencyListItem item in items)
+            foreach (CurrencyInfo item in items)
                 List.Add(item);
         }
 
-        private static List<CurrencyListItem> LoadRates(IEnumerable<string> codes, DateTime date)
+        private static List<CurrencyInfo> LoadRates(IEnumerable<string> codes, DateTime date)
         {
-            List<CurrencyListItem> items = new List<CurrencyListItem>();
+            List<CurrencyInfo> items = new List<CurrencyInfo>();
             foreach (string code in codes.Where(c => !string.IsNullOrWhiteSpace(c) && c != NationalCurrency).Distinct())
             {
                 CurrencyInfo info = CurrencyRate.GetCurrencyRate(NationalCurrencyCode, code, date);
                 if (info != null)
-                    items.Add(new CurrencyListItem { Code = code, Date = info.Date, Rate = info.Rate, Base = info.Quantity, RateForEd = info.RateForEd });
+                {
+                    info.Code = code;
+                    info.NameCurrency = code;
+                    info.Status = CurrencyInfo.RateType.MAIN;
+                    items.Add(info);
+                }
             }
             return items;
         }

@@ -196,7 +196,7 @@ namespace BrokerDataClasses.Statement
                     sum += goody.Cost;
                     continue;
                 }
-                CurrencyListItem rate = CurrencyList.List.FirstOrDefault(i => i.Code == goody.CurrencyCode);
+                CurrencyInfo rate = CurrencyList.List.FirstOrDefault(i => i.Code == goody.CurrencyCode);
                 if (rate != null)
                     sum += goody.Cost * rate.RateForEd;
             }
