@@ -203,7 +203,7 @@ namespace Broker
         /// other value means a plain copy: it is loaded as a new document when none is open, or
         /// merged into the open one.
         /// </summary>
-        internal void bImportEL_ItemClick(object sender, ItemClickEventArgs e)
+        private void bImportEL_ItemClick(object sender, ItemClickEventArgs e)
         {
             var documentCreationResult = DocumentCreationWorkflow.CreateDeclaration();
 
