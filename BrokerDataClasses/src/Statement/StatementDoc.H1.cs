@@ -75,11 +75,14 @@ namespace BrokerDataClasses.Statement
         {
             get
             {
-                string name = DocumentType == (int)StatementDocType.ТОВАРЫ ? "Перечень товаров" : "Заявление";
+                bool goodsList = DocumentType == (int)StatementDocType.ТОВАРЫ;
+                string name = goodsList ? "Перечень товаров" : "Заявление";
                 if (DocType == (int)DocState.Template)
                     return "Шаблон: " + name;
                 string number = GetNumID();
-                return string.IsNullOrEmpty(number) ? name + " (новое)" : name + " № " + number;
+                if (string.IsNullOrEmpty(number))
+                    return name + (goodsList ? " (новый)" : " (новое)");
+                return name + " № " + number;
             }
         }
 
