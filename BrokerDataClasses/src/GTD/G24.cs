@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 24: характер сделки.
     /// </summary>
-    public class G24
+    public partial class G24
     {
         public string Code { get; set; }
     }

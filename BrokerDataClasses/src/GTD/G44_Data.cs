@@ -7,7 +7,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Документ графы 44.
     /// </summary>
-    public class G44_Data : SaveObject
+    public partial class G44_Data : SaveObject
     {
         public G44_Data()
         {

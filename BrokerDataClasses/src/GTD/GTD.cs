@@ -73,9 +73,11 @@ namespace BrokerDataClasses
             set { fListGoodys = NumberedOnChange(fListGoodys, value); }
         }
 
+        [System.Xml.Serialization.XmlIgnore]
         public int GoodyCount
         {
             get { return Goodys.Count; }
+            set { DoPropertyChanged(nameof(GoodyCount)); }
         }
 
         /// <summary>

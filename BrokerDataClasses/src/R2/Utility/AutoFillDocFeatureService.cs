@@ -9,7 +9,7 @@ namespace BrokerDataClasses.R2.Utility
     /// заполнить незаполненные, очистить или поставить выбранный. О каждом товаре сообщает прогресс
     /// (процент выполненного); действие сообщения пересчитывает текст графы 44 товара.
     /// </summary>
-    public class AutoFillDocFeatureService
+    public partial class AutoFillDocFeatureService
     {
         /// <summary>
         /// Признак, который автозаполнение ставит документам без признака: "документ представлен".

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+using BrokerDataClasses.Spr;
+
+namespace BrokerDataClasses
+{
+    public partial class GTD
+    {
+        /// <summary>
+        /// Коды преференций графы 36 по умолчанию (сборы, пошлина, акциз, НДС): "ОО" - без льгот.
+        /// </summary>
+        public const string DefaultPreferencyCode = "ОО";
+
+        /// <summary>
+        /// Заголовок вкладки основного листа ДТ: "ДТ" и номер документа, если он есть.
+        /// </summary>
+        [XmlIgnore]
+        public string HeaderName
+        {
+            get { return string.IsNullOrEmpty(NumID) ? "ДТ" : "ДТ " + NumID; }
+        }
+
+        /// <summary>
+        /// ID, с которым документ записан в своём файле (XML файла несёт ID документа).
+        /// </summary>
+        [XmlIgnore]
+        public Guid _IdDocGuid
+        {
+            get { return ID; }
+        }
+
+        /// <summary>
+        /// Заполняет новую ДТ значениями по умолчанию: дата создания и расчёта, один пустой товар
+        /// (у ДТ всегда есть первый товар), коды документов графы 40 по умолчанию.
+        /// </summary>
+        public void LoadDefaultsGTD()
+        {
+            CreateDate = DateTime.Now;
+            if (DateCalculate == DateTime.MinValue)
+                DateCalculate = DateTime.Today;
+            if (Goodys.Count == 0)
+            {
+                var goody = new GTDGoody(this) { ID = Guid.NewGuid(), Key = GetNextGoodsKey() };
+                Goodys.Add(goody);
+            }
+            ApplyG40DocCodeDefaults();
+        }
+
+        /// <summary>
+        /// Подбирает ставки графы 47 всех товаров и списочных товаров заново (старый механизм
+        /// расчёта: GTDGoody.GetRates), затем пересчитывает графу B, если она считается автоматически.
+        /// </summary>
+        public void ReSelectG47Rates(bool force)
+        {
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys).ToList())
+                goody.GetRates(force);
+            if (AutoCalcGB)
+                DoCalcGB();
+        }
+
+        /// <summary>
+        /// Преобразует списки товаров обратно в отдельные товары: на месте каждого итогового товара
+        /// встают его списочные товары (в своём порядке), итоговый товар удаляется. При recalcG47
+        /// графа 47 пересчитывается (КДТ переносит свои строки графы 47 сама и передаёт false).
+        /// </summary>
+        public void CreateDobavLists(bool recalcG47 = true)
+        {
+            fClearingList = true;
+            try
+            {
+                foreach (GTDGoody total in Goodys.Where(s => s.IsTotalGoody).ToList())
+                {
+                    int index = Goodys.IndexOf(total);
+                    List<GTDGoody> list = GetListGoodysByTotalID(total.ID);
+                    Goodys.Remove(total);
+                    foreach (GTDGoody goody in list)
+                    {
+                        ListGoodys.Remove(goody);
+                        goody.IsListGoodys = false;
+                        goody.TotalGoodyID = Guid.Empty;
+                        goody.MainObject = this;
+                        if (goody.Key == 0)
+                            goody.Key = GetNextGoodsKey();
+                        Goodys.Insert(index++, goody);
+                    }
+                    total.MainObject = null;
+                }
+                // Списочные товары без итогового товара тоже становятся отдельными товарами.
+                foreach (GTDGoody goody in ListGoodys.ToList())
+                {
+                    ListGoodys.Remove(goody);
+                    goody.IsListGoodys = false;
+                    goody.TotalGoodyID = Guid.Empty;
+                    goody.MainObject = this;
+                    Goodys.Add(goody);
+                }
+            }
+            finally
+            {
+                fClearingList = false;
+            }
+            IsListGoodys = false;
+            if (recalcG47 && AutoCalcG47)
+                ReCalcG47();
+        }
+
+        /// <summary>
+        /// После загрузки ДТ из файла: у товаров ДТ с процедурой ИМ 70 без кодов преференций
+        /// графы 36 встают коды по умолчанию.
+        /// </summary>
+        public void SetIm70PreferencyAfterFileLoad()
+        {
+            if (Regime.Direction != BrokerDataClasses.Direction.Import || Regime.RegimeCode != "70")
+                return;
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys))
+            {
+                if (string.IsNullOrEmpty(goody.g36.Tax.Code) && string.IsNullOrEmpty(goody.g36.Duty.Code)
+                    && string.IsNullOrEmpty(goody.g36.Excise.Code) && string.IsNullOrEmpty(goody.g36.NDS.Code))
+                    goody.SetDefaultPreferency();
+            }
+        }
+
+        /// <summary>
+        /// Добавляет товарам документ графы 44 из справочника участников ВЭД: 08034/08035 -
+        /// свидетельство участника (СЭЗ), 11002 - договор с таможенным представителем. Пустой
+        /// список товаров ничего не добавляет.
+        /// </summary>
+        public void AddDocsFromParticipantsVED(List<GTDGoody> goodys, sprParticipantsVEDRec participant, string documentCode)
+        {
+            if (goodys == null || participant == null)
+                return;
+            bool contract = documentCode == "11002";
+            foreach (GTDGoody goody in goodys)
+            {
+                var doc = new G44_Data(goody)
+                {
+                    DocumentCode = documentCode,
+                    DocumentName = contract ? participant.ContractName : participant.CertificateName,
+                    DocumentNum = contract ? participant.ContractNumber : participant.CertificateNumber,
+                    DocumentDate = contract ? participant.ContractDate : participant.CertificateDate
+                };
+                doc.G44_AutoFill(true);
+                goody.g44.List.Add(doc);
+                goody.g44.ReCalcStringValue();
+            }
+        }
+
+        /// <summary>
+        /// Пересобирает текст графы 31 всех товаров и списочных товаров для текущей резолюции.
+        /// </summary>
+        public void RecalcG31StringsForResolution()
+        {
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys))
+                goody.g31.ReCalcStringValue();
+        }
+    }
+}
