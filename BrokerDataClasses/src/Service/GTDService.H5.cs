@@ -183,7 +183,6 @@ namespace BrokerDataClasses.Service
             }
             SplitTrailers(gtd.g18);
             SplitTrailers(gtd.g21);
-            sprDocumentCode documentCodes = null;
             foreach (GTDGoody goody in gtd.Goodys.Concat(gtd.ListGoodys))
             {
                 foreach (GoodsGroupInformation information in goody.g31.GoodsGroupDescription.List)
@@ -192,15 +191,27 @@ namespace BrokerDataClasses.Service
                         System.Globalization.CultureInfo.InvariantCulture, out decimal volume))
                         information.GoodsGroupInformation_r2_Additons.EngineVolumeMeasure = volume;
                 }
-                foreach (G44_Data document in goody.g44.List.Where(d => (d.DocumentName ?? string.Empty).Length > 250))
-                {
-                    documentCodes = documentCodes ?? AppData.Dictionarys.GetDictionary((int)DictionaryTypes.sprDocumentCode, GetDocumentDate(gtd)) as sprDocumentCode;
-                    sprDocumentCodeRec rec = documentCodes?.GetDocumentCodeByCode(document.DocumentCode);
-                    if (rec != null)
-                        document.DocumentName = rec.Name;
-                }
             }
+            List<G44_Data> longNames = gtd.Goodys.Concat(gtd.ListGoodys).SelectMany(g => g.g44.List)
+                .Where(d => (d.DocumentName ?? string.Empty).Length > 250).ToList();
+            if (longNames.Count > 0)
+                ReplaceG44DocumentNames(longNames, GetDocumentDate(gtd));
             gtd.RecalcG31StringsForResolution();
+        }
+
+        /// <summary>
+        /// Наименования документов - наименованием их вида из справочника видов документов на дату
+        /// (документ, чьего кода нет в справочнике, не меняется).
+        /// </summary>
+        private static void ReplaceG44DocumentNames(List<G44_Data> documents, DateTime date)
+        {
+            var documentCodes = AppData.Dictionarys.GetDictionary((int)DictionaryTypes.sprDocumentCode, date) as sprDocumentCode;
+            foreach (G44_Data document in documents)
+            {
+                sprDocumentCodeRec rec = documentCodes?.GetDocumentCodeByCode(document.DocumentCode);
+                if (rec != null)
+                    document.DocumentName = rec.Name;
+            }
         }
 
         /// <summary>
