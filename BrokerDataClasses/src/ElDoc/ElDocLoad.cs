@@ -70,21 +70,21 @@ namespace BrokerDataClasses.ElDoc
             string[] names = path.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < names.Length - 1 && owner != null; i++)
             {
-                if (!TryGetMember(owner, names[i], out PropertyInfo member))
+                if (!TryGetMember(owner, names[i], out MemberInfo member))
                 {
                     AddError(source, "Не найдено значение «" + path + "»");
                     return;
                 }
-                owner = member.GetValue(owner, null);
+                owner = GetValue(member, owner);
             }
             if (owner == null)
                 return;
-            if (!TryGetMember(owner, names[names.Length - 1], out PropertyInfo property))
+            if (!TryGetMember(owner, names[names.Length - 1], out MemberInfo property))
             {
                 AddError(source, "Не найдено значение «" + path + "»");
                 return;
             }
-            Type type = property.PropertyType;
+            Type type = MemberType(property);
             bool hasChildren = source.ChildNodes.OfType<XmlElement>().Any();
             if (int.TryParse(Attribute(source, "SplitStr"), out int split) && split > 0 && type == typeof(string))
             {
@@ -93,7 +93,7 @@ namespace BrokerDataClasses.ElDoc
             }
             if (type != typeof(string) && typeof(IList).IsAssignableFrom(type))
             {
-                IList list = property.GetValue(owner, null) as IList;
+                IList list = GetValue(property, owner) as IList;
                 Type itemType = type.IsGenericType ? type.GetGenericArguments()[0] : typeof(object);
                 if (list == null)
                     return;
@@ -111,11 +111,11 @@ namespace BrokerDataClasses.ElDoc
             }
             if (hasChildren)
             {
-                object value = property.GetValue(owner, null);
-                if (value == null && property.CanWrite)
+                object value = GetValue(property, owner);
+                if (value == null && CanWrite(property))
                 {
                     value = CreateItem(type, owner);
-                    property.SetValue(owner, value, null);
+                    SetMember(property, owner, value);
                 }
                 if (value != null)
                     ReadChildren(source, value, nodes[0]);
@@ -124,13 +124,13 @@ namespace BrokerDataClasses.ElDoc
             SetValue(source, owner, property, nodes[0].InnerText);
         }
 
-        private void SetValue(XmlElement source, object owner, PropertyInfo property, string text)
+        private void SetValue(XmlElement source, object owner, MemberInfo member, string text)
         {
-            if (!property.CanWrite || property.GetSetMethod() == null)
+            if (!CanWrite(member))
                 return;
-            object value = ParseValue(source, text, property.PropertyType);
-            if (value != null || !property.PropertyType.IsValueType)
-                property.SetValue(owner, value, null);
+            object value = ParseValue(source, text, MemberType(member));
+            if (value != null || !MemberType(member).IsValueType)
+                SetMember(member, owner, value);
         }
 
         private object ParseValue(XmlElement source, string text, Type type)
@@ -177,13 +177,39 @@ namespace BrokerDataClasses.ElDoc
             return item;
         }
 
-        private static bool TryGetMember(object owner, string name, out PropertyInfo property)
+        /// <summary>
+        /// Свойство (самого типа раньше унаследованного с тем же именем), иначе поле - как их находит ElDocSave.
+        /// </summary>
+        private static bool TryGetMember(object owner, string name, out MemberInfo member)
         {
-            property = owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)
+            member = (MemberInfo)owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)
                 .Where(p => p.Name == name && p.GetIndexParameters().Length == 0)
                 .OrderBy(p => p.DeclaringType == owner.GetType() ? 0 : 1)
-                .FirstOrDefault();
-            return property != null;
+                .FirstOrDefault() ?? owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public);
+            return member != null;
+        }
+
+        private static Type MemberType(MemberInfo member)
+        {
+            return member is PropertyInfo property ? property.PropertyType : ((FieldInfo)member).FieldType;
+        }
+
+        private static object GetValue(MemberInfo member, object owner)
+        {
+            return member is PropertyInfo property ? property.GetValue(owner, null) : ((FieldInfo)member).GetValue(owner);
+        }
+
+        private static bool CanWrite(MemberInfo member)
+        {
+            return member is PropertyInfo property ? property.CanWrite && property.GetSetMethod() != null : !((FieldInfo)member).IsInitOnly;
+        }
+
+        private static void SetMember(MemberInfo member, object owner, object value)
+        {
+            if (member is PropertyInfo property)
+                property.SetValue(owner, value, null);
+            else
+                ((FieldInfo)member).SetValue(owner, value);
         }
 
         private void AddError(XmlElement source, string details)

@@ -94,6 +94,11 @@ namespace BrokerDataClasses.Service
                 reader.Load(copy, gtd);
                 result.Errors.AddRange(reader.Errors);
                 gtd.LinkLoadedGoodys();
+                // Товары копии - новые товары декларации: свой ID и ключ товара.
+                foreach (GTDGoody goody in gtd.Goodys.Concat(gtd.ListGoodys).Where(g => g.ID == Guid.Empty))
+                    goody.ID = Guid.NewGuid();
+                foreach (GTDGoody goody in gtd.Goodys.Where(g => g.Key == 0))
+                    goody.Key = gtd.GetNextGoodsKey();
                 gtd.Resolution = copy.LocalName == ElCopyRootNames[0] ? 1 : 2;
                 gtd.g50_g54.ImportProtectedLabelCode = gtd.g50_g54.PrevProtectedLabelCode;
             }
