@@ -15,5 +15,21 @@ namespace BrokerDataClasses.Transit
         {
             MainObject = mainObject;
         }
+
+        /// <summary>
+        /// Копирует графу другого документа: способ перевозки и транспортные средства (своими
+        /// копиями, принадлежащими документу этой графы).
+        /// </summary>
+        public override void Assign(object source)
+        {
+            if (!(source is G18 graph))
+            {
+                base.Assign(source);
+                return;
+            }
+            DocumentXml.CopyTo(graph, this);
+            foreach (TransportMeans means in List)
+                means.MainObject = MainObject;
+        }
     }
 }
