@@ -110,5 +110,23 @@ namespace Tests
             Assert.AreEqual(0, gtd.ListGoodys.Count);
             Assert.IsFalse(gtd.IsListGoodys || gtd.Goodys.Any(g => g.IsListGoodys || g.TotalGoodyID != Guid.Empty));
         }
+
+        [TestMethod]
+        public void SetDocFeatureActions_SetTheFeatureOfDocumentsThatHaveNone()
+        {
+            var gtd = new GTD();
+            var goody = new GTDGoody(gtd);
+            gtd.Goodys.Add(goody);
+            var plain = new G44_Data(goody) { DocumentCode = "03011" };
+            var marked = new G44_Data(goody) { DocumentCode = "04021", PriznacDocNum = 2 };
+            goody.g44.List.AddRange(new[] { plain, marked, new G44_Data(goody) });
+
+            var actions = new BrokerDataClasses.R2.Utility.AutoFillDocFeatureService(gtd, null).GetSetDocFeatureActions(1);
+            actions.ForEach(a => a());
+
+            Assert.AreEqual(1, actions.Count);
+            Assert.AreEqual(1, plain.PriznacDocNum);
+            Assert.AreEqual(2, marked.PriznacDocNum);
+        }
     }
 }
