@@ -49,7 +49,7 @@ namespace CommonLib.Services.Dialogs
             return ShowOptions(title, message, null, options); 
         }
 
-        public T ShowOptions<T>(string title, string message, DialogOptionsSettings settings, params DialogOption<T>[] options)
+        public T ShowOptions<T>(string header, string message, DialogOptionsSettings settings, params DialogOption<T>[] options)
         {
             // Rules: at least one option and at most one default; breaking either throws before
             // any window is created.
@@ -76,7 +76,7 @@ namespace CommonLib.Services.Dialogs
             System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
             try
             {
-                var dlg = new DialogWindow(title, message, st.Icon, layout, windowOptions) { Owner = owner };
+                var dlg = new DialogWindow(header, message, st.Icon, layout, windowOptions) { Owner = owner };
                 // Closing without a choice gives default(T): false for bool, null for reference
                 // types.
                 return dlg.ShowDialog() == true ? (T)dlg.SelectedValue : default;

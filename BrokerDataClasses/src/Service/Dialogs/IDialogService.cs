@@ -11,7 +11,7 @@ namespace BrokerDataClasses.Service.Dialogs
 
         T ShowOptions<T>(string title, string message, params DialogOption<T>[] options);
 
-        T ShowOptions<T>(string title, string message, DialogOptionsSettings settings, params DialogOption<T>[] options);
+        T ShowOptions<T>(string header, string message, DialogOptionsSettings settings, params DialogOption<T>[] options);
 
         bool Confirm(string title, string message, bool isDestructive = false);
     }
