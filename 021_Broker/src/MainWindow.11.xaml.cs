@@ -20,6 +20,7 @@ using BrokerDataClasses.KTS;
 using BrokerDataClasses.KDTKTS;
 using BrokerDataClasses.PaymentGuaranteeCalculation;
 using BrokerDataClasses.R2;
+using BrokerDataClasses.R2.Utility;
 using BrokerDataClasses.Service;
 using CommonLib;
 using CommonLib.Extensions;
@@ -41,6 +42,7 @@ using Broker.GTD;
 using Broker.KDTKTS;
 using Broker.KTS;
 using W = System.Windows;
+using G18 = BrokerDataClasses.Transit.G18;
 using Stat;
 using ProxySettingsProvider;
 using BaseDict;
@@ -183,7 +185,7 @@ namespace Broker
         {
             Metrics.Inc("dt_tools_table_costs_dts2");
 
-            var tc = new TableCosts(fDTS2);
+            var tc = new BrokerDataClasses.DTS2.TableCosts(fDTS2);
             var w = new TableCostsWindow(tc) { Owner = this };
             w.ShowDialog();
         }
