@@ -238,14 +238,14 @@ namespace Broker
 						fileName = DateTime.Now.ToString("yyyyMMddHHmmssfff");
 						template2 = diskF + "Templates\\kts1.xlsx";
 						text = BrokerDataClasses.AppData.Properties.ElCopyProperty.ElCopyPath + "KTS1_" + fileName + ".xlsx";
-						PrintKTS.ExportMain(fKTS, template2, text);
+						Broker.PrintKTS.ExportMain(fKTS, template2, text);
 						// A second workbook is written only when PrintKTS.MoreThanTwo reports it
 						// is needed.
-						if (PrintKTS.MoreThanTwo(fKTS))
+						if (Broker.PrintKTS.MoreThanTwo(fKTS))
 						{
 							template2 = diskF + "Templates\\kts2.xlsx";
 							text = BrokerDataClasses.AppData.Properties.ElCopyProperty.ElCopyPath + "KTS2_" + fileName + ".xlsx";
-							PrintKTS.ExportDobav(fKTS, template2, text);
+							Broker.PrintKTS.ExportDobav(fKTS, template2, text);
 						}
 					}
 					catch (Exception ex2)

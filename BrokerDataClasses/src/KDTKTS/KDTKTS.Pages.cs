@@ -10,7 +10,7 @@ namespace BrokerDataClasses.KDTKTS
         /// </summary>
         public void CopyG45aToAll(string g45a)
         {
-            foreach (KDTKTSGoody goody in Goodys.Concat(ListGoodys.OfType<KDTKTSGoody>()))
+            foreach (KDTKTSGoody goody in Goodys.Concat(ListGoodys).OfType<KDTKTSGoody>())
                 goody.G45a = g45a;
         }
 
@@ -19,7 +19,7 @@ namespace BrokerDataClasses.KDTKTS
         /// </summary>
         public void MarkChangedGoodPart_forGoody(Func<KDTKTSGoody, bool> condition)
         {
-            foreach (KDTKTSGoody goody in Goodys.Where(condition))
+            foreach (KDTKTSGoody goody in Goodys.OfType<KDTKTSGoody>().Where(condition))
                 goody.NeedPrint = true;
         }
 

@@ -28,7 +28,7 @@ namespace BrokerDataClasses.KDTKTS
         /// </summary>
         public List<KDTKTSGoody> GetPrintGoodys()
         {
-            return Goodys.Where(g => g.NeedPrint).ToList();
+            return Goodys.OfType<KDTKTSGoody>().Where(g => g.NeedPrint).ToList();
         }
 
         /// <summary>

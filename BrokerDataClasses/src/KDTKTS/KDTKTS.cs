@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Sector.Core;
 
 namespace BrokerDataClasses.KDTKTS
@@ -9,7 +8,5 @@ namespace BrokerDataClasses.KDTKTS
     public partial class KDTKTS : GTD
     {
         public GTD DT { get; set; }
-
-        public List<KDTKTSGoody> Goodys { get; set; } = new List<KDTKTSGoody>();
     }
 }

@@ -8,7 +8,7 @@ namespace BrokerDataClasses.KTS
     /// <summary>
     /// Корректировка таможенной стоимости (КТС).
     /// </summary>
-    public partial class KTS2 : SaveObject
+    public partial class KTS2 : BrokerSaveObject
     {
         public DateTime DateCalculate { get; set; }
 

@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace BrokerDataClasses.KDT
+{
+    public partial class KDT
+    {
+        /// <summary>
+        /// Чей документ корректирует КДТ; КДТ этой программы корректирует её декларацию.
+        /// </summary>
+        public KDTOwner OwnerType { get; set; } = KDTOwner.Broker;
+
+        /// <summary>
+        /// Детализация: копия товара goody (новый ID, без строк графы 47 до корректировки) помещается в конец
+        /// товаров КДТ и отмечается изменённой; строки графы 47 копии пересчитываются.
+        /// </summary>
+        public void DetailGoody(KDTGoody goody)
+        {
+            AddDetail(goody).CalcG47Lines(true);
+        }
+
+        /// <summary>
+        /// Детализация, как DetailGoody; графа 47 копии пересчитывается новым механизмом.
+        /// </summary>
+        public async Task DetailGoodyNewAsync(KDTGoody goody)
+        {
+            await AddDetail(goody).RecalcG47NewAsync(false);
+        }
+
+        private KDTGoody AddDetail(KDTGoody goody)
+        {
+            KDTGoody copy = new KDTGoody(this);
+            copy.Assign(goody);
+            copy.MainObject = this;
+            copy.ID = Guid.NewGuid();
+            copy.IsTotalGoody = false;
+            copy.IsListGoodys = false;
+            copy.TotalGoodyID = Guid.Empty;
+            if (copy.g47 is G47Kdt g47)
+                g47.PreviousList.Clear();
+            copy.NeedPrint = true;
+            Goodys.Add(copy);
+            return copy;
+        }
+
+        /// <summary>
+        /// Пересчёт графы 47 всех товаров и списочных товаров КДТ и затем графы B.
+        /// </summary>
+        public void ReCalcG47KDT()
+        {
+            ReCalcG47();
+            DoCalcGB(false, false);
+        }
+
+        /// <summary>
+        /// Пересчёт графы 47 всех товаров и списочных товаров КДТ новым механизмом и затем графы B.
+        /// </summary>
+        public async Task ReCalcG47KDTNewAsync()
+        {
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys).ToList())
+                await goody.RecalcG47NewAsync(false);
+            DoCalcGB(false, false);
+        }
+    }
+}

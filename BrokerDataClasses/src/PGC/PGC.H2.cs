@@ -1,0 +1,34 @@
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace BrokerDataClasses.PaymentGuaranteeCalculation
+{
+    public partial class PGC
+    {
+        /// <summary>
+        /// Платежи графы 47 пересчитываются заново по запросу пользователя: перед пересчётом спросить, очищать ли
+        /// введённые вручную строки.
+        /// </summary>
+        [XmlIgnore]
+        public bool needDialogClearPayments { get; set; }
+
+        /// <summary>
+        /// Запрос пересчёта графы 47 всех товаров и списочных товаров (новый механизм); с forceFullReassign
+        /// строки назначаются заново.
+        /// </summary>
+        public void RequestG47RecalcNew(bool forceFullReassign)
+        {
+            foreach (PGCGoody goody in Goodys.Concat(ListGoodys).ToList())
+                goody.RequestG47Recalc(forceFullReassign);
+        }
+
+        /// <summary>
+        /// Ставки графы 47 всех товаров и списочных товаров подбираются заново (старый механизм).
+        /// </summary>
+        public void ReSelectG47Rates(bool force)
+        {
+            foreach (PGCGoody goody in Goodys.Concat(ListGoodys).ToList())
+                goody.GetRates(force);
+        }
+    }
+}
