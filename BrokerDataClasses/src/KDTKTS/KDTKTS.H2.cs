@@ -34,6 +34,46 @@ namespace BrokerDataClasses.KDTKTS
         public ChangeListItem[] ChangeListArray { get; set; } = Enumerable.Range(1, 54).Select(n => new ChangeListItem { Box = n }).ToArray();
 
         /// <summary>
+        /// КДТ/КТС по декларации: товары и списочные товары ДТ переносятся товарами КДТ/КТС (копиями); стоимости,
+        /// вес нетто и строки графы 47 ДТ становятся значениями до корректировки.
+        /// </summary>
+        public override void Assign(object source)
+        {
+            base.Assign(source);
+            GTD dt = source as GTD;
+            if (dt == null)
+                return;
+            Goodys.Clear();
+            foreach (GTDGoody goody in dt.Goodys)
+                Goodys.Add(CopyGoody(goody));
+            ListGoodys.Clear();
+            foreach (GTDGoody goody in dt.ListGoodys)
+                ListGoodys.Add(CopyGoody(goody));
+        }
+
+        private KDTKTSGoody CopyGoody(GTDGoody goody)
+        {
+            KDTKTSGoody copy = new KDTKTSGoody(this);
+            copy.Assign(goody);
+            copy.MainObject = this;
+            copy.G45Prev = goody.g45;
+            copy.g42_prev = goody.g42.Count;
+            copy.g38_prev = goody.g38;
+            G47KDTKTS g47 = new G47KDTKTS(copy) { IsCombineDutyAdvalor = goody.g47.IsCombineDutyAdvalor };
+            foreach (G47Item item in goody.g47.List)
+            {
+                G47Item previous = new G47Item(g47);
+                previous.Assign(item);
+                g47.PreviousList.Add(previous);
+                G47Item line = new G47Item(g47);
+                line.Assign(item);
+                g47.List.Add(line);
+            }
+            copy.g47 = g47;
+            return copy;
+        }
+
+        /// <summary>
         /// Итоговый товар и его списочные товары отмечаются изменёнными (список меняется).
         /// </summary>
         public void DoChangeTotalGoody(Guid totalGoodyID)

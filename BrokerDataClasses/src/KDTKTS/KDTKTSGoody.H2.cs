@@ -2,12 +2,17 @@ namespace BrokerDataClasses.KDTKTS
 {
     public partial class KDTKTSGoody
     {
+        /// <summary>
+        /// Товар КДТ/КТС: графа 47 - строки до и после корректировки.
+        /// </summary>
         public KDTKTSGoody()
         {
+            g47 = new G47KDTKTS(this);
         }
 
-        public KDTKTSGoody(KDTKTS kdtkts) : base(kdtkts)
+        public KDTKTSGoody(KDTKTS kdtkts) : this()
         {
+            MainObject = kdtkts;
         }
 
         /// <summary>
