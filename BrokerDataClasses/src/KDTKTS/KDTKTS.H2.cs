@@ -62,11 +62,11 @@ namespace BrokerDataClasses.KDTKTS
             G47KDTKTS g47 = new G47KDTKTS(copy) { IsCombineDutyAdvalor = goody.g47.IsCombineDutyAdvalor };
             foreach (G47Item item in goody.g47.List)
             {
-                G47Item previous = new G47Item(g47);
-                previous.Assign(item);
+                G47Item previous = (G47Item)item.ShallowCopy();
+                previous.MainObject = g47;
                 g47.PreviousList.Add(previous);
-                G47Item line = new G47Item(g47);
-                line.Assign(item);
+                G47Item line = (G47Item)item.ShallowCopy();
+                line.MainObject = g47;
                 g47.List.Add(line);
             }
             copy.g47 = g47;
