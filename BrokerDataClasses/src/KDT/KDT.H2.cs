@@ -45,6 +45,25 @@ namespace BrokerDataClasses.KDT
         }
 
         /// <summary>
+        /// Графа 47 корректировки g47 получает строки графы 47 source (товара декларации) копиями: строками до
+        /// корректировки и строками после неё, пока их не пересчитают.
+        /// </summary>
+        internal static T CorrectionG47<T>(T g47, G47 source) where T : G47Kdt
+        {
+            g47.IsCombineDutyAdvalor = source.IsCombineDutyAdvalor;
+            foreach (G47Item item in source.List)
+            {
+                G47Item previous = (G47Item)item.ShallowCopy();
+                previous.MainObject = g47;
+                g47.PreviousList.Add(previous);
+                G47Item line = (G47Item)item.ShallowCopy();
+                line.MainObject = g47;
+                g47.List.Add(line);
+            }
+            return g47;
+        }
+
+        /// <summary>
         /// Пересчёт графы 47 всех товаров и списочных товаров КДТ и затем графы B.
         /// </summary>
         public void ReCalcG47KDT()

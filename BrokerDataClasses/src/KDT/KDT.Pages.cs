@@ -27,6 +27,7 @@ namespace BrokerDataClasses.KDT
             KDTGoody copy = new KDTGoody(this);
             copy.Assign(goody);
             copy.MainObject = this;
+            copy.g47 = CorrectionG47(new G47Kdt(copy), goody.g47);
             return copy;
         }
 

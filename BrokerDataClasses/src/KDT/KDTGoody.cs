@@ -5,12 +5,17 @@ namespace BrokerDataClasses.KDT
     /// </summary>
     public class KDTGoody : GTDGoody
     {
+        /// <summary>
+        /// Товар КДТ: графа 47 - строки до и после корректировки.
+        /// </summary>
         public KDTGoody()
         {
+            g47 = new G47Kdt(this);
         }
 
-        public KDTGoody(KDT kdt) : base(kdt)
+        public KDTGoody(KDT kdt) : this()
         {
+            MainObject = kdt;
         }
 
         /// <summary>

@@ -59,17 +59,7 @@ namespace BrokerDataClasses.KDTKTS
             copy.G45Prev = goody.g45;
             copy.g42_prev = goody.g42.Count;
             copy.g38_prev = goody.g38;
-            G47KDTKTS g47 = new G47KDTKTS(copy) { IsCombineDutyAdvalor = goody.g47.IsCombineDutyAdvalor };
-            foreach (G47Item item in goody.g47.List)
-            {
-                G47Item previous = (G47Item)item.ShallowCopy();
-                previous.MainObject = g47;
-                g47.PreviousList.Add(previous);
-                G47Item line = (G47Item)item.ShallowCopy();
-                line.MainObject = g47;
-                g47.List.Add(line);
-            }
-            copy.g47 = g47;
+            copy.g47 = KDT.KDT.CorrectionG47(new G47KDTKTS(copy), goody.g47);
             return copy;
         }
 
