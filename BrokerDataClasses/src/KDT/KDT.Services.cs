@@ -6,6 +6,7 @@ namespace BrokerDataClasses.KDT
     {
         public KDT()
         {
+            gB = new GBKdt(this);
         }
 
         /// <summary>

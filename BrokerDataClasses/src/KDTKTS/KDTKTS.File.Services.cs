@@ -6,6 +6,7 @@ namespace BrokerDataClasses.KDTKTS
     {
         public KDTKTS()
         {
+            gB = new GBKDTKTS(this);
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         /// <summary>
         /// Графа B: подробности подсчёта.
         /// </summary>
-        public GB gB { get; set; } = new GB();
+        public GB gB { get; set; } = new GBPGC();
 
         /// <summary>
         /// Графа 54: место и дата, декларант.
