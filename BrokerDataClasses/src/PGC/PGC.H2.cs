@@ -23,6 +23,21 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         }
 
         /// <summary>
+        /// Графа 47 товара расчёта обеспечения: копии строк графы 47 товара декларации, пока их не пересчитают.
+        /// </summary>
+        private static G47PGC GuaranteeG47(PGCGoody owner, G47 source)
+        {
+            G47PGC g47 = new G47PGC(owner) { IsCombineDutyAdvalor = source.IsCombineDutyAdvalor };
+            foreach (G47Item item in source.List)
+            {
+                G47Item line = (G47Item)item.ShallowCopy();
+                line.MainObject = g47;
+                g47.List.Add(line);
+            }
+            return g47;
+        }
+
+        /// <summary>
         /// Ставки графы 47 всех товаров и списочных товаров подбираются заново (старый механизм).
         /// </summary>
         public void ReSelectG47Rates(bool force)

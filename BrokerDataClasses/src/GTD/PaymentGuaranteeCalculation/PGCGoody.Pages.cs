@@ -2,8 +2,12 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
 {
     public partial class PGCGoody
     {
+        /// <summary>
+        /// Товар расчёта обеспечения: графа 47 - строки расчёта обеспечения.
+        /// </summary>
         public PGCGoody()
         {
+            g47 = new G47PGC(this);
         }
 
         public PGCGoody(PGC pgc)
