@@ -19,12 +19,12 @@ namespace Broker
         private BrokerDataClasses.PaymentGuaranteeCalculation.PGC fPGC;
 
         // Autosave of each open document to its file.
-        private BrokerDataClasses.AutoSaver fGTDAutoSaver;
-        private BrokerDataClasses.AutoSaver fKTSAutoSaver;
-        private BrokerDataClasses.AutoSaver fDTSAutoSaver;
-        private BrokerDataClasses.AutoSaver fKDTAutoSaver;
-        private BrokerDataClasses.AutoSaver fKDTKTSAutoSaver;
-        private BrokerDataClasses.AutoSaver fPGCAutoSaver;
+        private readonly BrokerDataClasses.AutoSaver fGTDAutoSaver = new BrokerDataClasses.AutoSaver(BrokerDataClasses.AppData.AutoSaveManager.GTD.AutoSaveFile);
+        private readonly BrokerDataClasses.AutoSaver fKTSAutoSaver = new BrokerDataClasses.AutoSaver(BrokerDataClasses.AppData.AutoSaveManager.KTS.AutoSaveFile);
+        private readonly BrokerDataClasses.AutoSaver fDTSAutoSaver = new BrokerDataClasses.AutoSaver(BrokerDataClasses.AppData.AutoSaveManager.DTS.AutoSaveFile);
+        private readonly BrokerDataClasses.AutoSaver fKDTAutoSaver = new BrokerDataClasses.AutoSaver(BrokerDataClasses.AppData.AutoSaveManager.KDT.AutoSaveFile);
+        private readonly BrokerDataClasses.AutoSaver fKDTKTSAutoSaver = new BrokerDataClasses.AutoSaver(BrokerDataClasses.AppData.AutoSaveManager.KDTKTS.AutoSaveFile);
+        private readonly BrokerDataClasses.AutoSaver fPGCAutoSaver = new BrokerDataClasses.AutoSaver(BrokerDataClasses.AppData.AutoSaveManager.PGC.AutoSaveFile);
 
         /// <summary>
         /// The currency-rates window, while it is open.
@@ -134,6 +134,7 @@ namespace Broker
             fileFromGTM = fileName;
             InitializeComponent();
             BrokerDataClasses.Service.DocumentCreationWorkflow.AskResolution = () => NewDocumentCreatorWindow.AskResolution(this);
+            BrokerDataClasses.Service.G47Recalc.G47RecalcStatus.RecalcCompleted += OnG47RecalcCompleted;
             OnCreated();
         }
 
