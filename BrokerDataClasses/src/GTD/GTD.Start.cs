@@ -19,22 +19,36 @@ namespace BrokerDataClasses
         public int Status { get; set; }
 
         /// <summary>
-        /// Читает номер и состояние ДТ с ключом ID из таблицы GTD; ДТ, которой нет в базе, остается как есть.
+        /// Читает ДТ с ключом ID из таблицы GTD: ее содержимое (XmlProperties), затем номер, состояние и автора из
+        /// колонок строки; ДТ, которой нет в базе, остается как есть.
         /// </summary>
         public void Load()
         {
-            using (SqlCommand command = new SqlCommand("select [NumID], [Num], [Status] from [GTD] where [ID] = @ID", MSSQLUtils.Connection))
+            string numID, num, xml;
+            int status;
+            object userID;
+            using (SqlCommand command = new SqlCommand("select [NumID], [Num], [Status], [UserID], [XmlProperties] from [GTD] where [ID] = @ID", MSSQLUtils.Connection))
             {
                 command.Parameters.AddWithValue("@ID", ID);
                 using (SqlDataReader reader = command.ExecuteReader())
                 {
                     if (!reader.Read())
                         return;
-                    NumID = reader["NumID"] as string;
-                    Num = reader["Num"] as string;
-                    Status = reader["Status"] is int status ? status : 0;
+                    numID = reader["NumID"] as string;
+                    num = reader["Num"] as string;
+                    status = reader["Status"] is int value ? value : 0;
+                    userID = reader["UserID"];
+                    xml = reader["XmlProperties"] as string;
                 }
             }
+            System.Guid id = ID;
+            if (!string.IsNullOrEmpty(xml))
+                DocumentXml.Load(this, xml);
+            ID = id;
+            NumID = numID;
+            Num = num;
+            Status = status;
+            UserID = userID is System.Guid user ? user : System.Guid.Empty;
             IsLoaded = true;
         }
     }
