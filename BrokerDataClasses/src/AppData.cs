@@ -8,9 +8,9 @@ namespace BrokerDataClasses
     public static partial class AppData
     {
         /// <summary>
-        /// Справочники программы (загружаются DictionaryList.Load из сборки справочников).
+        /// Справочники программы: первое чтение загружает их (LoadDictionarys), пока их не задали.
         /// </summary>
-        public static DictionaryList Dictionarys { get; set; } = new DictionaryList();
+        public static DictionaryList Dictionarys { get { return fDictionarys ?? (fDictionarys = LoadDictionarys()); } set { fDictionarys = value; } }
 
         /// <summary>
         /// Функции ФЛК документов (сборка FLK).
