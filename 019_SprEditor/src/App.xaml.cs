@@ -21,6 +21,8 @@ namespace SprEditor
             try
             {
                 MSSQLUtils.Connect(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "default.udl"));
+                // Set first, so the first read doesn't load them with Broker's windows as well.
+                AppData.Dictionarys = new DictionaryList();
                 AppData.Dictionarys.Load(typeof(AppData).Assembly, typeof(App).Assembly);
                 // The country dictionary lives in its own assembly (Discionary).
                 var countries = new DictionaryList();
