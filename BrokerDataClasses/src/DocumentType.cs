@@ -17,7 +17,6 @@ namespace BrokerDataClasses
         TransportDecl,
         Statement,
         StatementDT,
-        ADT,
         // Виды, которые подписывает корзина (TrashDocument.Name), у которых нет других имен.
         GSI, GSIS, PSI, PSI50,
         // Имена акта кассового блока у его окон: одна блокировка на все.
@@ -28,6 +27,7 @@ namespace BrokerDataClasses
         DT = GTD,
         Declaration = GTD,
         DecGTD = GTD,
+        ADT = GTD,
         DT1 = TD,
         DTSC = KTS,
         DTSD = KDT,
