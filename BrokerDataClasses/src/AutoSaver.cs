@@ -11,7 +11,7 @@ namespace BrokerDataClasses
     /// методом документа SaveToFile(string). Файл остаётся после Stop (по нему восстанавливают
     /// документ после сбоя); ClearAutoSaveData его удаляет.
     /// </summary>
-    public class AutoSaver
+    public partial class AutoSaver
     {
         private readonly string fFileName;
         private readonly DispatcherTimer fTimer = new DispatcherTimer();

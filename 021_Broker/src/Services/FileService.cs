@@ -424,7 +424,7 @@ namespace Broker.Services
         /// Вернуть DTS1
         /// </summary>
         /// <returns></returns>
-        public DTS GetDTS1(IProgress progress)
+        public DTS GetDTS1(IProgress progress = null)
         {
             DTS1 dts = new DTS1(null, 1, false, progress, null);
             dts.LoadFromXmlNode(nodeDTS);
@@ -449,7 +449,7 @@ namespace Broker.Services
         /// Вернуть KTS2
         /// </summary>
         /// <returns></returns>
-        public KTS2 GetKTS(CurrencyList currencyList, IProgress progress)
+        public KTS2 GetKTS(CurrencyList currencyList, IProgress progress = null)
         {
             KTS2 kts = new KTS2(null, progress);
             kts.CurrencyList.Assign(currencyList);
@@ -466,7 +466,7 @@ namespace Broker.Services
         /// Вернуть KDT спещиально предназначенные для KDTKTS 
         /// </summary>
         /// <returns></returns>
-        public KDTKTS GetKDTKTS(IProgress progress)
+        public KDTKTS GetKDTKTS(IProgress progress = null)
         {
             KDTKTS kdt = new KDTKTS(null, (KDTType)0, progress);
             kdt.LoadFromXmlNode(nodeKDT);
@@ -490,7 +490,7 @@ namespace Broker.Services
         /// Вернуть KDT
         /// </summary>
         /// <returns></returns>
-        public KDT GetKDT(IProgress progress)
+        public KDT GetKDT(IProgress progress = null)
         {
             KDT kdt = new KDT(null, (KDTType)0, progress);
             kdt.LoadFromXmlNode(nodeKDT);

@@ -74,7 +74,9 @@ namespace BrokerDataClasses.ElDoc
             }
             document.AppendChild(root);
             fObjects = objects ?? new List<SaveObject>();
+            Progress?.BeginProgressBar("Электронная копия");
             WriteObjectDataToNode(templateRoot, fObjects.FirstOrDefault(), root);
+            Progress?.EndProgressBar();
             return document;
         }
 

@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Продукт переработки (отходы) в условиях переработки товара графы 31.
     /// </summary>
-    public class ConditionsProduct : SaveObject
+    public partial class ConditionsProduct : SaveObject
     {
         public ConditionsProduct()
         {

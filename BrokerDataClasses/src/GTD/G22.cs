@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 22: валюта и общая сумма по счёту.
     /// </summary>
-    public class G22
+    public partial class G22
     {
         public CodeInfo Currency { get; set; } = new CodeInfo();
 

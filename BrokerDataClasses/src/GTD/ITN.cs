@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Идентификационные сведения лица.
     /// </summary>
-    public class ITN
+    public partial class ITN
     {
         public string BIN { get; set; }
 

@@ -7,7 +7,7 @@ namespace BrokerDataClasses.Transit
     /// <summary>
     /// Транзитная декларация (ТД).
     /// </summary>
-    public partial class TD : SaveObject
+    public partial class TD : BrokerSaveObject
     {
         public GA gA { get; set; } = new GA();
 

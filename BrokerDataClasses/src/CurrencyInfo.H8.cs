@@ -1,0 +1,19 @@
+namespace BrokerDataClasses
+{
+    public partial class CurrencyInfo
+    {
+        /// <summary>
+        /// Буквенный код валюты курса.
+        /// </summary>
+        public string Code { get; set; }
+
+        /// <summary>
+        /// Число единиц валюты, за которое дан курс (то же, что Quantity).
+        /// </summary>
+        public int Base
+        {
+            get { return Quantity; }
+            set { Quantity = value; }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Sector.Core;
+
+namespace BrokerDataClasses.DTS
+{
+    public partial class DTS
+    {
+        /// <summary>
+        /// Пишет файл документа (вид файла не меняет его содержимое: документ и заголовок).
+        /// </summary>
+        public override void SaveToFile(string fileName, FileType fileType)
+        {
+            SaveToFile(fileName);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace BrokerDataClasses
+{
+    public partial class G31
+    {
+        /// <summary>
+        /// Текст графы 31 по пунктам: "1. " описание товара и наименования товарной части, "3. "
+        /// контейнеры, "6. " условия переработки, "11. " сведения СТЗ из графы 40 товара; пустые
+        /// пункты не пишутся, пункты - с новой строки.
+        /// </summary>
+        public override void ReCalcStringValue()
+        {
+            var lines = new List<string>();
+            IEnumerable<string> names = GoodsGroupDescription == null ? Enumerable.Empty<string>()
+                : new[] { GoodsGroupDescription.GoodsDescription }.Concat(GoodsGroupDescription.List.Select(s => s.GoodsName));
+            AddLine(lines, 1, string.Join(", ", names.Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim())));
+            AddLine(lines, 3, Containers?.StringValue);
+            AddLine(lines, 6, GoodsCondition?.StringValue);
+            AddLine(lines, 11, (MainObject as GTDGoody)?.g40?.StringValueSTZ);
+            StringValue = string.Join("\r\n", lines);
+        }
+
+        private static void AddLine(List<string> lines, int number, string text)
+        {
+            if (!string.IsNullOrWhiteSpace(text))
+            {
+                lines.Add(number + ". " + text.Trim());
+            }
+        }
+    }
+}

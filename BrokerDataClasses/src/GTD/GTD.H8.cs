@@ -1,0 +1,42 @@
+using Sector.Core;
+
+namespace BrokerDataClasses
+{
+    public partial class GTD
+    {
+        /// <summary>
+        /// Редакции формы декларации (значения Resolution).
+        /// </summary>
+        public static class GTDResolution
+        {
+            public const int res0 = 0;
+
+            public const int res1 = 1;
+
+            public const int res2 = 2;
+        }
+
+        /// <summary>
+        /// Графа 28: финансовые и банковские сведения.
+        /// </summary>
+        public G28 g28 { get; set; } = new G28();
+
+        /// <summary>
+        /// Графа 39: квота.
+        /// </summary>
+        public G39 g39 { get; set; } = new G39();
+
+        /// <summary>
+        /// Графа 53: таможенные органы и страны назначения.
+        /// </summary>
+        public G53 g53 { get; set; } = new G53();
+
+        /// <summary>
+        /// Пишет файл документа (вид файла не меняет его содержимое: документ и заголовок).
+        /// </summary>
+        public override void SaveToFile(string fileName, FileType fileType)
+        {
+            SaveToFile(fileName);
+        }
+    }
+}
