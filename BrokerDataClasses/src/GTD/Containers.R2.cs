@@ -12,8 +12,22 @@ namespace BrokerDataClasses
 
         public int ContainerQuantity { get; set; }
 
-        /// <summary>Номера контейнеров через запятую.</summary>
-        public string StringValue { get; set; }
+        /// <summary>
+        /// Текст графы 31.3: "количество: номер-коды длины, ширины/высоты и типа, ..." (количество и
+        /// коды - если указаны), собранный по текущему списку контейнеров.
+        /// </summary>
+        public string StringValue
+        {
+            get
+            {
+                string numbers = string.Join(", ", ContainerInfo.Where(c => !string.IsNullOrEmpty(c.ContainerNumber)).Select(c =>
+                {
+                    string codes = c.ContainerLengthCode + c.ContainerWidthHeightCode + c.ContainerTypeCode;
+                    return string.IsNullOrEmpty(codes) ? c.ContainerNumber : c.ContainerNumber + "-" + codes;
+                }));
+                return ContainerQuantity > 0 && numbers.Length > 0 ? ContainerQuantity + ": " + numbers : numbers;
+            }
+        }
 
         /// <summary>
         /// Удаляет контейнеры без номера и кодов.
@@ -25,11 +39,6 @@ namespace BrokerDataClasses
             {
                 ContainerInfo.Remove(info);
             }
-        }
-
-        public void ReCalcStringValue()
-        {
-            StringValue = string.Join(", ", ContainerInfo.Select(c => c.ContainerNumber).Where(n => !string.IsNullOrEmpty(n)));
         }
     }
 }

@@ -1,10 +1,27 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Xml.Serialization;
 
 namespace BrokerDataClasses
 {
     public partial class G31
     {
+        /// <summary>
+        /// Текст графы 31, собранный при чтении заново: его пункты берутся из строк товарной части,
+        /// контейнеров и графы 40, которые о своих изменениях не сообщают.
+        /// </summary>
+        [XmlIgnore]
+        public new string StringValue
+        {
+            get
+            {
+                ReCalcStringValue();
+                return base.StringValue;
+            }
+            set { base.StringValue = value; }
+        }
+
         /// <summary>
         /// Текст графы 31 по пунктам: "1. " описание товара и наименования товарной части, "3. "
         /// контейнеры, "6. " условия переработки, "11. " сведения СТЗ из графы 40 товара; пустые
@@ -20,6 +37,34 @@ namespace BrokerDataClasses
             AddLine(lines, 6, GoodsCondition?.StringValue);
             AddLine(lines, 11, (MainObject as GTDGoody)?.g40?.StringValueSTZ);
             StringValue = string.Join("\r\n", lines);
+        }
+
+        /// <summary>
+        /// Код единицы измерения "кубический сантиметр".
+        /// </summary>
+        private const string CubicCentimeterCode = "111";
+
+        private void FillEngineVolumeSum(GoodsQuantity quantity)
+        {
+            if (quantity == null || GoodsGroupDescription == null)
+            {
+                return;
+            }
+            decimal sum = 0;
+            foreach (GoodsGroupInformation item in GoodsGroupDescription.List)
+            {
+                decimal volume;
+                if (decimal.TryParse(item.EngineVolume, NumberStyles.Number, CultureInfo.InvariantCulture, out volume))
+                {
+                    sum += volume;
+                }
+            }
+            quantity.QuantityGoods = sum;
+            if (quantity.Unit == null)
+            {
+                quantity.Unit = new CodeInfo();
+            }
+            quantity.Unit.Code = CubicCentimeterCode;
         }
 
         private static void AddLine(List<string> lines, int number, string text)

@@ -30,7 +30,24 @@ namespace BrokerDataClasses
 
         public GoodsSTZType GoodsSTZ { get; set; } = new GoodsSTZType();
 
-        public GoodsQuantity Count1 { get; set; } = new GoodsQuantity();
+        private GoodsQuantity fCount1 = new GoodsQuantity();
+
+        /// <summary>
+        /// Количество товара; у транспортных средств (Avto) - сумма объёмов двигателей позиций
+        /// товарной части в см3, взятая при чтении.
+        /// </summary>
+        public GoodsQuantity Count1
+        {
+            get
+            {
+                if (GoodyKindMode == G31GoodyKindMode.Avto)
+                {
+                    FillEngineVolumeSum(fCount1);
+                }
+                return fCount1;
+            }
+            set { fCount1 = value; }
+        }
 
         public GoodsQuantity Count2 { get; set; } = new GoodsQuantity();
     }

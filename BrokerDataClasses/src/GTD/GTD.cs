@@ -14,9 +14,14 @@ namespace BrokerDataClasses
             TableCosts = new TableCosts { MainObject = this };
         }
 
+        /// <summary>
+        /// Новая декларация: в ней сразу есть первый товар (пустой GTD() - оболочка, которую
+        /// заполняет загрузка).
+        /// </summary>
         public GTD(object data, object owner)
             : this()
         {
+            Goodys.Add(new GTDGoody(this));
         }
 
         /// <summary>
