@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа 47: расчёт платежей товара.
     /// </summary>
-    public class G47 : SaveObject
+    public partial class G47 : SaveObject
     {
         public G47()
         {
