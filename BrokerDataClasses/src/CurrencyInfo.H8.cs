@@ -1,3 +1,5 @@
+using System.Xml.Serialization;
+
 namespace BrokerDataClasses
 {
     public partial class CurrencyInfo
@@ -10,6 +12,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Число единиц валюты, за которое дан курс (то же, что Quantity).
         /// </summary>
+        [XmlIgnore]
         public int Base
         {
             get { return Quantity; }

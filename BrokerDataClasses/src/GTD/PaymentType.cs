@@ -16,6 +16,9 @@ namespace BrokerDataClasses
 
         Duty = AduavnayaPoshlina,
         Excise = Aktsiz,
+        Sbor = Fee,
+        NDS = Nds,
+        НДС = Nds,
 
         /// <summary>Антидемпинговая (компенсационная) пошлина.</summary>
         Compensation = ВозвратНДС + 1,
