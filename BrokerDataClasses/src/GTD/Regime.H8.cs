@@ -1,3 +1,4 @@
+using BrokerDataClasses.Spr;
 using Sector.Core;
 
 namespace BrokerDataClasses
@@ -7,5 +8,13 @@ namespace BrokerDataClasses
     /// </summary>
     public partial class Regime : SaveObject
     {
+        /// <summary>
+        /// Процедура, выбранная из справочника режимов.
+        /// </summary>
+        public void Assign(sprRegimeRec rec)
+        {
+            Direction = (Direction)rec.Direction;
+            RegimeCode = rec.Code;
+        }
     }
 }
