@@ -61,6 +61,7 @@ namespace BrokerDataClasses
             }
             if (TableCosts != null)
                 TableCosts.MainObject = this;
+            Regime.MainObject = this;
         }
 
         /// <summary>

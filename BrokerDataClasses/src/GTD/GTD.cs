@@ -12,6 +12,7 @@ namespace BrokerDataClasses
         public GTD()
         {
             TableCosts = new TableCosts { MainObject = this };
+            Regime.MainObject = this;
         }
 
         /// <summary>

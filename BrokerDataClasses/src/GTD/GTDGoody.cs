@@ -17,6 +17,7 @@ namespace BrokerDataClasses
         public GTDGoody(SaveObject gtd) : this()
         {
             MainObject = gtd;
+            SetProcedureDefaults(Direction.Import, null);
         }
 
         /// <summary>

@@ -8,9 +8,37 @@ namespace BrokerDataClasses
     /// </summary>
     public partial class Regime
     {
-        public Direction Direction { get; set; }
+        private Direction fDirection;
 
-        public string RegimeCode { get; set; }
+        private string fRegimeCode;
+
+        public Direction Direction
+        {
+            get { return fDirection; }
+            set
+            {
+                Direction previous = fDirection;
+                fDirection = value;
+                if (previous != value)
+                {
+                    OnProcedureChanged(previous, fRegimeCode);
+                }
+            }
+        }
+
+        public string RegimeCode
+        {
+            get { return fRegimeCode; }
+            set
+            {
+                string previous = fRegimeCode;
+                fRegimeCode = value;
+                if (previous != value)
+                {
+                    OnProcedureChanged(fDirection, previous);
+                }
+            }
+        }
 
         public string Feature { get; set; }
     }
