@@ -23,8 +23,8 @@ namespace BrokerDataClasses
 
         /// <summary>
         /// Коды, которые ставит процедура документа (после смены процедуры с previousDirection/
-        /// previousCode): графа 43 "7" для импорта 70, 90, 93, 94 (уходя из них, снимается только
-        /// поставленная ими "7"), графа 36 - пошлина, акциз, НДС (ИМ70 - ZZ, Z, ZZ; иначе код справочника
+        /// previousCode): графа 43 "7" для импорта 70, 90, 93, 94 с очисткой графы 45 (уходя из них,
+        /// снимается только поставленная ими "7", и признак очистки с ней), графа 36 - пошлина, акциз, НДС (ИМ70 - ZZ, Z, ZZ; иначе код справочника
         /// режимов, без него ОО/О/ОО); сбор не меняется.
         /// </summary>
         public void SetProcedureDefaults(Direction previousDirection, string previousCode)
@@ -40,10 +40,12 @@ namespace BrokerDataClasses
             if (g43Code != null)
             {
                 g43.CodePlase = g43Code;
+                Is_g45_clear = true;
             }
             else if (ProcedureDefaults.ShouldClearAutoG43(previousDirection, previousCode, direction, code, g43.CodePlase))
             {
                 g43.CodePlase = null;
+                Is_g45_clear = false;
             }
             sprRegimeRec rec = AppData.Dictionarys.Count > 0 ? FindRegimeRec(direction, code) : null;
             g36.Duty.Code = ProcedureDefaults.DutyPrefCode(direction, code, rec != null && rec.Duty ? rec.DutyPrefCode : null);

@@ -105,13 +105,20 @@ namespace BrokerDataClasses
 
         public G47 g47 { get; set; } = new G47();
 
+        private bool fIs_g45_clear;
+
         /// <summary>
-        /// Графа 45 не заполнена; установка признака очищает графу 45.
+        /// Графа 45 очищена (в редакторе зачёркнута); установка признака очищает графу 45.
         /// </summary>
         public bool Is_g45_clear
         {
-            get { return g45 == decimal.Zero; }
-            set { if (value) g45 = decimal.Zero; }
+            get { return fIs_g45_clear; }
+            set
+            {
+                fIs_g45_clear = value;
+                if (value) g45 = decimal.Zero;
+                DoPropertyChanged(nameof(Is_g45_clear));
+            }
         }
 
         /// <summary>
