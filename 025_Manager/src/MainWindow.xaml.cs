@@ -21,15 +21,12 @@ using System.Windows.Navigation;
 using System.Windows.Threading;
 using System.Xml;
 using STS.Info;
-using STS.Info.Model;
 using BrokerDataClasses;
 using BrokerDataClasses.Service;
 using CommonLib;
 using CommonLib.Notifications;
 using Broker;
 using Broker.Common;
-using BrokerDataClasses.AdditionalData;
-using BrokerDataClasses.Common;
 using Cat.Desktop.SDK.Services;
 using static Cat.Sync.SQLite.SDK.Models.SQLiteBatchResponse;
 using CommonLib.Controls;
@@ -1353,7 +1350,7 @@ ORDER BY ch.HistoryDate DESC";
 
         private void btn1_Click(object sender, RoutedEventArgs e)
         {
-            Broker.GoodsInfoWindow gi = new Broker.GoodsInfoWindow(DateTime.Today, "", Broker.Service.GoodsHelpDirection.Export, "");
+            Broker.GoodsInfoWindow gi = new Broker.GoodsInfoWindow(DateTime.Today, "", BrokerDataClasses.Service.GoodsHelpDirection.Export, "");
             gi.Owner = this;
             gi.Show();
         }

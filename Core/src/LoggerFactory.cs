@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using BrokerDataClasses;
+using Core;
 
-namespace Core
+namespace STS.Info
 {
 	/// <summary>
 	/// Выдаёт журнал программы: файл %LOCALAPPDATA%\Sector\Logs\yyyy-MM-dd.log.

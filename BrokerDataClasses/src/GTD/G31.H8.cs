@@ -23,15 +23,18 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Текст графы 31 по пунктам: "1. " описание товара и наименования товарной части, "3. "
+        /// Текст графы 31 по пунктам: "1. " описание товара и наименования товарной части (с формы
+        /// первой редакции - с объёмом двигателя "ОБЪЕМ: "), "3. "
         /// контейнеры, "6. " условия переработки, "11. " сведения СТЗ из графы 40 товара; пустые
         /// пункты не пишутся, пункты - с новой строки.
         /// </summary>
         public override void ReCalcStringValue()
         {
             var lines = new List<string>();
+            bool withEngineVolume = ((MainObject as GTDGoody)?.MainObject as GTD)?.Resolution > 0;
             IEnumerable<string> names = GoodsGroupDescription == null ? Enumerable.Empty<string>()
-                : new[] { GoodsGroupDescription.GoodsDescription }.Concat(GoodsGroupDescription.List.Select(s => s.GoodsName));
+                : new[] { GoodsGroupDescription.GoodsDescription }.Concat(GoodsGroupDescription.List.Select(s =>
+                    withEngineVolume && !string.IsNullOrWhiteSpace(s.EngineVolume) ? s.GoodsName + " ОБЪЕМ: " + s.EngineVolume.Trim() : s.GoodsName));
             AddLine(lines, 1, string.Join(", ", names.Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim())));
             AddLine(lines, 3, Containers?.StringValue);
             AddLine(lines, 6, GoodsCondition?.StringValue);
