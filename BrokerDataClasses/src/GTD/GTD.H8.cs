@@ -32,6 +32,11 @@ namespace BrokerDataClasses
         public G53 g53 { get; set; } = new G53();
 
         /// <summary>
+        /// Графа 55: перегрузки.
+        /// </summary>
+        public G55 g55 { get; set; } = new G55();
+
+        /// <summary>
         /// Пишет файл документа (вид файла не меняет его содержимое: документ и заголовок).
         /// </summary>
         public override void SaveToFile(string fileName, FileType fileType)
