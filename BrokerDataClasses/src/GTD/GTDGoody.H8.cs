@@ -71,6 +71,13 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
+        /// Следующий пересчёт графы 47 сохраняет выбранную пошлину (после смены страны); пересчёт
+        /// признак гасит.
+        /// </summary>
+        [XmlIgnore]
+        public bool PreserveSelectedDutyOnce { get; set; }
+
+        /// <summary>
         /// Ставка таможенного сбора в процентах (способ расчёта сбора SelectedSborMethod).
         /// </summary>
         public decimal SelectedSborPercent { get; set; }

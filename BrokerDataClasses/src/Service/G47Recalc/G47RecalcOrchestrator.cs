@@ -25,8 +25,16 @@ namespace BrokerDataClasses.Service.G47Recalc
             return new G47RecalcOrchestrator(resolver);
         }
 
+        /// <summary>
+        /// Пересчёт товаров; ставки не переизбираются, одноразовый запрет переизбрать пошлину
+        /// (PreserveSelectedDutyOnce) пересчёт гасит.
+        /// </summary>
         public Task RecalcAsync(IList<GTDGoody> goodys, bool skipSlowOperations)
         {
+            foreach (GTDGoody goody in goodys)
+            {
+                goody.PreserveSelectedDutyOnce = false;
+            }
             return Task.CompletedTask;
         }
     }
