@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Часть графы 36: код преференции и коэффициент.
     /// </summary>
-    public class g36Item
+    public partial class g36Item
     {
         public g36Item()
         {

@@ -13,5 +13,11 @@ namespace BrokerDataClasses
 
         /// <summary>Строка платежа по второй ставке (второй акциз).</summary>
         td5500,
+
+        /// <summary>Строка преференции (освобождения) к строке платежа.</summary>
+        Preference,
+
+        Main = Regular,
+        Normal = Regular,
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Xml.Serialization;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
@@ -76,6 +77,14 @@ namespace BrokerDataClasses
         /// </summary>
         [XmlIgnore]
         public bool PreserveSelectedDutyOnce { get; set; }
+
+        /// <summary>
+        /// Акциз товара комбинированный: в графе 47 есть строка платежа по второй ставке акциза.
+        /// </summary>
+        public bool Hascomboexcise
+        {
+            get { return g47.List.Any(i => i.ItemType == G47ItemType.td5500); }
+        }
 
         /// <summary>
         /// Ставка таможенного сбора в процентах (способ расчёта сбора SelectedSborMethod).

@@ -17,6 +17,8 @@ namespace BrokerDataClasses
         Duty = AduavnayaPoshlina,
         Excise = Aktsiz,
         Sbor = Fee,
+        AkzTax = Aktsiz,
+        Proceeds = Aktsiz,
         NDS = Nds,
         НДС = Nds,
 
