@@ -38,7 +38,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         /// <summary>
         /// Графа B: подробности подсчёта.
         /// </summary>
-        public GB gB { get; set; } = new GB();
+        public GB gB { get; set; } = new GBPGC();
 
         /// <summary>
         /// Графа 54: место и дата, декларант.
@@ -128,6 +128,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
             PGCGoody copy = new PGCGoody(this);
             copy.Assign(goody);
             copy.MainObject = this;
+            copy.g47 = GuaranteeG47(copy, goody.g47);
             return copy;
         }
 
