@@ -12,11 +12,17 @@ namespace BrokerDataClasses
         public GTD()
         {
             TableCosts = new TableCosts { MainObject = this };
+            Regime.MainObject = this;
         }
 
+        /// <summary>
+        /// Новая декларация: в ней сразу есть первый товар (пустой GTD() - оболочка, которую
+        /// заполняет загрузка).
+        /// </summary>
         public GTD(object data, object owner)
             : this()
         {
+            Goodys.Add(new GTDGoody(this));
         }
 
         /// <summary>

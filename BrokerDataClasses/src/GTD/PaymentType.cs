@@ -16,6 +16,11 @@ namespace BrokerDataClasses
 
         Duty = AduavnayaPoshlina,
         Excise = Aktsiz,
+        Sbor = Fee,
+        AkzTax = Aktsiz,
+        Proceeds = Aktsiz,
+        NDS = Nds,
+        НДС = Nds,
 
         /// <summary>Антидемпинговая (компенсационная) пошлина.</summary>
         Compensation = ВозвратНДС + 1,
