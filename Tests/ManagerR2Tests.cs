@@ -48,7 +48,7 @@ namespace Tests
         public void TransportDeclListShowsTheDeclarationNumberAndDirection()
         {
             DocData row = ListRow("TransportDecl", "TransportDecl.TransDataShow", "TDTransport",
-                "insert [TDTransport]([ID],[IsImport],[CustomsCode],[RegTransportModeCode],[GTDNumber],[G4FullName],[Date]) values(@id,1,'10702020','31','0001234',N'ТОО Перевозчик','2021-03-05')");
+                "insert [TDTransport]([ID],[IsImport],[CustomsCode],[RegTransportModeCode],[GTDNumber],[G4FullName],[Date]) values(@id,1,'10702020','31','0001234',N'ТОО Перевозчик','20210305')");
             Assert.AreEqual("10702020/050321/31 0001234", row.NumID);
             Assert.AreEqual("ИМ", row.Direction);
             Assert.AreEqual("ТОО Перевозчик", row.forwarder);
