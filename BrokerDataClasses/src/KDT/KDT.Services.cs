@@ -12,7 +12,7 @@ namespace BrokerDataClasses.KDT
         /// <summary>
         /// КДТ к декларации dt вида type; progress - ход загрузки.
         /// </summary>
-        public KDT(GTD dt, KDTType type, IProgress progress = null)
+        public KDT(GTD dt, KDTType type = 0, IProgress progress = null)
             : this()
         {
             DT = dt;

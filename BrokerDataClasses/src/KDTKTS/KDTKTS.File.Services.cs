@@ -12,7 +12,7 @@ namespace BrokerDataClasses.KDTKTS
         /// <summary>
         /// КДТ/КТС к декларации dt вида type; progress - ход загрузки.
         /// </summary>
-        public KDTKTS(GTD dt, KDTType type, IProgress progress = null)
+        public KDTKTS(GTD dt, KDTType type = 0, IProgress progress = null)
             : this()
         {
             DT = dt;
