@@ -12,6 +12,7 @@ namespace BrokerDataClasses
         /// Вид документа в таблице документов (2 — ДТ).
         /// </summary>
         [XmlIgnore]
+        [Sector.Core.NeedSave]
         public int DocTypeID
         {
             get { return fDocTypeID; }

@@ -8,11 +8,13 @@ namespace BrokerDataClasses
     /// </summary>
     public partial class GTD
     {
+        [Sector.Core.NeedSave]
         public string Comment { get; set; }
 
         /// <summary>
         /// Владелец документа.
         /// </summary>
+        [Sector.Core.NeedSave]
         public Guid UserID { get; set; }
 
         /// <summary>
@@ -56,6 +58,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Дата создания документа.
         /// </summary>
+        [Sector.Core.NeedSave]
         public DateTime CreateDate { get; set; }
 
         [XmlIgnore]

@@ -98,6 +98,7 @@ namespace BrokerDataClasses
         /// Число товаров документа (столбец реестра CountGoody).
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
+        [Sector.Core.NeedSave]
         public int CountGoody
         {
             get { return Goodys.Count; }
@@ -107,6 +108,7 @@ namespace BrokerDataClasses
         /// Направление документа, как в реестре: "ЭК" для экспорта, иначе "ИМ".
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
+        [Sector.Core.NeedSave]
         public string Direction
         {
             get { return Regime.Direction == BrokerDataClasses.Direction.Export ? "ЭК" : "ИМ"; }
@@ -116,6 +118,7 @@ namespace BrokerDataClasses
         /// Код процедуры документа (столбец реестра Proc).
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
+        [Sector.Core.NeedSave]
         public string Proc
         {
             get { return Regime.RegimeCode; }

@@ -49,6 +49,7 @@ namespace BrokerDataClasses
             Num = num;
             Status = status;
             UserID = userID is System.Guid user ? user : System.Guid.Empty;
+            IsStored = true;
             IsLoaded = true;
         }
     }

@@ -8,6 +8,7 @@ namespace BrokerDataClasses
         /// Весь документ для столбца XmlProperties (строится BuildXmlProperties).
         /// </summary>
         [XmlIgnore]
+        [Sector.Core.NeedSave]
         public string XmlProperties { get; set; }
 
         public string BuildXmlProperties()

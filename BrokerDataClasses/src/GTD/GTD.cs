@@ -22,6 +22,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Номер декларации.
         /// </summary>
+        [NeedSave]
         public string NumID { get; set; }
 
         /// <summary>
@@ -44,6 +45,7 @@ namespace BrokerDataClasses
 
         public G30_2 g30_2 { get; set; } = new G30_2();
 
+        [NeedSave]
         public Guid ID { get; set; }
 
         /// <summary>

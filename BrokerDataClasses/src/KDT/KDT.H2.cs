@@ -9,6 +9,7 @@ namespace BrokerDataClasses.KDT
         /// <summary>
         /// Чей документ корректирует КДТ; КДТ этой программы корректирует её декларацию.
         /// </summary>
+        [Sector.Core.NeedSave]
         public KDTOwner OwnerType { get; set; } = KDTOwner.Broker;
 
         /// <summary>

@@ -7,6 +7,7 @@ namespace BrokerDataClasses.KDT
         /// <summary>
         /// ID декларации, которую корректирует документ.
         /// </summary>
+        [Sector.Core.NeedSave]
         public Guid OwnerID { get; set; }
     }
 }

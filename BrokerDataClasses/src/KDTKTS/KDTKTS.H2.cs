@@ -12,6 +12,7 @@ namespace BrokerDataClasses.KDTKTS
         /// <summary>
         /// Чей документ корректирует КДТ/КТС; документ этой программы корректирует её декларацию.
         /// </summary>
+        [Sector.Core.NeedSave]
         public KDTOwner OwnerType { get; set; } = KDTOwner.Broker;
 
         /// <summary>
