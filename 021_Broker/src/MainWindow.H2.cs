@@ -173,9 +173,10 @@ namespace Broker
 
         /// <summary>
         /// The newest document of the declaration saved in the table the query reads (ID and XMLProperties), made by create
-        /// and filled by load from the stored XML; null when there is none or the declaration was never saved.
+        /// and filled by load from the stored XML, its save then updating that row; null when there is none or the
+        /// declaration was never saved.
         /// </summary>
-        private T LoadRelated<T>(string sql, int owner, int docType, Func<T> create, Action<T, Guid, XmlNode> load) where T : class
+        private T LoadRelated<T>(string sql, int owner, int docType, Func<T> create, Action<T, Guid, XmlNode> load) where T : BrokerSaveObject
         {
             if (fData.ID == Guid.Empty || MSSQLUtils.Connection == null)
                 return null;
@@ -201,6 +202,7 @@ namespace Broker
             document.LoadXml("<Document>" + xml + "</Document>");
             T loaded = create();
             load(loaded, id, document.DocumentElement);
+            loaded.MarkStored();
             return loaded;
         }
     }

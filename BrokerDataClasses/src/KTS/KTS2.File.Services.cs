@@ -21,6 +21,7 @@ namespace BrokerDataClasses.KTS
             MainObject = owner;
         }
 
+        [NeedSave]
         public Guid ID { get; set; }
 
         public void DoSerialize(StringBuilder text)

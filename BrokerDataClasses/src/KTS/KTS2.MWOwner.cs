@@ -7,6 +7,7 @@ namespace BrokerDataClasses.KTS
         /// <summary>
         /// ID декларации, к которой относится документ.
         /// </summary>
+        [Sector.Core.NeedSave]
         public Guid OwnerID { get; set; }
 
         /// <summary>

@@ -16,6 +16,7 @@ namespace BrokerDataClasses.KTS
         /// Весь документ для столбца XmlProperties (строится BuilXmlProperties).
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
+        [Sector.Core.NeedSave]
         public string xmlProperties { get; set; }
 
         public string BuilXmlProperties()
