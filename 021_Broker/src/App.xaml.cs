@@ -61,6 +61,9 @@ namespace Broker
                 var web = v2.ShowDialog();
                 if (web == true)
                 {
+                    // The start page was built before the login: it is built again for the user now signed in
+                    // (a user of the Portal gets the personal one).
+                    mw.ReloadStartPage();
                     mw.Show();
                     // An exception escaping the dispatcher loop is reported and the loop
                     // restarted, so one failure does not end the session; only a normal exit
