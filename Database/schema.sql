@@ -900,6 +900,15 @@ CREATE TABLE [dbo].[Properties] (
 );
 GO
 
+CREATE TABLE [dbo].[PropertyPresets] (
+	[ID] uniqueidentifier NOT NULL,
+	[UserID] uniqueidentifier NOT NULL,
+	[BIN] nvarchar(20) NOT NULL,
+	[Name] nvarchar(250) NULL,
+	CONSTRAINT [PK_PropertyPresets] PRIMARY KEY ([ID])
+);
+GO
+
 CREATE TABLE [dbo].[Rates] (
 	[GroupeCode] nvarchar(10) NULL,
 	[PaymentCode] nvarchar(10) NULL,

@@ -37,6 +37,7 @@ namespace BrokerDataClasses
             container.RegisterType<IAiDosClient, AiDosClient>();
             container.RegisterType<IAccessTokenProviderService, AccessTokenProviderService>();
             RegisterCloudServices(container);
+            RegisterSettingsProfiles(container);
             return container;
         }
     }
