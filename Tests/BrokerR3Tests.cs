@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using BrokerDataClasses;
 using BrokerDataClasses.Service;
 using CommonLib.NewLogin.Components;
@@ -27,6 +28,23 @@ namespace Tests
             {
                 Sector.Core.MSSQLUtils.Connection = connection;
             }
+        }
+    
+        [TestMethod]
+        public void ReopenedDocumentMovesToTheTopOfTheRecentListWhichKeepsTen()
+        {
+            LastDocumentsList list = new LastDocumentsList();
+            Guid first = Guid.NewGuid();
+            list.Put(new LastDocuments { ID = first, Name = "ДТ 1" });
+            for (int i = 2; i <= LastDocumentsList.MaxCount; i++)
+                list.Put(new LastDocuments { ID = Guid.NewGuid(), Name = "ДТ " + i });
+            list.Put(new LastDocuments { ID = first, Name = "ДТ 1" });
+            Assert.AreEqual(first, list[0].ID);
+            Assert.AreEqual(LastDocumentsList.MaxCount, list.Count);
+            list.Put(new LastDocuments { ID = Guid.NewGuid(), Name = "ДТ 11" });
+            Assert.AreEqual(LastDocumentsList.MaxCount, list.Count);
+            Assert.AreEqual("ДТ 1", list[1].Name);
+            Assert.IsFalse(list.Any(d => d.Name == "ДТ 2"));
         }
     }
 }

@@ -249,6 +249,7 @@ namespace TransportDecl
             Tabs.Items.Clear();
             OpenTransportMain();
             RefreshStateButtons();
+            AppData.LastDocumentsList.Record(fData);
             // Run after the tab is built, so the warning appears over the loaded document.
             CheckVersion(fData);
         }

@@ -379,6 +379,7 @@ namespace MDP
 
                 RefreshStateButtons();
 
+                AppData.LastDocumentsList.Record(fData);
                 DoLinkSavingHandlers(fData);
             }
             finally

@@ -137,6 +137,7 @@ namespace Broker
 			fGTDAutoSaver.Start(fData);
 
 			DoLinkSavingHandlers(fData);
+			AppData.LastDocumentsList.Record(fData);
 
 			SaveStartPageState();
 

@@ -649,6 +649,7 @@ namespace Broker
       {
         fData.Save();
       }
+      BrokerDataClasses.AppData.LastDocumentsList.Record(fData);
 
       if (allowCloud && !fData.IsReadOnly)
         SaveGTDToCloud();
@@ -689,6 +690,7 @@ namespace Broker
       {
         fData.SaveAs();
       }
+      BrokerDataClasses.AppData.LastDocumentsList.Record(fData);
 
       if (allowCloud)
         SaveGTDToCloud();

@@ -70,6 +70,7 @@ namespace Broker
                     fDateFilterName = "CreateDate";
                 // From here on, a non-null value is assumed.
                 listBox1.ItemsSource = fDataSource.LastDocList;
+                fDataSource.FillLastDocDataList();
                 Binding binding = new Binding();
                 binding.Source = fDataSource;
                 binding.Path = new PropertyPath("Caption");

@@ -5,7 +5,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Строка списка последних документов стартовой страницы.
     /// </summary>
-    public class LastDocData
+    public partial class LastDocData
     {
         public Guid ID { get; set; }
 

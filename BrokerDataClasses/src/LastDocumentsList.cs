@@ -8,7 +8,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Последние документы одного вида (таблица [LastDocuments]: ID, DocType, Name, Detail).
     /// </summary>
-    public class LastDocumentsList : List<LastDocuments>
+    public partial class LastDocumentsList : List<LastDocuments>
     {
         /// <summary>
         /// Заменяет содержимое записями вида docType.

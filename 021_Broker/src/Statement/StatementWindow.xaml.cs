@@ -355,6 +355,7 @@ namespace Broker.Statement
             }
             RefreshStateButtons();
             DoLinkSavingHandlers(fData);
+            AppData.LastDocumentsList.Record(fData);
         }
 
 

@@ -162,6 +162,7 @@ namespace BrokerDataClasses.ExpresDT
             XmlProperties = DocumentXml.Build(this);
             base.Save();
             fSavedXml = XmlProperties;
+            AppData.LastDocumentsList.Record(this);
         }
 
         /// <summary>Сохраняет изменения как новый документ вошедшего пользователя.</summary>

@@ -219,6 +219,7 @@ namespace BrokerDataClasses.MDP
             XmlProperties = BuildXmlProperties();
             base.Save();
             fSavedXml = XmlProperties;
+            AppData.LastDocumentsList.Record(this);
         }
 
         /// <summary>

@@ -226,6 +226,7 @@ namespace BrokerDataClasses.Statement
             XmlProperties = ToXml();
             base.Save();
             fSavedXml = XmlProperties;
+            AppData.LastDocumentsList.Record(this);
         }
 
         /// <summary>Сохраняет изменения как новое заявление вошедшего пользователя.</summary>

@@ -246,6 +246,7 @@ namespace BrokerDataClasses.TDTransport
             base.Save();
             fSavedXml = XmlProperties;
             DoPropertyChanged(nameof(HeaderName));
+            AppData.LastDocumentsList.Record(this);
         }
 
         /// <summary>

@@ -222,6 +222,7 @@ namespace BrokerDataClasses.Transit
                 command.ExecuteNonQuery();
             }
             fSavedXml = xml;
+            AppData.LastDocumentsList.Record(this);
         }
 
         /// <summary>Читает документ (или шаблон) с ключом ID из [GTD].</summary>
