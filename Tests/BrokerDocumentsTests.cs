@@ -141,7 +141,7 @@ namespace Tests
             dts.g11CurrencyCode = "USD";
             dts.g11CurrencyRate = 470.5m;
             dts.G4.List.Add(new G44_Data(dts.G4) { DocumentCode = "04021", DocumentNum = "INV-1" });
-            dts.Goodys.Add(new BrokerDataClasses.DTS.GoodyCost(dts) { TNVED = "8471300000" });
+            dts.Goodys.Add(new BrokerDataClasses.GoodyCost(dts) { TNVED = "8471300000" });
             dts.AdditionalData.List.Add(new BrokerDataClasses.DTS.AdditionalDataItem(dts) { GoodyNum = 2, CVDAdditionalInformationKindCode = "9" });
             dts.AdditionalData.List.Add(new BrokerDataClasses.DTS.AdditionalDataItem(dts) { GoodyNum = 1, AdditionalInformation = "расчёт" });
             // The additional-data editor closes its table sorted by goods number.

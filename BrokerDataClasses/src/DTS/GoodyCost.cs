@@ -1,7 +1,8 @@
 using System.Xml.Serialization;
+using BrokerDataClasses.DTS;
 using Sector.Core;
 
-namespace BrokerDataClasses.DTS
+namespace BrokerDataClasses
 {
     /// <summary>
     /// Товар ДТС-1 (графы 11-25 по товару); MainObject - ДТС.
