@@ -430,6 +430,7 @@ namespace Broker
              
             fData = new BrokerDataClasses.GTD(null, this);
             fData.PropertyChanged += fData_PropertyChanged;
+            fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
             // IsDataLoading is true during the import and column 44 autofill. It is cleared before
             // the saving handlers are linked again, so the load itself does not trigger saves.
             fData.IsDataLoading = true;
@@ -594,6 +595,7 @@ namespace Broker
             fData = new BrokerDataClasses.GTD(null, this);
             fData.Comment = comment;
             fData.PropertyChanged += fData_PropertyChanged;
+            fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
             fData.IsDataLoading = true;
             fData.IsLoadCurrencyList = false;
             fData.LoadDefaultsGTD();

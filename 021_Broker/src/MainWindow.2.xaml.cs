@@ -77,6 +77,7 @@ namespace Broker
 			// fData_PropertyChanged.
 			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.ID = id;
 			fDataID = id;
 		
@@ -207,6 +208,7 @@ namespace Broker
 
 			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.ID = id;
 			fDataID = id;
 			
@@ -410,6 +412,7 @@ namespace Broker
 			PrepareGTDToLoadClearData();
 			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.IsDataLoading = true;
 			fData.IsLoadCurrencyList = false;
 			fData.LoadFromXmlDocument(doc);
@@ -465,6 +468,7 @@ namespace Broker
 			PrepareGTDToLoadClearData();
 			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.IsDataLoading = true;
 			fData.IsLoadCurrencyList = false;
 			fData.LoadFromFile(fileName);
@@ -595,6 +599,7 @@ namespace Broker
 			DoLinkSavingHandlers(fData);
 			fData.NumID = "";
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.LoadDefaultsGTD();
 			fData.IsDataLoading = true;
 			if (!isNotImportedVedGTD)
@@ -608,6 +613,7 @@ namespace Broker
 					if (!directionAccepted)
 					{
 						fData.PropertyChanged -= fData_PropertyChanged;
+						fData.NeedCloseTabListGoodys -= fData_NeedCloseTabListGoodys;
 						fData.UnregisterEventHandlers();
 						fData = null;
 						return;

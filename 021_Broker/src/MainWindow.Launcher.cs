@@ -10,7 +10,9 @@ namespace Broker
             if (fData == null)
                 return;
             fData.PropertyChanged -= fData_PropertyChanged;
+            fData.NeedCloseTabListGoodys -= fData_NeedCloseTabListGoodys;
             fData.PropertyChanged += fData_PropertyChanged;
+            fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
         }
 
         /// <summary>

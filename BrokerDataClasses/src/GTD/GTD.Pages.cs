@@ -112,6 +112,8 @@ namespace BrokerDataClasses
             {
                 fClearingList = false;
             }
+            if (ListGoodys.Count == 0)
+                NeedCloseTabListGoodys?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>

@@ -35,6 +35,7 @@ namespace BrokerDataClasses.Service.G47Recalc
             {
                 goody.PreserveSelectedDutyOnce = false;
             }
+            G47RecalcStatus.OnRecalcCompleted("Гр.47 пересчитана, товаров: " + goodys.Count, false);
             return Task.CompletedTask;
         }
     }

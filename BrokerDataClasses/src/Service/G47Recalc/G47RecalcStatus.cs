@@ -5,7 +5,7 @@ namespace BrokerDataClasses.Service.G47Recalc
     /// <summary>
     /// Состояние пересчёта гр.47 новым механизмом: последнее сообщение и событие о завершении пересчёта.
     /// </summary>
-    public static class G47RecalcStatus
+    public static partial class G47RecalcStatus
     {
         public static string LastRecalcMessage { get; set; }
 
