@@ -77,6 +77,7 @@ namespace Broker
 			// fData_PropertyChanged.
 			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.ID = id;
 			fDataID = id;
 		
@@ -208,6 +209,7 @@ namespace Broker
 
 			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.ID = id;
 			fDataID = id;
 			
@@ -411,6 +413,7 @@ namespace Broker
 			PrepareGTDToLoadClearData();
 			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.IsDataLoading = true;
 			fData.IsLoadCurrencyList = false;
 			fData.LoadFromXmlDocument(doc);
@@ -466,6 +469,7 @@ namespace Broker
 			PrepareGTDToLoadClearData();
 			fData = new BrokerDataClasses.GTD(null, this);
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.IsDataLoading = true;
 			fData.IsLoadCurrencyList = false;
 			fData.LoadFromFile(fileName);
@@ -596,6 +600,7 @@ namespace Broker
 			DoLinkSavingHandlers(fData);
 			fData.NumID = "";
 			fData.PropertyChanged += fData_PropertyChanged;
+			fData.NeedCloseTabListGoodys += fData_NeedCloseTabListGoodys;
 			fData.LoadDefaultsGTD();
 			fData.IsDataLoading = true;
 			if (!isNotImportedVedGTD)
@@ -609,6 +614,7 @@ namespace Broker
 					if (!directionAccepted)
 					{
 						fData.PropertyChanged -= fData_PropertyChanged;
+						fData.NeedCloseTabListGoodys -= fData_NeedCloseTabListGoodys;
 						fData.UnregisterEventHandlers();
 						fData = null;
 						return;
