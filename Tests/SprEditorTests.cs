@@ -71,6 +71,7 @@ namespace Tests
             BaseDictSettings.DataProvider = new Provider();
             try
             {
+                AppData.Dictionarys = new DictionaryList();
                 AppData.Dictionarys.Load(typeof(AppData).Assembly, null);
                 DictionaryList countries = new DictionaryList();
                 countries.Load(typeof(sprCountry).Assembly, null);

@@ -41,13 +41,9 @@ namespace Broker
                 Core.SaveObjectTypeFactory.Load(new[] { typeof(BrokerDataClasses.GTD).Assembly });
                 // The window services (dialogs, active window) are registered before the first NotifiableRibbonWindow is built.
                 Bootstrap.RegisterDependecies(c => CommonLib.WpfDiModule.RegisterServices(c));
-                // The login and the start page read the database, the windows the dictionaries: the connection
-                // from default.udl beside the program is opened and AppData.Dictionarys filled first (as 019 does).
+                // The login and the start page read the database: the connection from default.udl beside the
+                // program is opened first; AppData.Dictionarys loads on its first read.
                 Sector.Core.MSSQLUtils.Connect();
-                AppData.Dictionarys.Load(typeof(AppData).Assembly, typeof(App).Assembly);
-                var countries = new BaseDict.DictionaryList();
-                countries.Load(typeof(BrokerDataClasses.Spr.sprCountry).Assembly, typeof(App).Assembly);
-                AppData.Dictionarys.AddRange(countries);
 
                 MainWindow mw = new MainWindow("");
 
