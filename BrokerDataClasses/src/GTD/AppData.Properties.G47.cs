@@ -7,13 +7,7 @@ namespace BrokerDataClasses
             /// <summary>
             /// Настройки графы 47.
             /// </summary>
-            public static partial class G47
-            {
-                /// <summary>
-                /// Графа 47 пересчитывается сама после изменений, от которых зависят платежи.
-                /// </summary>
-                public static bool AutoCalc { get; set; }
-            }
+            public static G47Property G47 { get; } = new G47Property();
         }
     }
 }
