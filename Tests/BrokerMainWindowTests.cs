@@ -105,7 +105,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// A declaration with two goods, written to an .xd3 file and opened again, is the same declaration.
+        /// A declaration with two goods and a box-B line, written to an .xd3 file and opened again, is the same declaration.
         /// </summary>
         [TestMethod]
         public void DeclarationSavedAsXd3OpensEqual()
@@ -113,6 +113,7 @@ namespace Tests
             var gtd = new GTD { ID = Guid.NewGuid(), NumID = "DT-1", Resolution = 2 };
             AddGoody(gtd, "8471300000", 10, 100);
             AddGoody(gtd, "6403990000", 4, 40);
+            gtd.gB.List.Add(new GBItem(gtd.gB) { PaymentCode = "1010", PaymentAmount = 5 });
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xd3");
             try
             {
@@ -124,6 +125,7 @@ namespace Tests
                 Assert.AreEqual(2, opened.GoodyCount);
                 Assert.AreSame(opened, opened.Goodys[1].MainObject);
                 Assert.AreEqual(2, opened.Goodys[1].GoodyNum);
+                Assert.AreEqual("1010", opened.gB.List.Single().PaymentCode);
             }
             finally
             {

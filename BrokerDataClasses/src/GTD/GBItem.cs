@@ -10,6 +10,11 @@ namespace BrokerDataClasses
     /// </summary>
     public partial class GBItem : SaveObject
     {
+        /// <summary>Для XmlSerializer: запись без владельца.</summary>
+        public GBItem()
+        {
+        }
+
         public GBItem(SaveObject mainObject)
         {
             MainObject = mainObject;

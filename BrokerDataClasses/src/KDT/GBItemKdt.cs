@@ -7,6 +7,11 @@ namespace BrokerDataClasses.KDT
     /// </summary>
     public class GBItemKdt : GBItem
     {
+        /// <summary>Для XmlSerializer: запись без владельца.</summary>
+        public GBItemKdt()
+        {
+        }
+
         public GBItemKdt(SaveObject mainObject) : base(mainObject)
         {
         }

@@ -8,6 +8,11 @@ namespace BrokerDataClasses.KDTKTS
     /// </summary>
     public class GBItemKDTKTS : GBItemKdt
     {
+        /// <summary>Для XmlSerializer: запись без владельца.</summary>
+        public GBItemKDTKTS()
+        {
+        }
+
         public GBItemKDTKTS(SaveObject mainObject) : base(mainObject)
         {
         }

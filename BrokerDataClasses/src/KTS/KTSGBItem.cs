@@ -7,6 +7,11 @@ namespace BrokerDataClasses.KTS
     /// </summary>
     public class KTSGBItem : GBItem
     {
+        /// <summary>Для XmlSerializer: запись без владельца.</summary>
+        public KTSGBItem()
+        {
+        }
+
         public KTSGBItem(SaveObject mainObject) : base(mainObject)
         {
         }

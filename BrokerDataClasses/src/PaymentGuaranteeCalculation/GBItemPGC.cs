@@ -7,6 +7,11 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
     /// </summary>
     public class GBItemPGC : GBItem
     {
+        /// <summary>Для XmlSerializer: запись без владельца.</summary>
+        public GBItemPGC()
+        {
+        }
+
         public GBItemPGC(SaveObject mainObject) : base(mainObject)
         {
         }
