@@ -14,7 +14,8 @@ namespace BrokerDataClasses
         {
             MAIN,
             OUTDATED,
-            Manual
+            Manual,
+            NBRK = MAIN
         }
 
         public RateType Status { get; set; }

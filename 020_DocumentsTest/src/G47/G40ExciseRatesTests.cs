@@ -6,6 +6,7 @@ using BrokerDataClasses.Spr;
 using Cat.Desktop.SDK.Enums;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using UnitTests;
+using RateType = BrokerDataClasses.RateType;
 
 namespace DocumentsTest.G47
 {

@@ -52,7 +52,7 @@ namespace BrokerDataClasses
 
         public string TaxBaseCurrencyCode { get; set; }
 
-        public string TaxSign { get; set; }
+        public byte TaxSign { get; set; }
 
         public decimal Rate { get; set; }
 

@@ -19,5 +19,8 @@ namespace BrokerDataClasses
 
         Main = Regular,
         Normal = Regular,
+        Payment = Regular,
+        FILLED = Regular,
+        PREFERENCE = Preference,
     }
 }

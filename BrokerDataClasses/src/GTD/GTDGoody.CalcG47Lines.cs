@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// </summary>
     public partial class GTDGoody
     {
-        public void CalcG47Lines(bool force = false)
+        public void CalcG47Lines(bool isRecalc = false)
         {
         }
     }

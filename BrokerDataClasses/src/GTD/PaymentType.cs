@@ -30,5 +30,12 @@ namespace BrokerDataClasses
 
         /// <summary>Защитная пошлина.</summary>
         Protduty,
+
+        ExcisePayment = Aktsiz,
+        okAkz = Aktsiz,
+        okSbor = Fee,
+        okTam = AduavnayaPoshlina,
+        okAntidemp = Compensation,
+        omakNDS = Nds,
     }
 }

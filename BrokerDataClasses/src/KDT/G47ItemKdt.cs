@@ -14,5 +14,10 @@ namespace BrokerDataClasses.KDT
         public G47ItemKdt(SaveObject mainObject) : base(mainObject)
         {
         }
+
+        /// <summary>
+        /// Код вида платежа строки до корректировки (у строки, перенесённой из прежней графы 47).
+        /// </summary>
+        public string PrevCode { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace BrokerDataClasses.KDTKTS
     /// <summary>
     /// Строка графы 47 корректировки таможенной стоимости и платежей.
     /// </summary>
-    public class G47ItemKDTKTS : G47ItemKdt
+    public class G47ItemKDTKTS : G47Item
     {
         public G47ItemKDTKTS()
         {
@@ -15,5 +15,10 @@ namespace BrokerDataClasses.KDTKTS
         public G47ItemKDTKTS(SaveObject mainObject) : base(mainObject)
         {
         }
+
+        /// <summary>
+        /// Код вида платежа строки до корректировки (у строки, перенесённой из прежней графы 47).
+        /// </summary>
+        public string PrevCode { get; set; }
     }
 }

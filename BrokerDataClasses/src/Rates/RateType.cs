@@ -10,6 +10,9 @@ namespace BrokerDataClasses
 
         /// <summary>Ставки ВТО (пониженные) на импорт и на экспорт.</summary>
         ВТО_И,
-        ВТО_Э
+        ВТО_Э,
+
+        /// <summary>Ставки акциза.</summary>
+        Excise
     }
 }

@@ -3,7 +3,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Номера справочников (AppData.Dictionarys).
     /// </summary>
-    public static class DictID
+    public static partial class DictID
     {
         public const int DocumentCode = 33;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using BrokerDataClasses.Service.G47Recalc.Strategies;
 
 namespace BrokerDataClasses.Service.G47Recalc
 {
@@ -13,6 +14,16 @@ namespace BrokerDataClasses.Service.G47Recalc
         private G47RecalcOrchestrator(IRateConflictResolver resolver)
         {
             ConflictResolver = resolver;
+        }
+
+        /// <summary>
+        /// Механизм со своими службой ставок, разрешением конфликтов ставок, потоком интерфейса и
+        /// выбором стратегии по виду товара (в сессии пересчёта); последний аргумент вызывающие передают null.
+        /// </summary>
+        public G47RecalcOrchestrator(RatesCollectionService ratesService, IRateConflictResolver resolver, WpfUiDispatcher uiDispatcher,
+            Func<G47StrategyKind, G47RecalcSession, IG47RecalcStrategy> strategyFactory, object settings)
+            : this(resolver)
+        {
         }
 
         public IRateConflictResolver ConflictResolver { get; }
@@ -29,7 +40,7 @@ namespace BrokerDataClasses.Service.G47Recalc
         /// Пересчёт товаров; ставки не переизбираются, одноразовый запрет переизбрать пошлину
         /// (PreserveSelectedDutyOnce) пересчёт гасит.
         /// </summary>
-        public Task RecalcAsync(IList<GTDGoody> goodys, bool skipSlowOperations)
+        public Task RecalcAsync(IList<GTDGoody> goodys, bool skipSlowOperations = false, bool isRecalc = false, bool forceRecalc = false)
         {
             foreach (GTDGoody goody in goodys)
             {

@@ -7,13 +7,13 @@ namespace BrokerDataClasses.Service.G47Recalc
     /// </summary>
     public sealed class RateConflict
     {
-        public RateConflict(string key, IReadOnlyList<RateInfo> candidates)
+        public RateConflict(RateKey key, IReadOnlyList<RateInfo> candidates)
         {
             Key = key;
             Candidates = candidates;
         }
 
-        public string Key { get; }
+        public RateKey Key { get; }
 
         public IReadOnlyList<RateInfo> Candidates { get; }
     }

@@ -3,21 +3,23 @@ using System.Collections.Generic;
 namespace BrokerDataClasses.Service.G47Recalc
 {
     /// <summary>
-    /// Ответ на конфликты ставок: выбранная ставка по ключу конфликта.
+    /// Ответ на конфликты ставок: выбранная ставка по ключу конфликта; goodyOverrides - выбор,
+    /// особый для отдельных товаров (вызывающие передают null), alwaysUseFirst - дальше брать
+    /// первую ставку без вопроса.
     /// </summary>
     public sealed class RateResolution
     {
-        public RateResolution(IReadOnlyDictionary<string, RateInfo> rates, object state, bool isCancelled)
+        public RateResolution(IReadOnlyDictionary<RateKey, RateInfo> rates, object goodyOverrides, bool alwaysUseFirst)
         {
             Rates = rates;
-            State = state;
-            IsCancelled = isCancelled;
+            GoodyOverrides = goodyOverrides;
+            AlwaysUseFirst = alwaysUseFirst;
         }
 
-        public IReadOnlyDictionary<string, RateInfo> Rates { get; }
+        public IReadOnlyDictionary<RateKey, RateInfo> Rates { get; }
 
-        public object State { get; }
+        public object GoodyOverrides { get; }
 
-        public bool IsCancelled { get; }
+        public bool AlwaysUseFirst { get; }
     }
 }
