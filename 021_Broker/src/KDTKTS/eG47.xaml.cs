@@ -203,7 +203,7 @@ namespace Broker.KDTKTS
         /// </summary>
         private void bUp_Click(object sender, RoutedEventArgs e)
         {
-            G47ItemKdt current = grid.GetFocusedRow() as G47ItemKdt;
+            G47Item current = grid.GetFocusedRow() as G47Item;
             if (current == null) return;
             int i = DataSource.ResultList.IndexOf(current);
             if (i > 0)
@@ -217,7 +217,7 @@ namespace Broker.KDTKTS
 
         private void bDown_Click(object sender, RoutedEventArgs e)
         {
-            G47ItemKdt current = grid.GetFocusedRow() as G47ItemKdt;
+            G47Item current = grid.GetFocusedRow() as G47Item;
             if (current == null) return;
             int i = DataSource.ResultList.IndexOf(current);
             if (i < DataSource.ResultList.Count - 1)
