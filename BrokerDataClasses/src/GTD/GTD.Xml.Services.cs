@@ -14,6 +14,7 @@ namespace BrokerDataClasses
         public string BuildXmlProperties()
         {
             XmlProperties = DocumentXml.Build(this);
+            System.IO.File.WriteAllText(TempFileSave, XmlProperties, new System.Text.UTF8Encoding(true));
             return XmlProperties;
         }
 
