@@ -10,6 +10,12 @@ namespace BrokerDataClasses.Service.G47Recalc.Shadow
     {
         public static string Root { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Broker", "G47Shadow");
 
+        /// <summary>Задания, которые ещё пишутся.</summary>
+        public static string Incoming
+        {
+            get { return Path.Combine(Root, "incoming"); }
+        }
+
         /// <summary>Задания, ждущие сверки (каталог на задание).</summary>
         public static string Queue
         {

@@ -25,9 +25,10 @@ namespace BrokerDataClasses.Service.G47Recalc.Shadow
         public static void Enqueue(G47ShadowJob job, Action<string> writeXml, Action<string> writeDt, G47DocJournal journal, DbProperty[] settings)
         {
             string folder = Path.Combine(G47ShadowPaths.Queue, job.JobId.ToString("N"));
-            // Задание пишется рядом и переносится в очередь целиком, чтобы TryTake не взял недописанное.
-            string temp = folder + ".tmp";
+            // Задание пишется вне очереди и переносится в неё целиком, чтобы TryTake не взял недописанное.
+            string temp = Path.Combine(G47ShadowPaths.Incoming, job.JobId.ToString("N"));
             Directory.CreateDirectory(temp);
+            Directory.CreateDirectory(G47ShadowPaths.Queue);
             writeXml(Path.Combine(temp, DocFile));
             job.DtXmlFile = null;
             if (writeDt != null)
