@@ -14,7 +14,7 @@ namespace UnitTests
 	/// (DbTests below): from the .udl file DOCUMENTSTEST_UDL names, as the program does, with the user
 	/// DOCUMENTSTEST_USER (a user ID); with no database such a test ends Inconclusive.
 	/// </summary>
-	public class BaseDbTest : BaseTest
+	public partial class BaseDbTest : BaseTest
 	{
 		/// <summary>
 		/// The tests that read or write the database: a class name (all its tests) or Class.Method.

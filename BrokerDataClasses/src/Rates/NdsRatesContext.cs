@@ -8,7 +8,7 @@ namespace BrokerDataClasses
     /// расчёта платежей, которых в репозитории нет. Ставок не известно: для любого кода ответ "нет ставок",
     /// подпись набора ставок пуста.
     /// </summary>
-    public static class NdsRatesContext
+    public static partial class NdsRatesContext
     {
         private static List<RateInfo> _rates = new List<RateInfo>();
 
