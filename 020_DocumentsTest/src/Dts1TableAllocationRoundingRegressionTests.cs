@@ -4,6 +4,8 @@ using System.Linq;
 using BrokerDataClasses;
 using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.DTS2;
+using TableCosts = BrokerDataClasses.TableCosts;
+using AllocationAlgorithm = BrokerDataClasses.AllocationAlgorithm;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using UnitTests;
 using BrokerDTS = BrokerDataClasses.DTS.DTS1;

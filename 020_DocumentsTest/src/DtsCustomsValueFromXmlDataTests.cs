@@ -8,6 +8,7 @@ using System.Xml;
 using BrokerDataClasses;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.DTS2;
+using AllocationAlgorithm = BrokerDataClasses.AllocationAlgorithm;
 using BrokerDataClasses.ElDoc;
 using BrokerDataClasses.Property;
 using Microsoft.VisualStudio.TestTools.UnitTesting;

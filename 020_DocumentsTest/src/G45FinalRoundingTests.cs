@@ -6,6 +6,8 @@ using BrokerDataClasses;
 using static BrokerDataClasses.AppData.Properties;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.DTS2;
+using TableCosts = BrokerDataClasses.TableCosts;
+using AllocationAlgorithm = BrokerDataClasses.AllocationAlgorithm;
 using BrokerDataClasses.KDTKTS;
 using Core;
 using Microsoft.VisualStudio.TestTools.UnitTesting;

@@ -5,6 +5,7 @@ namespace BrokerDataClasses
     /// </summary>
     public enum KDTType
     {
-        KDT1005 = 0
+        KDT1005 = 0,
+        KDT = KDT1005
     }
 }

@@ -18,6 +18,9 @@ namespace BrokerDataClasses.DTS
 
         public int GoodyNum { get; set; }
 
+        /// <summary>Графа (позиция) ДТС, к которой относятся сведения.</summary>
+        public string PositionNumber { get; set; }
+
         public string CVDAdditionalInformationKindCode { get; set; }
 
         public string AdditionalInformation { get; set; }

@@ -89,7 +89,67 @@ namespace BrokerDataClasses.DTS
 
         public decimal g11CurrencyRate { get; set; }
 
-        public CodeInfo CurrencyContractCode { get; set; } = new CodeInfo();
+        public string CurrencyContractCode { get; set; }
+
+        /// <summary>Курс валюты договора: по нему графа 11а товаров пересчитывается в национальную валюту.</summary>
+        public decimal CurrencyContractRate { get; set; }
+
+        /// <summary>Курс доллара США (графа 25б товаров по данным XML).</summary>
+        public decimal USDRate { get; set; }
+
+        /// <summary>Форма ДТС (1 - ДТС-1), метод определения таможенной стоимости, национальная валюта.</summary>
+        public int FormDTS { get; set; } = 1;
+
+        public string CustomsCostMethodCode { get; set; }
+
+        public string NationalCurrencyCode { get; set; }
+
+        /// <summary>Валюты (и курсы) граф 11б, 13а-23.</summary>
+        public DTSCurrencyRate CurrG11b { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG13a { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG13b { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG14a { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG14b { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG14v { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG14g { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG15 { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG16 { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG17 { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG18 { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG19 { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG21 { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG22 { get; set; } = new DTSCurrencyRate();
+
+        public DTSCurrencyRate CurrG23 { get; set; } = new DTSCurrencyRate();
+
+        /// <summary>
+        /// Дополнительные сведения граф 7-9 для электронной копии: пояснение графы 7в (вид 1), когда
+        /// графа 7в отмечена и пояснение есть (отметка графы 7б не требуется).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public System.Collections.Generic.List<DTSAdditionalInformation> AdditionalInformation
+        {
+            get
+            {
+                var list = new System.Collections.Generic.List<DTSAdditionalInformation>();
+                if (G7v && !string.IsNullOrWhiteSpace(G7v_str))
+                    list.Add(new DTSAdditionalInformation { KindCode = 1, Description = G7v_str });
+                return list;
+            }
+        }
 
         /// <summary>Место прибытия (графа 17) и его текст для графы 18.</summary>
         public string MestoPribitia { get; set; }

@@ -59,7 +59,9 @@ namespace BrokerDataClasses.DTS
         /// места прибытия), дату расчёта, валюту счёта (графа 22) с курсом и по товару на каждый товар
         /// ДТ: код ТН ВЭД, фактурную стоимость (графа 11а; у итогового товара - сумма его списочных
         /// товаров) и начисления и вычеты таблицы расходов (графы 11б, 13а-23); затем - таможенную
-        /// стоимость (AssignCustomsValue). Другой источник копируется как обычно.
+        /// стоимость (AssignCustomsValue). При настройке RoundProperty.DtsCustomsValueFromXmlData графы 25
+        /// строк считаются по их графам (IsG25FromXmlData), без неё в режиме итогового округления графы 45
+        /// графа 25а - графа 45 товара ДТ (IsG25aFromGTD). Другой источник копируется как обычно.
         /// </summary>
         public override void Assign(object source)
         {
@@ -88,14 +90,21 @@ namespace BrokerDataClasses.DTS
             DateCalculate = gtd.DateCalculate;
             g11CurrencyCode = gtd.g22.Currency.Code;
             g11CurrencyRate = string.IsNullOrEmpty(g11CurrencyCode) || g11CurrencyCode == "KZT" ? 1M : gtd.CurrencyList.GetRate(g11CurrencyCode);
+            CurrencyContractCode = g11CurrencyCode;
+            CurrencyContractRate = g11CurrencyRate;
+            USDRate = gtd.CurrencyList.GetRate("USD");
+            Property.RoundProperty round = AppData.Properties.RoundProperty;
+            bool fromXml = round.DtsCustomsValueFromXmlData;
+            bool fromGtd = !fromXml && round.TableCostRoundMode == RoundUtils.G45FinalRoundMode;
             Goodys.Clear();
             foreach (GTDGoody goody in gtd.Goodys)
             {
                 Func<Func<GTDGoody, decimal>, decimal> sum = value => goody.IsTotalGoody
                     ? gtd.ListGoodys.Where(g => g.TotalGoodyID == goody.ID).Sum(value)
                     : value(goody);
-                GoodyCost cost = new GoodyCost(this) { TNVED = goody.g33, MestoPribitia = MestoPribitia };
+                GoodyCost cost = new GoodyCost(this) { TNVED = goody.g33, MestoPribitia = MestoPribitia, IsG25FromXmlData = fromXml, IsG25aFromGTD = fromGtd };
                 Goodys.Add(cost);
+                cost.IsLoaded = true;
                 cost.G11a_1 = sum(g => g.g42.Count);
                 cost.G11b = sum(g => g.TableCostEX11);
                 cost.G13a = sum(g => g.TableCostG13a);

@@ -1,3 +1,8 @@
+using System;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using System.Xml;
 using System.Xml.Serialization;
 using BrokerDataClasses.DTS;
 using Sector.Core;
@@ -30,6 +35,8 @@ namespace BrokerDataClasses
         private decimal fG23;
         private decimal fCustomsValue;
         private string fMestoPribitia;
+        private bool fIsG25FromXmlData;
+        private bool fIsG25aFromGTD;
 
         public GoodyCost()
         {
@@ -44,8 +51,8 @@ namespace BrokerDataClasses
         public string TNVED { get; set; }
 
         /// <summary>
-        /// Графа 11а: цена в валюте договора; её ввод пересчитывает сумму в национальной валюте по
-        /// курсу графы 11 ДТС (с округлением до копеек).
+        /// Графа 11а: цена в валюте договора; её ввод в загруженную строку пересчитывает сумму в национальной
+        /// валюте по курсу валюты договора ДТС (без него - по курсу графы 11) с округлением таблицы расходов.
         /// </summary>
         public decimal G11a_1
         {
@@ -55,9 +62,10 @@ namespace BrokerDataClasses
                 fG11a_1 = value;
                 Changed(nameof(G11a_1));
                 DTS1 dts = MainObject as DTS1;
-                if (dts != null && dts.g11CurrencyRate != 0M)
+                decimal rate = dts == null ? 0M : dts.CurrencyContractRate != 0M ? dts.CurrencyContractRate : dts.g11CurrencyRate;
+                if (IsLoaded && rate != 0M)
                 {
-                    G11a_2 = Utils.Round(value * dts.g11CurrencyRate, 2);
+                    G11a_2 = RoundUtils.Round2(value * rate, 2, dts.DateCalculate);
                 }
             }
         }
@@ -105,20 +113,52 @@ namespace BrokerDataClasses
         [XmlIgnore]
         public decimal G24 { get { return G21 + G22 + G23; } }
 
-        /// <summary>Графа 25а: таможенная стоимость в национальной валюте.</summary>
+        /// <summary>
+        /// Графа 25а: таможенная стоимость в национальной валюте: 12 + 20 - 24; у строки, взявшей её из ДТ
+        /// (IsG25aFromGTD), - графа 45 товара ДТ, правка граф строки её не меняет.
+        /// </summary>
         [XmlIgnore]
-        public decimal G25a { get { return G12 + G20 - G24; } }
+        public decimal G25a { get { return IsG25aFromGTD ? CustomsValue : G12 + G20 - G24; } }
 
-        /// <summary>Графа 25б: таможенная стоимость в долларах США по курсу валют ДТ (без курса - 0).</summary>
+        /// <summary>
+        /// Графа 25б: таможенная стоимость в долларах США (без курса - 0): у строки по данным XML
+        /// (IsG25FromXmlData) - по курсу доллара ДТС с математическим округлением, иначе - по курсу валют ДТ.
+        /// </summary>
         [XmlIgnore]
         public decimal G25b
         {
             get
             {
+                if (IsG25FromXmlData)
+                {
+                    decimal usdRate = (MainObject as DTS1)?.USDRate ?? 0M;
+                    return usdRate == 0M ? 0M : Math.Round(G25a / usdRate, 2, MidpointRounding.AwayFromZero);
+                }
                 decimal rate = (MainObject as DTS1)?.fdt?.CurrencyList.GetRate("USD") ?? 0M;
                 return rate == 0M ? 0M : Utils.Round(G25a / rate, 2);
             }
         }
+
+        /// <summary>
+        /// Графы 25а и 25б строки считаются по её графам, как в XML ДТС (строка создана при настройке
+        /// RoundProperty.DtsCustomsValueFromXmlData); сохраняется со строкой, так что строки, сохранённые
+        /// без настройки, при открытии не пересчитываются.
+        /// </summary>
+        public bool IsG25FromXmlData { get { return fIsG25FromXmlData; } set { fIsG25FromXmlData = value; Changed(nameof(IsG25FromXmlData)); } }
+
+        /// <summary>
+        /// Графа 25а строки - графа 45 товара ДТ (режим итогового округления графы 45 без настройки XML).
+        /// </summary>
+        public bool IsG25aFromGTD { get { return fIsG25aFromGTD; } set { fIsG25aFromGTD = value; Changed(nameof(IsG25aFromGTD)); } }
+
+        /// <summary>Метод определения таможенной стоимости товара.</summary>
+        public string MethodNumberCode { get; set; }
+
+        /// <summary>Номер листа товара в электронной копии.</summary>
+        public int ElSheetNumber { get; set; }
+
+        /// <summary>Место доставки товара (графа 17) в электронной копии.</summary>
+        public string ElBorderPlace { get; set; }
 
         /// <summary>
         /// Таможенная стоимость товара в ДТ (графа 45), с которой сверяется графа 25а.
@@ -131,6 +171,60 @@ namespace BrokerDataClasses
 
         /// <summary>Графа 17: место прибытия товара.</summary>
         public string MestoPribitia { get { return fMestoPribitia; } set { fMestoPribitia = value; Changed(nameof(MestoPribitia)); } }
+
+        /// <summary>
+        /// Пишет строку элементами XML (элемент - сохраняемое свойство, значения в инвариантной культуре);
+        /// со skipEmpty нулевые и пустые значения не пишутся.
+        /// </summary>
+        public void DoSerialize(StringBuilder text, bool skipEmpty)
+        {
+            foreach (PropertyInfo property in StoredProperties())
+            {
+                object value = property.GetValue(this, null);
+                string s = Convert.ToString(value, CultureInfo.InvariantCulture);
+                if (value is bool)
+                    s = s.ToLowerInvariant();
+                if (skipEmpty && (string.IsNullOrEmpty(s) || (value is decimal && (decimal)value == 0M) || (value is int && (int)value == 0) || (value is bool && !(bool)value)))
+                    continue;
+                text.Append('<').Append(property.Name).Append('>').Append(System.Security.SecurityElement.Escape(s)).Append("</").Append(property.Name).Append('>');
+            }
+        }
+
+        /// <summary>
+        /// Заполняет строку из элементов, записанных DoSerialize; графы не пересчитываются (строка
+        /// сохраняет свои суммы и способ расчёта граф 25).
+        /// </summary>
+        public void Desialize(XmlNodeList nodes)
+        {
+            bool loaded = IsLoaded;
+            IsLoaded = false;
+            try
+            {
+                foreach (XmlElement node in nodes)
+                {
+                    PropertyInfo property = GetType().GetProperty(node.Name, BindingFlags.Public | BindingFlags.Instance);
+                    if (property == null || !property.CanWrite || property.IsDefined(typeof(XmlIgnoreAttribute), true))
+                        continue;
+                    Type type = property.PropertyType;
+                    object value = type == typeof(string) ? node.InnerText : Convert.ChangeType(node.InnerText, type, CultureInfo.InvariantCulture);
+                    property.SetValue(this, value, null);
+                }
+            }
+            finally
+            {
+                IsLoaded = loaded;
+            }
+        }
+
+        private System.Collections.Generic.IEnumerable<PropertyInfo> StoredProperties()
+        {
+            foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0 && !property.IsDefined(typeof(XmlIgnoreAttribute), true)
+                    && (property.PropertyType.IsPrimitive || property.PropertyType == typeof(decimal) || property.PropertyType == typeof(string)))
+                    yield return property;
+            }
+        }
 
         /// <summary>
         /// Значение графы изменилось: с ним - итоговые графы и сверка с ДТ.

@@ -12,12 +12,13 @@ namespace BrokerDataClasses.DTS2
         private string fCurrencyCode;
         private decimal fCurrencyRate;
         private decimal fCurrencyAmount;
+        private int fCurrencyQuantity;
 
         public DTSCurrencyPaymentType()
         {
         }
 
-        public DTSCurrencyPaymentType(DTSout_CUType header)
+        public DTSCurrencyPaymentType(SaveObject header)
         {
             MainObject = header;
         }
@@ -44,6 +45,29 @@ namespace BrokerDataClasses.DTS2
         {
             get { return fCurrencyRate; }
             set { fCurrencyRate = value; DoPropertyChanged(nameof(CurrencyRate)); }
+        }
+
+        /// <summary>Количество единиц валюты, за которое дан курс (1, 10, 100...).</summary>
+        public int CurrencyQuantity
+        {
+            get { return fCurrencyQuantity; }
+            set { fCurrencyQuantity = value; DoPropertyChanged(nameof(CurrencyQuantity)); }
+        }
+
+        /// <summary>
+        /// Масштаб курса для электронной копии: показатель степени десяти количества единиц валюты
+        /// (1 - 0, 10 - 1, 100 - 2; без количества - 0).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int CurrencyScaleNumber
+        {
+            get
+            {
+                int scale = 0;
+                for (int quantity = fCurrencyQuantity; quantity >= 10; quantity /= 10)
+                    scale++;
+                return scale;
+            }
         }
 
         public decimal CurrencyAmount

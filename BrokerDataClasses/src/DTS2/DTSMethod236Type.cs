@@ -9,8 +9,8 @@ namespace BrokerDataClasses.DTS2
 
         public Method2DealCorrectType Method2DealCorrect { get; set; } = new Method2DealCorrectType();
 
-        public GoodsQuantity IdenticalGoodsQuantity { get; set; } = new GoodsQuantity();
+        public QuantityType IdenticalGoodsQuantity { get; set; } = new QuantityType();
 
-        public GoodsQuantity DeclaratedGoodsQuantity { get; set; } = new GoodsQuantity();
+        public QuantityType DeclaratedGoodsQuantity { get; set; } = new QuantityType();
     }
 }

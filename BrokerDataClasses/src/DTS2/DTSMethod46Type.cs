@@ -9,6 +9,6 @@ namespace BrokerDataClasses.DTS2
 
         public Method46DeductionType Method46Deduction { get; set; } = new Method46DeductionType();
 
-        public GoodsQuantity DeclaratedGoodsQuantity { get; set; } = new GoodsQuantity();
+        public QuantityType DeclaratedGoodsQuantity { get; set; } = new QuantityType();
     }
 }

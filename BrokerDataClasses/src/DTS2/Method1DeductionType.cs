@@ -1,16 +1,41 @@
+using Sector.Core;
+
 namespace BrokerDataClasses.DTS2
 {
     /// <summary>
-    /// Метод 1: вычеты.
+    /// Метод 1: вычеты; MainObject - товар ДТС. В загруженной строке итог - сумма вычетов, с ним -
+    /// таможенная стоимость товара.
     /// </summary>
-    public class Method1DeductionType
+    public class Method1DeductionType : SaveObject
     {
-        public decimal BuildingAmount { get; set; }
+        private decimal fBuildingAmount;
+        private decimal fUnionTransportCharge;
+        private decimal fUnionTaxPayment;
+        private decimal fTotalDeductionAmount;
 
-        public decimal UnionTransportCharge { get; set; }
+        public decimal BuildingAmount { get { return fBuildingAmount; } set { fBuildingAmount = value; Changed(nameof(BuildingAmount)); } }
 
-        public decimal UnionTaxPayment { get; set; }
+        public decimal UnionTransportCharge { get { return fUnionTransportCharge; } set { fUnionTransportCharge = value; Changed(nameof(UnionTransportCharge)); } }
 
-        public decimal TotalDeductionAmount { get; set; }
+        public decimal UnionTaxPayment { get { return fUnionTaxPayment; } set { fUnionTaxPayment = value; Changed(nameof(UnionTaxPayment)); } }
+
+        public decimal TotalDeductionAmount
+        {
+            get { return fTotalDeductionAmount; }
+            set
+            {
+                fTotalDeductionAmount = value;
+                DoPropertyChanged(nameof(TotalDeductionAmount));
+                if (IsLoaded)
+                    (MainObject as GoodsCustomsCostType)?.CalcCustomsCost();
+            }
+        }
+
+        private void Changed(string name)
+        {
+            DoPropertyChanged(name);
+            if (IsLoaded)
+                TotalDeductionAmount = BuildingAmount + UnionTransportCharge + UnionTaxPayment;
+        }
     }
 }

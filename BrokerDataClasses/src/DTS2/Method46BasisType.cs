@@ -6,5 +6,8 @@ namespace BrokerDataClasses.DTS2
     public class Method46BasisType
     {
         public decimal IdenticalDealNationalPrice { get; set; }
+
+        /// <summary>Единица измерения цены идентичных товаров.</summary>
+        public Unit IdenticalDealCode { get; set; } = new Unit();
     }
 }

@@ -43,5 +43,14 @@ namespace BrokerDataClasses
         Ручной = Manually,
         Auto_G9 = cm45to42,
         Auto_G54 = cm42to45,
+
+        /// <summary>Расчёт графы 45 из графы 42 (таблица ДТ).</summary>
+        CalcFromG42 = cm42to45,
+
+        /// <summary>Распределение от общей фактурной стоимости (расчёт графы 45 из графы 42).</summary>
+        AllocateByTotalInvoiceValue = cm42to45,
+
+        /// <summary>Расчёт графы 45 из графы 42 без наценок.</summary>
+        ExcludeMargins = cm45to42 + 1,
     }
 }
