@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 
@@ -58,7 +59,8 @@ namespace BrokerDataClasses.DTS
         /// Из декларации (source - GTD) ДТС берёт сведения ДТС-1 её общей таблицы расходов (графы 7-9,
         /// места прибытия), дату расчёта, валюту счёта (графа 22) с курсом и по товару на каждый товар
         /// ДТ: код ТН ВЭД, фактурную стоимость (графа 11а; у итогового товара - сумма его списочных
-        /// товаров) и начисления и вычеты таблицы расходов (графы 11б, 13а-23); затем - таможенную
+        /// товаров) и начисления и вычеты таблицы расходов (графы 11б, 13а-23; строки, распределяемые вручную, -
+        /// в национальной валюте с остатком округления, кроме графы 25а из ДТ); затем - таможенную
         /// стоимость (AssignCustomsValue). При настройке RoundProperty.DtsCustomsValueFromXmlData графы 25
         /// строк считаются по их графам (IsG25FromXmlData), без неё в режиме итогового округления графы 45
         /// графа 25а - графа 45 товара ДТ (IsG25aFromGTD). Другой источник копируется как обычно.
@@ -97,30 +99,33 @@ namespace BrokerDataClasses.DTS
             bool fromXml = round.DtsCustomsValueFromXmlData;
             bool fromGtd = !fromXml && round.TableCostRoundMode == RoundUtils.G45FinalRoundMode;
             Goodys.Clear();
+            Dictionary<ChargesAndDeductionsType, Dictionary<GTDGoody, decimal>> national = fromGtd ? null : gtd.TableCosts.NationalManualRows();
             foreach (GTDGoody goody in gtd.Goodys)
             {
                 Func<Func<GTDGoody, decimal>, decimal> sum = value => goody.IsTotalGoody
                     ? gtd.ListGoodys.Where(g => g.TotalGoodyID == goody.ID).Sum(value)
                     : value(goody);
+                Func<ChargesAndDeductionsType, Func<GTDGoody, decimal>, decimal> row = (type, value) => sum(g =>
+                    national != null && national.TryGetValue(type, out Dictionary<GTDGoody, decimal> values) && values.TryGetValue(g, out decimal v) ? v : value(g));
                 GoodyCost cost = new GoodyCost(this) { TNVED = goody.g33, MestoPribitia = MestoPribitia, IsG25FromXmlData = fromXml, IsG25aFromGTD = fromGtd };
                 Goodys.Add(cost);
                 cost.IsLoaded = true;
                 cost.G11a_1 = sum(g => g.g42.Count);
-                cost.G11b = sum(g => g.TableCostEX11);
-                cost.G13a = sum(g => g.TableCostG13a);
-                cost.G13b = sum(g => g.TableCostG13b);
-                cost.G14a = sum(g => g.TableCostG14a);
-                cost.G14b = sum(g => g.TableCostG14b);
-                cost.G14v = sum(g => g.TableCostG14v);
-                cost.G14g = sum(g => g.TableCostG14g);
-                cost.G15 = sum(g => g.TableCostG15);
-                cost.G16 = sum(g => g.TableCostG16);
-                cost.G17 = sum(g => g.TableCostG17);
-                cost.G18 = sum(g => g.TableCostG18);
-                cost.G19 = sum(g => g.TableCostG19);
-                cost.G21 = sum(g => g.TableCostG21);
-                cost.G22 = sum(g => g.TableCostG22);
-                cost.G23 = sum(g => g.TableCostG23);
+                cost.G11b = row(ChargesAndDeductionsType.VatUndefined, g => g.TableCostEX11);
+                cost.G13a = row(ChargesAndDeductionsType.ExciseTax, g => g.TableCostG13a);
+                cost.G13b = row(ChargesAndDeductionsType.Vat, g => g.TableCostG13b);
+                cost.G14a = row(ChargesAndDeductionsType.StateDuty, g => g.TableCostG14a);
+                cost.G14b = row(ChargesAndDeductionsType.CustomDuty, g => g.TableCostG14b);
+                cost.G14v = row(ChargesAndDeductionsType.AntidumpingDuty, g => g.TableCostG14v);
+                cost.G14g = row(ChargesAndDeductionsType.SpecialDuty, g => g.TableCostG14g);
+                cost.G15 = row(ChargesAndDeductionsType.CustomsFee, g => g.TableCostG15);
+                cost.G16 = row(ChargesAndDeductionsType.SpecialCommission, g => g.TableCostG16);
+                cost.G17 = row(ChargesAndDeductionsType.OtherCharges, g => g.TableCostG17);
+                cost.G18 = row(ChargesAndDeductionsType.InterestRateFee, g => g.TableCostG18);
+                cost.G19 = row(ChargesAndDeductionsType.PenaltyPenalties, g => g.TableCostG19);
+                cost.G21 = row(ChargesAndDeductionsType.ValueConsumedServices, g => g.TableCostG21);
+                cost.G22 = row(ChargesAndDeductionsType.OtherDeductions, g => g.TableCostG22);
+                cost.G23 = row(ChargesAndDeductionsType.FinalPayment, g => g.TableCostG23);
             }
             AssignCustomsValue(gtd);
         }

@@ -19,10 +19,12 @@ namespace BrokerDataClasses
         };
 
         /// <summary>
-        /// Распределение строк таблицы по товарам без записи в товары (как RecalcGoodys): строка массива - товар,
-        /// столбец - графа (порядок ArrayColumns), вычеты (21-23, 11) со знаком минус. withResiduals - остаток
-        /// округления отдаётся товару-получателю; без него - только округлённые доли. Строки, распределяемые
-        /// вручную, берутся из товаров.
+        /// Распределение строк таблицы по товарам в национальной валюте без записи в товары (как RecalcGoodys):
+        /// строка массива - товар, столбец - графа (порядок ArrayColumns), вычеты (21-23, 11) со знаком минус.
+        /// Сумма строки в своей валюте пересчитывается в национальную (с округлением таблицы расходов) и делится
+        /// по базам с округлением до копеек; у строки, распределяемой вручную, - значения товаров, каждое
+        /// пересчитанное отдельно. withResiduals - остаток округления до суммы строки в национальной валюте
+        /// отдаётся одному товару со своей ненулевой долей (ResidualRecipient); без него - только округлённые доли.
         /// </summary>
         public decimal[,] CalcArray(bool withResiduals)
         {
@@ -32,28 +34,76 @@ namespace BrokerDataClasses
             {
                 return result;
             }
-            int recipient = ResidualRecipient(goods);
             for (int column = 0; column < ArrayColumns.Length; column++)
             {
                 ChargesAndDeductionsType type = ArrayColumns[column];
-                TotalValue total = Total(type);
                 decimal sign = type >= ChargesAndDeductionsType.ValueConsumedServices ? -1M : 1M;
-                decimal[] shares;
-                if (total.AllocationAlgorithm == AllocationAlgorithm.Manually)
-                {
-                    shares = goods.Select(g => GetGoodyValue(g, type)).ToArray();
-                }
-                else
-                {
-                    List<decimal> bases = goods.Select(g => AllocationBase(g, total.AllocationAlgorithm)).ToList();
-                    shares = withResiduals ? Allocate(total.Value, bases, recipient) : RoundedShares(total.Value, bases);
-                }
+                decimal[] shares = NationalShares(Total(type), goods, withResiduals);
                 for (int row = 0; row < goods.Count; row++)
                 {
                     result[row, column] = sign * shares[row];
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// Доли строки total по товарам goods в национальной валюте (см. CalcArray).
+        /// </summary>
+        private decimal[] NationalShares(TotalValue total, List<GTDGoody> goods, bool withResiduals)
+        {
+            decimal[] shares;
+            decimal amount;
+            if (total.AllocationAlgorithm == AllocationAlgorithm.Manually)
+            {
+                shares = goods.Select(g => National(total.CurrencyCode, GetGoodyValue(g, total.ChargesAndDeductionsType))).ToArray();
+                amount = National(total.CurrencyCode, goods.Sum(g => GetGoodyValue(g, total.ChargesAndDeductionsType)));
+            }
+            else
+            {
+                amount = National(total.CurrencyCode, total.Value);
+                shares = RoundedShares(amount, goods.Select(g => AllocationBase(g, total.AllocationAlgorithm)).ToList());
+            }
+            decimal rest = amount - shares.Sum();
+            if (withResiduals && rest != 0M)
+            {
+                shares[ResidualRecipient(goods, shares, rest)] += rest;
+            }
+            return shares;
+        }
+
+        /// <summary>
+        /// Значения строк, распределяемых вручную, по товарам в национальной валюте с остатком округления (как
+        /// CalcArray(true)): строка - товар - значение.
+        /// </summary>
+        internal Dictionary<ChargesAndDeductionsType, Dictionary<GTDGoody, decimal>> NationalManualRows()
+        {
+            List<GTDGoody> goods = AllocationGoods();
+            var result = new Dictionary<ChargesAndDeductionsType, Dictionary<GTDGoody, decimal>>();
+            foreach (TotalValue total in Totals.Where(t => t.AllocationAlgorithm == AllocationAlgorithm.Manually))
+            {
+                decimal[] shares = NationalShares(total, goods, true);
+                var values = new Dictionary<GTDGoody, decimal>();
+                for (int i = 0; i < goods.Count; i++)
+                {
+                    values[goods[i]] = shares[i];
+                }
+                result[total.ChargesAndDeductionsType] = values;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Сумма value в валюте code в национальной валюте по курсам документа, округлённая по настройкам таблицы
+        /// (RoundUtils.Round2 на дату документа); без валюты или в национальной валюте - как есть.
+        /// </summary>
+        private decimal National(string code, decimal value)
+        {
+            if (string.IsNullOrEmpty(code) || code == CurrencyList.NationalCurrency)
+            {
+                return value;
+            }
+            return RoundUtils.Round2(CurrencyList.Convert(code, CurrencyList.NationalCurrency, value), 2, (MainObject as GTD)?.gA.Date);
         }
 
         /// <summary>

@@ -142,10 +142,11 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Распределяет суммы строк по товарам выбранным для строки способом: доля товара - сумма,
-        /// умноженная на отношение его базы (вес брутто, стоимость) к сумме баз, округлённая до
-        /// копеек; остаток округления отдаётся одному товару, так что сумма долей равна сумме строки.
-        /// Строки, распределяемые вручную, не меняются, их итог - сумма по товарам.
+        /// Распределяет суммы строк по товарам выбранным для строки способом (CalcArray с остатками): доля товара -
+        /// сумма строки в национальной валюте, умноженная на отношение его базы (вес брутто, стоимость) к сумме
+        /// баз, округлённая до копеек; остаток округления отдаётся одному товару со своей долей, так что сумма
+        /// долей равна сумме строки. Строки, распределяемые вручную, не меняются, их итог - сумма по товарам.
+        /// При расчёте графы 45 из графы 42 (cm42to45, ExcludeMargins) считается и графа 45 (CalcG45).
         /// </summary>
         public void RecalcGoodys()
         {
@@ -161,12 +162,83 @@ namespace BrokerDataClasses
                     CalcSumOnTable(total.ChargesAndDeductionsType);
                     continue;
                 }
-                decimal[] shares = Allocate(total.Value, goods.Select(g => AllocationBase(g, total.AllocationAlgorithm)).ToList(), ResidualRecipient(goods));
+                decimal[] shares = NationalShares(total, goods, true);
                 for (int i = 0; i < goods.Count; i++)
                 {
                     SetGoodyValue(goods[i], total.ChargesAndDeductionsType, shares[i]);
                 }
             }
+            if (CalcCostMode == CalcCostMode.cm42to45 || CalcCostMode == CalcCostMode.ExcludeMargins)
+            {
+                CalcG45(goods);
+            }
+        }
+
+        /// <summary>
+        /// Графа 45 товаров из графы 42: фактурная стоимость в национальной валюте плюс начисления минус вычеты
+        /// таблицы. В режиме итогового округления графы 45 (RoundUtils.G45FinalRoundMode) доли строк не
+        /// округляются и графа 45 каждого товара округляется один раз (половина - от нуля), остаток никому не
+        /// переносится; иначе графа 45 - округлённая фактурная стоимость и округлённые доли строк с остатками.
+        /// Графа 45 итогового товара - сумма его списочных товаров; итог таблицы (графа 12) - сумма граф 45.
+        /// </summary>
+        private void CalcG45(List<GTDGoody> goods)
+        {
+            string invoiceCode = TotalInvoiceValue.Currency.Code;
+            bool finalRounding = AppData.Properties.RoundProperty.TableCostRoundMode == RoundUtils.G45FinalRoundMode;
+            decimal[,] rounded = finalRounding ? null : CalcArray(true);
+            DateTime? date = (MainObject as GTD)?.gA.Date;
+            for (int i = 0; i < goods.Count; i++)
+            {
+                decimal invoice = string.IsNullOrEmpty(invoiceCode) || invoiceCode == CurrencyList.NationalCurrency
+                    ? goods[i].g42.Count : CurrencyList.Convert(invoiceCode, CurrencyList.NationalCurrency, goods[i].g42.Count);
+                decimal value;
+                if (finalRounding)
+                {
+                    value = invoice;
+                    foreach (ChargesAndDeductionsType type in ArrayColumns)
+                    {
+                        decimal sign = type >= ChargesAndDeductionsType.ValueConsumedServices ? -1M : 1M;
+                        value += sign * ExactShare(Total(type), goods, i);
+                    }
+                    value = RoundUtils.Round2(value, 2, date);
+                }
+                else
+                {
+                    value = RoundUtils.Round2(invoice, 2, date);
+                    for (int column = 0; column < ArrayColumns.Length; column++)
+                    {
+                        value += rounded[i, column];
+                    }
+                }
+                goods[i].g45 = value;
+            }
+            List<GTDGoody> rows = GetTableCostGoodyList();
+            foreach (GTDGoody total in rows.Where(g => g.IsTotalGoody))
+            {
+                total.g45 = rows.Where(g => !g.IsTotalGoody && g.TotalGoodyID.Equals(total.ID)).Sum(g => g.g45);
+            }
+            TotalCustomsValue = SumCustomsValue;
+            GTD gtd = MainObject as GTD;
+            if (gtd != null)
+            {
+                gtd.g12 = TotalCustomsValue;
+            }
+        }
+
+        /// <summary>
+        /// Неокруглённая доля товара goods[index] в строке total в национальной валюте.
+        /// </summary>
+        private decimal ExactShare(TotalValue total, List<GTDGoody> goods, int index)
+        {
+            string code = total.CurrencyCode;
+            Func<decimal, decimal> national = v => string.IsNullOrEmpty(code) || code == CurrencyList.NationalCurrency
+                ? v : CurrencyList.Convert(code, CurrencyList.NationalCurrency, v);
+            if (total.AllocationAlgorithm == AllocationAlgorithm.Manually)
+            {
+                return national(GetGoodyValue(goods[index], total.ChargesAndDeductionsType));
+            }
+            decimal baseSum = goods.Sum(g => AllocationBase(g, total.AllocationAlgorithm));
+            return baseSum == 0M ? 0M : national(total.Value) * AllocationBase(goods[index], total.AllocationAlgorithm) / baseSum;
         }
 
         /// <summary>
@@ -193,24 +265,53 @@ namespace BrokerDataClasses
         /// </summary>
         private int ResidualRecipient(List<GTDGoody> goods)
         {
-            GTD gtd = MainObject as GTD;
             int recipient = 0;
             for (int i = 1; i < goods.Count; i++)
             {
-                if (gtd != null && gtd.Resolution == 2 && CalcCostMode == CalcCostMode.cm42to45)
-                {
-                    if (goods[i].g42.Count > goods[recipient].g42.Count) recipient = i;
-                }
-                else if (gtd != null && gtd.Resolution == 2 && CalcCostMode == CalcCostMode.cm45to42)
-                {
-                    if (goods[i].g45 > goods[recipient].g45) recipient = i;
-                }
-                else if (goods[i].g35 >= goods[recipient].g35)
+                if (IsBetterRecipient(goods[i], goods[recipient]))
                 {
                     recipient = i;
                 }
             }
             return recipient;
+        }
+
+        /// <summary>
+        /// Товар, которому отдаётся остаток округления rest строки с долями shares: по правилу ResidualRecipient
+        /// среди товаров со своей ненулевой долей, которая с остатком не уходит в минус (таких нет - по общему правилу).
+        /// </summary>
+        private int ResidualRecipient(List<GTDGoody> goods, decimal[] shares, decimal rest)
+        {
+            int recipient = -1;
+            for (int i = 0; i < goods.Count; i++)
+            {
+                if (shares[i] == 0M || shares[i] + rest < 0M)
+                {
+                    continue;
+                }
+                if (recipient < 0 || IsBetterRecipient(goods[i], goods[recipient]))
+                {
+                    recipient = i;
+                }
+            }
+            return recipient < 0 ? ResidualRecipient(goods) : recipient;
+        }
+
+        /// <summary>
+        /// Правило ResidualRecipient: товар goody вместо товара current.
+        /// </summary>
+        private bool IsBetterRecipient(GTDGoody goody, GTDGoody current)
+        {
+            GTD gtd = MainObject as GTD;
+            if (gtd != null && gtd.Resolution == 2 && CalcCostMode == CalcCostMode.cm42to45)
+            {
+                return goody.g42.Count > current.g42.Count;
+            }
+            if (gtd != null && gtd.Resolution == 2 && CalcCostMode == CalcCostMode.cm45to42)
+            {
+                return goody.g45 > current.g45;
+            }
+            return goody.g35 >= current.g35;
         }
 
         /// <summary>
