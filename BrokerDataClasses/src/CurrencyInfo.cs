@@ -14,7 +14,13 @@ namespace BrokerDataClasses
         {
             MAIN,
             OUTDATED,
-            Manual
+            Manual,
+
+            /// <summary>Курс Национального банка (основной).</summary>
+            Nbrk = MAIN,
+
+            /// <summary>Курс, заданный извне (вручную).</summary>
+            ExternalValue = Manual,
         }
 
         public RateType Status { get; set; }

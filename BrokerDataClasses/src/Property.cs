@@ -8,5 +8,11 @@ public static class Property
     {
         /// <summary>Описание кода ТН ВЭД в графе 31 раскрыто.</summary>
         G31ExpandDescriptionTnved,
+
+        /// <summary>Ставка НДС пользователя графы 47 (G47Property.NDS).</summary>
+        NDS_G47_DATA,
+
+        /// <summary>НДС процедуры 40/21 от стоимости переработки (G47Property.IsCalcNDSFromProcessingCostProc4021).</summary>
+        IS_CALC_NDS_FROM_PROCESSING_COST_PROC_4021,
     }
 }

@@ -19,5 +19,11 @@ namespace BrokerDataClasses
 
         Main = Regular,
         Normal = Regular,
+        COMMON = Regular,
+        G47 = Regular,
+
+        /// <summary>Строка НДС (основная) и строка преференции по НДС.</summary>
+        Nds = Regular,
+        PreferentialNds = Preference,
     }
 }

@@ -112,7 +112,26 @@ namespace BrokerDataClasses
         /// </summary>
         public DateTime DateCalculate { get; set; }
 
-        public string g7 { get; set; }
+        private string fg7;
+
+        /// <summary>
+        /// Графа 7 (вид перемещения); её смена у загруженной ДТ с авторасчётом пересчитывает графу 47 товаров (ВДТ - НДС по графе 40).
+        /// </summary>
+        public string g7
+        {
+            get { return fg7; }
+            set
+            {
+                if (fg7 == value)
+                    return;
+                fg7 = value;
+                if (IsLoaded && AutoCalcG47)
+                {
+                    foreach (GTDGoody goody in Goodys)
+                        goody.CalcG47Lines(true);
+                }
+            }
+        }
 
         public CodeInfo g15 { get; set; } = new CodeInfo();
 

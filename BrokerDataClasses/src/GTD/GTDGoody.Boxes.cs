@@ -31,20 +31,21 @@ namespace BrokerDataClasses
         public decimal OriginalInvoiceCost { get; set; }
 
         /// <summary>
-        /// Ставка НДС товара берётся из графы 40: строка графы 40 несёт выбранную ставку.
+        /// Ставка НДС товара берётся из графы 40 (ВДТ или процедура с расчётом от графы 40).
         /// </summary>
         public bool ShouldUseG40NdsRate()
         {
-            return g40.List.Any(d => d.NdsRate != 0m);
+            return ShouldUseG40NdsRate(out _);
         }
 
         /// <summary>
-        /// Заглушка: выбор ставки НДС - часть расчёта платежей, которого в репозитории нет; ставка не меняется,
-        /// с recalc запрашивается пересчёт графы 47.
+        /// Выбирает ставку НДС товара (SelectedNDS) по ставкам НДС; с recalc или при смене ставки запрашивается пересчёт графы 47.
         /// </summary>
-        public void GetNDSRates(bool recalc)
+        public void GetNDSRates(bool recalc = false, bool pCheckChooseRate = false)
         {
-            if (recalc)
+            decimal previous = SelectedNDS;
+            SelectedNDS = ChooseNDS(pCheckChooseRate);
+            if (recalc || SelectedNDS != previous)
             {
                 RequestG47Recalc(true);
             }

@@ -1,13 +1,14 @@
 namespace BrokerDataClasses
 {
     /// <summary>
-    /// Заглушка старого механизма расчёта гр.47 (CalcG47Lines): правил расчёта таможенных платежей в репозитории нет.
-    /// Расчёт ничего не считает и строки гр.47 товара не меняет.
+    /// Заглушка старого механизма расчёта гр.47 (CalcG47Lines): правил расчёта пошлин, акцизов и сборов в репозитории нет.
+    /// Расчёт строит только строки НДС (CalcNdsLines), прочие строки гр.47 товара не меняет.
     /// </summary>
     public partial class GTDGoody
     {
-        public void CalcG47Lines(bool force = false)
+        public void CalcG47Lines(bool isAll = false, bool isRecalc = false)
         {
+            CalcNdsLines();
         }
     }
 }

@@ -30,5 +30,8 @@ namespace BrokerDataClasses
 
         /// <summary>Защитная пошлина.</summary>
         Protduty,
+
+        /// <summary>Строка суммы платежа (пошлины), входящей в основу НДС.</summary>
+        PaymentAmount = AduavnayaPoshlina,
     }
 }

@@ -8,7 +8,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Служба ставок без каталога ставок: ставок сбора нет.
     /// </summary>
-    public class CatalogRatesService : IRatesService
+    public partial class CatalogRatesService : IRatesService
     {
         public IEnumerable<RateSborDto> GetSborRates(RateSborDtoFactory factory)
         {

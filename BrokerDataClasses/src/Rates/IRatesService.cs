@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Служба ставок каталога.
     /// </summary>
-    public interface IRatesService
+    public partial interface IRatesService
     {
         /// <summary>
         /// Ставки таможенного сбора (валюта - через фабрику).

@@ -10,6 +10,12 @@ namespace BrokerDataClasses
 
         /// <summary>Ставки ВТО (пониженные) на импорт и на экспорт.</summary>
         ВТО_И,
-        ВТО_Э
+        ВТО_Э,
+
+        /// <summary>Ставки пошлины и НДС.</summary>
+        Duty,
+        Nds,
+        NDS = Nds,
+        Rate_NDS = Nds,
     }
 }
