@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
 
 namespace BrokerDataClasses
@@ -133,7 +134,8 @@ namespace BrokerDataClasses
 
         /// <summary>
         /// Строки НДС графы 47 с авторасчётом: при ставке из графы 40 - по строке на каждую участвующую в расчёте строку
-        /// графы 40 (ставка на дату её документа, основа - её таможенная стоимость), иначе одна строка по выбранной ставке.
+        /// графы 40 (ставка на дату её документа, основа - её таможенная стоимость), иначе одна строка по выбранной ставке;
+        /// НДС, который процедура не исчисляет (ИМ70 с ZZ), - без строк.
         /// С преференцией по НДС с коэффициентом 0 строка - условно начисленная (УН) и к ней строка преференции (УМ) без суммы.
         /// </summary>
         private void CalcNdsLines()
@@ -143,6 +145,8 @@ namespace BrokerDataClasses
                 return;
             foreach (G47Item item in g47.List.Where(i => i.PaymentType == PaymentType.Nds).ToList())
                 g47.List.Remove(item);
+            if (ProcedureDefaults.IsNdsNotCalculated(gtd.Regime.Direction, gtd.Regime.RegimeCode, g36.NDS.Code))
+                return;
             if (ShouldUseG40NdsRate(out bool g40NdsFlag) && !g40NdsFlag)
             {
                 int lineNumber = 0;
