@@ -12,8 +12,9 @@ namespace BrokerDataClasses
         ВТО_И,
         ВТО_Э,
 
-        /// <summary>Ставки пошлины и НДС.</summary>
+        /// <summary>Ставки пошлины, акциза и НДС.</summary>
         Duty,
+        Excise,
         Nds,
         NDS = Nds,
         Rate_NDS = Nds,

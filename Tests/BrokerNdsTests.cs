@@ -1,0 +1,49 @@
+using System;
+using BrokerDataClasses;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace Tests
+{
+    /// <summary>
+    /// Кэш ставок НДС (NdsRatesContext): загружается один раз и хранится при смене даты, Clear его очищает;
+    /// пониженная ставка - ставка своей группы кода для документов графы 44, не базовая "%".
+    /// </summary>
+    [TestClass]
+    public class BrokerNdsTests
+    {
+        [TestCleanup]
+        public void Cleanup()
+        {
+            NdsRatesContext.Clear();
+        }
+
+        [TestMethod]
+        public void Load_KeepsRatesForNewDate_ClearEmpties()
+        {
+            NdsRatesContext.Clear();
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "8359", TaxAdvalor = 5m, ReducedNdsDocCodes = "01101, 01011" });
+
+            NdsRatesContext.Load(new DateTime(2024, 6, 1));
+            NdsRatesContext.Load(new DateTime(2024, 6, 2, 10, 0, 0));
+
+            Assert.IsTrue(NdsRatesContext.HasRatesForTnved("8359000000"));
+            NdsRatesContext.Clear();
+            Assert.IsFalse(NdsRatesContext.HasRatesForTnved("8359000000"));
+        }
+
+        [TestMethod]
+        public void HasReducedRate_NeedsGroupAndDocument_NotBaseRate()
+        {
+            NdsRatesContext.Clear();
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "%", TaxAdvalor = 12m });
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "8359", TaxAdvalor = 5m, ReducedNdsDocCodes = "01101, 01011" });
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "8360", TaxAdvalor = 5m, HasException = 1 });
+
+            Assert.IsTrue(NdsRatesContext.HasReducedRate("8359000000", new[] { "01011" }));
+            Assert.IsFalse(NdsRatesContext.HasReducedRate("8359000000", new[] { "99999" }));
+            Assert.IsFalse(NdsRatesContext.HasReducedRate("1234567890", new string[0]));
+            Assert.IsFalse(NdsRatesContext.HasReducedRate("8360408844", new string[0]));
+            Assert.AreEqual(12m, NdsRatesContext.GetBaseRate("8359000000").TaxAdvalor);
+        }
+    }
+}
