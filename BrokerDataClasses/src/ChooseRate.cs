@@ -1,9 +1,7 @@
-using System.ComponentModel;
-
 namespace BrokerDataClasses
 {
     /// <summary>
-    /// Выбор одной ставки вида rateType из предложенных (null - выбор отменён).
+    /// Выбор ставки из предложенных по запросу (вид ставки и ставки); null - пользователь отказался от выбора.
     /// </summary>
-    public delegate RateInfo ChooseRate(RateType rateType, BindingList<RateInfo> rates);
+    public delegate RateInfo ChooseRate(RateChoiceRequest request);
 }

@@ -15,7 +15,13 @@ namespace BrokerDataClasses
             MAIN,
             OUTDATED,
             Manual,
-            NBRK = MAIN
+            NBRK = MAIN,
+
+            /// <summary>Курс Национального банка (основной).</summary>
+            Nbrk = MAIN,
+
+            /// <summary>Курс, заданный извне (вручную).</summary>
+            ExternalValue = Manual,
         }
 
         public RateType Status { get; set; }

@@ -22,5 +22,11 @@ namespace BrokerDataClasses
         Payment = Regular,
         FILLED = Regular,
         PREFERENCE = Preference,
+        COMMON = Regular,
+        G47 = Regular,
+
+        /// <summary>Строка НДС (основная) и строка преференции по НДС.</summary>
+        Nds = Regular,
+        PreferentialNds = Preference,
     }
 }

@@ -37,5 +37,7 @@ namespace BrokerDataClasses
         okTam = AduavnayaPoshlina,
         okAntidemp = Compensation,
         omakNDS = Nds,
+        /// <summary>Строка суммы платежа (пошлины), входящей в основу НДС.</summary>
+        PaymentAmount = AduavnayaPoshlina,
     }
 }

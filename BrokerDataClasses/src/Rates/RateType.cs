@@ -12,7 +12,11 @@ namespace BrokerDataClasses
         ВТО_И,
         ВТО_Э,
 
-        /// <summary>Ставки акциза.</summary>
-        Excise
+        /// <summary>Ставки пошлины, акциза и НДС.</summary>
+        Duty,
+        Excise,
+        Nds,
+        NDS = Nds,
+        Rate_NDS = Nds,
     }
 }
