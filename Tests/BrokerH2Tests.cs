@@ -19,6 +19,7 @@ namespace Tests
         private static GTD Declaration()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             foreach (decimal invoice in new[] { 100m, 250m, 40m })
             {
                 GTDGoody goody = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = "8471300000", g38 = 7, g45 = invoice * 2 };

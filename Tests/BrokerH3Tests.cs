@@ -19,6 +19,7 @@ namespace Tests
         private static GTD Declaration()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             gtd.g22.Currency.Code = "USD";
             gtd.CurrencyList.List.Add(new CurrencyInfo { Code = "USD", Rate = 470M });
             GTDGoody goody = new GTDGoody { g33 = "8471300000", g45 = 50000M, TableCostG17 = 1000M, TableCostG21 = 200M };

@@ -8,7 +8,6 @@ using BrokerDataClasses.ElDoc;
 using BrokerDataClasses.Service;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Sector.Core;
-using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
 
 namespace Tests
 {
@@ -39,6 +38,7 @@ namespace Tests
             Directory.CreateDirectory(Path.GetDirectoryName(template));
             File.WriteAllText(template, Template);
             var source = new GTD { NumID = "DT-7" };
+            source.Goodys.Clear();
             source.Goodys.Add(new GTDGoody(source) { g33 = "8703231981", g38 = 12.5m });
             source.Goodys.Add(new GTDGoody(source) { g33 = "8471300000", g38 = 3m });
             source.Goodys[1].g44.List.Add(new G44_Data(source.Goodys[1]) { DocumentCode = "03011", DocumentNum = "K-1" });
@@ -80,6 +80,7 @@ namespace Tests
         public void TransformDataResolution2_SplitsTrailersAndClearsIdentityCard()
         {
             var gtd = new GTD { Resolution = 1 };
+            gtd.Goodys.Clear();
             gtd.g2.IdentityCard = new IdentityCard { IdentityCardType = "ID1", IdentityCardName = "DOC" };
             gtd.g18.List.Add(new TransportMeans { TransportIdentifier = "T1", ActiveTransportIdentifier = "P1", fTransportKindCode = "308" });
             gtd.g18.List.Add(new TransportMeans { TransportIdentifier = "T1", ActiveTransportIdentifier = "P2" });
@@ -96,6 +97,7 @@ namespace Tests
         public void CreateDobavLists_PutsListGoodsInPlaceOfTheirTotal()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             var first = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = "1" };
             var total = new GTDGoody(gtd) { ID = Guid.NewGuid(), IsTotalGoody = true };
             var last = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = "4" };
@@ -115,6 +117,7 @@ namespace Tests
         public void SetDocFeatureActions_SetTheFeatureOfDocumentsThatHaveNone()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             var goody = new GTDGoody(gtd);
             gtd.Goodys.Add(goody);
             var plain = new G44_Data(goody) { DocumentCode = "03011" };

@@ -13,6 +13,7 @@ namespace Tests
         private static GTD DeclarationWithTwoGoods()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             for (int i = 1; i <= 2; i++)
             {
                 var goody = new GTDGoody(gtd) { GoodyNum = i, g33 = "840000000" + i, g35 = 10 * i };

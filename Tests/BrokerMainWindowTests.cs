@@ -79,6 +79,7 @@ namespace Tests
         public void Notification130GroupsGoodsBySubpoint()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             for (int i = 0; i < 3; i++)
                 gtd.Goodys.Add(new GTDGoody { ID = Guid.NewGuid(), g33 = "000000000" + i });
             var subpoints = new System.Collections.Generic.Dictionary<Guid, string>
@@ -111,6 +112,7 @@ namespace Tests
         public void DeclarationSavedAsXd3OpensEqual()
         {
             var gtd = new GTD { ID = Guid.NewGuid(), NumID = "DT-1", Resolution = 2 };
+            gtd.Goodys.Clear();
             AddGoody(gtd, "8471300000", 10, 100);
             AddGoody(gtd, "6403990000", 4, 40);
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xd3");
@@ -118,6 +120,7 @@ namespace Tests
             {
                 gtd.SaveToFileFromXmlProperties(file).Wait();
                 var opened = new GTD();
+                opened.Goodys.Clear();
                 opened.LoadFromFile(file);
 
                 Assert.AreEqual(gtd.BuildXmlProperties(), opened.BuildXmlProperties());
@@ -139,6 +142,7 @@ namespace Tests
         public void KdtFromDeclarationMergesIntoCopy()
         {
             var gtd = new GTD { ID = Guid.NewGuid() };
+            gtd.Goodys.Clear();
             AddGoody(gtd, "8471300000", 10, 100);
             AddGoody(gtd, "6403990000", 4, 40);
             var kdt = new BrokerDataClasses.KDT.KDT();

@@ -42,6 +42,7 @@ namespace Tests
         public void AddedGoodsAreNumberedAndFillTheDeclarationTotals()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             AddGoody(gtd, "8471300000", 11, 100);
             AddGoody(gtd, "8471410000", 21, 250);
 
@@ -55,7 +56,9 @@ namespace Tests
         public void GoodsOfALoadedListAreNumberedByTheDocumentTheyAreGivenTo()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             GTD loaded = new GTD();
+            loaded.Goodys.Clear();
             AddGoody(loaded, "1", 1, 10);
             gtd.Goodys = loaded.Goodys;
 
@@ -69,6 +72,7 @@ namespace Tests
         public void DeletingATotalGoodyTakesItsListAndRenumbersTheRest()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
             AddGoody(gtd, "8471300000", 21, 250);
             GTDGoody other = AddGoody(gtd, "6403990000", 5, 40);
@@ -87,6 +91,7 @@ namespace Tests
         public void GroupedGoodsBecomeAListUnderANumberedTotal()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
             AddGoody(gtd, "6403990000", 5, 40);
             AddGoody(gtd, "8471300000", 21, 250);
@@ -109,6 +114,7 @@ namespace Tests
         public void RemovingAListGoodyRecalculatesItsTotal()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
             AddGoody(gtd, "8471300000", 21, 250);
             Guid totalID = gtd.CreateListGoodys(GroupOf(first));
@@ -125,6 +131,7 @@ namespace Tests
         public void GroupingInALongOperationTotalsTheDeclarationAtItsEnd()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
             AddGoody(gtd, "8471300000", 21, 250);
             bool started = gtd.StartLongOperWith47();
@@ -143,6 +150,7 @@ namespace Tests
         public void DocumentsBuiltFromADeclarationCarryItsGoods()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
             AddGoody(gtd, "6403990000", 5, 40);
             AddGoody(gtd, "8471300000", 21, 250);
@@ -180,6 +188,7 @@ namespace Tests
             {
                 AppData.Properties.G33Property.StartDateTimeOfUseRestrictionSign = new DateTime(2026, 1, 1);
                 GTD gtd = new GTD();
+                gtd.Goodys.Clear();
                 gtd.gA.Date = new DateTime(2025, 12, 31);
                 GTDGoody first = AddGoody(gtd, "8471300000", 11, 100);
                 GTDGoody second = AddGoody(gtd, "8471300000", 21, 250);
@@ -190,6 +199,7 @@ namespace Tests
                 Assert.AreEqual(2, gtd.ListGoodys.Count);
 
                 gtd = new GTD();
+                gtd.Goodys.Clear();
                 gtd.gA.Date = new DateTime(2026, 1, 1);
                 first = AddGoody(gtd, "8471300000", 11, 100);
                 second = AddGoody(gtd, "8471300000", 21, 250);
@@ -211,6 +221,7 @@ namespace Tests
         public void DictionariesOfAGoodsBoxAreTakenAtTheDeclarationDate()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             GTDGoody goody = AddGoody(gtd, "8471300000", 11, 100);
 
             Assert.AreEqual(DateTime.Today, GTDService.GetDocumentDate(goody.g44));
@@ -222,6 +233,7 @@ namespace Tests
         public void Box16IsEmptiedWhenNoGoodsLeftHaveAnOrigin()
         {
             GTD gtd = new GTD();
+            gtd.Goodys.Clear();
             GTDGoody goody = AddGoody(gtd, "8471300000", 11, 100);
             goody.g34.Code = "";
             gtd.g16.Code = "CN";

@@ -28,6 +28,7 @@ namespace Tests
         public void DoCalcGB_SumsBox47ByPaymentCode()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             Goody(gtd, ("1010", 100M), ("2010", 50M));
             Goody(gtd, ("2010", 25.5M));
             Goody(gtd, ("2010", 1000M)).IsTotalGoody = true;
@@ -96,6 +97,7 @@ namespace Tests
             private static GTD CostsDocument(int resolution, params (decimal g42, decimal g45, decimal g35)[] goods)
         {
             var gtd = new GTD { Resolution = resolution };
+            gtd.Goodys.Clear();
             foreach (var g in goods)
             {
                 var goody = new GTDGoody { g45 = g.g45, g35 = g.g35 };
@@ -167,6 +169,7 @@ namespace Tests
         public void G36_ReferenceBookDateIsTheDeclarationDate()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             gtd.gA.Date = new System.DateTime(2021, 3, 5, 14, 30, 0);
             var goody = new GTDGoody(gtd);
             gtd.Goodys.Add(goody);
@@ -178,6 +181,7 @@ namespace Tests
         public void GBFullList_ReplacesALineByItsBreakdown()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             var whole = new GBItem(gtd) { PaymentModeCode = "1010", PaymentAmount = 10M };
             var split = new GBItem(gtd) { PaymentModeCode = "2010", PaymentAmount = 30M };
             split.Details.Add(new GBItem(gtd) { PaymentModeCode = "2010", PaymentAmount = 20M });
@@ -209,6 +213,7 @@ namespace Tests
         public void GoodyNTR_ListsTheRegimesMeasuresAndTicksTheSign()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             gtd.Regime.Feature = "4000";
             var goody = new GTDGoody(gtd) { g33 = "0101210000", RestrictionSign_lorlavio = "C1" };
             gtd.Goodys.Add(goody);

@@ -75,6 +75,7 @@ namespace Tests
         private GTD LocalDeclaration()
         {
             var gtd = new GTD { ID = Guid.NewGuid(), NumID = "17" };
+            gtd.Goodys.Clear();
             gtd.gA.TO = "55201";
             gtd.gA.Num = "0012345";
             gtd.Regime.Direction = Direction.Export;
@@ -199,6 +200,7 @@ namespace Tests
                 string xd3 = Path.GetTempFileName();
                 File.WriteAllBytes(xd3, await http.GetByteArrayAsync(server.BaseUrl + "/s3/" + ticket.Files.Single(f => f.FileName == "DT_17.xd3").Id));
                 var loaded = new GTD();
+                loaded.Goodys.Clear();
                 loaded.LoadFromFile(xd3);
                 File.Delete(xd3);
                 Assert.AreEqual("0012345", loaded.gA.Num);

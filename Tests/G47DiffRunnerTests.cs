@@ -202,6 +202,7 @@ namespace Tests
         private static GTD Gtd(params decimal[][] goods)
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             for (int i = 0; i < goods.Length; i++)
             {
                 var goody = new GTDGoody(gtd) { GoodyNum = i + 1, g33 = "8703" };

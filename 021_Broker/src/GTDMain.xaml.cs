@@ -970,11 +970,11 @@ namespace Broker
 
         private void OpenG18ResolutionOne()
         {
-            Broker.Transit.eG18 form = new Broker.Transit.eG18();
+            Broker.GTD.eG18 form = new Broker.GTD.eG18();
             Binding DSBinding = new Binding("g18");
             DSBinding.Source = this.DataSource;
             DSBinding.Mode = BindingMode.TwoWay;
-            form.SetBinding(Broker.Transit.eG18.DataSourceProperty, DSBinding);
+            form.SetBinding(Broker.GTD.eG18.DataSourceProperty, DSBinding);
             this.fLayerManager.AddLayer((int)Canvas.GetLeft(this.canvas18) + 10, (int)Canvas.GetTop(this.canvas18) + 10, form, this.g18_1);
             System.Windows.Input.FocusManager.SetFocusedElement(System.Windows.Input.FocusManager.GetFocusScope(form), form.eTransportModeCode);
         }
@@ -999,7 +999,7 @@ namespace Broker
             }
 
             FrameworkElement fe = (FrameworkElement)Keyboard.FocusedElement;
-            if (fe == g18_1 && fLayerManager.ActiveLayer.GetType() != typeof(Broker.Transit.eG18) && fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.R2.G18Components.eG18_R2))
+            if (fe == g18_1 && fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.eG18) && fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.R2.G18Components.eG18_R2))
             {
                 Open18();
                 return;
@@ -2141,7 +2141,7 @@ namespace Broker
                                                                                                 }
                                                                                                 else
                                                                                                 {
-                                                                                                    if (fLayerManager.GetFirstLayer() is Broker.Transit.eG18 || fLayerManager.GetFirstLayer() is Broker.GTD.R2.G18Components.eG18_R2)
+                                                                                                    if (fLayerManager.GetFirstLayer() is Broker.GTD.eG18 || fLayerManager.GetFirstLayer() is Broker.GTD.R2.G18Components.eG18_R2)
                                                                                                     {
                                                                                                         Helper.OpenInstruction(this.DataSource, "g18");
                                                                                                     }

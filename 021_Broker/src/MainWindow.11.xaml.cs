@@ -42,7 +42,6 @@ using Broker.GTD;
 using Broker.KDTKTS;
 using Broker.KTS;
 using W = System.Windows;
-using G18 = BrokerDataClasses.Transit.G18;
 using Stat;
 using ProxySettingsProvider;
 using BaseDict;

@@ -59,7 +59,15 @@ namespace BrokerDataClasses
             object loaded;
             using (var reader = new System.IO.StringReader("<Root>" + innerXml + "</Root>"))
             {
-                loaded = serializer.Deserialize(reader);
+                IsReading = true;
+                try
+                {
+                    loaded = serializer.Deserialize(reader);
+                }
+                finally
+                {
+                    IsReading = false;
+                }
             }
             foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
             {

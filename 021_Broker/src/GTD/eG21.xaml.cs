@@ -17,9 +17,6 @@ using Broker.Helpers;
 
 namespace Broker.GTD
 {
-	using G18 = BrokerDataClasses.Transit.G18;
-	using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
-
 	/// <summary>
 	/// Логика взаимодействия для eG21.xaml
 	/// </summary>

@@ -4,8 +4,6 @@ using BrokerDataClasses;
 
 namespace Broker.Helpers
 {
-    using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
-
     /// <summary>
     /// Keeps TransportKindCode and Type in step by using reference dictionary 58.
     /// </summary>

@@ -13,7 +13,6 @@ using BrokerDataClasses.KDTKTS;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Spr;
 using BrokerDataClasses.Static;
-using eG18 = Broker.Transit.eG18;
 using Broker.GTD;
 using Broker.GTD.R2;
 using Broker.GTD.R2.G14Components;

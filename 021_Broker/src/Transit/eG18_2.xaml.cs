@@ -10,6 +10,7 @@ using BrokerDataClasses.Transit;
 using DevExpress.Xpf.Editors;
 using Sector.Core;
 using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
+using G18 = BrokerDataClasses.Transit.G18;
 
 namespace Broker.Transit
 {

@@ -8,6 +8,7 @@ using BrokerDataClasses;
 using static BrokerDataClasses.AppData;
 using BrokerDataClasses.Transit;
 using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
+using G18 = BrokerDataClasses.Transit.G18;
 
 namespace Broker.Transit
 {

@@ -16,6 +16,7 @@ using DevExpress.Xpf.Grid;
 using Sector.Core;
 using CustomColumnDisplayTextEventArgs = DevExpress.Xpf.Grid.CustomColumnDisplayTextEventArgs;
 using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
+using G18 = BrokerDataClasses.Transit.G18;
 
 #endregion
 

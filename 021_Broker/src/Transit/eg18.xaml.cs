@@ -7,6 +7,7 @@ using BrokerDataClasses;
 using DevExpress.Xpf.Grid;
 using BrokerDataClasses.Transit;
 using TransportMeans = BrokerDataClasses.Transit.TransportMeans;
+using G18 = BrokerDataClasses.Transit.G18;
 
 namespace Broker.Transit
 {

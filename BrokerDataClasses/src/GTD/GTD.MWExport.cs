@@ -5,7 +5,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Графа 21: транспортное средство на границе.
         /// </summary>
-        public Transit.G18 g21 { get; set; } = new Transit.G18();
+        public G18 g21 { get; set; } = new G18();
 
         /// <summary>
         /// Графа 17: страна назначения.

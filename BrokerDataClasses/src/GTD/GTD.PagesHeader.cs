@@ -39,7 +39,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Графа 18: транспортное средство при отправлении (прибытии).
         /// </summary>
-        public Transit.G18 g18 { get; set; } = new Transit.G18();
+        public G18 g18 { get; set; } = new G18();
 
         /// <summary>
         /// Графа 27: место погрузки (разгрузки).

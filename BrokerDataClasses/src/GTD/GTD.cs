@@ -13,16 +13,14 @@ namespace BrokerDataClasses
         {
             TableCosts = new TableCosts { MainObject = this };
             Regime.MainObject = this;
+            // Новая ДТ сразу с первым товаром; у читаемой из XML товары - те, что в XML.
+            if (GetType() == typeof(GTD) && !DocumentXml.IsReading)
+                Goodys.Add(new GTDGoody(this));
         }
 
-        /// <summary>
-        /// Новая декларация: в ней сразу есть первый товар (пустой GTD() - оболочка, которую
-        /// заполняет загрузка).
-        /// </summary>
         public GTD(object data, object owner)
             : this()
         {
-            Goodys.Add(new GTDGoody(this));
         }
 
         /// <summary>

@@ -1,9 +1,8 @@
-using System.Xml.Serialization;
 using Sector.Core;
 
 namespace BrokerDataClasses
 {
-    public partial class TransportMeans
+    public partial class TransportMeans : SaveObject
     {
         public TransportMeans()
         {
@@ -14,9 +13,5 @@ namespace BrokerDataClasses
         {
             MainObject = mainObject;
         }
-
-        /// <summary>Документ, которому принадлежит транспортное средство.</summary>
-        [XmlIgnore]
-        public SaveObject MainObject { get; set; }
     }
 }

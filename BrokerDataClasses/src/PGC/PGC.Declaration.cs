@@ -10,6 +10,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         public GTD AsDeclaration()
         {
             GTD gtd = new GTD { CurrencyList = CurrencyList, gB = gB };
+            gtd.Goodys.Clear();
             foreach (PGCGoody goody in Goodys)
                 gtd.Goodys.Add(goody);
             return gtd;

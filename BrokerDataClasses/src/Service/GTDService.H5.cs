@@ -224,17 +224,17 @@ namespace BrokerDataClasses.Service
         /// вид прицепа в TransportKindCode) - в отдельные средства: тягач своей строкой, за ним
         /// прицепы с видом (строками тягача), прицепы без вида - отдельными средствами.
         /// </summary>
-        private static void SplitTrailers(Transit.G18 graph)
+        private static void SplitTrailers(G18 graph)
         {
             if (graph == null || !graph.List.Any(m => !m.TransportSign))
                 return;
-            var rows = new List<Transit.TransportMeans>();
+            var rows = new List<TransportMeans>();
             foreach (var group in graph.List.GroupBy(m => m.TransportIdentifier).ToList())
             {
-                rows.Add(new Transit.TransportMeans(graph.MainObject) { TransportIdentifier = group.Key, TransportSign = true });
-                foreach (Transit.TransportMeans trailer in group.Where(m => !string.IsNullOrEmpty(m.ActiveTransportIdentifier) && !string.IsNullOrWhiteSpace(m.TransportKindCode)))
+                rows.Add(new TransportMeans(graph.MainObject) { TransportIdentifier = group.Key, TransportSign = true });
+                foreach (TransportMeans trailer in group.Where(m => !string.IsNullOrEmpty(m.ActiveTransportIdentifier) && !string.IsNullOrWhiteSpace(m.TransportKindCode)))
                 {
-                    rows.Add(new Transit.TransportMeans(graph.MainObject)
+                    rows.Add(new TransportMeans(graph.MainObject)
                     {
                         TransportIdentifier = group.Key,
                         ActiveTransportIdentifier = trailer.ActiveTransportIdentifier,
@@ -242,11 +242,11 @@ namespace BrokerDataClasses.Service
                         TransportSign = false
                     });
                 }
-                foreach (Transit.TransportMeans trailer in group.Where(m => !string.IsNullOrEmpty(m.ActiveTransportIdentifier) && string.IsNullOrWhiteSpace(m.TransportKindCode)))
-                    rows.Add(new Transit.TransportMeans(graph.MainObject) { TransportIdentifier = trailer.ActiveTransportIdentifier, TransportSign = true });
+                foreach (TransportMeans trailer in group.Where(m => !string.IsNullOrEmpty(m.ActiveTransportIdentifier) && string.IsNullOrWhiteSpace(m.TransportKindCode)))
+                    rows.Add(new TransportMeans(graph.MainObject) { TransportIdentifier = trailer.ActiveTransportIdentifier, TransportSign = true });
             }
             graph.List.Clear();
-            foreach (Transit.TransportMeans row in rows)
+            foreach (TransportMeans row in rows)
                 graph.List.Add(row);
         }
 

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using BrokerDataClasses.Transit;
+using BrokerDataClasses;
 
 namespace Broker.GTD.R2.G21Components
 {
