@@ -8,7 +8,22 @@ namespace BrokerDataClasses
     /// </summary>
     public partial class G31_10
     {
-        public bool MarkingCodeTypeFlag { get; set; }
+        private bool fMarkingCodeTypeFlag;
+
+        /// <summary>
+        /// Признак вида кода маркировки; его изменение (не повтор того же значения) - правка графы 31 товара.
+        /// </summary>
+        public bool MarkingCodeTypeFlag
+        {
+            get { return fMarkingCodeTypeFlag; }
+            set
+            {
+                if (fMarkingCodeTypeFlag == value)
+                    return;
+                fMarkingCodeTypeFlag = value;
+                (MainObject?.MainObject as GTDGoody)?.DoG31Changed();
+            }
+        }
 
         public System.ComponentModel.BindingList<CIMRange> CIM { get; set; } = new System.ComponentModel.BindingList<CIMRange>();
 

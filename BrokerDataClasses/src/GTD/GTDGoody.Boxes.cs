@@ -16,6 +16,7 @@ namespace BrokerDataClasses
         internal void SetBoxesOwner()
         {
             g31.MainObject = this;
+            g31.G31_10.MainObject = g31;
             g36.MainObject = this;
             g44.MainObject = this;
         }

@@ -18,6 +18,7 @@ namespace BrokerDataClasses
         {
             MainObject = gtd;
             SetProcedureDefaults(Direction.Import, null);
+            SetNewGoodyTaxDefault();
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ namespace BrokerDataClasses.KDT
     /// <summary>
     /// Товар КДТ; MainObject - КДТ.
     /// </summary>
-    public class KDTGoody : GTDGoody
+    public partial class KDTGoody : GTDGoody
     {
         /// <summary>
         /// Товар КДТ: графа 47 - строки до и после корректировки.
