@@ -120,7 +120,6 @@ namespace Tests
             {
                 gtd.SaveToFileFromXmlProperties(file).Wait();
                 var opened = new GTD();
-                opened.Goodys.Clear();
                 opened.LoadFromFile(file);
 
                 Assert.AreEqual(gtd.BuildXmlProperties(), opened.BuildXmlProperties());

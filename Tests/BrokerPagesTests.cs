@@ -58,7 +58,6 @@ namespace Tests
             GTD gtd = new GTD();
             gtd.Goodys.Clear();
             GTD loaded = new GTD();
-            loaded.Goodys.Clear();
             AddGoody(loaded, "1", 1, 10);
             gtd.Goodys = loaded.Goodys;
 

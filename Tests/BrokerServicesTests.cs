@@ -200,7 +200,6 @@ namespace Tests
                 string xd3 = Path.GetTempFileName();
                 File.WriteAllBytes(xd3, await http.GetByteArrayAsync(server.BaseUrl + "/s3/" + ticket.Files.Single(f => f.FileName == "DT_17.xd3").Id));
                 var loaded = new GTD();
-                loaded.Goodys.Clear();
                 loaded.LoadFromFile(xd3);
                 File.Delete(xd3);
                 Assert.AreEqual("0012345", loaded.gA.Num);
