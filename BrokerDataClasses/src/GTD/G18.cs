@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Linq;
+using System.Xml.Serialization;
 using Sector.Core;
 
 namespace BrokerDataClasses
@@ -47,6 +48,13 @@ namespace BrokerDataClasses
                 fOnlyQnt = value;
                 DoPropertyChanged(nameof(OnlyQnt));
             }
+        }
+
+        /// <summary>Код страны регистрации (первого) транспортного средства.</summary>
+        [XmlIgnore]
+        public string CountryCode
+        {
+            get { return List.FirstOrDefault()?.Country.Code; }
         }
 
         /// <summary>
