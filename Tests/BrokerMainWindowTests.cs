@@ -79,6 +79,7 @@ namespace Tests
         public void Notification130GroupsGoodsBySubpoint()
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             for (int i = 0; i < 3; i++)
                 gtd.Goodys.Add(new GTDGoody { ID = Guid.NewGuid(), g33 = "000000000" + i });
             var subpoints = new System.Collections.Generic.Dictionary<Guid, string>
@@ -111,6 +112,7 @@ namespace Tests
         public void DeclarationSavedAsXd3OpensEqual()
         {
             var gtd = new GTD { ID = Guid.NewGuid(), NumID = "DT-1", Resolution = 2 };
+            gtd.Goodys.Clear();
             AddGoody(gtd, "8471300000", 10, 100);
             AddGoody(gtd, "6403990000", 4, 40);
             gtd.gB.List.Add(new GBItem(gtd.gB) { PaymentCode = "1010", PaymentAmount = 5 });
@@ -141,6 +143,7 @@ namespace Tests
         public void KdtFromDeclarationMergesIntoCopy()
         {
             var gtd = new GTD { ID = Guid.NewGuid() };
+            gtd.Goodys.Clear();
             AddGoody(gtd, "8471300000", 10, 100);
             AddGoody(gtd, "6403990000", 4, 40);
             var kdt = new BrokerDataClasses.KDT.KDT();

@@ -75,6 +75,7 @@ namespace Tests
         private GTD LocalDeclaration()
         {
             var gtd = new GTD { ID = Guid.NewGuid(), NumID = "17" };
+            gtd.Goodys.Clear();
             gtd.gA.TO = "55201";
             gtd.gA.Num = "0012345";
             gtd.Regime.Direction = Direction.Export;
