@@ -57,6 +57,7 @@ namespace Tests
         private static GTD Declaration(decimal amount)
         {
             var gtd = new GTD();
+            gtd.Goodys.Clear();
             foreach (int n in new[] { 1, 2 })
             {
                 var goody = new GTDGoody(gtd) { ID = Guid.NewGuid(), g45 = 100m };
