@@ -12,6 +12,9 @@ namespace BrokerDataClasses.Reports
         Transit,
 
         /// <summary>ДТ по лицам, заполнившим гр. 54.</summary>
-        Declarants
+        Declarants,
+
+        /// <summary>Страховой календарь: такого отчёта в списке программы (ReportList) нет, GetReport его не находит.</summary>
+        InsuranceCalendar
     }
 }
