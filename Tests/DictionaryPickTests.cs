@@ -27,5 +27,37 @@ namespace Tests
 			Assert.AreEqual("USD", currency.CurrencyCode);
 			Assert.AreEqual("Доллар США", currency.Name);
 		}
+
+		/// <summary>
+		/// The box-47 row, box 37 and the KATO/category picks (a participant's ITN, its branch's,
+		/// box 50's own fields) take the record's code, the row's currency and unit their names too,
+		/// an address the KATO record's region.
+		/// </summary>
+		[TestMethod]
+		public void PickedCodeGoesToTheFieldThePageShows()
+		{
+			G47Item row = new G47Item();
+			foreach (object rec in new object[] { new sprKVTPRec { Code = "1010" }, new sprPaymentSpecificRec { Code = "ИУ" },
+				new sprCurrencyRec { Code = "978", Name = "Евро" }, new sprUnitsRec { Code = "166", Name = "Килограмм" } })
+				((SaveObject)row).Assign(rec);
+			CollectionAssert.AreEqual(new[] { "1010", "ИУ", "978", "Евро", "166", "Килограмм" }, new[] { row.PaymentModeCode,
+				row.PaymentCode, row.RateCurrencyCode2, row.RateCurrencyName2, row.RateTNVEDQualifierCode2, row.RateTNVEDQualifierName2 });
+
+			G37 g37 = new G37();
+			((SaveObject)(object)g37).Assign(new sprRegimeRec { Code = "80" });
+			Assert.AreEqual("80", g37.G37_1);
+
+			Declarant declarant = new Declarant();
+			((SaveObject)declarant).Assign(new sprKatoRec { Code = "751110000" });
+			((SaveObject)declarant.BranchDescription).Assign(new sprKategoriiRec { Code = "2" });
+			Assert.AreEqual("751110000", declarant.ITN.Kato);
+			Assert.AreEqual("2", declarant.BranchDescription.ITN.Kat);
+
+			G50_OrgData g50 = new G50_OrgData();
+			((SaveObject)g50).Assign(new sprKatoRec { Code = "751110000" });
+			Assert.AreEqual("751110000", g50.KATO);
+			((SaveObject)g50.Address).Assign(new sprKatoRec { Code = "750000000", Name = "Алматы" });
+			Assert.AreEqual("Алматы", g50.Address.Region);
+		}
 	}
 }

@@ -3,7 +3,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Участник графы 50 (организация или физическое лицо) с РНН, категорией и КАТО.
     /// </summary>
-    public class G50_OrgData : Declarant
+    public partial class G50_OrgData : Declarant
     {
         public string RNN { get; set; }
 

@@ -32,11 +32,19 @@ namespace BrokerDataClasses
         public AddressContacts Contacts { get; set; } = new AddressContacts();
     
         /// <summary>
-        /// Копирует адрес (код и название страны - в свой объект страны, контакты - в свои).
+        /// Копирует адрес (код и название страны - в свой объект страны, контакты - в свои);
+        /// запись КАТО, выбранная по ссылке «Область», даёт область и её код.
         /// </summary>
         public override void Assign(object source)
         {
             Address address = source as Address;
+            if (source is Spr.sprKatoRec kato)
+            {
+                Region = kato.Name;
+                RegionCode = kato.Code;
+                DoPropertyChanged(nameof(Region));
+                return;
+            }
             if (address == null)
             {
                 base.Assign(source);

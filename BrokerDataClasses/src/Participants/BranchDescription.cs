@@ -6,7 +6,7 @@ namespace BrokerDataClasses
     /// Обособленное подразделение (филиал) участника: наименование, БИН, КПП, язык, номера и
     /// адрес.
     /// </summary>
-    public class BranchDescription : SaveObject
+    public partial class BranchDescription : SaveObject
     {
         public BranchDescription()
         {

@@ -84,6 +84,10 @@ namespace BrokerDataClasses
                 case Spr.sprForeignPersonsRec rec:
                     AssignRecord(rec.Name, rec.KrName, rec.IsFiz, rec.OKPO, rec.ITN, rec.Address);
                     break;
+                case Spr.sprKatoRec _:
+                case Spr.sprKategoriiRec _:
+                    ITN.Assign(source);
+                    break;
                 default:
                     base.Assign(source);
                     break;
