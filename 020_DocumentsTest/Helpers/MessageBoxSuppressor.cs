@@ -19,11 +19,7 @@ namespace UnitTests
 		{
 			OK = 1,
 			Cancel = 2,
-			Abort = 3,
-			Retry = 4,
-			Ignore = 5,
-			Yes = 6,
-			No = 7
+			Yes = 6
 		}
 
 		private const uint WM_COMMAND = 0x0111;

@@ -51,11 +51,13 @@ namespace BrokerDataClasses.Service.G47Recalc.Shadow
             }
 
             bool useNewMechanism = G47RecalcRouting.UseNewMechanism;
+            var chooseRate = UIService.ChooseRateDelegate;
             var selectRates = UIService.SelectRatesDelegate;
             var loadRates = UIService.IsNeedLoadRatesFromDBDelegate;
             var clearPayments = UIService.NeedClearPaymentsDelegate;
             var massAntiDump = UIService.MassAntiDumpDelegate;
             var rateConflicts = UIService.RateConflictsDelegate;
+            UIService.ChooseRateDelegate = request => Choose(request.Rates);
             UIService.SelectRatesDelegate = (type, goodyNum, tnved, rates) => Choose(rates);
             UIService.IsNeedLoadRatesFromDBDelegate = (message, caption, button, icon) => MessageBoxResult.No;
             UIService.NeedClearPaymentsDelegate = (message, caption, button, icon) => MessageBoxResult.No;
@@ -87,6 +89,7 @@ namespace BrokerDataClasses.Service.G47Recalc.Shadow
             finally
             {
                 G47RecalcRouting.UseNewMechanism = useNewMechanism;
+                UIService.ChooseRateDelegate = chooseRate;
                 UIService.SelectRatesDelegate = selectRates;
                 UIService.IsNeedLoadRatesFromDBDelegate = loadRates;
                 UIService.NeedClearPaymentsDelegate = clearPayments;
