@@ -26,15 +26,19 @@ namespace Broker
             Owner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
 
             TabControl tabs = new TabControl();
-            foreach (Type group in typeof(AppData.Properties).GetNestedTypes().OrderBy(t => t.Name))
+            // Группы - вложенные классы AppData.Properties (статические настройки) и её объекты настроек (G47...).
+            var groups = typeof(AppData.Properties).GetNestedTypes().Select(t => new { t.Name, Type = t, Target = (object)null })
+                .Concat(typeof(AppData.Properties).GetProperties(BindingFlags.Public | BindingFlags.Static)
+                    .Select(p => new { p.Name, Type = p.PropertyType, Target = p.GetValue(null, null) }));
+            foreach (var group in groups.OrderBy(g => g.Name))
             {
-                PropertyInfo[] properties = group.GetProperties(BindingFlags.Public | BindingFlags.Static)
+                PropertyInfo[] properties = group.Type.GetProperties(BindingFlags.Public | (group.Target == null ? BindingFlags.Static : BindingFlags.Instance))
                     .Where(p => p.CanRead && p.CanWrite && IsEditable(p.PropertyType)).ToArray();
                 if (properties.Length == 0)
                     continue;
                 StackPanel panel = new StackPanel { Margin = new Thickness(5) };
                 foreach (PropertyInfo property in properties)
-                    panel.Children.Add(CreateRow(property));
+                    panel.Children.Add(CreateRow(property, group.Target));
                 tabs.Items.Add(new TabItem { Header = group.Name, Content = new ScrollViewer { Content = panel } });
             }
 
@@ -58,20 +62,20 @@ namespace Broker
                    || type == typeof(double) || type == typeof(DateTime) || type.IsEnum;
         }
 
-        private FrameworkElement CreateRow(PropertyInfo property)
+        private FrameworkElement CreateRow(PropertyInfo property, object target)
         {
-            object value = property.GetValue(null, null);
+            object value = property.GetValue(target, null);
             if (property.PropertyType == typeof(bool))
             {
                 CheckBox check = new CheckBox { Content = property.Name, IsChecked = (bool)value, Margin = new Thickness(2) };
-                fApply.Add(() => property.SetValue(null, check.IsChecked == true, null));
+                fApply.Add(() => property.SetValue(target, check.IsChecked == true, null));
                 return check;
             }
             DockPanel row = new DockPanel { Margin = new Thickness(2) };
             TextBlock label = new TextBlock { Text = property.Name, Width = 250, VerticalAlignment = VerticalAlignment.Center };
             TypeConverter converter = TypeDescriptor.GetConverter(property.PropertyType);
             TextBox text = new TextBox { Text = converter.ConvertToString(value) };
-            fApply.Add(() => property.SetValue(null, converter.ConvertFromString(text.Text), null));
+            fApply.Add(() => property.SetValue(target, converter.ConvertFromString(text.Text), null));
             row.Children.Add(label);
             row.Children.Add(text);
             return row;
