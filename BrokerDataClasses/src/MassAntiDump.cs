@@ -3,8 +3,7 @@ using System.Windows;
 namespace BrokerDataClasses
 {
     /// <summary>
-    /// Ответ на вопрос о массовом выборе антидемпинговой пошлины (текст вопроса). Свой тип делегата, а не
-    /// Func&lt;string, MessageBoxResult&gt;: поле такого типа UIService загружается и без WPF.
+    /// Ответ на вопрос о массовом выборе антидемпинговой пошлины (текст вопроса).
     /// </summary>
     public delegate MessageBoxResult MassAntiDump(string message);
 }
