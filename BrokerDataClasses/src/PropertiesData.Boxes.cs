@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace BrokerDataClasses
@@ -49,13 +50,9 @@ namespace BrokerDataClasses
                 fNamedValues.Remove(name);
             else
                 fNamedValues[name] = value;
-            foreach (Type group in typeof(AppData.Properties).GetNestedTypes())
+            foreach (var setting in Settings().Where(s => s.Value.Property.Name == name))
             {
-                PropertyInfo property = group.GetProperty(name, BindingFlags.Public | BindingFlags.Static);
-                if (property != null && property.CanWrite)
-                {
-                    property.SetValue(null, value, null);
-                }
+                setting.Value.Property.SetValue(setting.Value.Target, value, null);
             }
         }
     }

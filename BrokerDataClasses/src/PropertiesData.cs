@@ -54,13 +54,13 @@ namespace BrokerDataClasses
             {
                 Values[property.Id] = property.Value;
             }
-            foreach (KeyValuePair<int, PropertyInfo> setting in Settings())
+            foreach (var setting in Settings())
             {
                 if (!Values.TryGetValue(setting.Key, out string value))
                     continue;
                 try
                 {
-                    setting.Value.SetValue(null, value == null ? null : TypeDescriptor.GetConverter(setting.Value.PropertyType).ConvertFromInvariantString(value), null);
+                    setting.Value.Property.SetValue(setting.Value.Target, value == null ? null : TypeDescriptor.GetConverter(setting.Value.Property.PropertyType).ConvertFromInvariantString(value), null);
                 }
                 catch (Exception)
                 {
@@ -75,24 +75,30 @@ namespace BrokerDataClasses
         public static DbProperty[] Snapshot()
         {
             Dictionary<int, string> dataTypes = new Dictionary<int, string>();
-            foreach (KeyValuePair<int, PropertyInfo> setting in Settings())
+            foreach (var setting in Settings())
             {
-                object value = setting.Value.GetValue(null, null);
-                Values[setting.Key] = value == null ? null : TypeDescriptor.GetConverter(setting.Value.PropertyType).ConvertToInvariantString(value);
-                dataTypes[setting.Key] = setting.Value.PropertyType.Name;
+                object value = setting.Value.Property.GetValue(setting.Value.Target, null);
+                Values[setting.Key] = value == null ? null : TypeDescriptor.GetConverter(setting.Value.Property.PropertyType).ConvertToInvariantString(value);
+                dataTypes[setting.Key] = setting.Value.Property.PropertyType.Name;
             }
             return Values.Select(v => new DbProperty { Id = v.Key, Value = v.Value, DataType = dataTypes.TryGetValue(v.Key, out string type) ? type : typeof(string).Name }).ToArray();
         }
 
-        /// <summary>Настройки AppData.Properties (по группам), чьё имя есть в PropertyIdentifier, по номеру.</summary>
-        private static IEnumerable<KeyValuePair<int, PropertyInfo>> Settings()
+        /// <summary>
+        /// Настройки AppData.Properties, чьё имя есть в PropertyIdentifier, по номеру: свойства групп (вложенных классов)
+        /// и объектов настроек (AppData.Properties.G47...); Target - объект настроек, у свойства группы - null.
+        /// </summary>
+        private static IEnumerable<KeyValuePair<int, (PropertyInfo Property, object Target)>> Settings()
         {
-            foreach (Type group in typeof(AppData.Properties).GetNestedTypes())
+            var groups = typeof(AppData.Properties).GetNestedTypes().Select(g => (Type: g, Target: (object)null))
+                .Concat(typeof(AppData.Properties).GetProperties(BindingFlags.Public | BindingFlags.Static)
+                    .Select(p => p.GetValue(null, null)).Where(o => o != null).Select(o => (Type: o.GetType(), Target: o)));
+            foreach (var group in groups)
             {
-                foreach (PropertyInfo property in group.GetProperties(BindingFlags.Public | BindingFlags.Static))
+                foreach (PropertyInfo property in group.Type.GetProperties(BindingFlags.Public | (group.Target == null ? BindingFlags.Static : BindingFlags.Instance)))
                 {
-                    if (property.CanRead && property.CanWrite && Enum.TryParse(property.Name, true, out PropertyIdentifier id))
-                        yield return new KeyValuePair<int, PropertyInfo>((int)id, property);
+                    if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0 && Enum.TryParse(property.Name, true, out PropertyIdentifier id))
+                        yield return new KeyValuePair<int, (PropertyInfo, object)>((int)id, (property, group.Target));
                 }
             }
         }
