@@ -137,11 +137,12 @@ namespace BrokerDataClasses
         /// графы 40 (ставка на дату её документа, основа - её таможенная стоимость), иначе одна строка по выбранной ставке;
         /// НДС, который процедура не исчисляет (ИМ70 с ZZ), - без строк.
         /// С преференцией по НДС с коэффициентом 0 строка - условно начисленная (УН) и к ней строка преференции (УМ) без суммы.
+        /// Строки КДТ и КДТ-КТС (свои типы строк, G47ItemKdt и G47ItemKDTKTS) не строятся.
         /// </summary>
         private void CalcNdsLines()
         {
             GTD gtd = MainObject as GTD;
-            if (gtd == null || !gtd.AutoCalcG47)
+            if (gtd == null || !gtd.AutoCalcG47 || gtd is KDT.KDT || gtd is KDTKTS.KDTKTS)
                 return;
             foreach (G47Item item in g47.List.Where(i => i.PaymentType == PaymentType.Nds).ToList())
                 g47.List.Remove(item);

@@ -8,17 +8,12 @@ namespace BrokerDataClasses.Service.G47Recalc
     /// </summary>
     public sealed class G47RecalcSession : IDisposable
     {
-        private Action fOnDispose;
-
-        internal G47RecalcSession(Action onDispose)
+        internal G47RecalcSession()
         {
-            fOnDispose = onDispose;
         }
 
         public void Dispose()
         {
-            fOnDispose?.Invoke();
-            fOnDispose = null;
         }
     }
 }
