@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using BrokerDataClasses;
+using BrokerDataClasses.KDTKTS;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace Tests
@@ -46,6 +48,16 @@ namespace Tests
             Assert.IsFalse(NdsRatesContext.HasReducedRate("8360408844", new string[0]));
             Assert.AreEqual(12m, NdsRatesContext.GetBaseRate(new DateTime(2025, 6, 1), "8359000000").TaxAdvalor);
             Assert.AreEqual(16m, NdsRatesContext.GetBaseRate(new DateTime(2026, 2, 1), "8359000000").TaxAdvalor);
+        }
+
+        [TestMethod]
+        public void CalcG47Lines_KdtKtsGoody_KeepsOnlyItsOwnRowType()
+        {
+            var goody = new KDTKTSGoody(new KDTKTS { IsLoaded = true }) { IsLoaded = true };
+
+            goody.CalcG47Lines(true);
+
+            Assert.IsTrue(goody.g47.List.All(i => i is G47ItemKDTKTS));
         }
     }
 }
