@@ -398,7 +398,7 @@ namespace Broker.KDTKTS
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            G47ItemKdt item = (G47ItemKdt)value;
+            G47Item item = (G47Item)value;
             if (item.ComparisonOperationsSign == "2")
             {
                 if (item.RateTotal < item.RateTotal2)
@@ -428,7 +428,7 @@ namespace Broker.KDTKTS
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            G47ItemKdt item = (G47ItemKdt)value;
+            G47Item item = (G47Item)value;
             if (item.ComparisonOperationsSign == "2")
             {
                 if (item.RateTotal > item.RateTotal2)
