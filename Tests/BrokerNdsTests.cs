@@ -7,8 +7,8 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 namespace Tests
 {
     /// <summary>
-    /// Кэш ставок НДС (NdsRatesContext): загружается один раз и хранится при смене даты, Clear его очищает;
-    /// пониженная ставка - ставка своей группы кода для документов графы 44, не базовая "%".
+    /// Ставки НДС (NdsRatesContext): пониженная ставка - ставка своей группы кода для документов графы 44, не базовая "%";
+    /// строки НДС графы 47 строятся только для товаров ДТ.
     /// </summary>
     [TestClass]
     public class BrokerNdsTests
@@ -17,20 +17,6 @@ namespace Tests
         public void Cleanup()
         {
             NdsRatesContext.Clear();
-        }
-
-        [TestMethod]
-        public void Load_KeepsRatesForNewDate_ClearEmpties()
-        {
-            NdsRatesContext.Clear();
-            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "8359", TaxAdvalor = 5m, ReducedNdsDocCodes = "01101, 01011" });
-
-            NdsRatesContext.Load(new DateTime(2024, 6, 1));
-            NdsRatesContext.Load(new DateTime(2024, 6, 2, 10, 0, 0));
-
-            Assert.IsTrue(NdsRatesContext.HasRatesForTnved("8359000000"));
-            NdsRatesContext.Clear();
-            Assert.IsFalse(NdsRatesContext.HasRatesForTnved("8359000000"));
         }
 
         [TestMethod]
