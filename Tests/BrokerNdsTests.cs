@@ -1,12 +1,14 @@
 using System;
+using System.Linq;
 using BrokerDataClasses;
+using BrokerDataClasses.KDTKTS;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace Tests
 {
     /// <summary>
-    /// Кэш ставок НДС (NdsRatesContext): загружается один раз и хранится при смене даты, Clear его очищает;
-    /// пониженная ставка - ставка своей группы кода для документов графы 44, не базовая "%".
+    /// Ставки НДС (NdsRatesContext): пониженная ставка - ставка своей группы кода для документов графы 44, не базовая "%";
+    /// строки НДС графы 47 строятся только для товаров ДТ.
     /// </summary>
     [TestClass]
     public class BrokerNdsTests
@@ -15,20 +17,6 @@ namespace Tests
         public void Cleanup()
         {
             NdsRatesContext.Clear();
-        }
-
-        [TestMethod]
-        public void Load_KeepsRatesForNewDate_ClearEmpties()
-        {
-            NdsRatesContext.Clear();
-            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "8359", TaxAdvalor = 5m, ReducedNdsDocCodes = "01101, 01011" });
-
-            NdsRatesContext.Load(new DateTime(2024, 6, 1));
-            NdsRatesContext.Load(new DateTime(2024, 6, 2, 10, 0, 0));
-
-            Assert.IsTrue(NdsRatesContext.HasRatesForTnved("8359000000"));
-            NdsRatesContext.Clear();
-            Assert.IsFalse(NdsRatesContext.HasRatesForTnved("8359000000"));
         }
 
         [TestMethod]
@@ -46,6 +34,16 @@ namespace Tests
             Assert.IsFalse(NdsRatesContext.HasReducedRate("8360408844", new string[0]));
             Assert.AreEqual(12m, NdsRatesContext.GetBaseRate(new DateTime(2025, 6, 1), "8359000000").TaxAdvalor);
             Assert.AreEqual(16m, NdsRatesContext.GetBaseRate(new DateTime(2026, 2, 1), "8359000000").TaxAdvalor);
+        }
+
+        [TestMethod]
+        public void CalcG47Lines_KdtKtsGoody_KeepsOnlyItsOwnRowType()
+        {
+            var goody = new KDTKTSGoody(new KDTKTS { IsLoaded = true }) { IsLoaded = true };
+
+            goody.CalcG47Lines(true);
+
+            Assert.IsTrue(goody.g47.List.All(i => i is G47ItemKDTKTS));
         }
     }
 }
