@@ -352,7 +352,9 @@ namespace Broker.DTS {
 		private void eCurrencyCode_KeyUp(object sender, KeyEventArgs e) {
 			if (e.Key == Key.F2) {
 				DateTime date = BrokerDataClasses.Service.GTDService.GetDocumentDate(this.fDTS);
-				Dictionarys.GetDictionary(12, date).Exec(this.fDTS.CurrencyContractCode, null);
+				CodeName cn = new CodeName { Code = this.fDTS.CurrencyContractCode };
+				Dictionarys.GetDictionary(12, date).Exec(cn, null);
+				this.fDTS.CurrencyContractCode = cn.Code;
 			}
 		}
 

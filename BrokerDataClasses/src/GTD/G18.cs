@@ -8,6 +8,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графы 18/21 ДТ: транспортные средства (основные и прицепы); MainObject - декларация.
     /// </summary>
+    [XmlType("G18Box")]
     public class G18 : SaveObject
     {
         private bool fOnlyQnt;
@@ -24,6 +25,7 @@ namespace BrokerDataClasses
             MainObject = mainObject;
         }
 
+        [XmlArrayItem("TransportMeans")]
         public BindingList<TransportMeans> List { get; set; } = new BindingList<TransportMeans>();
 
         /// <summary>Способ перевозки: позиция в списке, считая с 1 ("" - не выбран).</summary>

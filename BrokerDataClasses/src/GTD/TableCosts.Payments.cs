@@ -146,7 +146,8 @@ namespace BrokerDataClasses
         /// сумма строки в национальной валюте, умноженная на отношение его базы (вес брутто, стоимость) к сумме
         /// баз, округлённая до копеек; остаток округления отдаётся одному товару со своей долей, так что сумма
         /// долей равна сумме строки. Строки, распределяемые вручную, не меняются, их итог - сумма по товарам.
-        /// При расчёте графы 45 из графы 42 (cm42to45, ExcludeMargins) считается и графа 45 (CalcG45).
+        /// При расчёте графы 45 из графы 42 (cm42to45, ExcludeMargins) считается и графа 45 (CalcG45), кроме КТС
+        /// (у КТС в этом режиме из таможенной стоимости считается графа 23, UpdateG23).
         /// </summary>
         public void RecalcGoodys()
         {
@@ -168,7 +169,7 @@ namespace BrokerDataClasses
                     SetGoodyValue(goods[i], total.ChargesAndDeductionsType, shares[i]);
                 }
             }
-            if (CalcCostMode == CalcCostMode.cm42to45 || CalcCostMode == CalcCostMode.ExcludeMargins)
+            if (!IsKTS && (CalcCostMode == CalcCostMode.cm42to45 || CalcCostMode == CalcCostMode.ExcludeMargins))
             {
                 CalcG45(goods);
             }
