@@ -21,5 +21,21 @@ namespace Tests
             Assert.AreEqual("A1", loaded.DT.g18.List[0].TransportIdentifier);
             Assert.AreEqual("T1", loaded.g18.List[0].TransportIdentifier);
         }
+
+        [TestMethod]
+        public void Dts1_OpenedFromFile_RecalculatesG11aInTengeOnEdit()
+        {
+            var dts = new BrokerDataClasses.DTS.DTS1(null, 1, false, null, null) { CurrencyContractRate = 2M };
+            dts.Goodys.Add(new GoodyCost { G11a_1 = 1M, G11a_2 = 2M });
+            var text = new System.Text.StringBuilder();
+            dts.DoSerialize(text);
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<Root>" + text + "</Root>");
+            var opened = new BrokerDataClasses.DTS.DTS1(null, 1, false, null, null);
+            opened.LoadFromXmlNode(doc.DocumentElement);
+            Assert.AreEqual(2M, opened.Goodys[0].G11a_2);
+            opened.Goodys[0].G11a_1 = 5M;
+            Assert.AreEqual(10M, opened.Goodys[0].G11a_2);
+        }
     }
 }

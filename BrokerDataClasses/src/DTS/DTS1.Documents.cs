@@ -12,7 +12,7 @@ namespace BrokerDataClasses.DTS
 
         private BindingList<GoodyCost> fGoodys;
 
-        /// <summary>Товары ДТС (каждый принадлежит ДТС: по её курсу считается графа 11а).</summary>
+        /// <summary>Товары ДТС (каждый принадлежит ДТС и загружен: по её курсу считается графа 11а).</summary>
         public BindingList<GoodyCost> Goodys
         {
             get { return fGoodys ?? (Goodys = new BindingList<GoodyCost>()); }
@@ -24,7 +24,10 @@ namespace BrokerDataClasses.DTS
                 if (fGoodys != null)
                 {
                     foreach (GoodyCost goody in fGoodys)
+                    {
                         goody.MainObject = this;
+                        goody.IsLoaded = true;
+                    }
                     fGoodys.ListChanged += Goodys_ListChanged;
                 }
             }
@@ -33,7 +36,10 @@ namespace BrokerDataClasses.DTS
         private void Goodys_ListChanged(object sender, ListChangedEventArgs e)
         {
             if (e.ListChangedType == ListChangedType.ItemAdded)
+            {
                 fGoodys[e.NewIndex].MainObject = this;
+                fGoodys[e.NewIndex].IsLoaded = true;
+            }
         }
 
         /// <summary>Графа А: отметки таможни.</summary>

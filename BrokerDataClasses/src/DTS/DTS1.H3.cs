@@ -109,7 +109,6 @@ namespace BrokerDataClasses.DTS
                     national != null && national.TryGetValue(type, out Dictionary<GTDGoody, decimal> values) && values.TryGetValue(g, out decimal v) ? v : value(g));
                 GoodyCost cost = new GoodyCost(this) { TNVED = goody.g33, MestoPribitia = MestoPribitia, IsG25FromXmlData = fromXml, IsG25aFromGTD = fromGtd };
                 Goodys.Add(cost);
-                cost.IsLoaded = true;
                 cost.G11a_1 = sum(g => g.g42.Count);
                 cost.G11b = row(ChargesAndDeductionsType.VatUndefined, g => g.TableCostEX11);
                 cost.G13a = row(ChargesAndDeductionsType.ExciseTax, g => g.TableCostG13a);
