@@ -414,7 +414,7 @@ namespace Broker.GTD
 
 		private void bInstruction_Click(object sender, RoutedEventArgs e)
 		{
-			Helper.OpenInstruction(DataSource, "g21");
+			Helper.OpenInstruction(DataSource, "g" + Title.Text);
 		}
 
 		/// <summary>
@@ -502,8 +502,8 @@ namespace Broker.GTD
 
 				var gtd = DataSource?.MainObject as BrokerDataClasses.GTD;
 				bool? isWorkingZone = gtd?.Resolution == 2
-									  && (gtd.g21.TransportModeCode == "31"
-									  || gtd.g21.TransportModeCode == "32");
+									  && (DataSource.TransportModeCode == "31"
+									  || DataSource.TransportModeCode == "32");
 		
 				TrailerTransportHelper.ApplyTrailerCode(CurrentRow, value, isWorkingZone == true, IsLoaded);
 															   
