@@ -19,7 +19,7 @@ namespace BrokerDataClasses
 
         public bool IsCombineDutyAdvalor { get; set; }
 
-        public BindingList<G47Item> List { get; set; } = new BindingList<G47Item>();
+        public G47ItemList List { get; set; } = new G47ItemList();
 
         /// <summary>
         /// Ставка рефинансирования, которую окно расчёта пени предлагает по умолчанию (последняя введённая).
