@@ -50,9 +50,9 @@ namespace BrokerDataClasses
                 fNamedValues.Remove(name);
             else
                 fNamedValues[name] = value;
-            foreach (var setting in Settings().Where(s => s.Value.Property.Name == name))
+            foreach (var setting in AllSettings().Where(s => s.Property.Name == name))
             {
-                setting.Value.Property.SetValue(setting.Value.Target, value, null);
+                setting.Property.SetValue(setting.Target, value, null);
             }
         }
     }

@@ -84,11 +84,21 @@ namespace BrokerDataClasses
             return Values.Select(v => new DbProperty { Id = v.Key, Value = v.Value, DataType = dataTypes.TryGetValue(v.Key, out string type) ? type : typeof(string).Name }).ToArray();
         }
 
-        /// <summary>
-        /// Настройки AppData.Properties, чьё имя есть в PropertyIdentifier, по номеру: свойства групп (вложенных классов)
-        /// и объектов настроек (AppData.Properties.G47...); Target - объект настроек, у свойства группы - null.
-        /// </summary>
+        /// <summary>Настройки AppData.Properties, чьё имя есть в PropertyIdentifier, по номеру.</summary>
         private static IEnumerable<KeyValuePair<int, (PropertyInfo Property, object Target)>> Settings()
+        {
+            foreach (var setting in AllSettings())
+            {
+                if (Enum.TryParse(setting.Property.Name, true, out PropertyIdentifier id))
+                    yield return new KeyValuePair<int, (PropertyInfo, object)>((int)id, setting);
+            }
+        }
+
+        /// <summary>
+        /// Изменяемые настройки AppData.Properties: свойства групп (вложенных классов) и объектов настроек
+        /// (AppData.Properties.G47...); Target - объект настроек, у свойства группы - null.
+        /// </summary>
+        private static IEnumerable<(PropertyInfo Property, object Target)> AllSettings()
         {
             var groups = typeof(AppData.Properties).GetNestedTypes().Select(g => (Type: g, Target: (object)null))
                 .Concat(typeof(AppData.Properties).GetProperties(BindingFlags.Public | BindingFlags.Static)
@@ -97,8 +107,8 @@ namespace BrokerDataClasses
             {
                 foreach (PropertyInfo property in group.Type.GetProperties(BindingFlags.Public | (group.Target == null ? BindingFlags.Static : BindingFlags.Instance)))
                 {
-                    if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0 && Enum.TryParse(property.Name, true, out PropertyIdentifier id))
-                        yield return new KeyValuePair<int, (PropertyInfo, object)>((int)id, (property, group.Target));
+                    if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
+                        yield return (property, group.Target);
                 }
             }
         }
