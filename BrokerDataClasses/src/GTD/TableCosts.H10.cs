@@ -103,7 +103,17 @@ namespace BrokerDataClasses
             {
                 return value;
             }
-            return RoundUtils.Round2(CurrencyList.Convert(code, CurrencyList.NationalCurrency, value), 2, (MainObject as GTD)?.gA.Date);
+            return RoundUtils.Round2(ExactNational(code, value), 2, (MainObject as GTD)?.gA.Date);
+        }
+
+        /// <summary>
+        /// Сумма value в валюте code в национальной валюте по курсам документа, без округления; без валюты или в
+        /// национальной валюте - как есть.
+        /// </summary>
+        private decimal ExactNational(string code, decimal value)
+        {
+            return string.IsNullOrEmpty(code) || code == CurrencyList.NationalCurrency
+                ? value : CurrencyList.Convert(code, CurrencyList.NationalCurrency, value);
         }
 
         /// <summary>

@@ -190,8 +190,7 @@ namespace BrokerDataClasses
             DateTime? date = (MainObject as GTD)?.gA.Date;
             for (int i = 0; i < goods.Count; i++)
             {
-                decimal invoice = string.IsNullOrEmpty(invoiceCode) || invoiceCode == CurrencyList.NationalCurrency
-                    ? goods[i].g42.Count : CurrencyList.Convert(invoiceCode, CurrencyList.NationalCurrency, goods[i].g42.Count);
+                decimal invoice = ExactNational(invoiceCode, goods[i].g42.Count);
                 decimal value;
                 if (finalRounding)
                 {
@@ -231,15 +230,12 @@ namespace BrokerDataClasses
         /// </summary>
         private decimal ExactShare(TotalValue total, List<GTDGoody> goods, int index)
         {
-            string code = total.CurrencyCode;
-            Func<decimal, decimal> national = v => string.IsNullOrEmpty(code) || code == CurrencyList.NationalCurrency
-                ? v : CurrencyList.Convert(code, CurrencyList.NationalCurrency, v);
             if (total.AllocationAlgorithm == AllocationAlgorithm.Manually)
             {
-                return national(GetGoodyValue(goods[index], total.ChargesAndDeductionsType));
+                return ExactNational(total.CurrencyCode, GetGoodyValue(goods[index], total.ChargesAndDeductionsType));
             }
             decimal baseSum = goods.Sum(g => AllocationBase(g, total.AllocationAlgorithm));
-            return baseSum == 0M ? 0M : national(total.Value) * AllocationBase(goods[index], total.AllocationAlgorithm) / baseSum;
+            return baseSum == 0M ? 0M : ExactNational(total.CurrencyCode, total.Value) * AllocationBase(goods[index], total.AllocationAlgorithm) / baseSum;
         }
 
         /// <summary>
