@@ -72,6 +72,7 @@ namespace Tests
                 double last = -1;
                 var steps = InstallHelper.GetSteps(p => last = p).Result;
                 InstallHelper.JavaSetupUrl = url + "jre-setup.exe";
+                InstallHelper.JavaSetupPath = Path.Combine(Path.GetTempPath(), "jre-setup-" + Guid.NewGuid().ToString("N") + ".exe");
                 Assert.IsTrue(steps[InstallSteps.DownloadJavaExe]().Result);
                 CollectionAssert.AreEqual(setup, File.ReadAllBytes(InstallHelper.JavaSetupPath));
                 Assert.AreEqual(100, last);

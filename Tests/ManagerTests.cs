@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Manager;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -8,6 +10,23 @@ namespace Tests
     [TestClass]
     public class ManagerTests
     {
+        // The launcher's pipe name is fixed: a machine-wide lock keeps two test runs from meeting on it.
+        private FileStream pipeLock;
+
+        [TestInitialize]
+        public void TakePipe()
+        {
+            pipeLock = new FileStream(Path.Combine(Path.GetTempPath(), "Manager.PipesHelper.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            while (true)
+            {
+                try { pipeLock.Lock(0, 1); return; }
+                catch (IOException) { Thread.Sleep(100); }
+            }
+        }
+
+        [TestCleanup]
+        public void ReleasePipe() => pipeLock.Dispose();
+
         [TestMethod]
         public void SecondCopyHandsItsFileToTheRunningOne()
         {

@@ -18,7 +18,7 @@ namespace Tests
     [TestClass]
     public class SdoclibModelsTests
     {
-        private static readonly string Dir = Path.Combine(Path.GetTempPath(), "sdoclib-tests");
+        private static readonly string Dir = Path.Combine(Path.GetTempPath(), "sdoclib-tests-" + Guid.NewGuid().ToString("N"));
 
         [TestInitialize]
         public void Clean()

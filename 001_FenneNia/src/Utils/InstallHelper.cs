@@ -23,7 +23,7 @@ namespace FenneNia.Utils
 
 		public static string InstallDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Sector", "ASTANA-1");
 
-		public static string JavaSetupPath => Path.Combine(Path.GetTempPath(), "jre-setup.exe");
+		public static string JavaSetupPath = Path.Combine(Path.GetTempPath(), "jre-setup.exe");
 
 		public static string LorlavioPath => Path.Combine(InstallDir, "astana1.jnlp");
 
