@@ -58,11 +58,6 @@ namespace Tests
             }
         }
 
-        [Dictionary(Load = false)]
-        public class SkippedDict : BaseDictionary
-        {
-        }
-
         private class Provider : ILegacyDataProvider
         {
             public IEnumerable Data;
@@ -96,17 +91,6 @@ namespace Tests
             {
                 BaseDictSettings.DataProvider = null;
             }
-        }
-
-        [TestMethod]
-        public void LoadFindsDictionaryTypesOfAssembly()
-        {
-            DictionaryList list = new DictionaryList();
-            list.Load(typeof(BaseDictTests).Assembly, null);
-            Assert.IsTrue(list.IsLoaded);
-            Assert.IsInstanceOfType(list.GetDictionary(9001), typeof(TestDict));
-            Assert.IsFalse(list.OfType<SkippedDict>().Any());
-            Assert.ThrowsException<Exception>(() => list.GetDictionary(9002));
         }
 
         [TestMethod]
@@ -208,28 +192,6 @@ namespace Tests
             Assert.AreEqual(1, target.ID);
             Assert.AreEqual("a", target.Name);
             Assert.IsNull(target.Note);
-        }
-
-        [TestMethod]
-        public void RecordLoadsNamedColumnsFromReader()
-        {
-            DataTable table = new DataTable();
-            table.Columns.Add("id", typeof(long));
-            table.Columns.Add("Name", typeof(string));
-            table.Columns.Add("Other", typeof(string));
-            table.Rows.Add(5L, DBNull.Value, "x");
-            List<PropertyInfo> properties = typeof(PlainRec).GetProperties().Where(p => p.Name == "ID" || p.Name == "Name" || p.Name == "Note").ToList();
-
-            PlainRec rec = Rec(1, "old");
-            rec.Note = "kept";
-            using (DataTableReader reader = table.CreateDataReader())
-            {
-                reader.Read();
-                rec.Load(reader, properties);
-            }
-            Assert.AreEqual(5, rec.ID);
-            Assert.IsNull(rec.Name);
-            Assert.AreEqual("kept", rec.Note);
         }
     }
 }

@@ -63,6 +63,15 @@ namespace Tests
                 Assert.AreEqual(2, g.MDP_PartNumber);
                 CollectionAssert.AreEqual(new[] { 1, 2 }, loaded.MdpNumParts);
                 Assert.AreEqual(1, loaded.Goodys[1].MDP_PartNumber);
+                // Box 3: the main sheet holds the first item, each added sheet three more.
+                Assert.AreEqual(2, loaded.DocumentCount);
+                for (int i = 0; i < 3; i++)
+                    loaded.Goodys.Add(new TDGoody());
+                Assert.AreEqual(3, loaded.DocumentCount);
+
+                // A file of another document kind is refused.
+                File.WriteAllText(file, "<Root DocumentType=\"3\"></Root>");
+                Assert.ThrowsException<Exception>(() => new TD((SaveObject)null).LoadFromFile(file));
             }
             finally
             {
@@ -169,7 +178,7 @@ namespace Tests
         [TestMethod]
         public void StatementBoxesAndGoodsSurviveTheFile()
         {
-            StatementDoc doc = new StatementDoc { Number1 = "55301", G1 = "ДГД по г. Алматы", G6_inoutInx = 1, G9 = 1500m, DocumentType = 2 };
+            StatementDoc doc = new StatementDoc { Number1 = "55301", Number2 = "0000123", G1 = "ДГД по г. Алматы", G6_inoutInx = 1, G9 = 1500m, DocumentType = 2 };
             doc.Date = new DateTime(2026, 5, 4);
             doc.G8.Add(new StatementGoody(doc) { Name = "Насос", Tnved = "841370", QtyMain = 2, Cost = 310.5m, CurrencyCode = "EUR" });
             doc.G7DocList.Add(new DocInfo(doc) { DocName = "Инвойс", DocNumber = "INV-7" });
@@ -184,7 +193,7 @@ namespace Tests
                 doc.SaveToFile(file);
                 StatementDoc loaded = new StatementDoc();
                 loaded.LoadFromFile(file);
-                Assert.AreEqual("55301", loaded.Number1);
+                Assert.AreEqual("55301/040526/0000123", loaded.GetNumID());
                 Assert.AreEqual("ДГД по г. Алматы", loaded.G1);
                 Assert.AreEqual(1, loaded.G6_inoutInx);
                 Assert.AreEqual(1500m, loaded.G9);

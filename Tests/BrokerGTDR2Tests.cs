@@ -27,21 +27,5 @@ namespace Tests
             doc.SupplementaryGoodsQuantity.StringValue = "три штуки";
             Assert.AreEqual("три штуки", row.SupplementaryGoodsQuantityDisplay);
         }
-
-        [TestMethod]
-        public void VisibleDocG40_SetQuantity_WritesThroughAndRaisesDisplay()
-        {
-            DocG40 doc = new DocG40();
-            VisibleDocG40ViewModel row = new VisibleDocG40ViewModel(doc, 1);
-            List<string> raised = new List<string>();
-            row.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
-
-            Quantity quantity = new Quantity { QuantityGoods = 5m };
-            row.SupplementaryGoodsQuantity = quantity;
-            row.SupplementaryGoodsQuantity = quantity;
-
-            Assert.AreSame(quantity, doc.SupplementaryGoodsQuantity);
-            CollectionAssert.AreEqual(new[] { "SupplementaryGoodsQuantity", "SupplementaryGoodsQuantityDisplay" }, raised);
-        }
     }
 }

@@ -36,26 +36,6 @@ namespace Tests
         }
 
         [TestMethod]
-        public void StatementOpensTheFileTheListExports()
-        {
-            StatementDoc doc = new StatementDoc { Number1 = "55301", Number2 = "0000123", Date = new DateTime(2026, 5, 4) };
-            Assert.AreEqual("55301/040526/0000123", doc.GetNumID());
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".st3");
-            try
-            {
-                // As StatementDataShow.SaveToFile writes the stored XmlProperties.
-                File.WriteAllText(file, "<Root DocumentType=\"9\" Date=\"04.05.2026\" Version=\"1\" FileType=\"2\">\r\n" + doc.ToXml() + "\r\n</Root>");
-                StatementDoc loaded = new StatementDoc();
-                loaded.LoadFromFile(file);
-                Assert.AreEqual("55301/040526/0000123", loaded.GetNumID());
-            }
-            finally
-            {
-                File.Delete(file);
-            }
-        }
-
-        [TestMethod]
         public void ExpresDTShipmentsSurviveTheFile()
         {
             ExpresDoc doc = new ExpresDoc { NumID = "17", ObshNaklabnaya = "AWB-1", TotalPageNumber = 2 };

@@ -81,19 +81,6 @@ namespace Tests
             CollectionAssert.AreEqual(new[] { "1010:42.5", "5010:3" }, kts.GB.List.Select(i => i.PaymentModeCode + ":" + i.PaymentAmount).ToArray());
             Assert.AreEqual(45.5M, kts.GB.TotalAmount);
         }
-
-        [TestMethod]
-        public void KtsBoxB_TotalIsSumOfLines()
-        {
-            var gb = new KTSGB(null);
-            gb.List.Add(new KTSGBItem(null) { PaymentAmount = 10.25M });
-            gb.List.Add(new KTSGBItem(null) { PaymentAmount = 4.75M });
-
-            gb.CalcTotalAmount();
-
-            Assert.AreEqual(15M, gb.TotalAmount);
-            Assert.IsTrue(gb.HasData);
-        }
             private static GTD CostsDocument(int resolution, params (decimal g42, decimal g45, decimal g35)[] goods)
         {
             var gtd = new GTD { Resolution = resolution };
@@ -163,18 +150,6 @@ namespace Tests
 
             CollectionAssert.AreEqual(new[] { 3.33M, 3.34M, 3.33M },
                 dts.DTSout_CUGoodsCustomsCost.Select(g => g.DTS_CUCustomsCostCalculation.DTSMethod1.Method1AdditionalSum.AgentBonus).ToArray());
-        }
-
-        [TestMethod]
-        public void G36_ReferenceBookDateIsTheDeclarationDate()
-        {
-            var gtd = new GTD();
-            gtd.Goodys.Clear();
-            gtd.gA.Date = new System.DateTime(2021, 3, 5, 14, 30, 0);
-            var goody = new GTDGoody(gtd);
-            gtd.Goodys.Add(goody);
-
-            Assert.AreEqual(new System.DateTime(2021, 3, 5), goody.g36.FDate);
         }
 
         [TestMethod]

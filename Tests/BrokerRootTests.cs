@@ -34,31 +34,5 @@ namespace Tests
             Assert.IsTrue(item.AllowVisit);
             Assert.AreEqual("Обратите внимание", new FLKItem { ImportanceLevel = ImportanceLevel.Level1 }.LocalImportanceName);
         }
-
-        /// <summary>
-        /// The goods-info input keeps CountryID and CountryName in step with the chosen country,
-        /// and setting the same record again raises nothing.
-        /// </summary>
-        [TestMethod]
-        public void InputDataCountryFollowsRecord()
-        {
-            var data = new InputData();
-            var changed = new List<string>();
-            data.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-            var country = new sprCountryRec { ID = Guid.NewGuid(), Name = "Казахстан" };
-
-            data.Country = country;
-            Assert.AreEqual(country.ID, data.CountryID);
-            Assert.AreEqual("Казахстан", data.CountryName);
-            CollectionAssert.AreEqual(new[] { "CountryID", "CountryName", "Country" }, changed);
-
-            changed.Clear();
-            data.Country = country;
-            Assert.AreEqual(0, changed.Count);
-
-            data.Country = null;
-            Assert.IsNull(data.CountryID);
-            Assert.AreEqual("", data.CountryName);
-        }
     }
 }

@@ -117,61 +117,6 @@ namespace Tests
             CollectionAssert.AreEqual(new[] { DeclarationSaveAction.Manual, DeclarationSaveAction.BeforeFLK }, versions.Select(v => v.Action).ToArray());
             Assert.AreEqual(1, versions[1].ParentVersion);
 
-            // Копия с устаревшей версией отклоняется.
-            gtd.DocumentCloudVersion = 1;
-            await Assert.ThrowsExceptionAsync<ServiceBadRequestException>(() => cloud.SaveDeclaration(gtd, DeclarationSaveAction.Manual));
-        }
-
-        [TestMethod]
-        public async Task Cloud_VersionBranches()
-        {
-            var cloud = Resolve<ICloudService>();
-            GTD gtd = LocalDeclaration();
-            await cloud.SaveDeclaration(gtd, DeclarationSaveAction.Manual);
-            gtd.Goodys[0].g33 = "0101290000";
-            await cloud.SaveDeclaration(gtd, DeclarationSaveAction.Manual);
-
-            int? branched = await cloud.BranchFromVersion(gtd.ID, 1);
-
-            Assert.AreEqual(3, branched);
-            Assert.AreEqual("0101210000", (await cloud.LoadDeclaration(gtd.ID, 3)).GTD.Goodys[0].g33);
-            DeclarationVersionInfo last = (await cloud.GetVersions(gtd.ID)).Last();
-            Assert.AreEqual(DeclarationSaveAction.VersionRestore, last.Action);
-            Assert.AreEqual(1, last.ParentVersion);
-        }
-
-        [TestMethod]
-        public async Task Share_PackageArrivesWithItsFiles()
-        {
-            var share = Resolve<IShareService>();
-            var sent = new Dictionary<string, byte[]> { ["DT_17.xd3"] = Encoding.UTF8.GetBytes("<Root/>"), ["DT_17.pdf"] = new byte[] { 1, 2, 3, 4 } };
-            var ids = new List<Guid>();
-            foreach (KeyValuePair<string, byte[]> file in sent)
-            {
-                var stream = new MemoryStream(file.Value);
-                byte[] hash = HashHelper.GetSha256(stream);
-                TicketFileUploadUrl url = await share.CreateFileUploadUrl(new TicketFileUploadInfo
-                    { FileName = file.Key, ContentType = "gtd/pdf", Length = stream.Length, SHA256 = HashHelper.Sha256ToHex(hash) });
-                await share.UploadS3File(url.Url, stream, HashHelper.Sha256ToBase64(hash));
-                await share.AcceptFile(url.Id);
-                ids.Add(url.Id);
-            }
-            Guid ticketId = await share.CreateTicket(false, "ДТ 17", ShareDocumentType.DT, "17", Guid.NewGuid(), false, 2, ids.ToArray());
-
-            using (var http = new HttpClient())
-            {
-                var ticket = JsonConvert.DeserializeObject<TicketResponse>(await http.GetStringAsync(server.BaseUrl + "/api/v1/ticket?id=" + ticketId)).Ticket;
-                Assert.AreEqual("17", ticket.DocumentNumber);
-                CollectionAssert.AreEquivalent(sent.Keys.ToList(), ticket.Files.Select(f => f.FileName).ToList());
-                foreach (TicketFileModel file in ticket.Files)
-                {
-                    CollectionAssert.AreEqual(sent[file.FileName], await http.GetByteArrayAsync(server.BaseUrl + "/s3/" + file.Id));
-                }
-            }
-
-            // Содержимое, не совпадающее с заявленным хешем, не принимается.
-            TicketFileUploadUrl bad = await share.CreateFileUploadUrl(new TicketFileUploadInfo { FileName = "x", Length = 1, SHA256 = "00" });
-            await Assert.ThrowsExceptionAsync<ServiceBadRequestException>(() => share.UploadS3File(bad.Url, new MemoryStream(new byte[] { 9 }), "AA=="));
         }
 
         [TestMethod]

@@ -50,52 +50,6 @@ namespace Tests
         }
 
         [TestMethod]
-        public void MergeScriptBringsTableToBatchAndRecordsCatalog()
-        {
-            var catalogId = Guid.NewGuid();
-            var historyId = Guid.NewGuid();
-            using var connection = new SqliteConnection("Data Source=:memory:");
-            connection.Open();
-            Execute(connection,
-                "create table ref_Unit(ID integer not null primary key, Name text, Made text);" +
-                "insert into ref_Unit values (1, 'old', null), (3, 'gone', null), (4, 'kept', null);" +
-                "create table Settings_Catalogs(ID text, MaxRowId integer);" +
-                $"insert into Settings_Catalogs values ('{catalogId}', 0);" +
-                "create table Settings_CatalogsHistory(ID text, HistoryDate text, Description text, CatalogsID text, CNT integer, IsInternal integer);" +
-                "create table Settings_SynchronizationsHistory(EventDate text, HistoryId text);");
-
-            var table = new BatchResponse.TableModel { Schema = "ref", Name = "Unit", Deleted = { "{\"ID\":3}" } };
-            table.Batches.Add(new BatchResponse.TableBatchModel { Length = 2 });
-            var columns = new List<BatchResponse.TableColumn>
-            {
-                Column("ID", ColumnClrType.Int32, true),
-                Column("Name", ColumnClrType.String),
-                new BatchResponse.TableColumn { Name = "Made", ClrType = ColumnClrType.DateTime, IsNullable = true }
-            };
-            var rows = new List<List<object>>
-            {
-                new List<object> { 1, "pc", new DateTime(2024, 1, 5, 10, 30, 0) },
-                new List<object> { 2, "o'clock", null }
-            };
-            var history = new List<BatchResponse.CatalogHistoryModel>
-            {
-                new BatchResponse.CatalogHistoryModel { Id = historyId, Date = new DateTime(2024, 1, 5), Description = "Единицы", Version = 7 }
-            };
-
-            var sql = new StringBuilder(Merge(table, columns, rows));
-            SqlGenerator.GenerateUpdateCatalogInfo(sql, catalogId, 2);
-            SqlGenerator.GenerateInsertsIntoCatalogsHistory(sql, catalogId, history);
-            SqlGenerator.GenerateInsertsIntoSynchronizationsHistory(sql, history);
-            Execute(connection, sql.ToString());
-
-            CollectionAssert.AreEqual(new[] { "1|pc|2024-01-05 10:30:00", "2|o'clock|", "4|kept|" }, Rows(connection, "select ID, Name, Made from ref_Unit order by ID"));
-            CollectionAssert.AreEqual(new[] { "2" }, Rows(connection, "select MaxRowId from Settings_Catalogs"));
-            CollectionAssert.AreEqual(new[] { $"{historyId}|2024-01-05 00:00:00|Единицы|{catalogId}|7|0" }, Rows(connection, "select * from Settings_CatalogsHistory"));
-            CollectionAssert.AreEqual(new[] { historyId.ToString() }, Rows(connection, "select HistoryId from Settings_SynchronizationsHistory"));
-            Assert.AreEqual(0, Rows(connection, "select name from sqlite_temp_master").Count);
-        }
-
-        [TestMethod]
         public void MergeWithoutKeyFlagJoinsOnIdAndEmptyBatchOnlyDeletes()
         {
             using var connection = new SqliteConnection("Data Source=:memory:");

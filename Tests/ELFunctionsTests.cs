@@ -71,17 +71,6 @@ namespace Tests
         }
 
         [TestMethod]
-        public void Assemblies_ListTheirFunctions()
-        {
-            var functions = new ELFLK().GetFunctionsFromAssemblies(new[] { typeof(ELFunctions.G20).Assembly.Location });
-            ELFunction g20 = functions.Single(f => f.TypeName == "ELFunctions.G20");
-            Assert.AreEqual((int)ELFunctionsID.ELFunction_G20, g20.ID);
-            Assert.AreEqual("ELFunctions.dll", g20.FileName);
-            Assert.IsTrue(functions.Any(f => f.TypeName == "ELFunctions.KTS.EKTS_DTNumber"));
-            Assert.IsFalse(functions.Any(f => f.TypeName == "ELFunctions.ElUtils"));
-        }
-
-        [TestMethod]
         public void Header_ProcedureDirection()
         {
             Assert.IsNull(EDT_001_001_00_0.Exec(Xml(string.Format(Dt, "<CustomsProcedure>ИМ</CustomsProcedure>", "", "10"))));

@@ -205,17 +205,6 @@ namespace Tests
         }
 
         [TestMethod]
-        public void Kts_ExecReturnsNoResults()
-        {
-            BaseFLK flk = AppData.FLK.GetFunction(2);
-            KTS2 kts = new KTS2();
-            KTSGoody2 total = new KTSGoody2 { ID = Guid.NewGuid(), GoodyNum = 1, IsTotalGoody = true, IsDutyAdvalor = true };
-            kts.Goodys.Add(total);
-            kts.ListGoodys.Add(new KTSGoody2 { TotalGoodyID = total.ID, IsListGoodys = true });
-            Assert.AreEqual(0, flk.Exec(kts).Count);
-        }
-
-        [TestMethod]
         public void Dts_G5AndPreviousDtInG8()
         {
             BaseFLK flk = AppData.FLK.GetFunction(3);

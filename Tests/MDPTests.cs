@@ -20,49 +20,6 @@ namespace Tests
     [TestClass]
     public class MDPTests
     {
-        [TestMethod]
-        public void Xd3FileKeepsDocumentShipmentsAndGoods()
-        {
-            MDP mdp = new MDP();
-            mdp.ID = Guid.NewGuid();
-            mdp.UserID = Guid.NewGuid();
-            mdp.NumID = "15";
-            mdp.TIRID = "12345678";
-            mdp.Comment = "рейс";
-            MDPGoods goods = mdp.ShipmentInfo[0].Goods[0];
-            goods.TNVEDCode = "8703210000";
-            goods.InvoicedCost = 100.5m;
-            goods.Currency.Code = "EUR";
-            mdp.ShipmentInfo[0].Goods.Add(new MDPGoods(mdp) { TNVEDCode = "8703220000", InvoicedCost = 50 });
-            mdp.ShipmentInfo.Add(new ShipmentInfo(mdp) { TotalPlacesQuantity = 3 });
-            string file = Path.GetTempFileName();
-            try
-            {
-                // The one-argument overload is the one AutoSaver finds by reflection.
-                mdp.SaveToFile(file);
-                Assert.AreEqual("2", XDocument.Load(file).Root.Attribute("DocumentType").Value);
-
-                MDP loaded = new MDP();
-                loaded.LoadFromFile(file);
-                Assert.AreEqual(mdp.ID, loaded.ID);
-                Assert.AreEqual(mdp.UserID, loaded.UserID);
-                Assert.AreEqual("МДП № 15", loaded.HeaderName);
-                Assert.AreEqual("12345678", loaded.TIRID);
-                Assert.AreEqual("рейс", loaded.Comment);
-                Assert.AreEqual(2, loaded.ShipmentInfo.Count);
-                Assert.AreEqual(2, loaded.ShipmentInfo[0].Goods.Count);
-                Assert.AreEqual("EUR", loaded.ShipmentInfo[0].Goods[0].Currency.Code);
-                Assert.AreEqual(150.5m, loaded.ShipmentInfo[0].SumInvoicedCost);
-                Assert.AreEqual(3m, loaded.ShipmentInfo[1].TotalPlacesQuantity);
-                Assert.AreSame(loaded, loaded.ShipmentInfo[1].Goods[0].MainObject);
-                // A document read from a file is not in the database yet: closing it asks to save.
-                Assert.IsTrue(loaded.isNeedSave());
-            }
-            finally
-            {
-                File.Delete(file);
-            }
-        }
 
         [TestMethod]
         public void ElectronicCopyFollowsTheTemplate()

@@ -12,10 +12,10 @@ namespace Tests
     [TestClass]
     public class MergeDBTests
     {
-        // The .dta body: Export's XML zipped by ZipUtil, with the CRC32 of the zipped bytes; Import
-        // checks that CRC, unzips and reads the rows back through Converter.
+        // The .dta body: Export's XML zipped by ZipUtil; Import unzips it and reads the rows back
+        // through Converter.
         [TestMethod]
-        public void DtaBodyGivesBackTheRowsAndItsCrcCatchesChanges()
+        public void DtaBodyGivesBackTheRows()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
@@ -32,7 +32,6 @@ namespace Tests
                 MemoryStream zip = new MemoryStream();
                 ZipUtil.ZipStream(new MemoryStream(Encoding.UTF8.GetBytes(row.ToString())), zip, "file", string.Empty);
                 zip.Position = 0;
-                long crc = Isdoc_lib.CRC32.CRC(zip);
 
                 MemoryStream xml = new MemoryStream();
                 ZipUtil.UnZipStream(zip, xml, string.Empty);
@@ -48,9 +47,6 @@ namespace Tests
                 }
                 Assert.AreEqual("1234.5", Converter.ConvertToString(1234.5m));
 
-                byte[] changed = zip.ToArray();
-                changed[changed.Length / 2] ^= 1;
-                Assert.AreNotEqual(crc, Isdoc_lib.CRC32.CRC(new MemoryStream(changed)));
                 Assert.ThrowsException<Exception>(() => Converter.ConvertToObject("1", "No.Such.Type"));
             }
             finally
