@@ -94,7 +94,7 @@ namespace BrokerDataClasses.ElDoc
             if (type != typeof(string) && typeof(IList).IsAssignableFrom(type))
             {
                 IList list = GetValue(property, owner) as IList;
-                Type itemType = type.IsGenericType ? type.GetGenericArguments()[0] : typeof(object);
+                Type itemType = type.GetInterfaces().Concat(new[] { type }).FirstOrDefault(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IList<>))?.GetGenericArguments()[0] ?? typeof(object);
                 if (list == null)
                     return;
                 list.Clear();

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.XPath;
+using BrokerDataClasses;
+using BrokerDataClasses.ElDoc;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Sector.Core;
+
+namespace Tests
+{
+    /// <summary>
+    /// Электронная копия ДТ по шаблону, что лежит в папке Templates репозитория (её сборка кладёт рядом с программой):
+    /// запись (ElDocSave), проверки 027 на копии, чтение копии обратно (ElDocLoad).
+    /// </summary>
+    [TestClass]
+    public class BrokerElCopyTests
+    {
+        private const string Goods = "/*[local-name()='ESADout_CU']/*[local-name()='ESADout_CUGoodsShipment']/*[local-name()='ESADout_CUGoods']";
+
+        /// <summary>
+        /// Шаблон с заданными функциями (в программе их связи лежат в таблице ELTemplateFunctions).
+        /// </summary>
+        private class TemplateELFLK : ELFLK
+        {
+            public List<ELFunction> Functions = new List<ELFunction>();
+
+            protected override List<ELFunction> GetTemplateFunctions(int templateID)
+            {
+                return Functions;
+            }
+        }
+
+        internal static string ShippedTemplate(string name)
+        {
+            for (DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string path = Path.Combine(dir.FullName, "Templates", name);
+                if (File.Exists(path) && File.Exists(Path.Combine(dir.FullName, "Enterprise.sln")))
+                    return path;
+            }
+            throw new FileNotFoundException(name);
+        }
+
+        private static GTD Declaration()
+        {
+            var gtd = new GTD { NumID = "DT-34" };
+            gtd.Regime.RegimeCode = "40";
+            gtd.g24.Code = "010";
+            gtd.Goodys.Clear();
+            gtd.Goodys.Add(new GTDGoody(gtd) { GoodyNum = 1, g33 = "8703231981", g35 = 1500m, g38 = 1400m });
+            gtd.Goodys.Add(new GTDGoody(gtd) { GoodyNum = 2, g33 = "8471300000", g35 = 12.5m, g38 = 10m });
+            gtd.Goodys[1].g47.List.Add(new G47Item(gtd.Goodys[1]) { PaymentModeCode = "2010", PaymentAmount = 1234.56m });
+            return gtd;
+        }
+
+        private static XmlDocument Copy(GTD gtd)
+        {
+            var save = new ElDocSave { XMLTemplate = ShippedTemplate("dttesadout.xml") };
+            XmlDocument copy = save.CreateDocument(new List<SaveObject> { gtd }, false);
+            Assert.AreEqual(0, save.ErrorCount, save.GetErorrList());
+            return copy;
+        }
+
+        private static string Value(XPathNavigator item, string name)
+        {
+            return item.SelectSingleNode("./*[local-name()='" + name + "']")?.Value;
+        }
+
+        [TestMethod]
+        public void ShippedTemplate_WritesTheValuesWhere027ReadsThem()
+        {
+            XPathNavigator copy = new XPathDocument(new StringReader(Copy(Declaration()).OuterXml)).CreateNavigator();
+
+            Assert.AreEqual("010", copy.SelectSingleNode("/*[local-name()='ESADout_CU']/*[local-name()='ESADout_CUGoodsShipment']/*[local-name()='ESADout_CUMainContractTerms']/*[local-name()='DealNatureCode']").Value);
+            Assert.AreEqual("40", copy.SelectSingleNode("/*[local-name()='ESADout_CU']/*[local-name()='CustomsModeCode']").Value);
+            XPathNavigator[] goods = copy.Select(Goods).Cast<XPathNavigator>().Select(n => n.Clone()).ToArray();
+            Assert.AreEqual(2, goods.Length);
+            CollectionAssert.AreEqual(new[] { "1", "2" }, goods.Select(g => Value(g, "GoodsNumeric")).ToArray());
+            CollectionAssert.AreEqual(new[] { "8703231981", "8471300000" }, goods.Select(g => Value(g, "GoodsTNVEDCode")).ToArray());
+            Assert.AreEqual("12.5", Value(goods[1], "GrossWeightQuantity"));
+            XPathNavigator payment = goods[1].SelectSingleNode("./*[local-name()='ESADout_CUCustomsPaymentCalculation']");
+            Assert.AreEqual("2010", Value(payment, "PaymentModeCode"));
+            Assert.AreEqual("1234.56", Value(payment, "PaymentAmount"));
+            Assert.IsNull(goods[0].SelectSingleNode("./*[local-name()='ESADout_CUCustomsPaymentCalculation']"));
+        }
+
+        [TestMethod]
+        public void Check035_PassesOnTheCopyAndFailsOnABrokenOne()
+        {
+            var flk = new TemplateELFLK();
+            flk.Functions.Add(new ELFunction { ID = (int)ELFunctionsID.EDT_035_003_00_0, TypeName = "ELFunctions.EDT_035_003_00_0", FileName = "ELFunctions.dll" });
+            LocalFLKConfig.EnableAll();
+            XmlDocument copy = Copy(Declaration());
+            Assert.AreEqual(0, flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Count);
+
+            XmlNode net = copy.SelectNodes("//*[local-name()='NetWeightQuantity']")[1];
+            net.InnerText = "20";
+            ELFunctionResult result = flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Single();
+            Assert.AreEqual(2, result.GoodyNum);
+            Assert.AreEqual("8471300000", result.TNVED);
+        }
+
+        [TestMethod]
+        public void ElDocLoad_ReadsTheCopyBack()
+        {
+            XmlDocument copy = Copy(Declaration());
+            var gtd = new GTD(null, null) { IsDataLoading = true };
+            gtd.Goodys.Clear();
+            var load = new ElDocLoad { XMLTemplate = ShippedTemplate("dttesadout.xml") };
+            load.Load(copy.DocumentElement, gtd);
+
+            Assert.AreEqual(0, load.Errors.Count, string.Join("; ", load.Errors.Select(e => e.Title + ": " + e.Details)));
+            Assert.AreEqual("DT-34", gtd.NumID);
+            Assert.AreEqual("40", gtd.Regime.RegimeCode);
+            Assert.AreEqual("010", gtd.g24.Code);
+            CollectionAssert.AreEqual(new[] { 1, 2 }, gtd.Goodys.Select(g => g.GoodyNum).ToArray());
+            Assert.AreEqual(12.5m, gtd.Goodys[1].g35);
+            Assert.AreEqual(10m, gtd.Goodys[1].g38);
+            G47Item payment = gtd.Goodys[1].g47.List.Single();
+            Assert.AreEqual("2010", payment.PaymentModeCode);
+            Assert.AreEqual(1234.56m, payment.PaymentAmount);
+        }
+    }
+}
