@@ -710,9 +710,30 @@ namespace Broker
                 dlg.ShowDialog();
             }
         }
+
+        /// <summary>
+        /// Box 44 of the goods from the declarations their box 40 names (Copy_toG44_fromDT_byG40_win).
+        /// </summary>
+        private void bIpmportG44fromG40_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            if (fData != null)
+            {
+                SaveFocusedElement();
+                var dlg = new Copy_toG44_fromDT_byG40_win(fData) { Owner = this };
+                dlg.ShowDialog();
+            }
+        }
         #endregion
 
         #region Экспорт ДТ в ASYCUDA
+
+        /// <summary>
+        /// The same export, to a place the user chooses.
+        /// </summary>
+        private void bExportEL_ASYCUDA_ToCustomLocation_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            bExportEL_ItemClick_ASYCUDA(true, e);
+        }
 
         private void bExportEL_ItemClick_ASYCUDA(object sender, ItemClickEventArgs e)
         {

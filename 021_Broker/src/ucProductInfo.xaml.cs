@@ -209,6 +209,10 @@ namespace Broker
                     // Opens the saved file with the application registered for .pdf.
                     Process.Start(dlg.FileName);
                 }
+                catch (NotSupportedException ex)
+                {
+                    MessageBox.Show(Window.GetWindow(this), ex.Message, "Внимание", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
                 finally
                 {
                     Cursor = Cursors.Arrow;

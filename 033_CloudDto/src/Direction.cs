@@ -33,6 +33,16 @@ namespace Cloud.Dto
         /// <summary>
         /// Дополнение к транзиту
         /// </summary>
-        TransitMDP = 5
+        TransitMDP = 5,
+
+        /// <summary>
+        /// Обратное направление (Back программы; номер выбран здесь)
+        /// </summary>
+        Back = 6,
+
+        /// <summary>
+        /// Нулевая декларация (ZeroDeclaration программы; номер выбран здесь)
+        /// </summary>
+        ZeroDeclaration = 7
     }
 }

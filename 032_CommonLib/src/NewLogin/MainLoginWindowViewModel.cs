@@ -125,6 +125,7 @@ namespace CommonLib.NewLogin
             }
 
             AppData.SetUser(userId, userName);
+            OpenCatalogs();
             try
             {
                 Settings.Default.LastUserName = Login;
@@ -135,6 +136,24 @@ namespace CommonLib.NewLogin
             }
             catch { }
             return null;
+        }
+
+        /// <summary>
+        /// Образ справочников и службы над ним, как их ставит вход через портал: без синхронизации берётся
+        /// последний сохранённый образ; ошибка выбора образа пишется в журнал, службы строятся над прежним.
+        /// </summary>
+        private static void OpenCatalogs()
+        {
+            try
+            {
+                Cat.Desktop.SDK.Helpers.SqliteTypesInitializer.Initialize();
+                CatSyncService.Ref().SetImage();
+            }
+            catch (Exception ex)
+            {
+                BrokerDataClasses.Service.GTDService.Logger.GetLogger().LogException(ex);
+            }
+            AppData.CreateCatServices(!AppData.IsCatSyncEnabled());
         }
 
         /// <summary>

@@ -137,14 +137,33 @@ namespace BrokerDataClasses.DocCloud
                     return Cloud.Dto.Direction.Import;
                 case Direction.Export:
                     return Cloud.Dto.Direction.Export;
+                case Direction.Back:
+                    return Cloud.Dto.Direction.Back;
+                case Direction.ZeroDeclaration:
+                    return Cloud.Dto.Direction.ZeroDeclaration;
                 default:
                     return Cloud.Dto.Direction.None;
             }
         }
 
+        /// <summary>
+        /// Направления облака, которых у декларации нет (транзитные), - направление не задано.
+        /// </summary>
         private static Direction ToGTD(Cloud.Dto.Direction direction)
         {
-            return direction == Cloud.Dto.Direction.Export ? Direction.Export : Direction.Import;
+            switch (direction)
+            {
+                case Cloud.Dto.Direction.Import:
+                    return Direction.Import;
+                case Cloud.Dto.Direction.Export:
+                    return Direction.Export;
+                case Cloud.Dto.Direction.Back:
+                    return Direction.Back;
+                case Cloud.Dto.Direction.ZeroDeclaration:
+                    return Direction.ZeroDeclaration;
+                default:
+                    return Direction.None;
+            }
         }
     }
 }

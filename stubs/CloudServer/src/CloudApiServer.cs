@@ -176,7 +176,7 @@ namespace CloudServer
                 {
                     stored = new StoredDeclaration { Id = id, OwnerBIN = request.OwnerBIN };
                 }
-                if (stored.OwnerBIN != null && request.OwnerBIN != null && stored.OwnerBIN != request.OwnerBIN)
+                if (stored.OwnerBIN != null && stored.OwnerBIN != request.OwnerBIN)
                     throw new CloudError(409, $"Декларация {id} принадлежит организации {stored.OwnerBIN}");
                 if (stored.IsDeleted)
                     throw new CloudError(400, $"Декларация {id} удалена");
