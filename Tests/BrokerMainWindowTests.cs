@@ -179,5 +179,39 @@ namespace Tests
             doc.LoadXml("<Root>" + innerXml + "</Root>");
             return doc;
         }
+        /// <summary>
+        /// The declaration's list moves (bListInDT/bListOutDT) through the document calls of their handlers: a goods item
+        /// put in its total's list sums into the total, and taken out of it leaves the total at zero.
+        /// </summary>
+        [TestMethod]
+        public void ListMovesSumIntoTheTotal()
+        {
+            var gtd = new GTD { ID = Guid.NewGuid() };
+            gtd.Goodys.Clear();
+            GTDGoody total = AddGoody(gtd, "8471300000", 0, 0);
+            total.IsTotalGoody = true;
+            GTDGoody goody = AddGoody(gtd, "8471300000", 10, 100);
+
+            // bListInTD_ItemClick
+            goody.IsListGoodys = true;
+            goody.TotalGoodyID = total.ID;
+            gtd.ListGoodys.Add(goody);
+            gtd.Goodys.Remove(goody);
+            gtd.CalcSumListGoodys(total.ID);
+            Assert.AreEqual(1, gtd.Goodys.Count);
+            Assert.AreEqual(10m, total.g38);
+            Assert.AreEqual(100m, total.g42.Count);
+
+            // bListOutTD_ItemClick
+            gtd.Goodys.Add(gtd.ListGoodys[0]);
+            Guid saveTotalGoodyID = gtd.ListGoodys[0].TotalGoodyID;
+            gtd.ListGoodys[0].IsListGoodys = false;
+            gtd.ListGoodys[0].TotalGoodyID = Guid.Empty;
+            gtd.ListGoodys.RemoveAt(0);
+            gtd.CalcSumListGoodys(saveTotalGoodyID);
+            Assert.AreEqual(2, gtd.Goodys.Count);
+            Assert.AreEqual(0, gtd.ListGoodys.Count);
+            Assert.AreEqual(0m, total.g38);
+        }
     }
 }

@@ -12,6 +12,7 @@ using BrokerDataClasses.DocCloud.Models;
 using BrokerDataClasses.DocCloud.Services;
 using BrokerDataClasses.DocSync;
 using Cat.Desktop.SDK.Helpers;
+using Cat.Desktop.SDK.Services;
 using Cloud.Dto.v1;
 using CloudServer;
 using Microsoft.Data.Sqlite;
@@ -304,6 +305,76 @@ namespace Tests
             await cloud.DeleteDeclaration(gtd.ID);
             await headers.SyncHeader(gtd.ID);
             Assert.AreEqual(DeclarationSyncState.RemotelyDeleted, (await headers.GetSyncHeader(gtd.ID)).ToDeclarationSyncState());
+        }
+        /// <summary>
+        /// The non-tariff measures of a code on a date come from the catalogue image (030's MNRService); another code has none.
+        /// </summary>
+        [TestMethod]
+        public void Catalogs_NonTariffMeasuresOfCode()
+        {
+            SqliteTypesInitializer.Initialize();
+            var obfuscation = new TnvedCodeObfuscationService();
+            Guid act = Guid.NewGuid(), document = Guid.NewGuid();
+            string path = Path.Combine(Path.GetTempPath(), "cat_" + Guid.NewGuid().ToString("N") + ".db");
+            using (var connection = new SqliteConnection("Data Source=" + path))
+            {
+                connection.Open();
+                SqliteCommand cmd = connection.CreateCommand();
+                cmd.CommandText =
+                    "create table MNRDocsTnvedCode(ID text, DocId text, DocumentId text, GroupCode text, IsException integer, Comment text, StartDate text, EndDate text, Regime integer, Regimes text, Dir integer);" +
+                    "create table MNRNormAct(ID text, Name text, Nomer text, StartDate text, Description text, EndDate text, Dir integer, CountryId text);" +
+                    "create table MNRDocument(id text, DocName text, comment text, ShortName text);" +
+                    $"insert into MNRNormAct values ('{act}', 'Решение Коллегии', '30', '2015-04-21 00:00:00', null, null, 0, null);" +
+                    $"insert into MNRDocument values ('{document}', 'Лицензия', null, 'Лиц');" +
+                    $"insert into MNRDocsTnvedCode values ('{Guid.NewGuid()}', '{act}', '{document}', '{obfuscation.Obfuscate("8703")}', 0, null, '2020-01-01 00:00:00', null, null, null, 0);";
+                cmd.ExecuteNonQuery();
+            }
+            AppData.CatalogsImageFullPath = path;
+            try
+            {
+                var found = NonTarifRegulation.SelectNR(1, "", "8703231981", new DateTime(2024, 1, 1), true);
+                Assert.AreEqual("Лицензия", found.Single().MeraName);
+                Assert.AreEqual("Решение Коллегии", found.Single().ActName);
+                Assert.AreEqual(0, NonTarifRegulation.SelectNR(1, "", "0101210000", new DateTime(2024, 1, 1), true).Count);
+            }
+            finally
+            {
+                AppData.CatalogsImageFullPath = null;
+                SqliteConnection.ClearAllPools();
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>
+        /// Each direction of a declaration comes back from the cloud model as it went.
+        /// </summary>
+        [TestMethod]
+        public void Cloud_MapperKeepsEveryDirection()
+        {
+            GTD gtd = LocalDeclaration();
+            foreach (Direction direction in new[] { Direction.Import, Direction.Export, Direction.Back, Direction.ZeroDeclaration, Direction.None })
+            {
+                gtd.Regime.Direction = direction;
+                Assert.AreEqual(direction, DeclarationCloudMapper.ToGTD(DeclarationCloudMapper.ToCloud(gtd)).Regime.Direction);
+            }
+        }
+
+        /// <summary>
+        /// A declaration stored with its organisation is not overwritten by a save that names no organisation.
+        /// </summary>
+        [TestMethod]
+        public async Task Cloud_SaveWithoutTheOwnerIsRefused()
+        {
+            GTD gtd = LocalDeclaration();
+            using (var http = new HttpClient())
+            {
+                async Task<HttpResponseMessage> Post(string owner, int from) => await http.PostAsync(server.BaseUrl + "/api/v1/declaration", new StringContent(JsonConvert.SerializeObject(
+                    new DeclarationSaveRequest { Declaration = DeclarationCloudMapper.ToCloud(gtd), VersionFrom = from, VersionTo = from + 1, OwnerBIN = owner }), Encoding.UTF8, "application/json"));
+
+                Assert.IsTrue((await Post("123456789012", 0)).IsSuccessStatusCode);
+                Assert.AreEqual(409, (int)(await Post(null, 1)).StatusCode);
+                Assert.IsTrue((await Post("123456789012", 1)).IsSuccessStatusCode);
+            }
         }
     }
 }

@@ -12,6 +12,7 @@ using Cat.Desktop.PipeCommunication;
 using Cat.Desktop.SDK;
 using CommonLib;
 using CommonLib.NewLogin.Components;
+using Microsoft.Data.Sqlite;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Unity;
 
@@ -197,6 +198,46 @@ namespace Tests
             finally
             {
                 PipeCommunicationService.Stop(onMessage, onDisconnected);
+            }
+        }
+        /// <summary>
+        /// The local sign-in (MainLoginWindowViewModel.SignIn, whose login needs SQL Server) builds the catalogue services on
+        /// the image in use; choosing the newest kept image needs SQL Server (SqliteDbStructVer) and is logged here.
+        /// </summary>
+        [TestMethod]
+        public async Task LocalSignInOpensTheCatalogues()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "cat_" + Guid.NewGuid().ToString("N") + ".db");
+            using (var connection = new SqliteConnection("Data Source=" + path))
+            {
+                connection.Open();
+                SqliteCommand cmd = connection.CreateCommand();
+                cmd.CommandText =
+                    "create table KEDEN_NTMTAR(TAR_COD text, NTM_COD text, B37 text, NTM_CAT text, VALID_FROM text, VALID_TO text);" +
+                    "create table KEDEN_NTMTAB(NTM_COD text, VALID_FROM text, VALID_TO text, NTM_CAT text, NTM_NAM text, NTM_NAM1 text, NTM_NAM2 text, NTM_FNAM1 text, NTM_FNAM2 text, NTM_FNAM3 text, MODIFY_TIME text, FLG_REM integer, NTM_MUL integer, FNAME_PR text);" +
+                    "create table KEDEN_NTMCAT(NTM_CAT text, VALID_FROM text, VALID_TO text, CAT_NAM text, CAT_NAM1 text, CAT_NAM2 text, CAT_FNAM1 text, CAT_FNAM2 text, CAT_FNAM3 text, MODIFY_TIME text, FLG_REM integer);" +
+                    "insert into KEDEN_NTMTAR values ('0101', 'A1', '40', 'b', '2020-01-01', null);" +
+                    "insert into KEDEN_NTMTAB (NTM_COD, VALID_FROM, NTM_CAT, NTM_NAM, NTM_MUL) values ('A1', '2020-01-01', 'b', 'Ветеринарный сертификат', 1);" +
+                    "insert into KEDEN_NTMCAT (NTM_CAT, VALID_FROM, CAT_NAM) values ('b', '2020-01-01', 'Разрешительные');";
+                cmd.ExecuteNonQuery();
+            }
+            AppData.CatalogsImageFullPath = path;
+            AppData.CatalogsFacade = null;
+            try
+            {
+                typeof(CommonLib.NewLogin.MainLoginWindowViewModel).GetMethod("OpenCatalogs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .Invoke(null, null);
+
+                Assert.IsNotNull(AppData.CatalogsFacade);
+                var found = (await AppData.CatalogsFacade.Kzntm.GetFilteredData("0101210000", new DateTime(2024, 6, 1))).ToList();
+                Assert.AreEqual("Ветеринарный сертификат", found.Single().tab.NTM_NAM);
+            }
+            finally
+            {
+                AppData.DestroyContext();
+                AppData.CatalogsImageFullPath = null;
+                SqliteConnection.ClearAllPools();
+                File.Delete(path);
             }
         }
     }
