@@ -199,5 +199,30 @@ namespace Tests
                 PipeCommunicationService.Stop(onMessage, onDisconnected);
             }
         }
+    
+
+        /// <summary>
+        /// Sign-in (FindUser) checks a users row through UserPassword: a user the users manager
+        /// adds (031's AddUser encodes the password before its insert, which fails here without SQL
+        /// Server) signs in with that password only, one without a password with an empty one, and
+        /// a blocked user is refused with its own message.
+        /// </summary>
+        [TestMethod]
+        public void UserOfUsersManagerSignsInWithItsPasswordUnlessBlocked()
+        {
+            var added = new UsersMGR.ViewModels.NewUserViewModel();
+            added.user.Password = "Пароль1";
+            Assert.ThrowsException<InvalidOperationException>(() => added.AddUser());
+            string stored = added.user.Password;
+
+            Assert.IsNull(CommonLib.NewLogin.UserPassword.Check(stored, false, "Пароль1"));
+            Assert.AreEqual(CommonLib.NewLogin.UserPassword.WrongPassword, CommonLib.NewLogin.UserPassword.Check(stored, false, "пароль1"));
+            Assert.AreEqual(CommonLib.NewLogin.UserPassword.WrongPassword, CommonLib.NewLogin.UserPassword.Check(stored, false, ""));
+            Assert.AreEqual(CommonLib.NewLogin.UserPassword.Blocked, CommonLib.NewLogin.UserPassword.Check(stored, true, "Пароль1"));
+            Assert.AreEqual(CommonLib.NewLogin.UserPassword.WrongPassword, CommonLib.NewLogin.UserPassword.Check(stored, true, "x"));
+
+            Assert.IsNull(CommonLib.NewLogin.UserPassword.Check(null, false, ""));
+            Assert.AreEqual(CommonLib.NewLogin.UserPassword.WrongPassword, CommonLib.NewLogin.UserPassword.Check(null, false, "Пароль1"));
+        }
     }
 }

@@ -200,5 +200,34 @@ namespace Tests
                 XmlBackupType = (string)xml.Attribute("type");
             }
         }
+    
+
+        /// <summary>
+        /// The MDP and statement-before-release data managers choose their records as the GTD one:
+        /// a record left out (SetFilter false) stays out until the filter is set up again without a
+        /// date window, which chooses every listed record.
+        /// </summary>
+        [TestMethod]
+        public void MdpAndStatementDTFiltersChooseListedRecords()
+        {
+            var mdp = new sdoc_lib.Models.MDP.DataManager("Server=127.0.0.1,1;Database=x;User Id=u;Password=p", 3);
+            var rows = new List<sdoc_lib.Models.MDP.MDP> { new sdoc_lib.Models.MDP.MDP { ID = Guid.NewGuid() }, new sdoc_lib.Models.MDP.MDP { ID = Guid.NewGuid() } };
+            mdp.Filter.List = rows;
+            mdp.InitFilter(null);
+            mdp.SetFilter(new List<object> { rows[0] }, false);
+            Assert.IsFalse(rows[0].IsSelected);
+            Assert.IsTrue(rows[1].IsSelected);
+            mdp.InitFilter(new object[0]);
+            Assert.IsTrue(rows.All(r => r.IsSelected));
+
+            var statements = new sdoc_lib.Models.StatementDT.DataManager("Server=127.0.0.1,1;Database=x;User Id=u;Password=p", 0);
+            var statement = new sdoc_lib.Models.StatementDT.StatementDT { ID = Guid.NewGuid() };
+            statements.Filter.List = new List<sdoc_lib.Models.StatementDT.StatementDT> { statement };
+            statements.SetFilter(new List<object> { statement }, true);
+            Assert.IsTrue(statement.IsSelected);
+            statements.SetFilter(new List<object> { statement }, false);
+            statements.InitFilter(null);
+            Assert.IsTrue(statement.IsSelected);
+        }
     }
 }

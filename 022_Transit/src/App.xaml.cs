@@ -36,6 +36,10 @@ namespace Transit
         {
             try
             {
+                // The login and the lists read the database: the connection from default.udl beside the
+                // program is opened first (from 025 the manager's connection is used).
+                Sector.Core.MSSQLUtils.Connect();
+
                 // The main window is created before login. If login is cancelled, the window is
                 // never shown.
                 MainWindow frm = new MainWindow();

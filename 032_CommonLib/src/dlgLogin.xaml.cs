@@ -29,7 +29,7 @@ namespace CommonLib
             else
             {
                 command = new System.Data.SqlClient.SqlCommand("select ID,Name from users where Login=@Login and Password = @Password", Sector.Core.MSSQLUtils.Connection);
-                command.Parameters.Add("Password", SqlDbType.NVarChar).Value = this.ePassword.Text;
+                command.Parameters.Add("Password", SqlDbType.NVarChar).Value = NewLogin.UserPassword.Encode(this.ePassword.Text);
             }
             command.Parameters.Add("Login", SqlDbType.NVarChar).Value = this.eLogin.Text;
             string username = "";
@@ -54,6 +54,13 @@ namespace CommonLib
             }
             if (!found)
             {
+                return;
+            }
+            // A user blocked in the users manager does not sign in.
+            if (Convert.ToBoolean(Sector.Core.MSSQLUtils.GetSingleValue("select blocked from users where ID = @ID",
+                    new System.Collections.Generic.Dictionary<string, object> { { "@ID", useriD } }) ?? false))
+            {
+                DXMessageBox.Show(this, NewLogin.UserPassword.Blocked, "Внимание", MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK, MessageBoxOptions.None, FloatingMode.Adorner);
                 return;
             }
             Properties.Settings.Default.LastUserName = this.eLogin.Text;

@@ -79,13 +79,55 @@ namespace sdoc_lib.Models.MDP
 
         public Filter Filter { get; set; }
 
-        // No record filter for this model: the whole date window is exported.
+        /// <summary>
+        /// As the declarations' DataManager (GTD) does: with a date window (begin, end) the MDPs of
+        /// that window are listed in Filter.List to be chosen (listed again only when the window
+        /// changes); without one every listed MDP is chosen again. GetSqlData and SerializeToJson
+        /// take only the chosen ones once some are left out.
+        /// </summary>
         public void InitFilter(object[] parameters)
         {
+            if (parameters != null && parameters.Length == 2 && parameters[0] is DateTime && parameters[1] is DateTime)
+            {
+                _bd = (DateTime)parameters[0];
+                _ed = (DateTime)parameters[1];
+                if (_filterBd == _bd && _filterEd == _ed)
+                    return;
+                _filterBd = _bd;
+                _filterEd = _ed;
+                DateTime min = new DateTime(1800, 1, 1), max = new DateTime(2079, 6, 6);
+                if (_bd < min || _bd > max)
+                    _bd = min;
+                if (_ed < min || _ed > max)
+                    _ed = max;
+                using (var context = new DataModelDataContext(ThisConnectionString) { CommandTimeout = 300 })
+                    Filter.List = context.MDP.Where(s => s.DocTypeID == DocType && _bd <= s.CreateDate.Date && s.CreateDate.Date <= _ed).ToList();
+            }
+            else if ((Filter.List as List<MDP>)?.Any() == true)
+            {
+                (Filter.List as List<MDP>).ForEach(s => s.IsSelected = true);
+            }
         }
 
         public void SetFilter(List<object> list, bool ismart)
         {
+            foreach (MDP item in list.Cast<MDP>())
+                item.IsSelected = ismart;
+        }
+
+        private DateTime _filterBd = DateTime.MinValue, _filterEd = DateTime.MinValue;
+
+        /// <summary>
+        /// The query narrowed to the MDPs chosen in Filter.List when some listed ones are left out;
+        /// else the whole query.
+        /// </summary>
+        private IQueryable<MDP> Chosen(IQueryable<MDP> query)
+        {
+            var items = Filter?.List as List<MDP>;
+            if (items == null || items.All(s => s.IsSelected))
+                return query;
+            List<Guid> ids = items.Where(s => s.IsSelected).Select(s => s.ID).ToList();
+            return query.Where(s => ids.Contains(s.ID));
         }
 
 
@@ -101,6 +143,13 @@ namespace sdoc_lib.Models.MDP
         public DataManager(string connectionString, int documentType)
         {
             
+            Filter = new Filter();
+            Filter.Columns.Add(new Filter.Column { FieldName = "Выбрать", Binding = "IsSelected" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Номер", Binding = "NumID" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Книжка МДП", Binding = "TIRID" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Перевозчик", Binding = "CarrierName" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Дата создания", Binding = "CreateDate" });
+
             ThisConnectionString = connectionString;
             Context = new DataModelDataContext(connectionString);
             Context.CommandTimeout = 300;
@@ -169,7 +218,7 @@ namespace sdoc_lib.Models.MDP
                 // Only the date part of CreateDate is compared, so the whole end day is included.
                 // SerializeToJson repeats this filter, and the two must stay identical or its
                 // batches will not add up to this count.
-                _docCount = modelsInfo.Count = Context.MDP.Where(s => s.DocTypeID == DocType && _bd <= s.CreateDate.Date && s.CreateDate.Date <= _ed).Count();
+                _docCount = modelsInfo.Count = Chosen(Context.MDP.Where(s => s.DocTypeID == DocType && _bd <= s.CreateDate.Date && s.CreateDate.Date <= _ed)).Count();
                 Context.Dispose();
                 return modelsInfo;
             }
@@ -219,7 +268,7 @@ namespace sdoc_lib.Models.MDP
                     {
                         // If this throws, _lstSqlMdp stays the list cleared above, so the loop
                         // below writes nothing for this step.
-                        _lstSqlMdp = Context.MDP.Where(s => s.DocTypeID == DocType && _bd <= s.CreateDate.Date && s.CreateDate.Date <= _ed).Skip(skipCount).Take(Part).ToList();
+                        _lstSqlMdp = Chosen(Context.MDP.Where(s => s.DocTypeID == DocType && _bd <= s.CreateDate.Date && s.CreateDate.Date <= _ed)).Skip(skipCount).Take(Part).ToList();
 
                         // Reports the size of this step: with _docCount 250, skipCount 200 and
                         // Part 100 it reports 50.

@@ -61,13 +61,55 @@ namespace sdoc_lib.Models.StatementDT
 
         public Filter Filter { get; set; }
 
-        // No record filter for this model: the whole date window is exported.
+        /// <summary>
+        /// As the declarations' DataManager (GTD) does: with a date window (begin, end) the statements of
+        /// that window are listed in Filter.List to be chosen (listed again only when the window
+        /// changes); without one every listed statement is chosen again. GetSqlData and SerializeToJson
+        /// take only the chosen ones once some are left out.
+        /// </summary>
         public void InitFilter(object[] parameters)
         {
+            if (parameters != null && parameters.Length == 2 && parameters[0] is DateTime && parameters[1] is DateTime)
+            {
+                _bd = (DateTime)parameters[0];
+                _ed = (DateTime)parameters[1];
+                if (_filterBd == _bd && _filterEd == _ed)
+                    return;
+                _filterBd = _bd;
+                _filterEd = _ed;
+                DateTime min = new DateTime(1800, 1, 1), max = new DateTime(2079, 6, 6);
+                if (_bd < min || _bd > max)
+                    _bd = min;
+                if (_ed < min || _ed > max)
+                    _ed = max;
+                using (var context = new DataModelDataContext(ThisConnectionString) { CommandTimeout = 300 })
+                    Filter.List = context.StatementDT.Where(s => s.DocTypeID == DocType && _bd <= s.CreateDate.Date && s.CreateDate.Date <= _ed).ToList();
+            }
+            else if ((Filter.List as List<StatementDT>)?.Any() == true)
+            {
+                (Filter.List as List<StatementDT>).ForEach(s => s.IsSelected = true);
+            }
         }
 
         public void SetFilter(List<object> list, bool ismart)
         {
+            foreach (StatementDT item in list.Cast<StatementDT>())
+                item.IsSelected = ismart;
+        }
+
+        private DateTime _filterBd = DateTime.MinValue, _filterEd = DateTime.MinValue;
+
+        /// <summary>
+        /// The query narrowed to the statements chosen in Filter.List when some listed ones are left out;
+        /// else the whole query.
+        /// </summary>
+        private IQueryable<StatementDT> Chosen(IQueryable<StatementDT> query)
+        {
+            var items = Filter?.List as List<StatementDT>;
+            if (items == null || items.All(s => s.IsSelected))
+                return query;
+            List<Guid> ids = items.Where(s => s.IsSelected).Select(s => s.ID).ToList();
+            return query.Where(s => ids.Contains(s.ID));
         }
 
         #endregion Фиалды
@@ -78,6 +120,15 @@ namespace sdoc_lib.Models.StatementDT
         /// </summary>
         public DataManager(string connectionString, int documentType)
         {
+            Filter = new Filter();
+            Filter.Columns.Add(new Filter.Column { FieldName = "Выбрать", Binding = "IsSelected" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Номер", Binding = "Num" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Номер", Binding = "NumID" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Режим", Binding = "Proc" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Отправитель", Binding = "Sender" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Получатель", Binding = "Receiver" });
+            Filter.Columns.Add(new Filter.Column { FieldName = "Дата создания", Binding = "CreateDate" });
+
             ThisConnectionString = connectionString;
             Context = new DataModelDataContext(connectionString)
             {
@@ -140,7 +191,7 @@ namespace sdoc_lib.Models.StatementDT
                 // Both ends are inclusive and compared by day only; with an end date at midnight
                 // every record created on that day is counted. _docCount set here bounds the
                 // export in SerializeToJson.
-                _docCount = modelsInfo.Count = Context.StatementDT.Count(
+                _docCount = modelsInfo.Count = Chosen(Context.StatementDT).Count(
                     s => s.DocTypeID == DocType && _bd <= s.CreateDate.Date && s.CreateDate.Date <= _ed);
 
                 Context.Dispose();
@@ -179,7 +230,7 @@ namespace sdoc_lib.Models.StatementDT
                     _lstSqlStatementDT.Clear();
                     try
                     {
-                        _lstSqlStatementDT = Context.StatementDT
+                        _lstSqlStatementDT = Chosen(Context.StatementDT)
                             .Where(s => s.DocTypeID == DocType &&
                                         _bd <= s.CreateDate.Date && s.CreateDate.Date <= _ed)
                             .Skip(skipCount)
@@ -509,7 +560,7 @@ namespace sdoc_lib.Models.StatementDT
     }
 
     [global::System.Data.Linq.Mapping.TableAttribute(Name = "dbo.StatementDT")]
-    public class StatementDT : INotifyPropertyChanging, INotifyPropertyChanged
+    public partial class StatementDT : INotifyPropertyChanging, INotifyPropertyChanged
     {
 
         private static PropertyChangingEventArgs emptyChangingEventArgs = new PropertyChangingEventArgs(String.Empty);

@@ -114,8 +114,9 @@ namespace CommonLib.NewLogin
 
             Guid userId;
             string userName;
-            if (!FindUser(Login, password, out userId, out userName))
-                return "Не верное имя пользователя или пароль";
+            string refusal;
+            if (!FindUser(Login, password, out userId, out userName, out refusal))
+                return refusal;
 
             AppData.ActiveKey = SelectedWorkplace.ToKey();
             if (AppData.ActiveKey.Profile?.ProfileState == TicketState.Invalid)
@@ -138,33 +139,33 @@ namespace CommonLib.NewLogin
         }
 
         /// <summary>
-        /// Пользователь из таблицы users с этим логином и паролем (пустой пароль — пароль не задан).
+        /// Пользователь из таблицы users с этим логином и паролем (пароль сверяется в виде, в каком его
+        /// хранит менеджер пользователей, UserPassword); заблокированный не входит. refusal - текст отказа.
         /// </summary>
-        private static bool FindUser(string login, string password, out Guid userId, out string userName)
+        private static bool FindUser(string login, string password, out Guid userId, out string userName, out string refusal)
         {
             userId = Guid.Empty;
             userName = string.Empty;
-            SqlCommand command;
-            if (string.IsNullOrEmpty(password))
+            refusal = UserPassword.WrongPassword;
+            using (SqlCommand command = new SqlCommand("select ID,Name,Password,blocked from users where Login=@Login", AppData.Connection))
             {
-                command = new SqlCommand("select ID,Name from users where Login=@Login and Password is null", AppData.Connection);
+                command.Parameters.Add("Login", SqlDbType.NVarChar).Value = login ?? string.Empty;
+                using (SqlDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        refusal = UserPassword.Check(reader["Password"] as string,
+                            reader["blocked"] != DBNull.Value && Convert.ToBoolean(reader["blocked"]), password);
+                        if (refusal != null)
+                            continue;
+                        if (reader["Name"] != DBNull.Value)
+                            userName = (string)reader["Name"];
+                        userId = (Guid)reader["ID"];
+                        return true;
+                    }
+                }
             }
-            else
-            {
-                command = new SqlCommand("select ID,Name from users where Login=@Login and Password = @Password", AppData.Connection);
-                command.Parameters.Add("Password", SqlDbType.NVarChar).Value = password;
-            }
-            command.Parameters.Add("Login", SqlDbType.NVarChar).Value = login ?? string.Empty;
-            using (command)
-            using (SqlDataReader reader = command.ExecuteReader())
-            {
-                if (!reader.Read())
-                    return false;
-                if (reader["Name"] != DBNull.Value)
-                    userName = (string)reader["Name"];
-                userId = (Guid)reader["ID"];
-                return true;
-            }
+            return false;
         }
 
         private static async Task Load(Func<Task> load)
