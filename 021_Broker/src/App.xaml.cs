@@ -44,6 +44,8 @@ namespace Broker
                 // The login and the start page read the database: the connection from default.udl beside the
                 // program is opened first; AppData.Dictionarys loads on its first read.
                 Sector.Core.MSSQLUtils.Connect();
+                // The print templates: the Reports folder beside the program.
+                AppData.LoadReport();
 
                 MainWindow mw = new MainWindow("");
 

@@ -36,6 +36,8 @@ namespace Transit
         {
             try
             {
+                // The print templates: the Reports folder beside the program.
+                BrokerDataClasses.AppData.LoadReport();
                 // The main window is created before login. If login is cancelled, the window is
                 // never shown.
                 MainWindow frm = new MainWindow();

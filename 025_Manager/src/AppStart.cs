@@ -22,6 +22,8 @@ namespace Manager
 		{
 			try
 			{
+				// The print templates of every module: the Reports folder beside the program.
+				AppData.LoadReport();
 				var model = new MainLoginWindowViewModel(
 					new LoginContextService(
 						Bootstrap.Container.Resolve<ILegacyUserService>(),
