@@ -39,6 +39,8 @@ namespace Transit
                 // The login and the lists read the database: the connection from default.udl beside the
                 // program is opened first (from 025 the manager's connection is used).
                 Sector.Core.MSSQLUtils.Connect();
+                // The print templates: the Reports folder beside the program.
+                BrokerDataClasses.AppData.LoadReport();
 
                 // The main window is created before login. If login is cancelled, the window is
                 // never shown.
