@@ -1,6 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
 using BaseDict;
+using BrokerDataClasses;
 using BrokerDataClasses.Spr;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Sector.Core;
@@ -67,6 +71,89 @@ namespace Tests
             Assert.IsNull(countries.GetCountryByCode(" 643"));
             Assert.IsNull(countries.GetCountryByCode("XX"));
             Assert.IsNull(countries.GetCountryByCode(null));
+        }
+
+        /// <summary>
+        /// Serves every dictionary table empty, in place of SQL Server.
+        /// </summary>
+        private class EmptyTables : ILegacyDataProvider
+        {
+            public bool CanHandle(string table)
+            {
+                return true;
+            }
+
+            public IEnumerable GetData(string table)
+            {
+                return new object[0];
+            }
+        }
+
+        /// <summary>
+        /// Loaded as Broker loads them (AppData.Dictionarys, dialogs from Broker), the dictionaries
+        /// name their own window and edit dialog; each is found in Broker and takes what opens it:
+        /// the window its dictionary (NewWindow), the edit dialog a record (the edit panel).
+        /// </summary>
+        [TestMethod]
+        public void DictionariesOpenTheirOwnWindowsAndEditDialogsFromBroker()
+        {
+            DictionaryList dictionarys;
+            BaseDictSettings.DataProvider = new EmptyTables();
+            try
+            {
+                AppData.Dictionarys = null;
+                dictionarys = AppData.Dictionarys;
+            }
+            finally
+            {
+                BaseDictSettings.DataProvider = null;
+                AppData.Dictionarys = null;
+            }
+
+            Dictionary<string, string> named = new Dictionary<string, string>();
+            foreach (BaseDictionary dict in dictionarys)
+            {
+                Type window = dict.WindowType;
+                Type editDlg = dict.TypeEditDlg;
+                if (window == null && editDlg == null)
+                    continue;
+                named[dict.GetType().Name] = window?.Name + "/" + editDlg?.Name;
+                if (window != null)
+                {
+                    Assert.AreEqual("Broker", window.Assembly.GetName().Name, dict.Name);
+                    Assert.IsTrue(typeof(BaseDictWindow).IsAssignableFrom(window), window.Name);
+                    Assert.IsTrue(window.GetConstructors().Any(c => c.GetParameters().Length == 1
+                        && c.GetParameters()[0].ParameterType.IsAssignableFrom(dict.GetType())), window.Name);
+                }
+                if (editDlg != null)
+                {
+                    Assert.AreEqual("Broker", editDlg.Assembly.GetName().Name, dict.Name);
+                    Assert.IsTrue(typeof(Window).IsAssignableFrom(editDlg), editDlg.Name);
+                    Assert.IsNotNull(editDlg.GetConstructor(new[] { typeof(SaveObject) }), editDlg.Name);
+                }
+            }
+
+            Dictionary<string, string> expected = new Dictionary<string, string>
+            {
+                { "sprTnved", "dlgTnvedTree/" },
+                { "sprTypeKDTCorrection", "DlgTypeKDTCorrection/" },
+                { "sprTypeKTSCorrection", "DlgTypeKTSCorrection/" },
+                { "sprCustoms", "DlgCustoms/" },
+                { "sprParticipantsVED", "DlgParticipantsVED/" },
+                { "sprSignsIntellectual", "DlgIntellectualProperty/" },
+                { "sprPrice", "DlgPrices/" },
+                { "sprRegime", "DlgRegime/DlgRegimeEdit" },
+                { "sprPreferency", "DlgPreferencyView/DlgPreferency" },
+                { "sprDocumentCode", "/DlgDocumentCode" },
+                { "sprDeclarantG54", "/DlgSprDeclarantG54" },
+                { "sprSVH", "/dlgSVH" },
+                { "sprUnits", "/dlgUnits" },
+                { "sprPaymentSpecific", "/DlgPaymentSpecific" },
+                { "sprKVTP", "/DlgPaymentKind" },
+                { "sprTransport", "/DlgTransport" },
+                { "sprPackageTypes", "/DlgPackageTypeCode" },
+            };
+            CollectionAssert.AreEquivalent(expected.ToList(), named.ToList());
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows;
 using BaseDict;
 using BrokerDataClasses;
@@ -21,12 +22,14 @@ namespace SprEditor
             try
             {
                 MSSQLUtils.Connect(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "default.udl"));
-                // Set first, so the first read doesn't load them with Broker's windows as well.
+                // Set first, so the first read doesn't load them a second time. Their windows and
+                // edit dialogs are Broker's.
+                Assembly dialogs = typeof(Broker.SprDlg.DlgRegime).Assembly;
                 AppData.Dictionarys = new DictionaryList();
-                AppData.Dictionarys.Load(typeof(AppData).Assembly, typeof(App).Assembly);
+                AppData.Dictionarys.Load(typeof(AppData).Assembly, dialogs);
                 // The country dictionary lives in its own assembly (Discionary).
                 var countries = new DictionaryList();
-                countries.Load(typeof(BrokerDataClasses.Spr.sprCountry).Assembly, typeof(App).Assembly);
+                countries.Load(typeof(BrokerDataClasses.Spr.sprCountry).Assembly, dialogs);
                 AppData.Dictionarys.AddRange(countries);
             }
             catch (Exception ex)

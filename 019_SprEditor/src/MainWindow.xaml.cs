@@ -144,9 +144,9 @@ namespace SprEditor
                 if (fCurrGrid != null)
                     Grid.Children.Remove(fCurrGrid);
 
-                // The editor window itself is never shown. Only its root content, which must be a
-                // Grid, is borrowed and hosted in this window.
-                fCurrGrid = bdw.Content as Grid;
+                // The editor window itself is never shown. Only its root content (a Grid, or the
+                // DockPanel of the regime and participants windows) is borrowed and hosted here.
+                fCurrGrid = bdw.Content as UIElement;
                 fCurrGrid.PreviewMouseDown += new MouseButtonEventHandler(fCurrGrid_PreviewMouseDown);
                 // The editor raises NeedClosing to ask for its pane to be removed, because its own
                 // window is not the one on screen.
@@ -179,7 +179,7 @@ namespace SprEditor
         /// <summary>
         /// The editor grid now hosted in column 1; null until the first editor is opened.
         /// </summary>
-        Grid fCurrGrid = null;
+        UIElement fCurrGrid = null;
 
         private void GridSplitter_MouseEnter(object sender, MouseEventArgs e)
         {

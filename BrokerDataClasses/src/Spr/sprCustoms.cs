@@ -14,6 +14,7 @@ namespace BrokerDataClasses.Spr
         {
             ID = 14;
             Name = "Таможенные органы";
+            WindowTypeName = "Broker.SprDlg.DlgCustoms";
             fList = new BindingList<sprCustomsRec>();
             fOriginalList = new BindingList<sprCustomsRec>();
             Load("Customs");

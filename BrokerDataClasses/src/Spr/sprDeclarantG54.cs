@@ -13,6 +13,7 @@ namespace BrokerDataClasses.Spr
         {
             ID = (int)DictionarysID.sprDeclarant;
             Name = "Декларанты для графы 54";
+            TypeEditDlgName = "Broker.SprDlg.DlgSprDeclarantG54";
             fList = new BindingList<sprDeclarantG54Rec>();
             fOriginalList = new BindingList<sprDeclarantG54Rec>();
             Load("DeclarantG54");

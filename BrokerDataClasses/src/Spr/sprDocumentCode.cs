@@ -15,6 +15,7 @@ namespace BrokerDataClasses.Spr
         {
             ID = 33;
             Name = "Коды видов документов";
+            TypeEditDlgName = "Broker.SprDlg.DlgDocumentCode";
             fList = new BindingList<sprDocumentCodeRec>();
             fOriginalList = new BindingList<sprDocumentCodeRec>();
             Load("DocumentCode");

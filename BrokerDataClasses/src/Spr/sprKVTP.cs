@@ -8,6 +8,7 @@ namespace BrokerDataClasses.Spr
         public sprKVTP()
             : base((int)DictionarysID.sprKVTP, "Виды таможенных платежей")
         {
+            TypeEditDlgName = "Broker.SprDlg.DlgPaymentKind";
         }
     }
 }

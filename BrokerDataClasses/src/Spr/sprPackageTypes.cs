@@ -8,6 +8,7 @@ namespace BrokerDataClasses.Spr
         public sprPackageTypes()
             : base((int)DictionarysID.sprTravelerPackTypes, "Виды груза, упаковки")
         {
+            TypeEditDlgName = "Broker.SprDlg.DlgPackageTypeCode";
         }
     }
 }

@@ -13,6 +13,7 @@ namespace BrokerDataClasses.Spr
         {
             ID = 20;
             Name = "Участники ВЭД";
+            WindowTypeName = "Broker.SprDlg.DlgParticipantsVED";
             fList = new BindingList<sprParticipantsVEDRec>();
             fOriginalList = new BindingList<sprParticipantsVEDRec>();
             Load("ParticipantsVED");

@@ -14,6 +14,7 @@ namespace BrokerDataClasses.Spr
         {
             ID = 42;
             Name = "Виды платежей";
+            TypeEditDlgName = "Broker.SprDlg.DlgPaymentSpecific";
             fList = new BindingList<sprPaymentSpecificRec>();
             fOriginalList = new BindingList<sprPaymentSpecificRec>();
             Load("PaymentSpecific");

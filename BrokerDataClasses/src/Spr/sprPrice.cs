@@ -13,6 +13,7 @@ namespace BrokerDataClasses.Spr
         {
             ID = 51;
             Name = "Прайс-листы";
+            WindowTypeName = "Broker.SprDlg.DlgPrices";
             fList = new BindingList<sprPriceRec>();
             fOriginalList = new BindingList<sprPriceRec>();
             Load("ActPrice");

@@ -13,6 +13,8 @@ namespace BrokerDataClasses.Spr
         {
             ID = (int)DictionarysID.sprViewDocumentVyvType_Blank;
             Name = "Виды таможенных процедур";
+            WindowTypeName = "Broker.SprDlg.DlgRegime";
+            TypeEditDlgName = "Broker.SprDlg.DlgRegimeEdit";
             fList = new BindingList<sprRegimeRec>();
             fOriginalList = new BindingList<sprRegimeRec>();
             Load("Regime");

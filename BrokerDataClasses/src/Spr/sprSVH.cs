@@ -13,6 +13,7 @@ namespace BrokerDataClasses.Spr
         {
             ID = (int)DictionarysID.sprWarehauses;
             Name = "СВХ";
+            TypeEditDlgName = "Broker.SprDlg.dlgSVH";
             fList = new BindingList<sprSVHRec>();
             fOriginalList = new BindingList<sprSVHRec>();
             Load("SVH");

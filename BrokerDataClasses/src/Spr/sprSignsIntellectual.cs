@@ -8,6 +8,7 @@ namespace BrokerDataClasses.Spr
         public sprSignsIntellectual()
             : base((int)DictionarysID.sprSignsIntellectual, "Сведения об объектах интеллектуальной собственности")
         {
+            WindowTypeName = "Broker.SprDlg.DlgIntellectualProperty";
         }
     }
 }

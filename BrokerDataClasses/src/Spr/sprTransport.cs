@@ -8,6 +8,7 @@ namespace BrokerDataClasses.Spr
         public sprTransport()
             : base(13, "Коды типов транспортных средств")
         {
+            TypeEditDlgName = "Broker.SprDlg.DlgTransport";
         }
     }
 }

@@ -14,6 +14,7 @@ namespace BrokerDataClasses.Spr
         {
             ID = (int)DictionarysID.sprAbsizedTypes;
             Name = "Единицы измерения";
+            TypeEditDlgName = "Broker.SprDlg.dlgUnits";
             fList = new BindingList<sprUnitsRec>();
             fOriginalList = new BindingList<sprUnitsRec>();
             Load("Units");
