@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using BrokerDataClasses;
 using BrokerDataClasses.Statement;
 using BrokerDataClasses.Transit;
@@ -202,6 +203,24 @@ namespace Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [TestMethod]
+        public void DeclarationReadFromItsXmlHasItsGoodsLinked()
+        {
+            var gtd = new GTD();
+            gtd.Goodys[0].g33 = "8471300000";
+
+            var loaded = new GTD();
+            loaded.LoadXmlProperties(gtd.BuildXmlProperties());
+
+            GTDGoody goody = loaded.Goodys.Single();
+            Assert.AreEqual("8471300000", goody.g33);
+            Assert.AreSame(loaded, goody.MainObject);
+            Assert.AreSame(goody, goody.g44.MainObject);
+            Assert.AreSame(goody, goody.g47.MainObject);
+            Assert.AreSame(loaded, loaded.TableCosts.MainObject);
+            Assert.IsTrue(goody.IsLoaded);
         }
     }
 }

@@ -232,5 +232,71 @@ namespace Tests
                 AppData.CatalogsFacade = saved;
             }
         }
+
+        [TestMethod]
+        public void NewGoody_Box47ReachesItsDeclaration()
+        {
+            var gtd = new GTD();
+
+            Assert.AreSame(gtd, gtd.Goodys[0].g47.MainObject.MainObject);
+        }
+
+        [TestMethod]
+        public void SwitchingAutoCalcG47On_RecalculatesVatLineAndTellsThePage()
+        {
+            NdsRatesContext.Clear();
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "%", TaxAdvalor = 16m, BeginDate = new DateTime(2026, 1, 1) });
+            try
+            {
+                var gtd = new GTD { DateCalculate = new DateTime(2026, 2, 1) };
+                var goody = gtd.Goodys[0];
+                goody.g33 = "8471300000";
+                goody.g45 = 1000m;
+                var changed = new List<string>();
+                gtd.AutoCalcG47Binding = false;
+                gtd.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+                gtd.AutoCalcG47 = true;
+
+                G47Item nds = goody.g47.List.Single(i => i.ItemType == G47ItemType.Nds);
+                Assert.AreEqual(16m, nds.Rate);
+                Assert.AreEqual(160m, nds.PaymentAmount);
+                CollectionAssert.IsSubsetOf(new[] { "AutoCalcG47", "AutoCalcG47Binding" }, changed);
+                Assert.IsTrue(gtd.AutoCalcG47Binding);
+            }
+            finally
+            {
+                NdsRatesContext.Clear();
+            }
+        }
+
+        [TestMethod]
+        public void Box40VatChoice_OffersTheBaseRateOfTheDateAndTheReducedRateOfTheDocuments()
+        {
+            NdsRatesContext.Clear();
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "%", TaxAdvalor = 12m, EndDate = new DateTime(2025, 12, 31) });
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "%", TaxAdvalor = 16m, BeginDate = new DateTime(2026, 1, 1) });
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "8359", TaxAdvalor = 5m, ReducedNdsDocCodes = "01011" });
+            try
+            {
+                var goody = new GTD().Goodys[0];
+                goody.g33 = "8359000000";
+                goody.g44.List.Add(new G44_Data(goody.g44) { DocumentCode = "01011" });
+                var doc = new DocG40(goody.g40.MainObject) { DocDate = new DateTime(2026, 2, 1) };
+
+                Assert.AreEqual(16m, doc.BaseNdsValue);
+                Assert.AreEqual("16%", doc.BaseNdsLabel);
+                Assert.AreEqual(5m, doc.ReducedNdsValue);
+                Assert.AreEqual("5%", doc.ReducedNdsLabel);
+
+                doc.DocDate = new DateTime(2025, 6, 1);
+                doc.InitializeDefaultNdsRate();
+                Assert.AreEqual(12m, doc.NdsRate);
+            }
+            finally
+            {
+                NdsRatesContext.Clear();
+            }
+        }
     }
 }

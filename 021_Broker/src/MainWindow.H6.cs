@@ -73,6 +73,17 @@ namespace Broker
         }
 
         /// <summary>
+        /// The cost tables' rates button (TableCosts.OpenCurrencyList): the rates window, as ShowCurrency
+        /// opens it, on the given currency list of the table's document.
+        /// </summary>
+        private void ShowCurrency(CurrencyList list)
+        {
+            ShowCurrency();
+            if (fCurrencyWindow != null && list != null)
+                fCurrencyWindow.DataSource = list.List;
+        }
+
+        /// <summary>
         /// The catalogue rate (in tenge, code 398) of each currency of the list on the date; null
         /// where the catalogue has none.
         /// </summary>

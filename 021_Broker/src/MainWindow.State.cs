@@ -134,6 +134,7 @@ namespace Broker
             fileFromGTM = fileName;
             InitializeComponent();
             BrokerDataClasses.Service.DocumentCreationWorkflow.AskResolution = () => NewDocumentCreatorWindow.AskResolution(this);
+            BrokerDataClasses.UIService.OpenCurrencyListDelegate = ShowCurrency;
             BrokerDataClasses.Service.G47Recalc.G47RecalcStatus.RecalcCompleted += OnG47RecalcCompleted;
             OnCreated();
         }

@@ -51,7 +51,7 @@ namespace Broker.PGC
                 G47 g47 = (G47)e.NewValue;
 
                 Binding b = new Binding("AutoCalcG47Binding");
-                b.Source = (BrokerDataClasses.GTD)(((SaveObject)g47).MainObject.MainObject);
+                b.Source = (BrokerDataClasses.PaymentGuaranteeCalculation.PGC)(((SaveObject)g47).MainObject.MainObject);
                 control.chkAutoRecalc.SetBinding(DevExpress.Xpf.Editors.CheckEdit.IsCheckedProperty, b);
 
                 b = new Binding("ReturnCurrency");
@@ -240,7 +240,7 @@ namespace Broker.PGC
             // method throws.
             if (m != null)
             {
-                Broker.GTD.PeniCount peni_win = new Broker.GTD.PeniCount(pgc, (((SaveObject)DataSource).MainObject.MainObject as BrokerDataClasses.GTD).gA.Date) { Owner = m.Owner };
+                Broker.GTD.PeniCount peni_win = new Broker.GTD.PeniCount(pgc, (((SaveObject)DataSource).MainObject.MainObject as BrokerDataClasses.PaymentGuaranteeCalculation.PGC).gA.Date) { Owner = m.Owner };
                 bool? result = peni_win.ShowDialog();
 
                 // A cancelled dialog or a null result adds nothing.
@@ -321,7 +321,7 @@ namespace Broker.PGC
 
             // With automatic recalculation on, manual tax base entries are neither confirmed nor
             // written back here.
-            if (((BrokerDataClasses.GTD)((SaveObject)DataSource).MainObject.MainObject).AutoCalcG47)
+            if (((BrokerDataClasses.PaymentGuaranteeCalculation.PGC)((SaveObject)DataSource).MainObject.MainObject).AutoCalcG47)
                 return;
 
             bool isQty = edit == eTaxBase2;

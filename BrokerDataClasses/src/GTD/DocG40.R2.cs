@@ -1,3 +1,4 @@
+using System.Linq;
 using Sector.Core;
 
 namespace BrokerDataClasses
@@ -50,27 +51,43 @@ namespace BrokerDataClasses
         public decimal NdsRate { get; set; }
 
         /// <summary>
-        /// Заглушка: подписи и значения базовой и пониженной ставок НДС на период документа задаются
-        /// правилами расчёта платежей, которых в репозитории нет; подписи пусты, значения нулевые.
+        /// Базовая ставка НДС на дату документа (G47Property.GetDefaultNDS) и её подпись для выбора ставки строки.
         /// </summary>
         public string BaseNdsLabel
         {
-            get { return string.Empty; }
+            get { return RateLabel(BaseNdsValue); }
         }
 
+        /// <summary>
+        /// Пониженная ставка НДС на дату документа: ставка кода ТН ВЭД товара для документов его графы 44
+        /// (NdsRatesContext); нет такой - 0 и пустая подпись.
+        /// </summary>
         public string ReducedNdsLabel
         {
-            get { return string.Empty; }
+            get { return ReducedNdsValue == 0m ? string.Empty : RateLabel(ReducedNdsValue); }
         }
 
         public decimal BaseNdsValue
         {
-            get { return 0m; }
+            get { return G47Property.GetDefaultNDS(DocDate); }
         }
 
         public decimal ReducedNdsValue
         {
-            get { return 0m; }
+            get
+            {
+                GTDGoody goody = GetParentObject<GTDGoody>();
+                if (goody == null)
+                    return 0m;
+                string[] documentCodes = goody.g44?.List?.Select(d => d.DocumentCode).Where(c => !string.IsNullOrEmpty(c)).ToArray() ?? new string[0];
+                RateInfo reduced = NdsRatesContext.GetReducedRate(DocDate, goody.g33, documentCodes);
+                return reduced == null ? 0m : reduced.TaxAdvalor;
+            }
+        }
+
+        private static string RateLabel(decimal rate)
+        {
+            return rate.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + "%";
         }
 
         /// <summary>
@@ -99,11 +116,11 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Заглушка: ставка НДС строки по умолчанию задаётся правилами расчёта платежей, которых в
-        /// репозитории нет; вызов ничего не меняет.
+        /// Ставка НДС строки по умолчанию - базовая на дату документа.
         /// </summary>
         public void InitializeDefaultNdsRate()
         {
+            NdsRate = BaseNdsValue;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Товары, взятые из XML, принадлежат этой декларации и нумеруются ею.
+        /// Товары, взятые из XML, принадлежат этой декларации, нумеруются ею и считаются загруженными.
         /// </summary>
         internal void LinkLoadedGoodys()
         {
@@ -58,6 +58,7 @@ namespace BrokerDataClasses
             {
                 goody.MainObject = this;
                 goody.SetBoxesOwner();
+                goody.IsLoaded = true;
             }
             if (TableCosts != null)
                 TableCosts.MainObject = this;

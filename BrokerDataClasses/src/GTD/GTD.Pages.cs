@@ -35,6 +35,9 @@ namespace BrokerDataClasses
 
         private void Goodys_ListChanged(object sender, ListChangedEventArgs e)
         {
+            // Товар, добавленный в документ, заполнен: с этого его ставки (НДС) выбираются.
+            if (e.ListChangedType == ListChangedType.ItemAdded)
+                ((GoodysList<GTDGoody>)sender)[e.NewIndex].IsLoaded = true;
             NumberGoodys();
             if (!IsDataLoading && !fIsLongOper)
                 CalcG22();

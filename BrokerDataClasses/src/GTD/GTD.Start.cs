@@ -43,7 +43,7 @@ namespace BrokerDataClasses
             }
             System.Guid id = ID;
             if (!string.IsNullOrEmpty(xml))
-                DocumentXml.Load(this, xml);
+                LoadXmlProperties(xml);
             ID = id;
             NumID = numID;
             Num = num;
@@ -51,6 +51,16 @@ namespace BrokerDataClasses
             UserID = userID is System.Guid user ? user : System.Guid.Empty;
             IsStored = true;
             IsLoaded = true;
+        }
+
+        /// <summary>
+        /// Заполняет ДТ из её XmlProperties (так её читает Load); товары, их графы и таблица расходов
+        /// принадлежат ей, как после чтения файла.
+        /// </summary>
+        public void LoadXmlProperties(string xml)
+        {
+            DocumentXml.Load(this, xml);
+            LinkLoadedGoodys();
         }
     }
 }

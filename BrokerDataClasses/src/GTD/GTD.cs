@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Sector.Core;
 
 namespace BrokerDataClasses
@@ -93,7 +94,39 @@ namespace BrokerDataClasses
 
         public bool AutoCalcGB { get; set; } = true;
 
-        public bool AutoCalcG47 { get; set; } = true;
+        private bool fAutoCalcG47 = true;
+
+        /// <summary>
+        /// Авторасчёт графы 47. Его включение пересчитывает графу 47 товаров (кроме итоговых товаров списков);
+        /// выключение открывает графу 47 для ручной правки. Смена сообщается странице графы 47.
+        /// </summary>
+        public bool AutoCalcG47
+        {
+            get { return fAutoCalcG47; }
+            set
+            {
+                if (fAutoCalcG47 == value)
+                    return;
+                fAutoCalcG47 = value;
+                if (value)
+                {
+                    foreach (GTDGoody goody in Goodys.Concat(ListGoodys).Where(g => !g.IsTotalGoody).ToList())
+                        goody.CalcG47Lines(true);
+                }
+                DoPropertyChanged(nameof(AutoCalcG47));
+                DoPropertyChanged(nameof(AutoCalcG47Binding));
+            }
+        }
+
+        /// <summary>
+        /// Авторасчёт графы 47 для флажка страницы графы 47 (то же, что AutoCalcG47).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public bool AutoCalcG47Binding
+        {
+            get { return AutoCalcG47; }
+            set { AutoCalcG47 = value; }
+        }
 
         /// <summary>
         /// Применяются пониженные ставки пошлин (ВТО).

@@ -11,14 +11,19 @@ namespace BrokerDataClasses
     public partial class GTDGoody
     {
         /// <summary>
-        /// Графы 36 и 44 знают свой товар (MainObject): их редакторы и пересчёты идут от товара.
+        /// Графы 31, 36, 40, 44 и 47 и строки графы 40 знают свой товар (MainObject): их редакторы и пересчёты
+        /// идут от товара (редактор графы 47 - от товара к его документу).
         /// </summary>
         internal void SetBoxesOwner()
         {
             g31.MainObject = this;
             g31.G31_10.MainObject = g31;
             g36.MainObject = this;
+            g40.MainObject = this;
+            foreach (DocG40 doc in g40.List)
+                doc.MainObject = this;
             g44.MainObject = this;
+            g47.MainObject = this;
         }
 
         /// <summary>

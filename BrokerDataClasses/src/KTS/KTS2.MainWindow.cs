@@ -1,11 +1,31 @@
+using System.Linq;
+
 namespace BrokerDataClasses.KTS
 {
     public partial class KTS2
     {
+        private bool fAutoCalcG47 = true;
+
         /// <summary>
-        /// Платежи графы 47 пересчитываются автоматически.
+        /// Платежи графы 47 пересчитываются автоматически: включение пересчитывает графу 47 товаров
+        /// (кроме итоговых товаров списков); смена сообщается странице графы 47.
         /// </summary>
-        public bool AutoCalcG47 { get; set; } = true;
+        public bool AutoCalcG47
+        {
+            get { return fAutoCalcG47; }
+            set
+            {
+                if (fAutoCalcG47 == value)
+                    return;
+                fAutoCalcG47 = value;
+                if (value)
+                {
+                    foreach (KTSGoody2 goody in Goodys.Concat(ListGoodys).Where(g => !g.IsTotalGoody).ToList())
+                        goody.CalcG47Lines(true);
+                }
+                DoPropertyChanged(nameof(AutoCalcG47));
+            }
+        }
 
         /// <summary>
         /// Общая таблица расходов КТС (null у КТС, созданных до появления таблиц расходов).

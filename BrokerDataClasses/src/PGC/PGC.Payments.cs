@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace BrokerDataClasses.PaymentGuaranteeCalculation
 {
     public partial class PGC
@@ -13,5 +15,39 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         public G9 g9 { get; set; } = new G9();
 
         public G14 g14 { get; set; } = new G14();
+
+        private bool fAutoCalcG47 = true;
+
+        /// <summary>
+        /// Авторасчёт графы 47 (как у ДТ): включение пересчитывает графу 47 товаров (кроме итоговых товаров
+        /// списков), выключение открывает её для ручной правки; смена сообщается странице графы 47.
+        /// </summary>
+        public bool AutoCalcG47
+        {
+            get { return fAutoCalcG47; }
+            set
+            {
+                if (fAutoCalcG47 == value)
+                    return;
+                fAutoCalcG47 = value;
+                if (value)
+                {
+                    foreach (PGCGoody goody in Goodys.Concat(ListGoodys).Where(g => !g.IsTotalGoody).ToList())
+                        goody.CalcG47Lines(true);
+                }
+                DoPropertyChanged(nameof(AutoCalcG47));
+                DoPropertyChanged(nameof(AutoCalcG47Binding));
+            }
+        }
+
+        /// <summary>
+        /// Авторасчёт графы 47 для флажка страницы графы 47 (то же, что AutoCalcG47).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public bool AutoCalcG47Binding
+        {
+            get { return AutoCalcG47; }
+            set { AutoCalcG47 = value; }
+        }
     }
 }

@@ -107,6 +107,15 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
+        /// Пониженная ставка кода для документов на дату (первая не базовая из GetRates); нет - null.
+        /// </summary>
+        public static RateInfo GetReducedRate(DateTime date, string tnved, IEnumerable<string> documentCodes)
+        {
+            Load(date);
+            return GetRates(tnved, documentCodes).FirstOrDefault(r => !IsBaseGroup(r.GroupeCode));
+        }
+
+        /// <summary>
         /// Базовая ставка кода на дату загрузки: без документов, не исключение, действует на дату; из подходящих - с самой
         /// длинной группой ("%" и пустая - самые короткие), из равных - первая.
         /// </summary>
