@@ -1,16 +1,24 @@
 using System;
 using System.IO;
+using System.Linq;
 using BrokerDataClasses;
 using BrokerDataClasses.Statement;
 using BrokerDataClasses.Transit;
 using Sector.Core;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Broker;
+using Broker.Common;
+using BrokerDataClasses.KDTKTS;
+using BrokerDataClasses.KTS;
+using BrokerDataClasses.PaymentGuaranteeCalculation;
+using ExpresDoc = BrokerDataClasses.ExpresDT.ExpresDT;
 
 namespace Tests
 {
     /// <summary>
-    /// Broker's other documents (DTS, statement, MDP carnet, transit declaration): their pages are
-    /// WPF, so what runs here is the document model the pages bind, saved and read back.
+    /// Broker's other documents (DTS, statement, statement before release, express DT, MDP carnet,
+    /// transit declaration, the corrections KDT/KTS and KTS, PGC): their pages are WPF, so what runs
+    /// here is the document model the pages bind, saved and read back.
     /// </summary>
     [TestClass]
     public class BrokerDocumentsTests
@@ -211,6 +219,212 @@ namespace Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [TestMethod]
+        public void StatementG9SumsGoodsInTengeByTheRates()
+        {
+            StatementDoc doc = new StatementDoc { AutocalcG9 = true, CurrencyCode = "USD" };
+            doc.G8.Add(new StatementGoody(doc) { Cost = 10m, CurrencyCode = "USD" });
+            doc.G8.Add(new StatementGoody(doc) { Cost = 2.5m, CurrencyCode = "EUR" });
+            doc.G8.Add(new StatementGoody(doc) { Cost = 100m, CurrencyCode = "KZT" });
+            doc.G8.Add(new StatementGoody(doc) { Cost = 7m, CurrencyCode = "CNY" });
+            CollectionAssert.AreEqual(new[] { "USD", "EUR", "KZT", "CNY" }, doc.CreateCurrenyCodesList());
+            doc.CurrencyList.List.Add(new CurrencyInfo { Code = "USD", Rate = 4701.23m, Quantity = 10 });
+            doc.CurrencyList.List.Add(new CurrencyInfo { Code = "EUR", Rate = 510m, Quantity = 1 });
+
+            doc.CalcG9();
+            // CNY has no rate and is left out; KZT counts at face value.
+            Assert.AreEqual(4701.23m + 1275m + 100m, doc.G9);
+
+            doc.AutocalcG9 = false;
+            doc.G9 = 1m;
+            doc.CalcG9();
+            Assert.AreEqual(1m, doc.G9);
+        }
+
+        [TestMethod]
+        public void ExpresDTShipmentsSurviveTheFile()
+        {
+            ExpresDoc doc = new ExpresDoc { NumID = "17", ObshNaklabnaya = "AWB-1", TotalPageNumber = 2 };
+            doc.LoadDefaults();
+            Assert.IsFalse(doc.isNeedSave());
+            doc.ShipmentInfo[0].IndNakladnaya = "HWB-9";
+            doc.ShipmentInfo[0].Consignor.OrganizationName = "Sender LLC";
+            doc.ShipmentInfo[0].Goods[0].TNVEDCode = "8471300000";
+            doc.Declarant.BIN = "123456789012";
+            Assert.IsTrue(doc.isNeedSave());
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xd3");
+            try
+            {
+                doc.SaveToFile(file);
+                ExpresDoc loaded = new ExpresDoc();
+                bool rebound = false;
+                loaded.ResetBindingExpresDT += delegate { rebound = true; };
+                loaded.LoadFromFile(file);
+                Assert.IsTrue(rebound);
+                Assert.AreEqual("17", loaded.NumID);
+                Assert.AreEqual("AWB-1", loaded.ObshNaklabnaya);
+                Assert.AreEqual("123456789012", loaded.Declarant.BIN);
+                Assert.AreEqual(1, loaded.ShipmentInfo.Count);
+                Assert.AreEqual("HWB-9", loaded.ShipmentInfo[0].IndNakladnaya);
+                Assert.AreEqual("Sender LLC", loaded.ShipmentInfo[0].Consignor.OrganizationName);
+                Assert.AreEqual("8471300000", loaded.ShipmentInfo[0].Goods[0].TNVEDCode);
+                Assert.AreSame(loaded, loaded.ShipmentInfo[0].Goods[0].MainObject);
+
+                File.WriteAllText(file, "<Root DocumentType=\"9\" />");
+                Assert.ThrowsException<Exception>(() => new ExpresDoc().LoadFromFile(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        internal static GTD DeclarationOfThreeGoodsWithDuty()
+        {
+            GTD gtd = new GTD();
+            gtd.Goodys.Clear();
+            foreach (decimal invoice in new[] { 100m, 250m, 40m })
+            {
+                GTDGoody goody = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = "8471300000", g38 = 7, g45 = invoice * 2 };
+                goody.g42.Count = invoice;
+                goody.g47.List.Add(new G47Item(goody.g47) { PaymentModeCode = "2010", PaymentAmount = invoice / 10 });
+                gtd.Goodys.Add(goody);
+            }
+            return gtd;
+        }
+
+        [TestMethod]
+        public void KdtKtsKeepsTheDeclarationsValuesAsThoseBeforeCorrectionAndDetailsAtTheEnd()
+        {
+            KDTKTS kdtkts = new KDTKTS();
+            kdtkts.Assign(DeclarationOfThreeGoodsWithDuty());
+            KDTKTSGoody second = (KDTKTSGoody)kdtkts.Goodys[1];
+            Assert.AreEqual(250m, second.g42_prev);
+            Assert.AreEqual(500m, second.G45Prev);
+            Assert.AreEqual(25m, ((G47KDTKTS)second.g47).PreviousList.Single().PaymentAmount);
+
+            kdtkts.DetailGoody(second);
+
+            KDTKTSGoody detail = (KDTKTSGoody)kdtkts.Goodys.Last();
+            Assert.AreEqual(4, kdtkts.Goodys.Count);
+            Assert.AreNotEqual(second.ID, detail.ID);
+            Assert.AreEqual(250m, detail.g42.Count);
+            Assert.AreEqual(0m, detail.g42_prev);
+            Assert.AreEqual(0, ((G47KDTKTS)detail.g47).PreviousList.Count);
+            Assert.IsTrue(detail.NeedPrint && !second.NeedPrint);
+        }
+
+        [TestMethod]
+        public void KtsBox43IsCopiedFromTheChosenGoodsAndCleared()
+        {
+            KTS2 kts = new KTS2();
+            kts.Assign(DeclarationOfThreeGoodsWithDuty());
+            kts.Goodys[1].G43.CodePlase = "1";
+            kts.Goodys[1].G43.CodeR = "2";
+
+            kts.CopyG43(1);
+            Assert.IsTrue(kts.Goodys.All(g => g.G43.CodePlase == "1" && g.G43.CodeR == "2"));
+            kts.ClearG43();
+            Assert.IsTrue(kts.Goodys.All(g => g.G43.CodePlase == null && g.G43.CodeR == null));
+        }
+
+        internal static GTD DeclarationWithTwoGoods()
+        {
+            var gtd = new GTD();
+            gtd.Goodys.Clear();
+            for (int i = 1; i <= 2; i++)
+            {
+                var goody = new GTDGoody(gtd) { GoodyNum = i, g33 = "840000000" + i, g35 = 10 * i };
+                goody.g44.List.Add(new G44_Data { DocumentCode = "04021", DocumentNum = "INV-1", DocumentDate = new DateTime(2025, 1, 2) });
+                goody.g44.List.Add(new G44_Data { DocumentCode = "01011", DocumentNum = "C-" + i, DocumentDate = new DateTime(2024, 5, 6) });
+                gtd.Goodys.Add(goody);
+            }
+            return gtd;
+        }
+
+        /// <summary>
+        /// A transit declaration from the DT: a launcher holding a filled one makes the user choose (2);
+        /// adding to it keeps its goods and numbers the DT's after them.
+        /// </summary>
+        [TestMethod]
+        public void TransitFromDTAsksWhenOneIsOpenAndAddsTheGoods()
+        {
+            var td = new TD();
+            td.Goodys.Add(new TDGoody(td) { GoodyNum = 1 });
+            Action<OpenTransitEventArgs> launcher = e =>
+            {
+                e.Status = OpenStatus.Success;
+                e.Transit = td;
+            };
+            DocumentDispatcher.OpenTransit += launcher;
+            try
+            {
+                GTD gtd = DeclarationWithTwoGoods();
+                Assert.AreEqual(2, DocumentDispatcher.CreateTransitFromDT(gtd));
+                Assert.AreEqual(1, td.Goodys.Count);
+
+                Assert.AreEqual(1, DocumentDispatcher.CreateTransitFromDT(gtd, false, 10));
+                Assert.AreEqual(3, td.Goodys.Count);
+                Assert.AreEqual(3, td.Goodys[2].GoodyNum);
+                Assert.AreEqual("8400000002", td.Goodys[2].g33_1);
+                Assert.AreEqual(20m, td.Goodys[2].g35);
+            }
+            finally
+            {
+                DocumentDispatcher.OpenTransit -= launcher;
+            }
+        }
+
+        /// <summary>
+        /// The statement before release, the document of StatementDTWindow (the module window
+        /// 025_Manager opens): the .xd3 file its "save to file" / "open from file" and the launcher's
+        /// hand-over of a file use.
+        /// </summary>
+        [TestMethod]
+        public void StatementFileKeepsItsPartsAndRefusesOtherDocuments()
+        {
+            var statement = new BrokerDataClasses.StatementDT.StatementDT { Num = "12", Proc = "ИМ", Comment = "первое" };
+            statement.Goodys.Add(new BrokerDataClasses.StatementDT.StatementDTGoody());
+            string file = Path.GetTempFileName();
+            try
+            {
+                statement.SaveToFile(file);
+                var loaded = new BrokerDataClasses.StatementDT.StatementDT();
+                loaded.LoadFromFile(file);
+                Assert.AreEqual("Заявление № 12", loaded.HeaderName);
+                Assert.AreEqual("ИМ", loaded.Proc);
+                Assert.AreEqual("первое", loaded.Comment);
+                Assert.AreEqual(1, loaded.Goodys.Count);
+                Assert.AreSame(loaded, loaded.DeclInfo.MainObject);
+                Assert.IsTrue(loaded.isNeedSave());
+
+                File.WriteAllText(file, "<Root DocumentType=\"1\" Date=\"01.01.2024\" Version=\"1\" FileType=\"2\"><Num>7</Num></Root>");
+                var other = new BrokerDataClasses.StatementDT.StatementDT();
+                Assert.ThrowsException<Exception>(() => other.LoadFromFile(file));
+                Assert.IsNull(other.Num);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [TestMethod]
+        public void Pgc_WithItsDeclaration_IsSavedAndReadBack()
+        {
+            var dt = new GTD();
+            dt.g18.List.Add(new BrokerDataClasses.TransportMeans { TransportIdentifier = "A1" });
+            var pgc = new PGC { DT = dt };
+            pgc.g18.List.Add(new BrokerDataClasses.Transit.TransportMeans { TransportIdentifier = "T1" });
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<Root>" + pgc.BuildXmlProperties() + "</Root>");
+            var loaded = new PGC();
+            loaded.LoadFromXmlNode(doc.DocumentElement);
+            Assert.AreEqual("A1", loaded.DT.g18.List[0].TransportIdentifier);
+            Assert.AreEqual("T1", loaded.g18.List[0].TransportIdentifier);
         }
     }
 }

@@ -9,6 +9,7 @@ using BrokerDataClasses;
 using BrokerDataClasses.ElDoc;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Sector.Core;
+using BrokerDataClasses.Service;
 
 namespace Tests
 {
@@ -123,6 +124,56 @@ namespace Tests
             G47Item payment = gtd.Goodys[1].g47.List.Single();
             Assert.AreEqual("2010", payment.PaymentModeCode);
             Assert.AreEqual(1234.56m, payment.PaymentAmount);
+        }
+
+        private const string Template =
+            "<ESADout_CU xmlns=\"urn:test\"><DocumentNumber Property=\"NumID\" minOccurs=\"0\"/>" +
+            "<ESADout_CUGoods Property=\"Goodys\"><GoodsTNVEDCode Property=\".g33\"/><NetWeightQuantity Property=\".g38\"/>" +
+            "<ESADout_CUPresentedDocument Property=\".g44.List\" minOccurs=\"0\"><PrDocumentModeCode Property=\".DocumentCode\"/>" +
+            "<PrDocumentNumber Property=\".DocumentNum\"/></ESADout_CUPresentedDocument></ESADout_CUGoods></ESADout_CU>";
+
+        private static string TempFile(string name, string text)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        [TestMethod]
+        public void ImportElCopy_ReadsBackTheCopyWrittenByTheSameTemplate()
+        {
+            string template = AppData.Properties.TransitionPeriodProperty.GetPathDT().Replace('\\', Path.DirectorySeparatorChar);
+            Directory.CreateDirectory(Path.GetDirectoryName(template));
+            File.WriteAllText(template, Template);
+            var source = new GTD { NumID = "DT-7" };
+            source.Goodys.Clear();
+            source.Goodys.Add(new GTDGoody(source) { g33 = "8703231981", g38 = 12.5m });
+            source.Goodys.Add(new GTDGoody(source) { g33 = "8471300000", g38 = 3m });
+            source.Goodys[1].g44.List.Add(new G44_Data(source.Goodys[1]) { DocumentCode = "03011", DocumentNum = "K-1" });
+            XmlDocument copy = new ElDocSave { XMLTemplate = template }.CreateDocument(new List<SaveObject> { source }, false);
+
+            var gtd = new GTD(null, null) { IsDataLoading = true };
+            gtd.LoadDefaultsGTD();
+            ImportElCopyResult result = GTDService.ImportElCopy(copy, gtd, DtResolution.V1);
+
+            Assert.AreEqual(0, result.Errors.Count, string.Join("; ", result.Errors.Select(e => e.Details)));
+            Assert.AreEqual("DT-7", gtd.NumID);
+            CollectionAssert.AreEqual(new[] { "8703231981", "8471300000" }, gtd.Goodys.Select(g => g.g33).ToArray());
+            Assert.AreEqual(12.5m, gtd.Goodys[0].g38);
+            Assert.AreEqual("K-1", gtd.Goodys[1].g44.List.Single().DocumentNum);
+            Assert.AreSame(gtd, gtd.Goodys[1].MainObject);
+            Assert.IsFalse(gtd.isThisImportFromGTM);
+        }
+
+        [TestMethod]
+        public void IsDTElCopy_TellsCopyWrappedCopyCollectionAndOtherFiles()
+        {
+            const string copy = "<ESADout_CU xmlns=\"urn:x\"><A/></ESADout_CU>";
+            Assert.AreEqual(1, GTDService.IsDTElCopy(TempFile(".xml", copy)));
+            Assert.AreEqual(2, GTDService.IsDTElCopy(TempFile(".xml", "<Envelope><Body>" + copy + "</Body></Envelope>")));
+            Assert.AreEqual(3, GTDService.IsDTElCopy(TempFile(".dat", "<Set>" + copy + copy + "</Set>")));
+            Assert.AreEqual(-1, GTDService.IsDTElCopy(TempFile(".xml", "<Root><Other/></Root>")));
+            Assert.AreEqual(-1, GTDService.IsDTElCopy(TempFile(".xml", "not xml")));
         }
     }
 }

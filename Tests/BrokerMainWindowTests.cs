@@ -213,5 +213,30 @@ namespace Tests
             Assert.AreEqual(0, gtd.ListGoodys.Count);
             Assert.AreEqual(0m, total.g38);
         }
+
+        [TestMethod]
+        public void GetNumIDChangeDT_AddsOrIncrementsTheChangeNumber()
+        {
+            Assert.AreEqual("123/1", GTDService.GetNumIDChangeDT("123"));
+            Assert.AreEqual("123/3", GTDService.GetNumIDChangeDT("123/2"));
+            Assert.AreEqual("/1", GTDService.GetNumIDChangeDT(null));
+        }
+
+        [TestMethod]
+        public void TransformDataResolution2_SplitsTrailersAndClearsIdentityCard()
+        {
+            var gtd = new GTD { Resolution = 1 };
+            gtd.Goodys.Clear();
+            gtd.g2.IdentityCard = new IdentityCard { IdentityCardType = "ID1", IdentityCardName = "DOC" };
+            gtd.g18.List.Add(new TransportMeans { TransportIdentifier = "T1", ActiveTransportIdentifier = "P1", fTransportKindCode = "308" });
+            gtd.g18.List.Add(new TransportMeans { TransportIdentifier = "T1", ActiveTransportIdentifier = "P2" });
+
+            GTDService.TransformDataResolution2(gtd);
+
+            Assert.AreEqual(2, gtd.Resolution);
+            Assert.AreEqual(string.Empty, gtd.g2.IdentityCard.IdentityCardType);
+            CollectionAssert.AreEqual(new[] { "T1|||True", "T1|P1|308|False", "P2|||True" },
+                gtd.g18.List.Select(m => m.TransportIdentifier + "|" + m.ActiveTransportIdentifier + "|" + m.TransportKindCode + "|" + m.TransportSign).ToArray());
+        }
     }
 }

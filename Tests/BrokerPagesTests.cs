@@ -1,10 +1,16 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using BrokerDataClasses;
 using BrokerDataClasses.KTS;
 using BrokerDataClasses.PaymentGuaranteeCalculation;
 using BrokerDataClasses.Service;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Broker.GTD.R2.G31Components.ViewModels;
+using BrokerDataClasses.Excel;
+using ClosedXML.Excel;
 
 namespace Tests
 {
@@ -242,6 +248,142 @@ namespace Tests
 
             Assert.IsNull(gtd.g16.Code);
             Assert.IsNull(gtd.g16.Name);
+        }
+
+        [TestMethod]
+        public void CreateDobavLists_PutsListGoodsInPlaceOfTheirTotal()
+        {
+            var gtd = new GTD();
+            gtd.Goodys.Clear();
+            var first = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = "1" };
+            var total = new GTDGoody(gtd) { ID = Guid.NewGuid(), IsTotalGoody = true };
+            var last = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = "4" };
+            gtd.Goodys.AddRange(new[] { first, total, last });
+            gtd.ListGoodys.Add(new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = "2", IsListGoodys = true, TotalGoodyID = total.ID });
+            gtd.ListGoodys.Add(new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = "3", IsListGoodys = true, TotalGoodyID = total.ID });
+            gtd.IsListGoodys = true;
+
+            gtd.CreateDobavLists(false);
+
+            CollectionAssert.AreEqual(new[] { "1", "2", "3", "4" }, gtd.Goodys.Select(g => g.g33).ToArray());
+            Assert.AreEqual(0, gtd.ListGoodys.Count);
+            Assert.IsFalse(gtd.IsListGoodys || gtd.Goodys.Any(g => g.IsListGoodys || g.TotalGoodyID != Guid.Empty));
+        }
+
+        [TestMethod]
+        public void SetDocFeatureActions_SetTheFeatureOfDocumentsThatHaveNone()
+        {
+            var gtd = new GTD();
+            gtd.Goodys.Clear();
+            var goody = new GTDGoody(gtd);
+            gtd.Goodys.Add(goody);
+            var plain = new G44_Data(goody) { DocumentCode = "03011" };
+            var marked = new G44_Data(goody) { DocumentCode = "04021", PriznacDocNum = 2 };
+            goody.g44.List.AddRange(new[] { plain, marked, new G44_Data(goody) });
+
+            var actions = new BrokerDataClasses.R2.Utility.AutoFillDocFeatureService(gtd, null).GetSetDocFeatureActions(1);
+            actions.ForEach(a => a());
+
+            Assert.AreEqual(1, actions.Count);
+            Assert.AreEqual(1, plain.PriznacDocNum);
+            Assert.AreEqual(2, marked.PriznacDocNum);
+        }
+
+        private static Guid ListOf(GTD gtd, string g33)
+        {
+            GTDGoody goody = new GTDGoody(gtd) { ID = Guid.NewGuid(), g33 = g33, g35 = 2, g38 = 1 };
+            goody.g34.Code = "CN";
+            gtd.Goodys.Add(goody);
+            return gtd.CreateListGoodys(new GroupGoody { G33 = g33, G34 = "CN", PrefSbor = goody.g36.Tax.Code,
+                PrefDuty = goody.g36.Duty.Code, PrefExcise = goody.g36.Excise.Code, PrefNDS = goody.g36.NDS.Code, Enabled = true });
+        }
+
+        /// <summary>
+        /// Декларация говорит главному окну, когда вкладку списков товаров надо закрыть.
+        /// </summary>
+        [TestMethod]
+        public void TheListTabClosesOnlyWhenTheLastListIsRemoved()
+        {
+            GTD gtd = new GTD();
+            Guid first = ListOf(gtd, "8471300000");
+            Guid second = ListOf(gtd, "6403990000");
+            int raised = 0;
+            gtd.NeedCloseTabListGoodys += (s, e) => raised++;
+
+            gtd.DeleteListGoodys(first);
+            Assert.AreEqual(0, raised);
+
+            gtd.DeleteListGoodys(second);
+            Assert.AreEqual(1, raised);
+        }
+
+        [TestMethod]
+        public void ExcelImportLoadsMappedRowsAndReportsBadCells()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "-g40-import.xlsx");
+            using (var book = new XLWorkbook())
+            {
+                var sheet = book.AddWorksheet("1");
+                sheet.Cell("A1").Value = "Номер";
+                sheet.Cell("A2").Value = "N-1";
+                sheet.Cell("B2").Value = new DateTime(2024, 2, 1);
+                sheet.Cell("C2").Value = "12,345";
+                sheet.Cell("A4").Value = "N-2";
+                sheet.Cell("B4").Value = "не дата";
+                book.SaveAs(file);
+            }
+            var good = new GTDGoody();
+            var list = new BindingList<DocG40>();
+            string error = null;
+            bool truncated = false;
+            var import = new ExcelImport();
+            try
+            {
+                import.Open(file);
+                Assert.AreEqual(4, import.GetFirst15().Count);
+                var fields = new List<FieldData>
+                {
+                    new FieldData { ExcelCol = "A", FieldName = "DocNumber" },
+                    new FieldData { ExcelCol = "B", FieldName = "DocDate" },
+                    new FieldData { ExcelCol = "C", FieldName = "CustomsCost" },
+                    new FieldData { ExcelCol = "D", FieldName = "" }
+                };
+                import.LoadData(fields, list, 2, 0, good, ref error, ref truncated, false);
+            }
+            finally
+            {
+                import.Close();
+                File.Delete(file);
+            }
+
+            // Row 3 is empty and skipped; row 4 has a date that does not parse and is left out.
+            Assert.AreEqual(1, list.Count);
+            Assert.AreEqual("N-1", list[0].DocNumber);
+            Assert.AreEqual(new DateTime(2024, 2, 1), list[0].DocDate);
+            Assert.AreEqual(12.345m, list[0].CustomsCost);
+            Assert.AreSame(good, list[0].MainObject);
+            StringAssert.StartsWith(error, "Строка 4, столбец B");
+            CollectionAssert.Contains(ExcelImport.GetPropertyToLoad(typeof(DocG40)).ConvertAll(p => p.Property), "CurUSD");
+        }
+
+        [TestMethod]
+        public void VisibleDocG40_QuantityDisplay_PrefersTextThenShortNameThenCode()
+        {
+            DocG40 doc = new DocG40();
+            VisibleDocG40ViewModel row = new VisibleDocG40ViewModel(doc, 1);
+            Assert.AreEqual(string.Empty, row.SupplementaryGoodsQuantityDisplay);
+
+            doc.SupplementaryGoodsQuantity.QuantityGoods = 3m;
+            Assert.AreEqual("3", row.SupplementaryGoodsQuantityDisplay);
+
+            doc.SupplementaryGoodsQuantity.Unit.Code = "796";
+            Assert.AreEqual("3 796", row.SupplementaryGoodsQuantityDisplay);
+
+            doc.SupplementaryGoodsQuantity.Unit.ShortName = "шт";
+            Assert.AreEqual("3 шт", row.SupplementaryGoodsQuantityDisplay);
+
+            doc.SupplementaryGoodsQuantity.StringValue = "три штуки";
+            Assert.AreEqual("три штуки", row.SupplementaryGoodsQuantityDisplay);
         }
     }
 }

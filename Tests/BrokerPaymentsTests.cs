@@ -207,5 +207,16 @@ namespace Tests
                 AppData.CatalogsFacade = saved;
             }
         }
+
+        [TestMethod]
+        public void PaymentSplitIsValidOnlyWhenItAddsUpToTheSum()
+        {
+            GBItem item = new GBItem(null) { SumDT = 100m };
+            Assert.IsTrue(item.SumDetailValid);
+            item.Details.Add(new GBItem(item) { PaymentAmount = 60m });
+            Assert.IsFalse(item.SumDetailValid);
+            item.Details.Add(new GBItem(item) { PaymentAmount = 40m });
+            Assert.IsTrue(item.SumDetailValid);
+        }
     }
 }

@@ -1,14 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BrokerDataClasses.KTS;
 using ClosedXML.Excel;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Broker;
+using BrokerDataClasses;
+using BrokerDataClasses.Reports;
 
 namespace Tests
 {
     /// <summary>
-    /// Excel forms of Broker filled from the shipped Templates folder.
+    /// Broker's reports and forms: the Excel forms filled from their templates (those of the shipped
+    /// Templates folder), the inventory of the declaration's documents, the declarants report and
+    /// the users a report is chosen for.
     /// </summary>
     [TestClass]
     public class BrokerReportsTests
@@ -39,6 +45,94 @@ namespace Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [TestMethod]
+        public void KtsExcelFormFillsTheTemplatesNamedCellsAndLeavesTheThirdGoodsToTheAdditionalSheet()
+        {
+            string template = Path.GetTempFileName() + ".xlsx";
+            string main = Path.GetTempFileName() + ".xlsx";
+            using (XLWorkbook workbook = new XLWorkbook())
+            {
+                IXLWorksheet ws = workbook.AddWorksheet("КТС");
+                ws.Cell("A1").Value = "шаблон";
+                workbook.DefinedNames.Add("InvoicedCost_2", ws.Range("B2"));
+                workbook.DefinedNames.Add("PreviousCustomsCost_1", ws.Range("B3"));
+                workbook.SaveAs(template);
+            }
+            KTS2 kts = new KTS2();
+            kts.Assign(BrokerDocumentsTests.DeclarationOfThreeGoodsWithDuty());
+            kts.Goodys[1].InvoicedCost = 260m;
+
+            PrintKTS.ExportMain(kts, template, main);
+
+            using (XLWorkbook workbook = new XLWorkbook(main))
+            {
+                IXLWorksheet ws = workbook.Worksheet(1);
+                Assert.AreEqual("260", ws.Cell("B2").GetString());
+                Assert.AreEqual("200", ws.Cell("B3").GetString());
+                Assert.AreEqual("шаблон", ws.Cell("A1").GetString());
+            }
+            Assert.IsTrue(PrintKTS.MoreThanTwo(kts));
+        }
+
+        /// <summary>
+        /// The declarants report sums per box-54 filler; declarations without one are left out and listed.
+        /// </summary>
+        [TestMethod]
+        public void DeclarantsReportGroupsByFillerAndListsSkipped()
+        {
+            Guid a = Guid.NewGuid(), b = Guid.NewGuid(), skipped = Guid.NewGuid();
+            var report = new DeclarantsReport();
+            var table = report.Build(new List<(Guid, string, int, decimal)>
+            {
+                (a, "Иванов П", 2, 100m), (b, "иванов п", 3, 50.5m), (skipped, "", 1, 10m), (Guid.NewGuid(), "Абаев К", 1, 1m)
+            });
+
+            Assert.AreEqual(2, table.Rows.Count);
+            Assert.AreEqual("Абаев К", table.Rows[0]["Declarant"]);
+            Assert.AreEqual(2, table.Rows[1]["DTCount"]);
+            Assert.AreEqual(5, table.Rows[1]["GoodsCount"]);
+            Assert.AreEqual(150.5m, table.Rows[1]["CustomsCost"]);
+            CollectionAssert.AreEqual(new[] { skipped }, report.SkippedDocuments.DocumentIds);
+        }
+
+        /// <summary>
+        /// The users chosen for a report reach the selection as quoted IDs; all users chosen means no filter.
+        /// </summary>
+        [TestMethod]
+        public void ReportUserSelectionReachesTheQuery()
+        {
+            Guid u1 = Guid.NewGuid(), u2 = Guid.NewGuid();
+            var users = new ReportUserList();
+            users.Add(new ReportUser { ID = u1, Name = "A", Checked = true });
+            users.Add(new ReportUser { ID = u2, Name = "B", Checked = true });
+            Assert.AreEqual("", users.GetUserString());
+            Assert.AreEqual("Все пользователи", users.StringValue);
+
+            users[0].Checked = false;
+            var copy = new ReportUserList();
+            copy.Assign(users);
+            CollectionAssert.AreEqual(new[] { u2 }, ReportInfo.ParseUsers(copy.GetUserString()));
+            Assert.AreEqual("B", copy.StringValue);
+        }
+
+        /// <summary>
+        /// The inventory lists each box-44 document once with the goods it belongs to; the mask keeps the codes it begins.
+        /// </summary>
+        [TestMethod]
+        public void NotificationListsEachDocumentOnceAndFollowsTheMask()
+        {
+            GTD gtd = BrokerDocumentsTests.DeclarationWithTwoGoods();
+
+            var rows = PrintNotification.GetRows(gtd, "");
+            Assert.AreEqual(3, rows.Count);
+            CollectionAssert.AreEqual(new[] { "1", "04021", null, "INV-1", "02.01.2025", "1, 2" }, rows[0]);
+
+            rows = PrintNotification.GetRows(gtd, "0101; 09");
+            Assert.AreEqual(2, rows.Count);
+            Assert.AreEqual("C-2", rows[1][3]);
+            Assert.AreEqual("2", rows[1][5]);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using BrokerDataClasses.CashBlock;
 using CashBlock;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using BrokerDataClasses;
 
 namespace Tests
 {
@@ -259,6 +260,16 @@ namespace Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [TestMethod]
+        public void CashBlockListShowsTheActSumsAndFlags()
+        {
+            DocData row = ManagerTests.ListRow("CashBlock", "CashBlock.CashBlockDataShow", "actdoc",
+                "insert [actdoc]([ID],[NumID],[Receiver],[NoNDSCost],[NDS],[Price],[IsInvoice],[IsReport]) values(@id,'17',N'ТОО Покупатель',100.00,12.00,112.50,1,0)");
+            Assert.AreEqual("17|ТОО Покупатель|100|12|112.5", string.Join("|", row.NumID, row.forwarder, row.Reserve1, row.Reserve2, row.Reserve3));
+            Assert.IsTrue(row.Logical1);
+            Assert.IsFalse(row.Logical2);
         }
     }
 }

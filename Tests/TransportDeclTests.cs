@@ -86,5 +86,15 @@ namespace Tests
                 File.Delete(file);
             }
         }
+
+        [TestMethod]
+        public void TransportDeclListShowsTheDeclarationNumberAndDirection()
+        {
+            DocData row = ManagerTests.ListRow("TransportDecl", "TransportDecl.TransDataShow", "TDTransport",
+                "insert [TDTransport]([ID],[IsImport],[CustomsCode],[RegTransportModeCode],[GTDNumber],[G4FullName],[Date]) values(@id,1,'10702020','31','0001234',N'ТОО Перевозчик','20210305')");
+            Assert.AreEqual("10702020/050321/31 0001234", row.NumID);
+            Assert.AreEqual("ИМ", row.Direction);
+            Assert.AreEqual("ТОО Перевозчик", row.forwarder);
+        }
     }
 }

@@ -1,20 +1,102 @@
+using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Xml;
 using BrokerDataClasses;
+using BrokerDataClasses.CostCalculation;
 using BrokerDataClasses.DTS;
 using BrokerDataClasses.DTS2;
+using BrokerDataClasses.Service;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace Tests
 {
     /// <summary>
-    /// Customs value of the cost table and the DTS forms made from it: G45-final rounding, the rounding
-    /// remainder of a row entered per goods item in a foreign currency, DTS-1 lines kept as saved.
+    /// The DTS forms and the customs value they rest on: the DTS-1 made from the declaration (its boxes
+    /// 11-25 and its sheet: the model MainWindow.CreateDTS1 and the DTS pages run on), DTS-2 box 8
+    /// between the resolutions; the cost table's G45-final rounding, the rounding remainder of a row
+    /// entered per goods item in a foreign currency, DTS-1 lines kept as saved.
     /// </summary>
     [TestClass]
-    public class BrokerDts4Tests
+    public class BrokerDtsTests
     {
+        private static GTD DeclarationOfOneGoodInDollars()
+        {
+            GTD gtd = new GTD();
+            gtd.Goodys.Clear();
+            gtd.g22.Currency.Code = "USD";
+            gtd.CurrencyList.List.Add(new CurrencyInfo { Code = "USD", Rate = 470M });
+            GTDGoody goody = new GTDGoody { g33 = "8471300000", g45 = 50000M, TableCostG17 = 1000M, TableCostG21 = 200M };
+            goody.g42.Count = 100M;
+            gtd.Goodys.Add(goody);
+            return gtd;
+        }
+
+        [TestMethod]
+        public void Dts1FromTheDeclarationSumsItsBoxesAndChecksAgainstIt()
+        {
+            GTD gtd = DeclarationOfOneGoodInDollars();
+            DTS1 dts = new DTS1(gtd, 1, false, null, null);
+            dts.Assign(gtd);
+            GoodyCost cost = dts.Goodys[0];
+            // Box 11a in national currency by the rate of box 22's currency; 25a = 12 + 20 - 24.
+            Assert.AreEqual(47000M, cost.G11a_2);
+            Assert.AreEqual(47800M, cost.G25a);
+            Assert.AreEqual(50000M, cost.CustomsValue);
+            Assert.IsTrue(cost.IsErrorCustomsValue);
+            Assert.IsTrue(dts.CheckActualDTS(gtd));
+            gtd.Goodys[0].g33 = "8471410000";
+            Assert.IsFalse(dts.CheckActualDTS(gtd));
+        }
+
+        [TestMethod]
+        public void Dts1SheetHasAColumnPerGoodAndEditsOnlyEnteredBoxes()
+        {
+            GTD gtd = DeclarationOfOneGoodInDollars();
+            DTS1 dts = new DTS1(gtd, 1, false, null, null);
+            dts.Assign(gtd);
+            MultiEditorsList3 sheet = new MultiEditorsList3(dts);
+            PropertyDescriptorCollection columns = ((ITypedList)sheet).GetItemProperties(null);
+            Assert.AreEqual(4, columns.Count);
+            Assert.AreEqual(23, sheet.Count);
+            columns["Goody0"].SetValue(sheet[15], "300");
+            Assert.AreEqual(300M, dts.Goodys[0].G19);
+            // Totals (box 25a) are not entered.
+            columns["Goody0"].SetValue(sheet[21], "1");
+            Assert.AreEqual(48100M, columns["Goody0"].GetValue(sheet[21]));
+        }
+
+        [TestMethod]
+        public void Dts2Box8KeepsThePreviousDeclarationInBothForms()
+        {
+            DTSout_CUType dts = new DTSout_CUType(null);
+            G44_Data numbered = new G44_Data { DocumentNum = "50511/010226/0001234" };
+            G44_Data split = new G44_Data { PrevDocPost = "50511", PrevDocDate = new DateTime(2026, 3, 5), PrevDocRegId = "0000077" };
+            dts.G8.List.Add(numbered);
+            dts.G8.List.Add(split);
+            GTDService.TransformDts2Graph8CompatibilityFields(dts);
+            Assert.AreEqual("0001234", numbered.PrevDocRegId);
+            Assert.AreEqual(new DateTime(2026, 2, 1), numbered.PrevDocDate);
+            Assert.AreEqual("50511/050326/0000077", split.DocumentNum);
+        }
+
+        [TestMethod]
+        public void Dts1_OpenedFromFile_RecalculatesG11aInTengeOnEdit()
+        {
+            var dts = new BrokerDataClasses.DTS.DTS1(null, 1, false, null, null) { CurrencyContractRate = 2M };
+            dts.Goodys.Add(new GoodyCost { G11a_1 = 1M, G11a_2 = 2M });
+            var text = new System.Text.StringBuilder();
+            dts.DoSerialize(text);
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<Root>" + text + "</Root>");
+            var opened = new BrokerDataClasses.DTS.DTS1(null, 1, false, null, null);
+            opened.LoadFromXmlNode(doc.DocumentElement);
+            Assert.AreEqual(2M, opened.Goodys[0].G11a_2);
+            opened.Goodys[0].G11a_1 = 5M;
+            Assert.AreEqual(10M, opened.Goodys[0].G11a_2);
+        }
+
         private static GTD Declaration(params (decimal g42, decimal g35)[] goods)
         {
             var gtd = new GTD();
