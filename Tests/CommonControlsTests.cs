@@ -40,7 +40,7 @@ namespace Tests
             Assert.AreEqual(new TimeSpan(7, 5, 0), Utils.ParseDate("0705", "HH:mm").Value.TimeOfDay);
             Assert.IsNull(Utils.ParseDate("25:00", "HH:mm"));
         }
-    
+
         /// <summary>
         /// eDeclarant_ex puts a participant into the foreign persons directory and takes one from
         /// it: names, kind of person, numbers and address go both ways, and the address is copied,

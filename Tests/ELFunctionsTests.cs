@@ -93,7 +93,7 @@ namespace Tests
             CollectionAssert.AreEqual(new[] { "Товарная партия №1 товар №2: Не правильно заполнен код ТНВЭД", "Товарная партия №1 товар №3: Не заполнен код ТНВЭД" },
                 errors.Select(e => e.Message).ToArray());
         }
-    
+
         private class CatalogProvider : ILegacyDataProvider
         {
             public bool CanHandle(string table)

@@ -221,7 +221,7 @@ namespace Tests
             dts2.BaseMethodCode = "1";
             Assert.AreEqual(0, flk.Exec(dts2).Count);
         }
-    
+
         [TestMethod]
         public void Td_G40AndNonTariffMeasures()
         {

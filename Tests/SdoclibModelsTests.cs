@@ -200,7 +200,6 @@ namespace Tests
                 XmlBackupType = (string)xml.Attribute("type");
             }
         }
-    
 
         /// <summary>
         /// The MDP and statement-before-release data managers choose their records as the GTD one:
