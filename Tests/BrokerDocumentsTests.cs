@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.XPath;
 using BrokerDataClasses;
 using BrokerDataClasses.Statement;
 using BrokerDataClasses.Transit;
@@ -211,6 +214,27 @@ namespace Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [TestMethod]
+        public void SavedDeclarationGivesItsGoodsBox44ToTheBox40Copy()
+        {
+            // The box 44 from box 40 window (Broker's Copy_toG44_fromDT_byG40_win) reads the earlier declaration
+            // from its XmlProperties column, finds the goods item by number and reads it back with Desialize.
+            GTD earlier = new GTD();
+            GTDGoody goody = new GTDGoody(earlier) { GoodyNum = 2 };
+            goody.g44.List.Add(new G44_Data(goody) { DocumentCode = "03011", DocumentNum = "Договор 7" });
+            earlier.Goodys.Add(goody);
+
+            XElement goodys = XDocument.Parse("<Root>" + earlier.BuildXmlProperties() + "</Root>").Root.Element("Goodys");
+            XElement found = goodys.XPathSelectElement("./Item[ GoodyNum= '2' ]");
+            Assert.IsNotNull(found);
+            XmlDocument item = new XmlDocument();
+            item.LoadXml(found.ToString());
+            GTDGoody copy = new GTDGoody(null);
+            copy.Desialize(item.DocumentElement.ChildNodes);
+            Assert.AreEqual("03011", copy.g44.List[0].DocumentCode);
+            Assert.AreEqual("Договор 7", copy.g44.List[0].DocumentNum);
         }
     }
 }

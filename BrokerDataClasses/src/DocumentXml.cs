@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -13,7 +14,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// XML документа для столбца XmlProperties: элементы документа без корня (XmlSerializer; ссылки на владельца
     /// типа object, сам столбец XmlProperties свойства, которые XmlSerializer не может создать,
-    /// и свойства базового класса, скрытые свойством производного, не пишутся), и XML, с которым документ был сохранён последний раз (по событию Saved).
+    /// и свойства базового класса, скрытые свойством производного, не пишутся; элементы списков - Item), и XML, с которым документ был сохранён последний раз (по событию Saved).
     /// </summary>
     internal static partial class DocumentXml
     {
@@ -123,11 +124,33 @@ namespace BrokerDataClasses
             return true;
         }
 
+        /// <summary>
+        /// A list XmlSerializer writes as an element with one child per item (not byte[], not flattened by XmlElement).
+        /// </summary>
+        private static bool IsItemList(PropertyInfo property)
+        {
+            Type type = property.PropertyType;
+            return type != typeof(string) && type != typeof(byte[]) && typeof(System.Collections.IEnumerable).IsAssignableFrom(type)
+                && !property.IsDefined(typeof(XmlIgnoreAttribute), true) && !property.IsDefined(typeof(XmlElementAttribute), true);
+        }
+
+        /// <summary>
+        /// The list's own XML attributes with its items named Item (Goodys/Item, g44/List/Item), as the readers of the stored XML expect.
+        /// </summary>
+        private static XmlAttributes ItemList(PropertyInfo property)
+        {
+            var attributes = new XmlAttributes(property);
+            attributes.XmlArrayItems.Clear();
+            attributes.XmlArrayItems.Add(new XmlArrayItemAttribute("Item"));
+            return attributes;
+        }
+
         private static XmlAttributeOverrides IgnoreOwnerLinks(Type documentType)
         {
             var overrides = new XmlAttributeOverrides();
             var ignored = new HashSet<string>();
             var seen = new HashSet<Type>();
+            var lists = new List<PropertyInfo>();
             var queue = new Queue<Type>();
             queue.Enqueue(documentType);
             foreach (Type included in IncludedTypes(documentType))
@@ -152,6 +175,8 @@ namespace BrokerDataClasses
                     if ((ownerLink || ownColumn || !CanWrite(property)) && !property.IsDefined(typeof(XmlIgnoreAttribute), true)
                         && ignored.Add(type.FullName + "." + property.Name))
                         overrides.Add(type, property.Name, new XmlAttributes { XmlIgnore = true });
+                    else if (IsItemList(property))
+                        lists.Add(property);
                     queue.Enqueue(property.PropertyType);
                     foreach (Type argument in property.PropertyType.GetGenericArguments())
                         queue.Enqueue(argument);
@@ -159,6 +184,8 @@ namespace BrokerDataClasses
                 if (type.BaseType != null)
                     queue.Enqueue(type.BaseType);
             }
+            foreach (PropertyInfo list in lists.Where(p => !ignored.Contains(p.DeclaringType.FullName + "." + p.Name)))
+                overrides.Add(list.DeclaringType, list.Name, ItemList(list));
             return overrides;
         }
     }

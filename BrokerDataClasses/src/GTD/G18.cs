@@ -25,7 +25,6 @@ namespace BrokerDataClasses
             MainObject = mainObject;
         }
 
-        [XmlArrayItem("TransportMeans")]
         public BindingList<TransportMeans> List { get; set; } = new BindingList<TransportMeans>();
 
         /// <summary>Способ перевозки: позиция в списке, считая с 1 ("" - не выбран).</summary>
