@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.XPath;
 using BrokerDataClasses;
 using BrokerDataClasses.Statement;
 using BrokerDataClasses.Transit;
@@ -443,6 +446,27 @@ namespace Tests
             loaded.LoadFromXmlNode(doc.DocumentElement);
             Assert.AreEqual("A1", loaded.DT.g18.List[0].TransportIdentifier);
             Assert.AreEqual("T1", loaded.g18.List[0].TransportIdentifier);
+        }
+
+        [TestMethod]
+        public void SavedDeclarationGivesItsGoodsBox44ToTheBox40Copy()
+        {
+            // The box 44 from box 40 window (Broker's Copy_toG44_fromDT_byG40_win) reads the earlier declaration
+            // from its XmlProperties column, finds the goods item by number and reads it back with Desialize.
+            GTD earlier = new GTD();
+            GTDGoody goody = new GTDGoody(earlier) { GoodyNum = 2 };
+            goody.g44.List.Add(new G44_Data(goody) { DocumentCode = "03011", DocumentNum = "Договор 7" });
+            earlier.Goodys.Add(goody);
+
+            XElement goodys = XDocument.Parse("<Root>" + earlier.BuildXmlProperties() + "</Root>").Root.Element("Goodys");
+            XElement found = goodys.XPathSelectElement("./Item[ GoodyNum= '2' ]");
+            Assert.IsNotNull(found);
+            XmlDocument item = new XmlDocument();
+            item.LoadXml(found.ToString());
+            GTDGoody copy = new GTDGoody(null);
+            copy.Desialize(item.DocumentElement.ChildNodes);
+            Assert.AreEqual("03011", copy.g44.List[0].DocumentCode);
+            Assert.AreEqual("Договор 7", copy.g44.List[0].DocumentNum);
         }
     }
 }
