@@ -231,5 +231,43 @@ namespace Tests
             Assert.AreSame(loaded, loaded.TableCosts.MainObject);
             Assert.IsTrue(goody.IsLoaded);
         }
+
+        [TestMethod]
+        public void KdtKtsAndPgcReadFromTheirXml_HaveTheirGoodsLinked()
+        {
+            var kdt = new BrokerDataClasses.KDT.KDT();
+            kdt.Assign(new GTD());
+            var kts = new BrokerDataClasses.KTS.KTS2();
+            kts.Assign(new GTD());
+            var pgc = new BrokerDataClasses.PaymentGuaranteeCalculation.PGC();
+            pgc.Assign(new GTD());
+            var kdtText = new StringWriter();
+            kdt.DoSerialize2(kdtText);
+            var ktsText = new System.Text.StringBuilder();
+            kts.DoSerialize(ktsText);
+            var pgcText = new StringWriter();
+            pgc.DoSerialize2(pgcText);
+
+            var loadedKdt = new BrokerDataClasses.KDT.KDT();
+            loadedKdt.LoadFromXmlNode(XmlNode(kdtText.ToString()));
+            var loadedKts = new BrokerDataClasses.KTS.KTS2();
+            loadedKts.LoadFromXmlNode(XmlNode(ktsText.ToString()));
+            var loadedPgc = new BrokerDataClasses.PaymentGuaranteeCalculation.PGC();
+            loadedPgc.LoadFromXmlNode(XmlNode(pgcText.ToString()));
+
+            foreach (var (document, goody) in new (SaveObject, GTDGoody)[] { (loadedKdt, loadedKdt.Goodys.Single()), (loadedKts, loadedKts.Goodys.Single()), (loadedPgc, loadedPgc.Goodys.Single()) })
+            {
+                // Each box-47 editor takes the box's owner's owner as its document.
+                Assert.AreSame(document, goody.g47.MainObject.MainObject, document.GetType().Name);
+                Assert.IsTrue(goody.IsLoaded, document.GetType().Name);
+            }
+        }
+
+        private static System.Xml.XmlNode XmlNode(string innerXml)
+        {
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<Root>" + innerXml + "</Root>");
+            return xml.DocumentElement;
+        }
     }
 }

@@ -273,5 +273,31 @@ namespace Tests
                 NdsRatesContext.Clear();
             }
         }
+
+        [TestMethod]
+        public void Box47VatFromBox40_UsesTheRateChosenForTheRow()
+        {
+            NdsRatesContext.Clear();
+            NdsRatesContext.AddRate(new RateInfo { GroupeCode = "%", TaxAdvalor = 16m, BeginDate = new DateTime(2026, 1, 1) });
+            try
+            {
+                var gtd = new GTD { g7 = "ВДТ" };
+                var goody = gtd.Goodys[0];
+                var chosen = new DocG40(goody) { DocDate = new DateTime(2026, 2, 1), CustomsCost = 1000m, IsCalculatable = true };
+                chosen.UpdateNDSRateWithoutRecalcG47(5m);
+                goody.g40.List.Add(chosen);
+                goody.g40.List.Add(new DocG40(goody) { DocDate = new DateTime(2026, 2, 1), CustomsCost = 1000m, IsCalculatable = true });
+
+                goody.CalcG47Lines(true);
+
+                List<G47Item> nds = goody.g47.List.Where(i => i.ItemType == G47ItemType.Nds).OrderBy(i => i.LineNumber).ToList();
+                CollectionAssert.AreEqual(new[] { 5m, 16m }, nds.Select(i => i.Rate).ToArray());
+                Assert.AreEqual(50m, nds[0].PaymentAmount);
+            }
+            finally
+            {
+                NdsRatesContext.Clear();
+            }
+        }
     }
 }

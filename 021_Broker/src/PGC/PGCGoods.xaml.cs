@@ -231,7 +231,7 @@ namespace Broker.PGC
             return;
           }
           FrameworkElement Tt = (FrameworkElement)(object)Keyboard.FocusedElement;
-          if (fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.eG47))
+          if (fLayerManager.ActiveLayer.GetType() != typeof(eG47))
           {
             OpenG47();
           }
@@ -243,7 +243,7 @@ namespace Broker.PGC
     {
       if (!fLayerManager.DoBack)
       {
-        if (fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.eG47))
+        if (fLayerManager.ActiveLayer.GetType() != typeof(eG47))
         {
           eG47 eG47t = new eG47();
           eG47t.DataSource = fData.Goodys[fGoodyIndex - 1].g47 as BrokerDataClasses.PaymentGuaranteeCalculation.G47PGC;

@@ -301,7 +301,7 @@ namespace Broker.PGC
                     // The payments editor is opened only if the active layer is not already an
                     // eG47. This stops a second copy from opening when focus comes back to the
                     // grid.
-                    if (fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.eG47))
+                    if (fLayerManager.ActiveLayer.GetType() != typeof(eG47))
                     {
                         OpenG47();
                     }
@@ -314,7 +314,7 @@ namespace Broker.PGC
 
             // OpenG47 checks DoBack and the active layer again because link47_Click reaches it
             // with no focus event behind it.
-            if (!fLayerManager.DoBack && fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.eG47))
+            if (!fLayerManager.DoBack && fLayerManager.ActiveLayer.GetType() != typeof(eG47))
             {
                 eG47 w = new eG47();
 

@@ -14,11 +14,12 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Заполняет документ из узла файла (его элементы - XML документа).
+        /// Заполняет документ из узла файла (его элементы - XML документа); товары принадлежат ему, как после чтения файла.
         /// </summary>
         public void LoadFromXmlNode(XmlNode node)
         {
             DocumentXml.Load(this, node.InnerXml);
+            LinkLoadedGoodys();
         }
     }
 }

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Sector.Core;
 
 namespace BrokerDataClasses
 {
@@ -54,15 +56,24 @@ namespace BrokerDataClasses
             Goodys = new GoodysList<GTDGoody>(Goodys);
             ListGoodys = new GoodysList<GTDGoody>(ListGoodys);
             NumberGoodys();
-            foreach (GTDGoody goody in Goodys.Concat(ListGoodys))
-            {
-                goody.MainObject = this;
-                goody.SetBoxesOwner();
-                goody.IsLoaded = true;
-            }
+            LinkLoadedGoodys(this, Goodys.Concat(ListGoodys));
             if (TableCosts != null)
                 TableCosts.MainObject = this;
             Regime.MainObject = this;
+        }
+
+        /// <summary>
+        /// Товары, взятые из XML документа document (ДТ, КТС, расчёта обеспечения), принадлежат ему: их графы знают
+        /// свой товар, товары считаются загруженными.
+        /// </summary>
+        internal static void LinkLoadedGoodys(SaveObject document, IEnumerable<GTDGoody> goodys)
+        {
+            foreach (GTDGoody goody in goodys)
+            {
+                goody.MainObject = document;
+                goody.SetBoxesOwner();
+                goody.IsLoaded = true;
+            }
         }
 
         /// <summary>

@@ -134,7 +134,7 @@ namespace BrokerDataClasses
 
         /// <summary>
         /// Строки НДС графы 47 с авторасчётом: при ставке из графы 40 - по строке на каждую участвующую в расчёте строку
-        /// графы 40 (ставка на дату её документа, основа - её таможенная стоимость), иначе одна строка по выбранной ставке;
+        /// графы 40 (ставка, выбранная для строки, а не выбрана - базовая на дату её документа; основа - её таможенная стоимость), иначе одна строка по выбранной ставке;
         /// НДС, который процедура не исчисляет (ИМ70 с ZZ), - без строк.
         /// С преференцией по НДС с коэффициентом 0 строка - условно начисленная (УН) и к ней строка преференции (УМ) без суммы.
         /// Строки КДТ и КДТ-КТС (свои типы строк, G47ItemKdt и G47ItemKDTKTS) не строятся.
@@ -152,7 +152,7 @@ namespace BrokerDataClasses
             {
                 int lineNumber = 0;
                 foreach (DocG40 doc in g40.List.Where(d => d.IsCalculatable))
-                    AddNdsLine(++lineNumber, G47Property.GetDefaultNDS(doc.DocDate), doc.CustomsCost);
+                    AddNdsLine(++lineNumber, doc.NdsRate != 0m ? doc.NdsRate : G47Property.GetDefaultNDS(doc.DocDate), doc.CustomsCost);
                 return;
             }
             SelectedNDS = ChooseNDS(true);

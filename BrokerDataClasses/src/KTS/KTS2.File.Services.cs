@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using Core;
@@ -29,9 +30,13 @@ namespace BrokerDataClasses.KTS
             text.Append(DocumentXml.Build(this));
         }
 
+        /// <summary>
+        /// Заполняет КТС из узла файла (его элементы - XML документа); товары принадлежат ей, как товары ДТ.
+        /// </summary>
         public void LoadFromXmlNode(XmlNode node)
         {
             DocumentXml.Load(this, node.InnerXml);
+            GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys));
         }
     }
 }

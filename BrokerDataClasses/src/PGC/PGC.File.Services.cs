@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Core;
 
@@ -42,9 +43,13 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
             writer.Write(BuildXmlProperties());
         }
 
+        /// <summary>
+        /// Заполняет расчёт обеспечения из узла файла (его элементы - XML документа); товары принадлежат ему, как товары ДТ.
+        /// </summary>
         public void LoadFromXmlNode(XmlNode node)
         {
             DocumentXml.Load(this, node.InnerXml);
+            GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys));
         }
     }
 }

@@ -55,7 +55,10 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
                     Guid id = ID;
                     string xml = reader["XmlProperties"] as string;
                     if (!string.IsNullOrEmpty(xml))
+                    {
                         DocumentXml.Load(this, xml);
+                        GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys));
+                    }
                     ID = id;
                     if (reader["UserID"] != DBNull.Value) UserID = (Guid)reader["UserID"];
                     if (reader["CreateDate"] != DBNull.Value) CreateDate = Convert.ToDateTime(reader["CreateDate"]);
