@@ -56,18 +56,18 @@ namespace BrokerDataClasses
             Goodys = new GoodysList<GTDGoody>(Goodys);
             ListGoodys = new GoodysList<GTDGoody>(ListGoodys);
             NumberGoodys();
-            LinkLoadedGoodys(this, Goodys.Concat(ListGoodys));
-            if (TableCosts != null)
-                TableCosts.MainObject = this;
+            LinkLoadedGoodys(this, Goodys.Concat(ListGoodys), TableCosts);
             Regime.MainObject = this;
         }
 
         /// <summary>
-        /// Товары, взятые из XML документа document (ДТ, КТС, расчёта обеспечения), принадлежат ему: их графы знают
-        /// свой товар, товары считаются загруженными.
+        /// Товары и таблица расходов costs, взятые из XML документа document (ДТ, КТС, расчёта обеспечения), принадлежат
+        /// ему: графы товаров знают свой товар, товары считаются загруженными.
         /// </summary>
-        internal static void LinkLoadedGoodys(SaveObject document, IEnumerable<GTDGoody> goodys)
+        internal static void LinkLoadedGoodys(SaveObject document, IEnumerable<GTDGoody> goodys, TableCosts costs)
         {
+            if (costs != null)
+                costs.MainObject = document;
             foreach (GTDGoody goody in goodys)
             {
                 goody.MainObject = document;

@@ -36,7 +36,7 @@ namespace BrokerDataClasses.KTS
         public void LoadFromXmlNode(XmlNode node)
         {
             DocumentXml.Load(this, node.InnerXml);
-            GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys));
+            GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys), TableCosts);
         }
     }
 }

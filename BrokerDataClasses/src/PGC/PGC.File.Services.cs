@@ -49,7 +49,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         public void LoadFromXmlNode(XmlNode node)
         {
             DocumentXml.Load(this, node.InnerXml);
-            GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys));
+            GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys), TableCosts);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
                     if (!string.IsNullOrEmpty(xml))
                     {
                         DocumentXml.Load(this, xml);
-                        GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys));
+                        GTD.LinkLoadedGoodys(this, Goodys.Concat(ListGoodys), TableCosts);
                     }
                     ID = id;
                     if (reader["UserID"] != DBNull.Value) UserID = (Guid)reader["UserID"];
