@@ -498,6 +498,8 @@ namespace Tests
                 Assert.AreSame(document, goody.g47.MainObject.MainObject, document.GetType().Name);
                 Assert.IsTrue(goody.IsLoaded, document.GetType().Name);
             }
+            // The KTS pages open their box-47 editor on the KTS goods' own box 47.
+            Assert.AreSame(loadedKts, ((BrokerDataClasses.KTS.KTSGoody2)loadedKts.Goodys.Single()).G47.MainObject.MainObject);
         }
 
         private static System.Xml.XmlNode XmlNode(string innerXml)

@@ -143,7 +143,7 @@ namespace Tests
                 { "sprSignsIntellectual", "DlgIntellectualProperty/" },
                 { "sprPrice", "DlgPrices/" },
                 { "sprRegime", "DlgRegime/DlgRegimeEdit" },
-                { "sprPreferency", "DlgPreferencyView/DlgPreferency" },
+                { "sprPreferency", "/DlgPreferency" },
                 { "sprDocumentCode", "/DlgDocumentCode" },
                 { "sprDeclarantG54", "/DlgSprDeclarantG54" },
                 { "sprSVH", "/dlgSVH" },

@@ -10,7 +10,12 @@ namespace BrokerDataClasses.KTS
         public KTSG47 G47
         {
             get { return fG47 ?? (fG47 = new KTSG47(this)); }
-            set { fG47 = value; }
+            set
+            {
+                fG47 = value;
+                if (value != null)
+                    value.MainObject = this;
+            }
         }
     }
 }

@@ -8,7 +8,6 @@ namespace BrokerDataClasses.Spr
         public sprPreferency()
             : base((int)DictionarysID.sprKindPrefVed, "Льготы (преференции) по таможенным платежам")
         {
-            WindowTypeName = "Broker.SprDlg.DlgPreferencyView";
             TypeEditDlgName = "Broker.SprDlg.DlgPreferency";
         }
     }
