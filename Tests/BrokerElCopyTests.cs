@@ -175,5 +175,25 @@ namespace Tests
             Assert.AreEqual(-1, GTDService.IsDTElCopy(TempFile(".xml", "<Root><Other/></Root>")));
             Assert.AreEqual(-1, GTDService.IsDTElCopy(TempFile(".xml", "not xml")));
         }
+
+        [TestMethod]
+        public void Check31_003_ContainerCountOfTheCopyPassesAndFailsOnABrokenOne()
+        {
+            var flk = new TemplateELFLK();
+            flk.Functions.Add(new ELFunction { ID = (int)ELFunctionsID.Id_31_003, TypeName = "ELFunctions.G313", FileName = "ELFunctions.dll" });
+            LocalFLKConfig.EnableAll();
+            GTD gtd = Declaration();
+            GTDGoody goody = gtd.Goodys[1];
+            goody.g31.Containers.ContainerQuantity = 2;
+            goody.g31.Containers.ContainerInfo.Add(new ContainerInfo(goody) { ContainerNumber = "MSCU1234567" });
+            goody.g31.Containers.ContainerInfo.Add(new ContainerInfo(goody) { ContainerNumber = "MSCU7654321" });
+            XmlDocument copy = Copy(gtd);
+            Assert.AreEqual(0, flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Count);
+
+            XmlNode number = copy.SelectNodes("//*[local-name()='ContainerNumber']")[1];
+            number.ParentNode.RemoveChild(number);
+            ELFunctionResult result = flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Single();
+            Assert.AreEqual(2, result.GoodyNum);
+        }
     }
 }
