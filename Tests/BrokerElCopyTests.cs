@@ -195,5 +195,24 @@ namespace Tests
             ELFunctionResult result = flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Single();
             Assert.AreEqual(2, result.GoodyNum);
         }
+
+        /// <summary>
+        /// A party's RKOrganizationFeatures (its Kazakh numbers) is written only when it holds a value: the BIN check
+        /// skips a foreign consignor with none and reports a consignee whose BIN is short.
+        /// </summary>
+        [TestMethod]
+        public void CheckKazBin_SkipsAPartyWithoutNumbersAndReportsAShortOne()
+        {
+            var flk = new TemplateELFLK();
+            flk.Functions.Add(new ELFunction { ID = (int)ELFunctionsID.kazBIN_g2_g8_g9_g14, TypeName = "ELFunctions.kazBIN_g2_g8_g9_g14", FileName = "ELFunctions.dll" });
+            LocalFLKConfig.EnableAll();
+            GTD gtd = Declaration();
+            gtd.g2.OrganizationName = "Foreign Ltd";
+            gtd.g8.OrganizationName = "ТОО Получатель";
+            gtd.g8.BIN = "12345";
+
+            ELFunctionResult result = flk.Exec((int)ELTemplateID.GTD, Copy(gtd).OuterXml).Single();
+            Assert.AreEqual(Box.Box8, result.Box);
+        }
     }
 }

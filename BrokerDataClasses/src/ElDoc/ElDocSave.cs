@@ -16,8 +16,8 @@ namespace BrokerDataClasses.ElDoc
     /// «.B» от объекта родительского элемента, «.» — сам этот объект; Object — имя типа документа
     /// из переданного списка, от которого идут пути. Список повторяет элемент на каждый свой
     /// элемент; SplitStr="N" режет строку на части по N знаков (в верхнем регистре), каждую в свой
-    /// элемент. Пустое значение убирает элемент с minOccurs="0". Путь, которого нет у объекта, —
-    /// ошибка в ErrorList.
+    /// элемент. Пустое значение (и элемент, все части которого пусты) убирает элемент с minOccurs="0".
+    /// Путь, которого нет у объекта, — ошибка в ErrorList.
     /// </summary>
     public partial class ElDocSave
     {
@@ -162,6 +162,10 @@ namespace BrokerDataClasses.ElDoc
                 XmlNode element = target.OwnerDocument.CreateElement(child.Prefix, child.LocalName, child.NamespaceURI);
                 target.AppendChild(element);
                 Write(child, value, element);
+            }
+            if (!target.HasChildNodes)
+            {
+                RemoveOptional(source, target);
             }
         }
 
