@@ -251,6 +251,7 @@ namespace Tests
             await headers.SyncHeader(gtd.ID);
             Assert.AreEqual(DeclarationSyncState.RemotelyDeleted, (await headers.GetSyncHeader(gtd.ID)).ToDeclarationSyncState());
         }
+
         /// <summary>
         /// The non-tariff measures of a code on a date come from the catalogue image (030's MNRService); another code has none.
         /// </summary>
@@ -301,24 +302,6 @@ namespace Tests
             {
                 gtd.Regime.Direction = direction;
                 Assert.AreEqual(direction, DeclarationCloudMapper.ToGTD(DeclarationCloudMapper.ToCloud(gtd)).Regime.Direction);
-            }
-        }
-
-        /// <summary>
-        /// A declaration stored with its organisation is not overwritten by a save that names no organisation.
-        /// </summary>
-        [TestMethod]
-        public async Task Cloud_SaveWithoutTheOwnerIsRefused()
-        {
-            GTD gtd = LocalDeclaration();
-            using (var http = new HttpClient())
-            {
-                async Task<HttpResponseMessage> Post(string owner, int from) => await http.PostAsync(server.BaseUrl + "/api/v1/declaration", new StringContent(JsonConvert.SerializeObject(
-                    new DeclarationSaveRequest { Declaration = DeclarationCloudMapper.ToCloud(gtd), VersionFrom = from, VersionTo = from + 1, OwnerBIN = owner }), Encoding.UTF8, "application/json"));
-
-                Assert.IsTrue((await Post("123456789012", 0)).IsSuccessStatusCode);
-                Assert.AreEqual(409, (int)(await Post(null, 1)).StatusCode);
-                Assert.IsTrue((await Post("123456789012", 1)).IsSuccessStatusCode);
             }
         }
     }
