@@ -303,7 +303,7 @@ namespace Tests
             }
         }
 
-        internal static GTD DeclarationOfThreeGoodsWithDuty()
+        private static GTD DeclarationOfThreeGoodsWithDuty()
         {
             GTD gtd = new GTD();
             gtd.Goodys.Clear();
@@ -476,6 +476,7 @@ namespace Tests
             kdt.Assign(new GTD());
             var kts = new BrokerDataClasses.KTS.KTS2();
             kts.Assign(new GTD());
+            kts.TableCosts = new TableCosts();
             var pgc = new BrokerDataClasses.PaymentGuaranteeCalculation.PGC();
             pgc.Assign(new GTD());
             var kdtText = new StringWriter();
@@ -500,6 +501,23 @@ namespace Tests
             }
             // The KTS pages open their box-47 editor on the KTS goods' own box 47.
             Assert.AreSame(loadedKts, ((BrokerDataClasses.KTS.KTSGoody2)loadedKts.Goodys.Single()).G47.MainObject.MainObject);
+
+            // The cost tables read with them belong to them; the KTS table's rates button opens its declaration's rates.
+            Assert.AreSame(loadedKts, loadedKts.TableCosts.MainObject);
+            Assert.AreSame(loadedPgc, loadedPgc.TableCosts.MainObject);
+            var dt = new GTD();
+            loadedKts.DT = dt; // as Broker's SetReferenceKTS after the load
+            CurrencyList opened = null;
+            UIService.OpenCurrencyListDelegate = list => opened = list;
+            try
+            {
+                loadedKts.TableCosts.OpenCurrencyList();
+                Assert.AreSame(dt.CurrencyList, opened);
+            }
+            finally
+            {
+                UIService.OpenCurrencyListDelegate = null;
+            }
         }
 
         private static System.Xml.XmlNode XmlNode(string innerXml)

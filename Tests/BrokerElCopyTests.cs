@@ -89,20 +89,32 @@ namespace Tests
             Assert.IsNull(goods[0].SelectSingleNode("./*[local-name()='ESADout_CUCustomsPaymentCalculation']"));
         }
 
+        /// <summary>
+        /// 027's checks, run as the program runs them, pass on the copy of a sound declaration and find the goods item
+        /// of a broken one: box 35 below box 38, a container number missing.
+        /// </summary>
         [TestMethod]
-        public void Check035_PassesOnTheCopyAndFailsOnABrokenOne()
+        public void Checks_PassOnTheCopyAndFindTheGoodsOfABrokenOne()
         {
             var flk = new TemplateELFLK();
             flk.Functions.Add(new ELFunction { ID = (int)ELFunctionsID.EDT_035_003_00_0, TypeName = "ELFunctions.EDT_035_003_00_0", FileName = "ELFunctions.dll" });
+            flk.Functions.Add(new ELFunction { ID = (int)ELFunctionsID.Id_31_003, TypeName = "ELFunctions.G313", FileName = "ELFunctions.dll" });
             LocalFLKConfig.EnableAll();
-            XmlDocument copy = Copy(Declaration());
+            GTD gtd = Declaration();
+            GTDGoody goody = gtd.Goodys[1];
+            goody.g31.Containers.ContainerQuantity = 2;
+            goody.g31.Containers.ContainerInfo.Add(new ContainerInfo(goody) { ContainerNumber = "MSCU1234567" });
+            goody.g31.Containers.ContainerInfo.Add(new ContainerInfo(goody) { ContainerNumber = "MSCU7654321" });
+            XmlDocument copy = Copy(gtd);
             Assert.AreEqual(0, flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Count);
 
-            XmlNode net = copy.SelectNodes("//*[local-name()='NetWeightQuantity']")[1];
-            net.InnerText = "20";
-            ELFunctionResult result = flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Single();
-            Assert.AreEqual(2, result.GoodyNum);
-            Assert.AreEqual("8471300000", result.TNVED);
+            copy.SelectNodes("//*[local-name()='NetWeightQuantity']")[1].InnerText = "20";
+            XmlNode number = copy.SelectNodes("//*[local-name()='ContainerNumber']")[1];
+            number.ParentNode.RemoveChild(number);
+            var results = flk.Exec((int)ELTemplateID.GTD, copy.OuterXml);
+            CollectionAssert.AreEquivalent(new[] { ELFunctionsID.EDT_035_003_00_0, ELFunctionsID.Id_31_003 }, results.Select(r => r.FunctionID).ToArray());
+            Assert.IsTrue(results.All(r => r.GoodyNum == 2), string.Join("; ", results.Select(r => r.Message)));
+            Assert.AreEqual("8471300000", results.Single(r => r.FunctionID == ELFunctionsID.EDT_035_003_00_0).TNVED);
         }
 
         [TestMethod]
@@ -174,26 +186,6 @@ namespace Tests
             Assert.AreEqual(3, GTDService.IsDTElCopy(TempFile(".dat", "<Set>" + copy + copy + "</Set>")));
             Assert.AreEqual(-1, GTDService.IsDTElCopy(TempFile(".xml", "<Root><Other/></Root>")));
             Assert.AreEqual(-1, GTDService.IsDTElCopy(TempFile(".xml", "not xml")));
-        }
-
-        [TestMethod]
-        public void Check31_003_ContainerCountOfTheCopyPassesAndFailsOnABrokenOne()
-        {
-            var flk = new TemplateELFLK();
-            flk.Functions.Add(new ELFunction { ID = (int)ELFunctionsID.Id_31_003, TypeName = "ELFunctions.G313", FileName = "ELFunctions.dll" });
-            LocalFLKConfig.EnableAll();
-            GTD gtd = Declaration();
-            GTDGoody goody = gtd.Goodys[1];
-            goody.g31.Containers.ContainerQuantity = 2;
-            goody.g31.Containers.ContainerInfo.Add(new ContainerInfo(goody) { ContainerNumber = "MSCU1234567" });
-            goody.g31.Containers.ContainerInfo.Add(new ContainerInfo(goody) { ContainerNumber = "MSCU7654321" });
-            XmlDocument copy = Copy(gtd);
-            Assert.AreEqual(0, flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Count);
-
-            XmlNode number = copy.SelectNodes("//*[local-name()='ContainerNumber']")[1];
-            number.ParentNode.RemoveChild(number);
-            ELFunctionResult result = flk.Exec((int)ELTemplateID.GTD, copy.OuterXml).Single();
-            Assert.AreEqual(2, result.GoodyNum);
         }
 
         /// <summary>

@@ -310,44 +310,5 @@ namespace Tests
                 NdsRatesContext.Clear();
             }
         }
-
-        [TestMethod]
-        public void KtsAndPgcReadFromTheirXml_CostTableOpensTheDocumentsRates()
-        {
-            var kts = new KTS2 { TableCosts = new TableCosts() };
-            var ktsText = new System.Text.StringBuilder();
-            kts.DoSerialize(ktsText);
-            var pgc = new BrokerDataClasses.PaymentGuaranteeCalculation.PGC();
-            var pgcText = new System.IO.StringWriter();
-            pgc.DoSerialize2(pgcText);
-
-            var loadedKts = new KTS2();
-            loadedKts.LoadFromXmlNode(XmlRoot(ktsText.ToString()));
-            var dt = new GTD();
-            loadedKts.DT = dt; // as Broker's SetReferenceKTS after the load
-            var loadedPgc = new BrokerDataClasses.PaymentGuaranteeCalculation.PGC();
-            loadedPgc.LoadFromXmlNode(XmlRoot(pgcText.ToString()));
-
-            Assert.AreSame(loadedKts, loadedKts.TableCosts.MainObject);
-            Assert.AreSame(loadedPgc, loadedPgc.TableCosts.MainObject);
-            CurrencyList opened = null;
-            UIService.OpenCurrencyListDelegate = list => opened = list;
-            try
-            {
-                loadedKts.TableCosts.OpenCurrencyList();
-                Assert.AreSame(dt.CurrencyList, opened);
-            }
-            finally
-            {
-                UIService.OpenCurrencyListDelegate = null;
-            }
-        }
-
-        private static System.Xml.XmlNode XmlRoot(string innerXml)
-        {
-            var xml = new System.Xml.XmlDocument();
-            xml.LoadXml("<Root>" + innerXml + "</Root>");
-            return xml.DocumentElement;
-        }
     }
 }

@@ -40,40 +40,13 @@ namespace Tests
                     Assert.AreEqual("1500.5", cell("CustomsCost_1"));
                     Assert.IsFalse(workbook.DefinedNames.Contains("G33_3"));
                 }
+                // The third goods item goes to the additional sheet.
+                Assert.IsTrue(Broker.PrintKTS.MoreThanTwo(kts));
             }
             finally
             {
                 File.Delete(file);
             }
-        }
-
-        [TestMethod]
-        public void KtsExcelFormFillsTheTemplatesNamedCellsAndLeavesTheThirdGoodsToTheAdditionalSheet()
-        {
-            string template = Path.GetTempFileName() + ".xlsx";
-            string main = Path.GetTempFileName() + ".xlsx";
-            using (XLWorkbook workbook = new XLWorkbook())
-            {
-                IXLWorksheet ws = workbook.AddWorksheet("КТС");
-                ws.Cell("A1").Value = "шаблон";
-                workbook.DefinedNames.Add("InvoicedCost_2", ws.Range("B2"));
-                workbook.DefinedNames.Add("PreviousCustomsCost_1", ws.Range("B3"));
-                workbook.SaveAs(template);
-            }
-            KTS2 kts = new KTS2();
-            kts.Assign(BrokerDocumentsTests.DeclarationOfThreeGoodsWithDuty());
-            kts.Goodys[1].InvoicedCost = 260m;
-
-            PrintKTS.ExportMain(kts, template, main);
-
-            using (XLWorkbook workbook = new XLWorkbook(main))
-            {
-                IXLWorksheet ws = workbook.Worksheet(1);
-                Assert.AreEqual("260", ws.Cell("B2").GetString());
-                Assert.AreEqual("200", ws.Cell("B3").GetString());
-                Assert.AreEqual("шаблон", ws.Cell("A1").GetString());
-            }
-            Assert.IsTrue(PrintKTS.MoreThanTwo(kts));
         }
 
         /// <summary>

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Sector.Core;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
@@ -14,24 +17,31 @@ namespace Tests
     {
         /// <summary>
         /// Transit started on its own opens the connection (MSSQLUtils.Connect) from the default.udl
-        /// beside the program before its login: the connection string of the file is the one it
-        /// opens (no SQL Server here, so the open fails on it).
+        /// beside the program before its login: the server of the file is the one it connects to
+        /// (a listener on this machine stands for it; no SQL Server here, so the open then fails).
         /// </summary>
         [TestMethod]
-        public void StartConnectsFromDefaultUdl()
+        public void StartConnectsToTheServerOfDefaultUdl()
         {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
             string udl = Path.Combine(dir, "default.udl");
             try
             {
                 File.WriteAllText(udl, "[oledb]\r\n; Everything after this line is an OLE DB initstring\r\n" +
-                    "Provider=SQLOLEDB.1;Data Source=127.0.0.1,1;Initial Catalog=Enterprise;User ID=u;Password=p\r\n",
+                    "Provider=SQLOLEDB.1;Data Source=127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port + ";Initial Catalog=Enterprise;User ID=u;Password=p;Connect Timeout=5\r\n",
                     System.Text.Encoding.Unicode);
-                Assert.ThrowsException<System.Data.SqlClient.SqlException>(() => MSSQLUtils.Connect(udl));
+                Task<TcpClient> reached = server.AcceptTcpClientAsync();
+                Task opening = Task.Run(() => MSSQLUtils.Connect(udl));
+                Assert.IsTrue(reached.Wait(10000));
+                reached.Result.Close();
+                Assert.IsInstanceOfType(Assert.ThrowsException<AggregateException>(() => opening.Wait()).InnerException, typeof(System.Data.SqlClient.SqlException));
             }
             finally
             {
+                server.Stop();
                 Directory.Delete(dir, true);
             }
         }
