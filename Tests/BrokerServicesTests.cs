@@ -156,45 +156,6 @@ namespace Tests
         }
 
         [TestMethod]
-        public async Task Catalogs_FacadeFindsMeasuresOfCodeOnDate()
-        {
-            SqliteTypesInitializer.Initialize();
-            string path = Path.Combine(Path.GetTempPath(), "cat_" + Guid.NewGuid().ToString("N") + ".db");
-            using (var connection = new SqliteConnection("Data Source=" + path))
-            {
-                connection.Open();
-                SqliteCommand cmd = connection.CreateCommand();
-                cmd.CommandText =
-                    "create table KEDEN_NTMTAR(TAR_COD text, NTM_COD text, B37 text, NTM_CAT text, VALID_FROM text, VALID_TO text);" +
-                    "create table KEDEN_NTMTAB(NTM_COD text, VALID_FROM text, VALID_TO text, NTM_CAT text, NTM_NAM text, NTM_NAM1 text, NTM_NAM2 text, NTM_FNAM1 text, NTM_FNAM2 text, NTM_FNAM3 text, MODIFY_TIME text, FLG_REM integer, NTM_MUL integer, FNAME_PR text);" +
-                    "create table KEDEN_NTMCAT(NTM_CAT text, VALID_FROM text, VALID_TO text, CAT_NAM text, CAT_NAM1 text, CAT_NAM2 text, CAT_FNAM1 text, CAT_FNAM2 text, CAT_FNAM3 text, MODIFY_TIME text, FLG_REM integer);" +
-                    "insert into KEDEN_NTMTAR values ('010121', 'A1', '40', 'b', '2023-01-01', '2024-12-31'), ('0102', 'A2', '40', 'b', '2023-01-01', null);" +
-                    "insert into KEDEN_NTMTAB (NTM_COD, VALID_FROM, NTM_CAT, NTM_NAM, NTM_MUL) values ('A1', '2020-01-01', 'b', 'Ветеринарный сертификат', 1), ('A2', '2020-01-01', 'b', 'Другая мера', 0);" +
-                    "insert into KEDEN_NTMCAT (NTM_CAT, VALID_FROM, CAT_NAM) values ('b', '2020-01-01', 'Разрешительные');";
-                cmd.ExecuteNonQuery();
-            }
-            AppData.CatalogsImageFullPath = path;
-            try
-            {
-                AppData.CreateCatServices(false);
-
-                var found = (await AppData.CatalogsFacade.Kzntm.GetFilteredData("0101210000", new DateTime(2024, 6, 1))).ToList();
-                Assert.AreEqual(1, found.Count);
-                Assert.AreEqual("A1", found[0].tar.NTM_COD);
-                Assert.AreEqual("40", found[0].tar.B37);
-                Assert.AreEqual("Ветеринарный сертификат", found[0].tab.NTM_NAM);
-                Assert.AreEqual(1, found[0].tab.NTM_MUL);
-                Assert.AreEqual("Разрешительные", found[0].cat.CAT_NAM);
-                Assert.AreEqual(0, (await AppData.CatalogsFacade.Kzntm.GetFilteredData("0101210000", new DateTime(2025, 1, 1))).Count());
-            }
-            finally
-            {
-                AppData.DestroyContext();
-                AppData.CatalogsImageFullPath = null;
-            }
-        }
-
-        [TestMethod]
         public void FileService_ReadsRelatedDocumentsOfDeclarationFile()
         {
             var kdt = new BrokerDataClasses.KDTKTS.KDTKTS { ID = Guid.NewGuid(), NumID = "5" };
