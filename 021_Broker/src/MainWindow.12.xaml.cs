@@ -27,6 +27,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Broker.KTS;
 using Broker.Stat;
+using FileService = Broker.Services.FileService;
 using BrokerDataClasses.Service;
 using BrokerDataClasses.Service.G47Recalc;
 using Broker.GTD.R2.G44Components;
@@ -876,5 +877,19 @@ namespace Broker
         }
 
         #endregion
+
+        /// <summary>
+        /// Opens a declaration file handed over by GTM (at start or once the open declaration is
+        /// closed) as a new unsaved declaration, keeping the file's own resolution.
+        /// </summary>
+        private void OpenFileFromGTM(string fileName)
+        {
+            FileService file = new FileService();
+            file.LoadFile(fileName);
+            IsLardgeDocument = file.IsLargeFile;
+            LoadGTDFromFile(file.doc, file.IsLargeFile);
+            Tabs.SelectedIndex = 0;
+            RefreshStateButtons();
+        }
     }
 }

@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using BrokerDataClasses;
-using BrokerDataClasses.ElDoc;
-using Broker.Services;
-using Sector.Core;
 
 namespace Broker
 {
     /// <summary>
-    /// The main window's currency-rates window, the opening of a file handed over by GTM and the
-    /// short form of the check (ExecFLK) its value-declaration and merged checks use.
+    /// The main window's currency-rates window.
     /// </summary>
     public partial class MainWindow
     {
@@ -96,30 +92,6 @@ namespace Broker
                     result[i] = CurrencyRate.GetCurrencyRate("398", rates[i].Code, date);
             }
             return result;
-        }
-
-        /// <summary>
-        /// Opens a declaration file handed over by GTM (at start or once the open declaration is
-        /// closed) as a new unsaved declaration, keeping the file's own resolution.
-        /// </summary>
-        private void OpenFileFromGTM(string fileName)
-        {
-            FileService file = new FileService();
-            file.LoadFile(fileName);
-            IsLardgeDocument = file.IsLargeFile;
-            LoadGTDFromFile(file.doc, file.IsLargeFile);
-            Tabs.SelectedIndex = 0;
-            RefreshStateButtons();
-        }
-
-        /// <summary>
-        /// The check with every step (not only the electronic-template ones). makeCommand2: the
-        /// declaration merged with the checked document (mergedDocumentXml) is checked as well.
-        /// </summary>
-        public void ExecFLK(FunctionsID fId, ELTemplateID tId, string XMLValue, SaveObject obj,
-            bool makeCommand2, string mergedDocumentXml, List<ElDocError> mergedElDocErrors, List<ElDocError> errors)
-        {
-            ExecFLK(fId, tId, XMLValue, obj, makeCommand2, mergedDocumentXml, mergedElDocErrors, errors, false);
         }
     }
 }

@@ -1,15 +1,12 @@
 using System;
-using System.IO;
-using System.Windows;
-using BrokerDataClasses;
 using DevExpress.Xpf.Core;
 using Sector.Core;
 
 namespace Broker
 {
     /// <summary>
-    /// The document-creation members of the ribbon handlers, the cloud check window, the send
-    /// window and the save of the declaration before a converted copy is made.
+    /// The document-creation members of the ribbon handlers: the selected document tab and the
+    /// document its commands act on.
     /// </summary>
     public partial class MainWindow
     {
@@ -145,77 +142,6 @@ namespace Broker
             {
                 BrokerDataClasses.Service.GTDService.Logger.GetLogger().LogException(ex);
             }
-        }
-
-        /// <summary>
-        /// Opens the cloud check of the declaration's electronic copy. When there is something
-        /// to save, the declaration and its documents are saved first, silently. From the window
-        /// the copy can be exported (without a new check) or the check run again.
-        /// </summary>
-        private void OpenCloudFLK(string xmlValue, bool needSave, bool isSaveToCustomLocation)
-        {
-            if (fData == null)
-                return;
-            if (needSave)
-                SaveWithoutMessages();
-            var window = new CloudFLKWindow(fData, GetDeclarationSyncContext(), xmlValue, new BoxNavigator(this),
-                () =>
-                {
-                    if (fData.Resolution == 2)
-                        ExportEl_r2(isSaveToCustomLocation, false);
-                    else
-                        ExportEl_ASYCUDA(isSaveToCustomLocation, false);
-                },
-                () => bFLK_ItemClick(isSaveToCustomLocation, null))
-            {
-                Owner = this
-            };
-            window.Show();
-        }
-
-        /// <summary>
-        /// Opens the send window for the declaration: its file is written from the declaration's
-        /// XML under a random name in the temporary folder, its printout is made on demand.
-        /// </summary>
-        private void OpenSendDT_win(SendDT_toServer_win.SendTypeEnum type)
-        {
-            if (fData == null)
-                return;
-            var file = fData.SaveToFileFromXmlProperties(Path.GetRandomFileName(), true);
-            var window = new SendDT_toServer_win(fData, SendDT_toServer_win.DocTypeEnum.GTD, type, file, fData.Print)
-            {
-                Owner = this
-            };
-            window.ShowDialog();
-        }
-
-        /// <summary>
-        /// Saves the declaration without questions; with makeCopies the documents opened beside it
-        /// (DTS, KDT, PGC) are saved too; with saveCopyInFolder a file copy of the saved
-        /// declaration is written to the BackUp folder.
-        /// </summary>
-        public MessageBoxResult SaveGTD(bool makeCopies, bool saveCopyInFolder, bool allowCloud = true)
-        {
-            MessageBoxResult result = SaveGTD(false, allowCloud);
-            if (result != MessageBoxResult.Yes)
-                return result;
-            if (makeCopies)
-            {
-                if (fDTS != null || fDTS2 != null)
-                    SaveDTS(allowCloud);
-                if (fKDT != null || fKdtkts != null)
-                    SaveKDT(allowCloud);
-                if (fPGC != null)
-                    SavePGC(allowCloud);
-            }
-            if (saveCopyInFolder && fData.ID != Guid.Empty)
-            {
-                string name = string.Format("{0}_{1:yyyyMMddHHmmss}.xd3", string.IsNullOrEmpty(fData.NumID) ? fData.ID.ToString() : fData.NumID, DateTime.Now);
-                foreach (char c in Path.GetInvalidFileNameChars())
-                    name = name.Replace(c, '_');
-                fData.SaveToFile(Path.Combine(InitializeBackupFolder.GetBackupDirectory(), name));
-            }
-            return result;
         }
     }
 }

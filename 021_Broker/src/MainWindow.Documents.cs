@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using BrokerDataClasses;
 using BrokerDataClasses.DTS;
 using DevExpress.Xpf.Core;
 
@@ -300,6 +302,35 @@ namespace Broker
             {
                 isLock = false;
             }
+        }
+
+        /// <summary>
+        /// Saves the declaration without questions; with makeCopies the documents opened beside it
+        /// (DTS, KDT, PGC) are saved too; with saveCopyInFolder a file copy of the saved
+        /// declaration is written to the BackUp folder.
+        /// </summary>
+        public MessageBoxResult SaveGTD(bool makeCopies, bool saveCopyInFolder, bool allowCloud = true)
+        {
+            MessageBoxResult result = SaveGTD(false, allowCloud);
+            if (result != MessageBoxResult.Yes)
+                return result;
+            if (makeCopies)
+            {
+                if (fDTS != null || fDTS2 != null)
+                    SaveDTS(allowCloud);
+                if (fKDT != null || fKdtkts != null)
+                    SaveKDT(allowCloud);
+                if (fPGC != null)
+                    SavePGC(allowCloud);
+            }
+            if (saveCopyInFolder && fData.ID != Guid.Empty)
+            {
+                string name = string.Format("{0}_{1:yyyyMMddHHmmss}.xd3", string.IsNullOrEmpty(fData.NumID) ? fData.ID.ToString() : fData.NumID, DateTime.Now);
+                foreach (char c in Path.GetInvalidFileNameChars())
+                    name = name.Replace(c, '_');
+                fData.SaveToFile(Path.Combine(InitializeBackupFolder.GetBackupDirectory(), name));
+            }
+            return result;
         }
     }
 }

@@ -106,5 +106,21 @@ namespace Broker
         {
             ListGoodsButton_OnItemClick(sender, null);
         }
+
+        /// <summary>
+        /// Opens the send window for the declaration: its file is written from the declaration's
+        /// XML under a random name in the temporary folder, its printout is made on demand.
+        /// </summary>
+        private void OpenSendDT_win(SendDT_toServer_win.SendTypeEnum type)
+        {
+            if (fData == null)
+                return;
+            var file = fData.SaveToFileFromXmlProperties(Path.GetRandomFileName(), true);
+            var window = new SendDT_toServer_win(fData, SendDT_toServer_win.DocTypeEnum.GTD, type, file, fData.Print)
+            {
+                Owner = this
+            };
+            window.ShowDialog();
+        }
     }
 }

@@ -532,5 +532,41 @@ namespace Broker
         }
 
         #endregion
+
+        /// <summary>
+        /// The check with every step (not only the electronic-template ones). makeCommand2: the
+        /// declaration merged with the checked document (mergedDocumentXml) is checked as well.
+        /// </summary>
+        public void ExecFLK(FunctionsID fId, ELTemplateID tId, string XMLValue, SaveObject obj,
+            bool makeCommand2, string mergedDocumentXml, List<ElDocError> mergedElDocErrors, List<ElDocError> errors)
+        {
+            ExecFLK(fId, tId, XMLValue, obj, makeCommand2, mergedDocumentXml, mergedElDocErrors, errors, false);
+        }
+
+        /// <summary>
+        /// Opens the cloud check of the declaration's electronic copy. When there is something
+        /// to save, the declaration and its documents are saved first, silently. From the window
+        /// the copy can be exported (without a new check) or the check run again.
+        /// </summary>
+        private void OpenCloudFLK(string xmlValue, bool needSave, bool isSaveToCustomLocation)
+        {
+            if (fData == null)
+                return;
+            if (needSave)
+                SaveWithoutMessages();
+            var window = new CloudFLKWindow(fData, GetDeclarationSyncContext(), xmlValue, new BoxNavigator(this),
+                () =>
+                {
+                    if (fData.Resolution == 2)
+                        ExportEl_r2(isSaveToCustomLocation, false);
+                    else
+                        ExportEl_ASYCUDA(isSaveToCustomLocation, false);
+                },
+                () => bFLK_ItemClick(isSaveToCustomLocation, null))
+            {
+                Owner = this
+            };
+            window.Show();
+        }
 	}
 }

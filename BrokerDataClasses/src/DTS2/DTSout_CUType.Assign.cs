@@ -5,7 +5,7 @@ namespace BrokerDataClasses.DTS2
 {
     /// <summary>
     /// Курсы валют метода 6 на основе метода 1 (цена сделки и косвенные платежи), места доставки
-    /// методов 2, 3, 6 и 5 и дополнительные сведения ДТС-2.
+    /// методов 2, 3, 6 и 5 (и метода 6 на основе метода 1) и дополнительные сведения ДТС-2.
     /// </summary>
     public partial class DTSout_CUType
     {
@@ -32,6 +32,20 @@ namespace BrokerDataClasses.DTS2
         public string BorderPlace56 { get; set; }
 
         public string ArrivalPlace56 { get; set; }
+
+        /// <summary>
+        /// Место доставки до границы (метод 6 на основе метода 1), общее для товаров.
+        /// </summary>
+        public string BorderPlace61 { get; set; }
+
+        /// <summary>
+        /// Место доставки до границы переносится в расчёт метода 1 каждого товара.
+        /// </summary>
+        public void ApplyBorderPlace61ToAllGoods()
+        {
+            foreach (GoodsCustomsCostType goods in DTSout_CUGoodsCustomsCost)
+                goods.DTS_CUCustomsCostCalculation.DTSMethod1.Method1AdditionalSum.BorderPlace = BorderPlace61;
+        }
 
         /// <summary>Дополнительные сведения по товарам.</summary>
         public BindingList<AdditionalDataType> AdditionalData { get; set; } = new BindingList<AdditionalDataType>();

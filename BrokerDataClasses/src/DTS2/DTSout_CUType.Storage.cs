@@ -1,15 +1,12 @@
 using System;
 using System.Data.SqlClient;
-using System.Linq;
 using System.Xml.Serialization;
-using RepoLibrary;
 using Sector.Core;
 
 namespace BrokerDataClasses.DTS2
 {
     /// <summary>
-    /// ДТС-2 в таблице DTS (как ДТС-1: владелец - ДТ, метод, автор, дата, содержимое в XmlProperties),
-    /// её печать, место доставки до границы метода 6-1 и сверка с ДТ.
+    /// ДТС-2 в таблице DTS (как ДТС-1: владелец - ДТ, метод, автор, дата, содержимое в XmlProperties).
     /// </summary>
     [SaveClass(AutoIncKey = false, TableName = "DTS", IsHistoryTable = false)]
     public partial class DTSout_CUType
@@ -43,39 +40,6 @@ namespace BrokerDataClasses.DTS2
                 int method;
                 return int.TryParse(TableCosts.MethodKey(this), out method) ? method : 0;
             }
-        }
-
-        /// <summary>
-        /// Место доставки до границы (метод 6 на основе метода 1), общее для товаров.
-        /// </summary>
-        public string BorderPlace61 { get; set; }
-
-        /// <summary>
-        /// Место доставки до границы переносится в расчёт метода 1 каждого товара.
-        /// </summary>
-        public void ApplyBorderPlace61ToAllGoods()
-        {
-            foreach (GoodsCustomsCostType goods in DTSout_CUGoodsCustomsCost)
-                goods.DTS_CUCustomsCostCalculation.DTSMethod1.Method1AdditionalSum.BorderPlace = BorderPlace61;
-        }
-
-        /// <summary>
-        /// ДТС-2 соответствует своей ДТ: товар ДТС на каждый товар ДТ (по номерам) и та же графа 45.
-        /// Без ДТ сверять не с чем.
-        /// </summary>
-        public bool CheckActualDTS()
-        {
-            if (DT == null)
-                return true;
-            if (DTSout_CUGoodsCustomsCost.Count != DT.Goodys.Count)
-                return false;
-            foreach (GoodsCustomsCostType goods in DTSout_CUGoodsCustomsCost)
-            {
-                GTDGoody goody = DT.Goodys.FirstOrDefault(g => g.GoodyNum == goods.GTDGoodsNumber);
-                if (goody == null || goody.g45 != goods.DT_G45)
-                    return false;
-            }
-            return true;
         }
 
         /// <summary>
@@ -125,25 +89,6 @@ namespace BrokerDataClasses.DTS2
                 goods.MainObject = this;
             IsStored = true;
             IsLoaded = true;
-        }
-
-        /// <summary>
-        /// Печатная форма ДТС-2 по листам программы с «ДТС-2» в имени: метод, базовый метод, графа 8 и
-        /// заявленная таможенная стоимость товаров (итог в национальной валюте и в долларах США).
-        /// </summary>
-        public PrintDocument Print()
-        {
-            PrintDocument document = new PrintDocument(AppData.Report, "Декларация таможенной стоимости (ДТС-2)");
-            DocumentPrint.AddNamedSheets(document, "ДТС-2", new[]
-            {
-                DocumentPrint.Value("Method", CustomsCostMethodCode),
-                DocumentPrint.Value("BaseMethod", BaseMethodCode),
-                DocumentPrint.Value("G8", G8),
-                DocumentPrint.Value("GTDDocumentID", GTDDocumentID),
-                DocumentPrint.Value("NationalDeclaredCustomsCost", DTSout_CUGoodsCustomsCost.Sum(g => g.NationalDeclaredCustomsCost)),
-                DocumentPrint.Value("DollarDeclaredCustomsCost", DTSout_CUGoodsCustomsCost.Sum(g => g.DollarDeclaredCustomsCost))
-            });
-            return document;
         }
     }
 }

@@ -1,21 +1,7 @@
-using Sector.Core;
-
 namespace BrokerDataClasses
 {
     public partial class GTD
     {
-        /// <summary>
-        /// Редакции формы декларации (значения Resolution).
-        /// </summary>
-        public static class GTDResolution
-        {
-            public const int res0 = 0;
-
-            public const int res1 = 1;
-
-            public const int res2 = 2;
-        }
-
         /// <summary>
         /// Графа 28: финансовые и банковские сведения.
         /// </summary>
@@ -35,13 +21,5 @@ namespace BrokerDataClasses
         /// Графа 55: перегрузки.
         /// </summary>
         public G55 g55 { get; set; } = new G55();
-
-        /// <summary>
-        /// Пишет файл документа (вид файла не меняет его содержимое: документ и заголовок).
-        /// </summary>
-        public override void SaveToFile(string fileName, FileType fileType)
-        {
-            SaveToFile(fileName);
-        }
     }
 }

@@ -49,64 +49,6 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Подбирает ставки графы 47 всех товаров и списочных товаров заново (старый механизм
-        /// расчёта: GTDGoody.GetRates), затем пересчитывает графу B, если она считается автоматически.
-        /// </summary>
-        public void ReSelectG47Rates(bool force)
-        {
-            foreach (GTDGoody goody in Goodys.Concat(ListGoodys).ToList())
-                goody.GetRates(force);
-            if (AutoCalcGB)
-                DoCalcGB();
-        }
-
-        /// <summary>
-        /// Преобразует списки товаров обратно в отдельные товары: на месте каждого итогового товара
-        /// встают его списочные товары (в своём порядке), итоговый товар удаляется. При recalcG47
-        /// графа 47 пересчитывается (КДТ переносит свои строки графы 47 сама и передаёт false).
-        /// </summary>
-        public void CreateDobavLists(bool recalcG47 = true)
-        {
-            fClearingList = true;
-            try
-            {
-                foreach (GTDGoody total in Goodys.Where(s => s.IsTotalGoody).ToList())
-                {
-                    int index = Goodys.IndexOf(total);
-                    List<GTDGoody> list = GetListGoodysByTotalID(total.ID);
-                    Goodys.Remove(total);
-                    foreach (GTDGoody goody in list)
-                    {
-                        ListGoodys.Remove(goody);
-                        goody.IsListGoodys = false;
-                        goody.TotalGoodyID = Guid.Empty;
-                        goody.MainObject = this;
-                        if (goody.Key == 0)
-                            goody.Key = GetNextGoodsKey();
-                        Goodys.Insert(index++, goody);
-                    }
-                    total.MainObject = null;
-                }
-                // Списочные товары без итогового товара тоже становятся отдельными товарами.
-                foreach (GTDGoody goody in ListGoodys.ToList())
-                {
-                    ListGoodys.Remove(goody);
-                    goody.IsListGoodys = false;
-                    goody.TotalGoodyID = Guid.Empty;
-                    goody.MainObject = this;
-                    Goodys.Add(goody);
-                }
-            }
-            finally
-            {
-                fClearingList = false;
-            }
-            IsListGoodys = false;
-            if (recalcG47 && AutoCalcG47)
-                ReCalcG47();
-        }
-
-        /// <summary>
         /// После загрузки ДТ из файла: у товаров ДТ с процедурой ИМ 70 без кодов преференций
         /// графы 36 встают коды по умолчанию.
         /// </summary>
@@ -145,15 +87,6 @@ namespace BrokerDataClasses
                 goody.g44.List.Add(doc);
                 goody.g44.ReCalcStringValue();
             }
-        }
-
-        /// <summary>
-        /// Пересобирает текст графы 31 всех товаров и списочных товаров для текущей резолюции.
-        /// </summary>
-        public void RecalcG31StringsForResolution()
-        {
-            foreach (GTDGoody goody in Goodys.Concat(ListGoodys))
-                goody.g31.ReCalcStringValue();
         }
     }
 }

@@ -49,6 +49,14 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
+        /// Пишет файл документа (вид файла не меняет его содержимое: документ и заголовок).
+        /// </summary>
+        public override void SaveToFile(string fileName, FileType fileType)
+        {
+            SaveToFile(fileName);
+        }
+
+        /// <summary>
         /// Товары, взятые из XML, принадлежат этой декларации, нумеруются ею и считаются загруженными.
         /// </summary>
         internal void LinkLoadedGoodys()

@@ -43,5 +43,17 @@ namespace BrokerDataClasses
                 DoCalcGB(false, false);
             }
         }
+
+        /// <summary>
+        /// Подбирает ставки графы 47 всех товаров и списочных товаров заново (старый механизм
+        /// расчёта: GTDGoody.GetRates), затем пересчитывает графу B, если она считается автоматически.
+        /// </summary>
+        public void ReSelectG47Rates(bool force)
+        {
+            foreach (GTDGoody goody in Goodys.Concat(ListGoodys).ToList())
+                goody.GetRates(force);
+            if (AutoCalcGB)
+                DoCalcGB();
+        }
     }
 }
