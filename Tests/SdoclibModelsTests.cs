@@ -101,7 +101,7 @@ namespace Tests
             using (var zip = new ZipFile(Encoding.UTF8))
             {
                 zip.AddEntry("GTD2/_1.JSON", gtdJson, Encoding.UTF8);
-                var info = new FakeBackupInfo { ProgId = progId, FileVersion = fileVersion, ProgramVersion = programVersion, ProgramName = "P" + progId };
+                var info = new EnvironmentProvider.Base.BackupInfo { ProgId = progId, FileVersion = fileVersion, ProgramVersion = programVersion, ProgramName = "P" + progId };
                 zip.Comment = info.GenerateXmlFromObj("старая", "D");
                 zip.Save(path);
             }
@@ -155,50 +155,9 @@ namespace Tests
         {
             public List<IBackupInfo> LstBackupInfo { get; set; }
             public IBackupInfo BackupInfo { get; set; }
-            public IBackupInfo InitializeBackupInfo() => new FakeBackupInfo();
-            public List<IBackupInfo> GetClientMode() => new List<IBackupInfo> { new FakeBackupInfo { ProgId = "1", FileVersion = 2, ProgramVersion = "1.9.70.0", ProgramName = "P1" } };
+            public IBackupInfo InitializeBackupInfo() => new EnvironmentProvider.Base.BackupInfo();
+            public List<IBackupInfo> GetClientMode() => new List<IBackupInfo> { new EnvironmentProvider.Base.BackupInfo { ProgId = "1", FileVersion = 2, ProgramVersion = "1.9.70.0", ProgramName = "P1" } };
             public IEnvProviderConnector GetEnvProviderCoreClass() => this;
-        }
-
-        private class FakeBackupInfo : IBackupInfo
-        {
-            public int FileVersion { get; set; }
-            public string ProgramDir { get; set; }
-            public string ProgId { get; set; }
-            public string ProgramName { get; set; }
-            public bool IsUdlExist { get; set; }
-            public string DatabaseName { get; set; }
-            public string ServerConnectionString { get; set; }
-            public string ProgramConnectionString { get; set; }
-            public string SetProgramConnectionString { set { } }
-            public string DatabaseVersion { get; set; }
-            public string SetDatabaseVersion { set { } }
-            public string ProgramVersion { get; set; }
-            public string SetProgramVersion { set { } }
-            public string SqlServerVersion { get; set; }
-            public string SetSqlServerVersion { set { } }
-            public string ThisBackupPath { get; set; }
-            public string XmlDescription { get; set; }
-            public string XmlBackupType { get; set; }
-            public string XmlSbuCenterVersion { get; set; }
-            public string XmlDbSchemeVersion { get; set; }
-            public string XmlCompabilityInfo { get; set; }
-            public string XmlGenerationDate { get; set; }
-
-            public string GenerateXmlFromObj(string description, string backupType) =>
-                new XElement("backup", new XAttribute("prog", ProgId), new XAttribute("name", ProgramName), new XAttribute("file", FileVersion),
-                    new XAttribute("version", ProgramVersion), new XAttribute("description", description), new XAttribute("type", backupType)).ToString();
-
-            public void GenerateObjFromXml(string xmlString)
-            {
-                var xml = XElement.Parse(xmlString);
-                ProgId = (string)xml.Attribute("prog");
-                ProgramName = (string)xml.Attribute("name");
-                FileVersion = (int)xml.Attribute("file");
-                ProgramVersion = (string)xml.Attribute("version");
-                XmlDescription = (string)xml.Attribute("description");
-                XmlBackupType = (string)xml.Attribute("type");
-            }
         }
 
         /// <summary>

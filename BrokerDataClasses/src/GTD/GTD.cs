@@ -109,10 +109,7 @@ namespace BrokerDataClasses
                     return;
                 fAutoCalcG47 = value;
                 if (value)
-                {
-                    foreach (GTDGoody goody in Goodys.Concat(ListGoodys).Where(g => !g.IsTotalGoody).ToList())
-                        goody.CalcG47Lines(true);
-                }
+                    GTDGoody.CalcG47Lines(Goodys.Concat(ListGoodys));
                 DoPropertyChanged(nameof(AutoCalcG47));
                 DoPropertyChanged(nameof(AutoCalcG47Binding));
             }

@@ -10,5 +10,14 @@ namespace BrokerDataClasses
         {
             CalcNdsLines();
         }
+
+        /// <summary>
+        /// Пересчёт гр.47 товаров документа при включении авторасчёта (AutoCalcG47): всех, кроме итоговых товаров списков.
+        /// </summary>
+        public static void CalcG47Lines(System.Collections.Generic.IEnumerable<GTDGoody> goodys)
+        {
+            foreach (GTDGoody goody in System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(goodys, g => !g.IsTotalGoody)))
+                goody.CalcG47Lines(true);
+        }
     }
 }

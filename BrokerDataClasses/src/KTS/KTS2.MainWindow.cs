@@ -19,10 +19,7 @@ namespace BrokerDataClasses.KTS
                     return;
                 fAutoCalcG47 = value;
                 if (value)
-                {
-                    foreach (KTSGoody2 goody in Goodys.Concat(ListGoodys).Where(g => !g.IsTotalGoody).ToList())
-                        goody.CalcG47Lines(true);
-                }
+                    GTDGoody.CalcG47Lines(Goodys.Concat(ListGoodys));
                 DoPropertyChanged(nameof(AutoCalcG47));
             }
         }
