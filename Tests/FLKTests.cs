@@ -107,6 +107,31 @@ namespace Tests
             return gtd;
         }
 
+        /// <summary>
+        /// Проверка, которую ExecFLK берёт по FunctionsID ленты, — проверка документа вызывающего.
+        /// </summary>
+        [TestMethod]
+        public void FunctionsId_FindsTheCheckOfItsDocument()
+        {
+            var expected = new[]
+            {
+                (FunctionsID.GTD, "flkGTD"),
+                (FunctionsID.GTDВыгрузка, "flkGTD"),
+                (FunctionsID.Кнопка_выполнения_форматно_логического_контроля, "flkGTD"),
+                (FunctionsID.KDT, "flkKDT"),
+                (FunctionsID.Кнопка_выполнения_форматно_логического_контроля_КДТ, "flkKDT"),
+                (FunctionsID.KTS, "flkKTS"),
+                (FunctionsID.Кнопка_выполнения_форматно_логического_контроля_КТС, "flkKTS"),
+                (FunctionsID.Кнопка_проверки_полноты_отображения_ДТС_в_ЦУ, "flkDTS")
+            };
+            foreach (var (id, check) in expected)
+            {
+                BaseFLK flk = AppData.FLK.GetFunction((int)id);
+                Assert.AreEqual(check, flk.GetType().Name, id.ToString());
+                Assert.AreEqual((int)id, flk.ID);
+            }
+        }
+
         [TestMethod]
         public void Gtd_RunnerRunsRulesAndHonoursConfig()
         {
