@@ -45,6 +45,8 @@ namespace Tests
                 StringAssert.DoesNotMatch(info.ServerConnectionString, new System.Text.RegularExpressions.Regex("Broker"));
                 // No launcher in the folder: the program's own version.
                 Assert.AreEqual(typeof(EnvProviderConnector).Assembly.GetName().Version.ToString(), info.ProgramVersion);
+                // Not below the version from which 012 imports a backup without migration.
+                Assert.IsTrue(new Version(info.ProgramVersion) >= new Version("1.9.66.3567"), info.ProgramVersion);
 
                 // The launcher's connection wins over the .udl.
                 manager = MasterStart.Connect(dir, new[] { "/Connection=\"server=localhost;database=Sector;integrated security=SSPI;\"" });
