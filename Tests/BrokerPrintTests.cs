@@ -52,6 +52,10 @@ namespace Tests
             GTDGoody goody = gtd.Goodys[0];
             goody.g33 = "8471300000";
             goody.g45 = 1520.5m;
+            goody.g41.CountValue = 12m;
+            goody.g41.Name.Code = "796";
+            goody.g42.Count = 760.25m;
+            goody.g47.List.Add(new G47Item(goody.g47) { PaymentModeCode = "5010", TaxBase = 1000m, Rate = 16m, PaymentAmount = 160m, PaymentCode = "ИУ" });
             var file = Report.TemplateFiles(AppData.ReportFolder).Single(f => f.ID == DocumentPrint.DeclarationTemplateID);
             Dictionary<string, string> fields = Fields(file.Path);
 
@@ -69,6 +73,9 @@ namespace Tests
             Assert.AreEqual("8471300000", fields["g33"]);
             Assert.AreEqual("1520.5", fields["g45"]);
             Assert.AreEqual("1", fields["g32"]);
+            Assert.AreEqual("12 796", fields["g41"]);
+            Assert.AreEqual("760.25", fields["g42"]);
+            Assert.AreEqual("5010 1000 16 160 ИУ", fields["g47"]);
         }
     }
 }

@@ -49,6 +49,31 @@ namespace Tests
             }
         }
 
+        [TestMethod]
+        public void KdtForm_TakesTheGoodsPriceAndBox47Lines()
+        {
+            var kdt = new BrokerDataClasses.KDT.KDT();
+            var goody = new BrokerDataClasses.KDT.KDTGoody(kdt) { NeedPrint = true };
+            goody.g42.Count = 760.25m;
+            goody.g47.List.Add(new G47Item(goody.g47) { PaymentModeCode = "5010", TaxBase = 1000m, Rate = 16m, PaymentAmount = 160m, PaymentCode = "ИУ" });
+            kdt.Goodys.Add(goody);
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            try
+            {
+                PrintKDT.ExportExcel(kdt, BrokerElCopyTests.ShippedTemplate("kdt.xlsx"), file);
+                using (var workbook = new XLWorkbook(file))
+                {
+                    Func<string, string> cell = name => workbook.DefinedNames.First(n => n.Name == name).Ranges.First().FirstCell().GetString();
+                    Assert.AreEqual("760.25", cell("G42_1"));
+                    Assert.AreEqual("5010 1000 16 160 ИУ", cell("G47_1"));
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         /// <summary>
         /// The declarants report sums per box-54 filler; declarations without one are left out and listed.
         /// </summary>

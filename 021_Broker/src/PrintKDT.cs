@@ -29,7 +29,7 @@ namespace Broker
                 values.Add(ExcelTemplateFill.Value("G33_" + n, goody.g33));
                 values.Add(ExcelTemplateFill.Value("G31_" + n, goody.g31));
                 values.Add(ExcelTemplateFill.Value("G38_" + n, goody.g38));
-                values.Add(ExcelTemplateFill.Value("G42_" + n, goody.g42));
+                values.Add(ExcelTemplateFill.Value("G42_" + n, goody.g42.Count));
                 values.Add(ExcelTemplateFill.Value("G45_" + n, goody.g45));
                 values.Add(ExcelTemplateFill.Value("G47_" + n, goody.g47));
             }

@@ -122,8 +122,8 @@ namespace BrokerDataClasses
             yield return Value("g38", goody.g38);
             yield return Value("g39", goody.g39);
             yield return Value("g40", goody.g40);
-            yield return Value("g41", goody.g41);
-            yield return Value("g42", goody.g42);
+            yield return Value("g41", (Text(goody.g41.CountValue) + " " + goody.g41.Name.Code).Trim());
+            yield return Value("g42", goody.g42.Count);
             yield return Value("g44", goody.g44);
             yield return Value("g45", goody.g45);
             yield return Value("g46", goody.g46);
