@@ -49,6 +49,7 @@ namespace Tests
         public void DeclarationValuesFillTemplateOne()
         {
             GTD gtd = new GTD { NumID = "DT-0417", g12 = 1520.5m };
+            gtd.g15.Code = "DE";
             GTDGoody goody = gtd.Goodys[0];
             goody.g33 = "8471300000";
             goody.g45 = 1520.5m;
@@ -70,6 +71,7 @@ namespace Tests
 
             Assert.AreEqual("DT-0417", fields["numID"]);
             Assert.AreEqual("1520.5", fields["g12"]);
+            Assert.AreEqual("DE", fields["g15"]);
             Assert.AreEqual("8471300000", fields["g33"]);
             Assert.AreEqual("1520.5", fields["g45"]);
             Assert.AreEqual("1", fields["g32"]);

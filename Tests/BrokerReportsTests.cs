@@ -27,6 +27,8 @@ namespace Tests
             kts.Goodys.Add(new KTSGoody2 { GoodsTNVEDCode = "8703231981", CustomsCost = 1500.5m });
             kts.Goodys.Add(new KTSGoody2 { GoodsTNVEDCode = "8471300000", CustomsCost = 20m });
             kts.Goodys.Add(new KTSGoody2 { GoodsTNVEDCode = "0101210000", CustomsCost = 7m });
+            kts.DeliveryTerms.Code = "FCA";
+            kts.Goodys[0].G43.CodePlase = "1";
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
             try
             {
@@ -38,6 +40,9 @@ namespace Tests
                     Assert.AreEqual("8703231981", cell("G33_1"));
                     Assert.AreEqual("8471300000", cell("G33_2"));
                     Assert.AreEqual("1500.5", cell("CustomsCost_1"));
+                    // Boxes without a text of their own print their code.
+                    Assert.AreEqual("FCA", cell("G20"));
+                    Assert.AreEqual("1", cell("G43_1"));
                     Assert.IsFalse(workbook.DefinedNames.Contains("G33_3"));
                 }
                 // The third goods item goes to the additional sheet.

@@ -34,7 +34,7 @@ namespace Broker
         }
 
         /// <summary>
-        /// The printed text: strings as they are, numbers without trailing zeros, dates dd.MM.yyyy, a box its StringValue.
+        /// The printed text: strings as they are, numbers without trailing zeros, dates dd.MM.yyyy, a box its StringValue, or its Code when that is empty.
         /// </summary>
         private static string Text(object value)
         {
@@ -52,7 +52,11 @@ namespace Broker
                     return date == DateTime.MinValue ? "" : date.ToString("dd.MM.yyyy");
             }
             PropertyInfo property = value.GetType().GetProperty("StringValue", typeof(string));
-            return property != null ? (string)property.GetValue(value, null) ?? "" : value.ToString();
+            if (property == null)
+                return value.ToString();
+            PropertyInfo code = value.GetType().GetProperty("Code", typeof(string));
+            string text = (string)property.GetValue(value, null);
+            return string.IsNullOrEmpty(text) && code != null ? (string)code.GetValue(value, null) ?? "" : text ?? "";
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Broker
                 yield return ExcelTemplateFill.Value("G32_" + n, goody.GoodyNum);
                 yield return ExcelTemplateFill.Value("G33_" + n, goody.GoodsTNVEDCode);
                 yield return ExcelTemplateFill.Value("G31_" + n, goody.G31);
-                yield return ExcelTemplateFill.Value("G43_" + n, goody.G43);
+                yield return ExcelTemplateFill.Value("G43_" + n, goody.G43.CodePlase);
                 yield return ExcelTemplateFill.Value("TypeCorrect_" + n, goody.TypeCorrect);
                 yield return ExcelTemplateFill.Value("PreviousInvoicedCost_" + n, goody.PreviousInvoicedCost);
                 yield return ExcelTemplateFill.Value("InvoicedCost_" + n, goody.InvoicedCost);

@@ -27,7 +27,7 @@ namespace BrokerDataClasses
 
         /// <summary>
         /// Печатный текст значения: строка — сама, число — без лишних нулей, дата — dd.MM.yyyy,
-        /// объект графы — его StringValue (или Code для кодов).
+        /// объект графы — его StringValue, а если он пуст — Code (страны, условия поставки).
         /// </summary>
         public static string Text(object value)
         {
@@ -47,8 +47,9 @@ namespace BrokerDataClasses
             foreach (string name in new[] { "StringValue", "Code" })
             {
                 PropertyInfo property = value.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public, null, typeof(string), Type.EmptyTypes, null);
-                if (property != null)
-                    return (string)property.GetValue(value, null) ?? "";
+                string text = (string)property?.GetValue(value, null);
+                if (!string.IsNullOrEmpty(text))
+                    return text;
             }
             return "";
         }
