@@ -54,9 +54,10 @@ namespace Broker
             PropertyInfo property = value.GetType().GetProperty("StringValue", typeof(string));
             if (property == null)
                 return value.ToString();
-            PropertyInfo code = value.GetType().GetProperty("Code", typeof(string));
             string text = (string)property.GetValue(value, null);
-            return string.IsNullOrEmpty(text) && code != null ? (string)code.GetValue(value, null) ?? "" : text ?? "";
+            if (string.IsNullOrEmpty(text))
+                text = (string)value.GetType().GetProperty("Code", typeof(string))?.GetValue(value, null);
+            return text ?? "";
         }
     }
 }
