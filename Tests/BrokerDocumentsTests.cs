@@ -434,6 +434,39 @@ namespace Tests
         }
 
         [TestMethod]
+        public void ReopenedDeclarationKeepsBoxes29And30AndPrintsItsBoxTexts()
+        {
+            var gtd = new GTD();
+            gtd.g2.StringValue = "MILANO CALZATURE SRL, IT, MILANO, VIA TORINO 12";
+            gtd.g8.StringValue = "ТОО АЛМАТЫ ОБУВЬ, KZ, АЛМАТЫ";
+            gtd.g18.List.Add(new BrokerDataClasses.TransportMeans { TransportIdentifier = "A123BC", Country = new CodeInfo { Code = "KZ" } });
+            gtd.g18.List.Add(new BrokerDataClasses.TransportMeans { TransportIdentifier = "77XY12", Country = new CodeInfo { Code = "RU" } });
+            gtd.g29.List.Add(new TOItem(gtd) { CodeTO = "55201", NameTO = "ДОСТЫК" });
+            gtd.g30_2.List.Add(new G30Item(gtd) { PrDocumentName = "СВХ", PrDocumentNumber = "0001" });
+            gtd.g18.ReCalcStringValue();
+            gtd.g29.ReCalcStringValue();
+            gtd.Goodys[0].g31.GoodsSTZ.ReCalcStringValue();
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xd3");
+            try
+            {
+                gtd.SaveToFile(file);
+                var loaded = new GTD();
+                loaded.LoadFromFile(file);
+                Assert.AreEqual("55201", loaded.g29.List.Single().CodeTO);
+                Assert.AreEqual("0001", loaded.g30_2.List.Single().PrDocumentNumber);
+                var header = DocumentPrint.Header(loaded).ToDictionary(v => v.Key, v => DocumentPrint.Text(v.Value));
+                Assert.AreEqual(gtd.g2.StringValue, header["g2"]);
+                Assert.AreEqual(gtd.g8.StringValue, header["g8"]);
+                Assert.AreEqual("A123BC KZ, 77XY12 RU", header["g18"]);
+                Assert.AreEqual("55201 ДОСТЫК", header["g29"]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [TestMethod]
         public void Pgc_WithItsDeclaration_IsSavedAndReadBack()
         {
             var dt = new GTD();

@@ -86,6 +86,8 @@ namespace Tests
         {
             var dts = new BrokerDataClasses.DTS.DTS1(null, 1, false, null, null) { CurrencyContractRate = 2M };
             dts.Goodys.Add(new GoodyCost { G11a_1 = 1M, G11a_2 = 2M });
+            dts.G3.DeliveryTermsStringCode = "FCA";
+            dts.G3.DeliveryPlace = "АЛМАТЫ";
             var text = new System.Text.StringBuilder();
             dts.DoSerialize(text);
             var doc = new System.Xml.XmlDocument();
@@ -93,6 +95,7 @@ namespace Tests
             var opened = new BrokerDataClasses.DTS.DTS1(null, 1, false, null, null);
             opened.LoadFromXmlNode(doc.DocumentElement);
             Assert.AreEqual(2M, opened.Goodys[0].G11a_2);
+            Assert.AreEqual("FCA АЛМАТЫ", opened.G3.StringValue);
             opened.Goodys[0].G11a_1 = 5M;
             Assert.AreEqual(10M, opened.Goodys[0].G11a_2);
         }

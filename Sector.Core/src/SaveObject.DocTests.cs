@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Xml.Serialization;
 
 namespace Sector.Core
 {
@@ -11,8 +10,8 @@ namespace Sector.Core
 		/// <summary>
 		/// The text of the box, built by ReCalcStringValue. A rebuild still waiting in
 		/// StringValueRecalcScheduler is done on reading, so the text read is never stale.
+		/// It is saved with the document.
 		/// </summary>
-		[XmlIgnore]
 		public string StringValue
 		{
 			get

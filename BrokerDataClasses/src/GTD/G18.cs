@@ -70,6 +70,17 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
+        /// Текст графы 18 (21): идентификаторы транспортных средств с кодами стран регистрации, средства -
+        /// через ", "; графа 21 с одним количеством (OnlyQnt) - количество транспортных средств.
+        /// </summary>
+        public override void ReCalcStringValue()
+        {
+            StringValue = OnlyQnt ? TransportMeansQuantiry.ToString() : string.Join(", ", List.Where(m => !m.IsEmpty)
+                .Select(m => string.Join(" ", new[] { m.TransportIdentifier, m.Country?.Code }.Where(s => !string.IsNullOrWhiteSpace(s))))
+                .Where(s => s.Length > 0));
+        }
+
+        /// <summary>
         /// Копирует графу другого документа: способ перевозки и транспортные средства (своими
         /// копиями, принадлежащими документу этой графы).
         /// </summary>

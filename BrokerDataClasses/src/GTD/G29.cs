@@ -9,6 +9,10 @@ namespace BrokerDataClasses
     /// </summary>
     public class G29 : SaveObject
     {
+        public G29()
+        {
+        }
+
         public G29(SaveObject mainObject)
         {
             MainObject = mainObject;
@@ -25,6 +29,15 @@ namespace BrokerDataClasses
             {
                 List.Remove(item);
             }
+        }
+
+        /// <summary>
+        /// Текст графы 29: код и наименование каждого таможенного органа, органы - через ", ".
+        /// </summary>
+        public override void ReCalcStringValue()
+        {
+            StringValue = string.Join(", ", List.Select(i => string.Join(" ", new[] { i.CodeTO, i.NameTO }.Where(s => !string.IsNullOrWhiteSpace(s))))
+                .Where(s => s.Length > 0));
         }
     }
 }

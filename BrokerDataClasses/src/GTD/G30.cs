@@ -8,6 +8,10 @@ namespace BrokerDataClasses
     /// </summary>
     public class G30 : SaveObject
     {
+        public G30()
+        {
+        }
+
         public G30(SaveObject mainObject)
         {
             MainObject = mainObject;

@@ -7,6 +7,10 @@ namespace BrokerDataClasses
     /// </summary>
     public class G30Item : SaveObject
     {
+        public G30Item()
+        {
+        }
+
         public G30Item(SaveObject mainObject)
         {
             MainObject = mainObject;

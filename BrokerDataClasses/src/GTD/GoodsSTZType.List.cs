@@ -10,7 +10,7 @@ namespace BrokerDataClasses
         /// <summary>
         /// Описания товаров списка через "; " (пересчитывается ReCalcStringValue).
         /// </summary>
-        public string StringValue { get; private set; }
+        public string StringValue { get; set; }
 
         public void ReCalcStringValue()
         {
