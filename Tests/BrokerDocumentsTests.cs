@@ -439,8 +439,8 @@ namespace Tests
             var gtd = new GTD();
             gtd.g2.StringValue = "MILANO CALZATURE SRL, IT, MILANO, VIA TORINO 12";
             gtd.g8.StringValue = "ТОО АЛМАТЫ ОБУВЬ, KZ, АЛМАТЫ";
-            gtd.g18.List.Add(new BrokerDataClasses.TransportMeans { TransportIdentifier = "A123BC", Country = new CodeInfo { Code = "KZ" } });
-            gtd.g18.List.Add(new BrokerDataClasses.TransportMeans { TransportIdentifier = "77XY12", Country = new CodeInfo { Code = "RU" } });
+            gtd.g18.List.Add(new BrokerDataClasses.TransportMeans { TransportIdentifier = "A123BC", TransportMeansNationalityCode = "KZ" });
+            gtd.g18.List.Add(new BrokerDataClasses.TransportMeans { TransportIdentifier = "77XY12", TransportMeansNationalityCode = "RU" });
             gtd.g29.List.Add(new TOItem(gtd) { CodeTO = "55201", NameTO = "ДОСТЫК" });
             gtd.g30_2.List.Add(new G30Item(gtd) { PrDocumentName = "СВХ", PrDocumentNumber = "0001" });
             gtd.g18.ReCalcStringValue();
@@ -458,6 +458,7 @@ namespace Tests
                 Assert.AreEqual(gtd.g2.StringValue, header["g2"]);
                 Assert.AreEqual(gtd.g8.StringValue, header["g8"]);
                 Assert.AreEqual("A123BC KZ, 77XY12 RU", header["g18"]);
+                Assert.AreEqual("KZ", loaded.g18.CountryCode);
                 Assert.AreEqual("55201 ДОСТЫК", header["g29"]);
             }
             finally

@@ -460,7 +460,7 @@ namespace Broker
                 //графа 22
                 binding = new Binding("g22gratis");
                 binding.Source = data;
-                binding.Mode = BindingMode.TwoWay;
+                binding.Mode = BindingMode.OneWay;
                 this.g22_2.SetBinding(CommonControl.NumericEdit.EditValueProperty, binding);
 
                 binding = new Binding("Code");

@@ -121,7 +121,7 @@ namespace Transit
             // Графа 1(1)
             binding = new Binding("DirectionName");
             binding.Source = newtd.Regime;
-            binding.Mode = BindingMode.TwoWay;
+            binding.Mode = BindingMode.OneWay;
             maintt.g1_1.SetBinding(TextEdit.EditValueProperty, binding);
             // Графа 1(2)
             binding = new Binding("RegimeCode");

@@ -14,7 +14,8 @@ namespace BrokerDataClasses
 
         /// <summary>
         /// Текст графы 31.3: "количество: номер-коды длины, ширины/высоты и типа, ..." (количество и
-        /// коды - если указаны), собранный по текущему списку контейнеров.
+        /// коды - если указаны), собранный по текущему списку контейнеров; пока в списке нет номеров -
+        /// текст, введённый в поле графы.
         /// </summary>
         public string StringValue
         {
@@ -25,8 +26,9 @@ namespace BrokerDataClasses
                     string codes = c.ContainerLengthCode + c.ContainerWidthHeightCode + c.ContainerTypeCode;
                     return string.IsNullOrEmpty(codes) ? c.ContainerNumber : c.ContainerNumber + "-" + codes;
                 }));
-                return ContainerQuantity > 0 && numbers.Length > 0 ? ContainerQuantity + ": " + numbers : numbers;
+                return numbers.Length == 0 ? base.StringValue : ContainerQuantity > 0 ? ContainerQuantity + ": " + numbers : numbers;
             }
+            set { base.StringValue = value; }
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace BrokerDataClasses
         [XmlIgnore]
         public string CountryCode
         {
-            get { return List.FirstOrDefault()?.Country.Code; }
+            get { return List.FirstOrDefault()?.TransportMeansNationalityCode; }
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace BrokerDataClasses
         public override void ReCalcStringValue()
         {
             StringValue = OnlyQnt ? TransportMeansQuantiry.ToString() : string.Join(", ", List.Where(m => !m.IsEmpty)
-                .Select(m => string.Join(" ", new[] { m.TransportIdentifier, m.Country?.Code }.Where(s => !string.IsNullOrWhiteSpace(s))))
+                .Select(m => string.Join(" ", new[] { m.TransportIdentifier, m.TransportMeansNationalityCode }.Where(s => !string.IsNullOrWhiteSpace(s))))
                 .Where(s => s.Length > 0));
         }
 

@@ -18,7 +18,7 @@ namespace BrokerDataClasses
         {
             get
             {
-                return string.IsNullOrEmpty(TransportIdentifier) && string.IsNullOrEmpty(Country.Code) && string.IsNullOrEmpty(TransportKindCode)
+                return string.IsNullOrEmpty(TransportIdentifier) && string.IsNullOrEmpty(TransportMeansNationalityCode) && string.IsNullOrEmpty(TransportKindCode)
                     && string.IsNullOrEmpty(TransportMarkCode) && string.IsNullOrEmpty(Mark) && string.IsNullOrEmpty(Type) && string.IsNullOrEmpty(VIN);
             }
         }

@@ -1,15 +1,16 @@
 using System.Linq;
-using System.Xml.Serialization;
 
 namespace BrokerDataClasses.Transit
 {
     public partial class G18
     {
-        /// <summary>Код страны регистрации (первого) транспортного средства.</summary>
-        [XmlIgnore]
+        private string fCountryCode;
+
+        /// <summary>Код страны регистрации, введённый в поле графы; пока его нет - страна (первого) транспортного средства.</summary>
         public string CountryCode
         {
-            get { return List.FirstOrDefault()?.Country.Code; }
+            get { return fCountryCode ?? List.FirstOrDefault()?.Country.Code; }
+            set { fCountryCode = value; }
         }
     }
 }
