@@ -467,6 +467,32 @@ namespace Tests
         }
 
         [TestMethod]
+        public void ReopenedDeclarationKeepsBox19Box20PlaceAndPrintFlags()
+        {
+            // The names GTDMain binds: g19, g20.Name, g20.PlacePer, PrintG25, PrintG26.
+            var gtd = new GTD { g19 = "1", PrintG25 = true, PrintG26 = true };
+            gtd.g20.Code = "FCA";
+            gtd.g20.Name = "АЛМАТЫ";
+            gtd.g20.PlacePer = "2";
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xd3");
+            try
+            {
+                gtd.SaveToFile(file);
+                var loaded = new GTD();
+                loaded.LoadFromFile(file);
+                Assert.AreEqual("1", loaded.g19);
+                Assert.AreEqual("АЛМАТЫ", loaded.g20.Name);
+                Assert.AreEqual("2", loaded.g20.PlacePer);
+                Assert.IsTrue(loaded.PrintG25);
+                Assert.IsTrue(loaded.PrintG26);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [TestMethod]
         public void Pgc_WithItsDeclaration_IsSavedAndReadBack()
         {
             var dt = new GTD();

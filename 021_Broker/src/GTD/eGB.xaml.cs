@@ -78,7 +78,7 @@ namespace Broker.GTD
                 // belongs to a GTD; otherwise the checkbox is disabled and the list is empty.
                 if (newQueryHouse.MainObject is BrokerDataClasses.GTD)
                 {
-                    Binding b = new Binding("AutoCalcGBBinding");
+                    Binding b = new Binding("AutoCalcGB");
                     b.Source = (BrokerDataClasses.GTD)newQueryHouse.MainObject;
                     b.Mode = BindingMode.TwoWay;
                     thisClass.cbAuto.SetBinding(ToggleButton.IsCheckedProperty, b);

@@ -59,7 +59,7 @@ namespace Broker.KDT
 				mb2.Mode = BindingMode.TwoWay;
 				el.eReturnCurrency.SetBinding(DevExpress.Xpf.Editors.BaseEdit.EditValueProperty, mb2);
                 //привязка флага расчета для автоматического режима платежей
-                Binding mb4 = new Binding("AutoCalcGBBinding");
+                Binding mb4 = new Binding("AutoCalcGB");
                 // The auto-calculation checkbox binds to the main declaration object, not to the
                 // payment section.
                 mb4.Source = bs1.MainObject;

@@ -77,7 +77,7 @@ namespace Broker.KDTKTS
                 control.eReturnCurrency.SetBinding(DevExpress.Xpf.Editors.BaseEdit.EditValueProperty, binding);
 
                 // The auto-calculation checkbox is bound to the main object, not to this section.
-                binding = new Binding("AutoCalcGBBinding");
+                binding = new Binding("AutoCalcGB");
                 binding.Source = currentObject.MainObject;
                 binding.Mode = BindingMode.TwoWay;
                 control.cbAuto.SetBinding(ToggleButton.IsCheckedProperty, binding);

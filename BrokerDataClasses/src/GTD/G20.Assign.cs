@@ -28,6 +28,8 @@ namespace BrokerDataClasses
             if (source == null)
                 return;
             Code = source.Code;
+            Name = source.Name;
+            PlacePer = source.PlacePer;
             StringValue = source.StringValue;
         }
     }

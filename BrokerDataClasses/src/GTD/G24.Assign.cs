@@ -21,12 +21,14 @@ namespace BrokerDataClasses
         public GTD MainObject { get; set; }
 
         /// <summary>
-        /// Копирует характер сделки из графы 24 другого документа.
+        /// Копирует характер и особенность сделки из графы 24 другого документа.
         /// </summary>
         public void Assign(G24 source)
         {
-            if (source != null)
-                Code = source.Code;
+            if (source == null)
+                return;
+            Code = source.Code;
+            Name = source.Name;
         }
     }
 }

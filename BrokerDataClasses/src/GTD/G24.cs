@@ -9,5 +9,10 @@ namespace BrokerDataClasses
     public partial class G24
     {
         public string Code { get; set; }
+
+        /// <summary>
+        /// Код особенности сделки (второй подраздел графы).
+        /// </summary>
+        public string Name { get; set; }
     }
 }

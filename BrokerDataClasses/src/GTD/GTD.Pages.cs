@@ -42,6 +42,7 @@ namespace BrokerDataClasses
             if (!IsDataLoading && !fIsLongOper)
                 CalcG22();
             DoPropertyChanged(nameof(GoodyCount));
+            DoPropertyChanged(nameof(DocumentCount));
         }
 
         /// <summary>

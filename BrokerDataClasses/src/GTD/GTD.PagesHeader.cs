@@ -42,6 +42,31 @@ namespace BrokerDataClasses
         public G18 g18 { get; set; } = new G18();
 
         /// <summary>
+        /// Графа 19: контейнер ("1" - товары перевозятся в контейнерах, "0" - нет).
+        /// </summary>
+        public string g19 { get; set; }
+
+        /// <summary>
+        /// Графа 25 печатается (флажок "печать" у графы 25).
+        /// </summary>
+        public bool PrintG25 { get; set; }
+
+        /// <summary>
+        /// Графа 26 печатается (флажок "печать" у графы 26).
+        /// </summary>
+        public bool PrintG26 { get; set; }
+
+        /// <summary>
+        /// Графа 3, второй подраздел: число листов декларации - основной лист с первым товаром и
+        /// добавочные листы по три товара (как у ТД).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int DocumentCount
+        {
+            get { return 1 + (Math.Max(Goodys.Count, 1) + 1) / 3; }
+        }
+
+        /// <summary>
         /// Графа 27: место погрузки (разгрузки).
         /// </summary>
         public G27 g27 { get; set; } = new G27();
