@@ -92,12 +92,12 @@ namespace Broker.GTD
                 binding.Mode = BindingMode.TwoWay;
                 ign.eNameOb.SetBinding(DevExpress.Xpf.Editors.TextEdit.EditValueProperty, binding);
 
-                binding = new Binding("KATO");
+                binding = new Binding("ITN.Kato");
                 binding.Source = data.BranchDescription;
                 binding.Mode = BindingMode.TwoWay;
                 ign.eBrKATO.SetBinding(DevExpress.Xpf.Editors.TextEdit.EditValueProperty, binding);
 
-                binding = new Binding("RNN");
+                binding = new Binding("ITN.RNN");
                 binding.Source = data.BranchDescription;
                 binding.Mode = BindingMode.TwoWay;
                 ign.eRNN.SetBinding(DevExpress.Xpf.Editors.TextEdit.EditValueProperty, binding);
@@ -112,7 +112,7 @@ namespace Broker.GTD
                 binding.Mode = BindingMode.TwoWay;
                 ign.eBrOKPO.SetBinding(DevExpress.Xpf.Editors.TextEdit.EditValueProperty, binding);
 
-                binding = new Binding("Kategory");
+                binding = new Binding("ITN.Kat");
                 binding.Source = data.BranchDescription;
                 binding.Mode = BindingMode.TwoWay;
                 ign.eBrKategory.SetBinding(DevExpress.Xpf.Editors.TextEdit.EditValueProperty, binding);

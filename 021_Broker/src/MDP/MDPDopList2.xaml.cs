@@ -298,13 +298,13 @@ namespace Broker.MDP
             b = new Binding("OGRN") { Source = data.Consignor };
             this.eConsignorOGRN.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("INN") { Source = data.Consignor };
+            b = new Binding("ITN.RuIIN") { Source = data.Consignor };
             this.eConsignorINN.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("KPP") { Source = data.Consignor };
+            b = new Binding("ITN.KPP") { Source = data.Consignor };
             this.eConsignorKPP.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("UNP") { Source = data.Consignor };
+            b = new Binding("ITN.BIN") { Source = data.Consignor };
             this.eConsignorUNP.SetBinding(TextEdit.EditValueProperty, b);
 
             b = new Binding("RBIdentificationNumber") { Source = data.Consignor };
@@ -384,13 +384,13 @@ namespace Broker.MDP
             b = new Binding("OGRN") { Source = data.Consignee };
             this.eConsigneeOGRN.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("INN") { Source = data.Consignee };
+            b = new Binding("ITN.RuIIN") { Source = data.Consignee };
             this.eConsigneeINN.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("KPP") { Source = data.Consignee };
+            b = new Binding("ITN.KPP") { Source = data.Consignee };
             this.eConsigneeKPP.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("UNP") { Source = data.Consignee };
+            b = new Binding("ITN.BIN") { Source = data.Consignee };
             this.eConsigneeUNP.SetBinding(TextEdit.EditValueProperty, b);
 
             b = new Binding("RBIdentificationNumber") { Source = data.Consignee };

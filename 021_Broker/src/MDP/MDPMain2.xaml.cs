@@ -184,10 +184,10 @@ namespace Broker.MDP
             control.country_declarant.SetBinding(ComboBox.SelectedIndexProperty, new Binding("IndexCountry") { Source = val.Declarant });
 
             control.eDeclarantOGRN.SetBinding(TextEdit.EditValueProperty, new Binding("OGRN") { Source = val.Declarant });
-            control.eDeclarantINN.SetBinding(TextEdit.EditValueProperty, new Binding("INN") { Source = val.Declarant });
-            control.eDeclarantKPP.SetBinding(TextEdit.EditValueProperty, new Binding("KPP") { Source = val.Declarant });
+            control.eDeclarantINN.SetBinding(TextEdit.EditValueProperty, new Binding("ITN.RuIIN") { Source = val.Declarant });
+            control.eDeclarantKPP.SetBinding(TextEdit.EditValueProperty, new Binding("ITN.KPP") { Source = val.Declarant });
 
-            control.eDeclarantYNP.SetBinding(TextEdit.EditValueProperty, new Binding("UNP") { Source = val.Declarant });
+            control.eDeclarantYNP.SetBinding(TextEdit.EditValueProperty, new Binding("ITN.BIN") { Source = val.Declarant });
             control.eDeclarantINN_bl.SetBinding(TextEdit.EditValueProperty, new Binding("RBIdentificationNumber") { Source = val.Declarant });
 
             control.eDeclarantPostalCode.SetBinding(TextEdit.EditValueProperty, new Binding("PostalCode") { Source = val.Declarant.Address });
@@ -234,10 +234,10 @@ namespace Broker.MDP
             control.country_Carrier.SetBinding(ComboBox.SelectedIndexProperty, new Binding("IndexCountry") { Source = val.Carrier });
 
             control.eCarrierOGRN.SetBinding(TextEdit.EditValueProperty, new Binding("OGRN") { Source = val.Carrier });
-            control.eCarrierINN.SetBinding(TextEdit.EditValueProperty, new Binding("INN") { Source = val.Carrier });
-            control.eCarrierKPP.SetBinding(TextEdit.EditValueProperty, new Binding("KPP") { Source = val.Carrier });
+            control.eCarrierINN.SetBinding(TextEdit.EditValueProperty, new Binding("ITN.RuIIN") { Source = val.Carrier });
+            control.eCarrierKPP.SetBinding(TextEdit.EditValueProperty, new Binding("ITN.KPP") { Source = val.Carrier });
 
-            control.eCarrierYNP.SetBinding(TextEdit.EditValueProperty, new Binding("UNP") { Source = val.Carrier });
+            control.eCarrierYNP.SetBinding(TextEdit.EditValueProperty, new Binding("ITN.BIN") { Source = val.Carrier });
             control.eCarrierINN_bl.SetBinding(TextEdit.EditValueProperty, new Binding("RBIdentificationNumber") { Source = val.Carrier });
             control.eCarrierIdMDP.SetBinding(TextEdit.EditValueProperty, new Binding("TIRHolderID") { Source = val.Carrier });
 

@@ -37,6 +37,19 @@ namespace BrokerDataClasses
         public decimal OriginalInvoiceCost { get; set; }
 
         /// <summary>
+        /// Фон поля фактурной стоимости на странице товара: "LightPink", когда она расходится с суммой
+        /// стоимостей позиций описания графы 31 (у позиций есть стоимости), иначе "White".
+        /// </summary>
+        public string OriginalInvoiceCost_Background
+        {
+            get
+            {
+                decimal sum = g31?.GoodsGroupDescription?.List.Sum(s => s.OriginalInvoiceCost) ?? 0m;
+                return sum != 0m && sum != OriginalInvoiceCost ? "LightPink" : "White";
+            }
+        }
+
+        /// <summary>
         /// Ставка НДС товара берётся из графы 40 (ВДТ или процедура с расчётом от графы 40).
         /// </summary>
         public bool ShouldUseG40NdsRate()

@@ -23,6 +23,11 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
+        /// Графа 33, подраздел 1, часть 2: признак принадлежности товара к страте.
+        /// </summary>
+        public string g33_1_2 { get; set; }
+
+        /// <summary>
         /// Графа 33, подраздел 1, часть 3: дополнительный признак товара.
         /// </summary>
         public string g33_1_3 { get; set; }

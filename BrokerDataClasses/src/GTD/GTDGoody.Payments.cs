@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using BrokerDataClasses.Service.G47Recalc;
 
@@ -50,6 +51,19 @@ namespace BrokerDataClasses
         /// Выбранная ставка защитной пошлины.
         /// </summary>
         public RateInfo SelectedSafeDuty { get; set; }
+
+        /// <summary>
+        /// Дополнительные коды ставок графы 47 товара (пошлины, акцизов, антидемпинговой, специальной и
+        /// защитной пошлин), через ", " без повторов; страница товара показывает их под графой 31.
+        /// </summary>
+        public string G47AddCodesStr
+        {
+            get
+            {
+                return string.Join(", ", new[] { SelectedDuty, SelectedExcise, SelectedExcise2, SelectedAntideping, SelectedSpecial, SelectedSafeDuty }
+                    .Where(r => r != null && !string.IsNullOrWhiteSpace(r.AddCode)).Select(r => r.AddCode.Trim()).Distinct());
+            }
+        }
 
         /// <summary>
         /// Признак акциза при вывозе (графа 36): его смена пересчитывает ставки товара.

@@ -10,6 +10,11 @@ namespace BrokerDataClasses
     {
         public string IPORegistryNumber { get; set; }
 
+        /// <summary>
+        /// Описание товара, набранное одним текстом (текстовый редактор описания графы 31).
+        /// </summary>
+        public string ListString { get; set; }
+
         public System.ComponentModel.BindingList<GoodsGroupInformation> List { get; set; } = new System.ComponentModel.BindingList<GoodsGroupInformation>();
     }
 }

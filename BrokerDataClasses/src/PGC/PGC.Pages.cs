@@ -128,6 +128,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
             PGCGoody copy = new PGCGoody(this);
             copy.Assign(goody);
             copy.MainObject = this;
+            copy.G45Prev = goody.g45;
             copy.g47 = GuaranteeG47(copy, goody.g47);
             return copy;
         }

@@ -20,6 +20,8 @@ namespace BrokerDataClasses
 
         public string KPP { get; set; }
 
+        public string OKPO { get; set; }
+
         /// <summary>ID записи справочника «Языки».</summary>
         public int NameLang { get; set; }
 

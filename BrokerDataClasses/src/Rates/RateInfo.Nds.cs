@@ -68,6 +68,7 @@ namespace BrokerDataClasses
             IsVTO = source.IsVTO;
             TRStr = source.TRStr;
             Comment = source.Comment;
+            AddCode = source.AddCode;
         }
     }
 }

@@ -8,5 +8,10 @@ namespace BrokerDataClasses
         /// Единица измерения специфической ставки (пусто - единица не выбрана).
         /// </summary>
         public Guid TaxUnitID { get; set; }
+
+        /// <summary>
+        /// Дополнительный код ставки каталога (код пошлины, акциза), с которым она применяется в графе 47.
+        /// </summary>
+        public string AddCode { get; set; }
     }
 }

@@ -43,6 +43,7 @@ namespace BrokerDataClasses
                     IsVTO = rate.VTO_sign,
                     ChildPref = rate.Pref,
                     ReducedNdsDocCodes = rate.ReducedNdsDocCodes,
+                    AddCode = rate.AddCode,
                 };
                 info.TRStr = Rates.GetRateString(info, fCurrencies, fUnits);
                 yield return info;

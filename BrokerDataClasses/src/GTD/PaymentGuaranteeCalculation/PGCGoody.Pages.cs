@@ -20,5 +20,10 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         /// Графа 45а: виды корректировки, поля через "/".
         /// </summary>
         public string G45a { get; set; }
+
+        /// <summary>
+        /// Таможенная стоимость (гр. 45) товара декларации, по которой составлен расчёт (до корректировки).
+        /// </summary>
+        public decimal G45Prev { get; set; }
     }
 }
