@@ -240,16 +240,16 @@ namespace Broker.KTS
             b = new Binding("TnvedDopCode"); b.Source = goody; b.Mode = BindingMode.TwoWay;
             fThis.g33_3.SetBinding(BaseEdit.EditValueProperty, b);
 
-            b = new Binding("AdditionalSign"); b.Source = goody; b.Mode = BindingMode.TwoWay;
+            b = new Binding("g33_1_2"); b.Source = goody; b.Mode = BindingMode.TwoWay;
             fThis.g33_2_2.SetBinding(BaseEdit.EditValueProperty, b);
 
             b = new Binding("RestrictionSign"); b.Source = goody; b.Mode = BindingMode.TwoWay;
             fThis.CB_g33_2_2.SetBinding(BaseEdit.EditValueProperty, b);
 
-            b = new Binding("IntellectPropertySign"); b.Source = goody; b.Mode = BindingMode.TwoWay;
+            b = new Binding("g33_1_3"); b.Source = goody; b.Mode = BindingMode.TwoWay;
             fThis.g33_2_3.SetBinding(BaseEdit.EditValueProperty, b);
 
-            b = new Binding("GoodsClassificationCode"); b.Source = goody; b.Mode = BindingMode.TwoWay;
+            b = new Binding("g33_1_1"); b.Source = goody; b.Mode = BindingMode.TwoWay;
             fThis.g33_2.SetBinding(BaseEdit.EditValueProperty, b);
 
             b = new Binding("Code"); b.Source = goody.OriginCountry; b.Mode = BindingMode.TwoWay;

@@ -297,7 +297,7 @@ namespace Broker.KTS
             b.Mode = BindingMode.TwoWay;
             fThis.g33_3.SetBinding(DevExpress.Xpf.Editors.TextEditBase.EditValueProperty, b);
 
-            b = new Binding("AdditionalSign");
+            b = new Binding("g33_1_2");
             b.Source = goody;
             b.Mode = BindingMode.TwoWay;
             fThis.g33_2_2.SetBinding(DevExpress.Xpf.Editors.TextEditBase.EditValueProperty, b);
@@ -307,12 +307,12 @@ namespace Broker.KTS
             b.Mode = BindingMode.TwoWay;
             fThis.CB_g33_2_2.SetBinding(DevExpress.Xpf.Editors.TextEditBase.EditValueProperty, b);
 
-            b = new Binding("IntellectPropertySign");
+            b = new Binding("g33_1_3");
             b.Source = goody;
             b.Mode = BindingMode.TwoWay;
             fThis.g33_2_3.SetBinding(DevExpress.Xpf.Editors.TextEditBase.EditValueProperty, b);
 
-            b = new Binding("GoodsClassificationCode");
+            b = new Binding("g33_1_1");
             b.Source = goody;
             b.Mode = BindingMode.TwoWay;
             fThis.g33_2.SetBinding(DevExpress.Xpf.Editors.TextEditBase.EditValueProperty, b);

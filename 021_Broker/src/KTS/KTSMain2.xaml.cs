@@ -402,7 +402,7 @@ namespace Broker.KTS
             b.Mode = BindingMode.TwoWay;
             fThis.g33_3.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("AdditionalSign");
+            b = new Binding("g33_1_2");
             b.Source = goody;
             b.Mode = BindingMode.TwoWay;
             fThis.g33_2_2.SetBinding(TextEdit.EditValueProperty, b);
@@ -412,12 +412,12 @@ namespace Broker.KTS
             b.Mode = BindingMode.TwoWay;
             fThis.CB_g33_2_2.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("IntellectPropertySign");
+            b = new Binding("g33_1_3");
             b.Source = goody;
             b.Mode = BindingMode.TwoWay;
             fThis.g33_2_3.SetBinding(TextEdit.EditValueProperty, b);
 
-            b = new Binding("GoodsClassificationCode");
+            b = new Binding("g33_1_1");
             b.Source = goody;
             b.Mode = BindingMode.TwoWay;
             fThis.g33_2.SetBinding(TextEdit.EditValueProperty, b);

@@ -8,7 +8,7 @@ namespace BrokerDataClasses
     /// <summary>
     /// Графа B: подробности подсчёта (платежи и их получатели).
     /// </summary>
-    public class GB : SaveObject
+    public partial class GB : SaveObject
     {
         public BindingList<GBItem> List { get; set; } = new BindingList<GBItem>();
 

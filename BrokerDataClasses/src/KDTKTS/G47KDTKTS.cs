@@ -6,7 +6,7 @@ namespace BrokerDataClasses.KDTKTS
     /// <summary>
     /// Графа 47 корректировки таможенной стоимости и платежей.
     /// </summary>
-    public class G47KDTKTS : G47Kdt
+    public partial class G47KDTKTS : G47Kdt
     {
         public G47KDTKTS()
         {

@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace BrokerDataClasses.KTS
 {
     public partial class KTS2
@@ -45,6 +47,49 @@ namespace BrokerDataClasses.KTS
         public decimal TotalCustomsAmount { get; set; }
 
         /// <summary>
+        /// Общая таможенная стоимость до корректировки (графа 12 ДТ; вводится при выпуске под обеспечение).
+        /// </summary>
+        public decimal PreviousTotalCustomsAmount { get; set; }
+
+        /// <summary>
+        /// Порядковый номер КТС к декларации (рядом с её номером в графе А).
+        /// </summary>
+        public int KTSNumber { get; set; }
+
+        /// <summary>
+        /// Графа 23: курс валюты договора (графы 22).
+        /// </summary>
+        public decimal ContractCurrencyRate { get; set; }
+
+        /// <summary>
+        /// Графа 3, первое поле: номер листа (основной - 1).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int G3_1
+        {
+            get { return 1; }
+        }
+
+        /// <summary>
+        /// Графа 3, второе поле: число листов - основной КТС-1 с двумя исправленными товарами и по добавочному
+        /// КТС-2 на каждые следующие три.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int TotalPages
+        {
+            get { return 1 + (System.Math.Max(CorrectedGoodyCount - 2, 0) + 2) / 3; }
+        }
+
+        /// <summary>
+        /// Графа 5: число товаров, сведения о которых корректируются (исправленных, IsCorrected).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int CorrectedGoodyCount
+        {
+            get { return Goodys.Count(g => g.IsCorrected); }
+        }
+
+        /// <summary>
         /// Версия формата, в котором документ загружен.
         /// </summary>
         public int LoadedVersion { get; set; }
@@ -68,6 +113,7 @@ namespace BrokerDataClasses.KTS
             DT = dt;
             DTNumber = new GA { TO = dt.gA.TO, Date = dt.gA.Date, Num = dt.gA.Num };
             Regime = new Regime { Direction = dt.Regime.Direction, RegimeCode = dt.Regime.RegimeCode, Feature = dt.Regime.Feature };
+            PreviousTotalCustomsAmount = dt.g12;
             Goodys.Clear();
             foreach (GTDGoody goody in dt.Goodys)
                 Goodys.Add(CopyGoody(goody));

@@ -10,6 +10,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         private GoodysList<PGCGoody> fListGoodys;
         private G29 fg29;
         private TableCosts fTableCosts;
+        private GB fgB;
 
         /// <summary>
         /// Графа А: таможенный орган, дата и номер.
@@ -36,9 +37,41 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         }
 
         /// <summary>
-        /// Графа B: подробности подсчёта.
+        /// Графа B: подробности подсчёта; её владелец - расчёт (флажок авторасчёта страницы графы B, плательщик новой строки).
         /// </summary>
-        public GB gB { get; set; } = new GBPGC();
+        public GB gB
+        {
+            get { return fgB ?? (gB = new GBPGC()); }
+            set
+            {
+                fgB = value;
+                if (value != null)
+                    value.MainObject = this;
+            }
+        }
+
+        /// <summary>
+        /// Графа C главной страницы: текст её поля g18, вводимый вручную.
+        /// </summary>
+        public string PGCG18 { get; set; }
+
+        /// <summary>
+        /// Графа 3, второе поле: число листов - по листу на товар, как печать (первое поле - "1").
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int DocumentCount
+        {
+            get { return Math.Max(Goodys.Count, 1); }
+        }
+
+        /// <summary>
+        /// Графа 5: всего товаров.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public int GoodyCount
+        {
+            get { return Goodys.Count; }
+        }
 
         /// <summary>
         /// Графа 54: место и дата, декларант.
@@ -104,6 +137,8 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
         private void Goodys_ListChanged(object sender, ListChangedEventArgs e)
         {
             GTD.NumberGoodys(Goodys, ListGoodys);
+            DoPropertyChanged(nameof(GoodyCount));
+            DoPropertyChanged(nameof(DocumentCount));
         }
 
         /// <summary>

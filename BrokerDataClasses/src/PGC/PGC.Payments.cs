@@ -38,6 +38,26 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
             }
         }
 
+        private bool fAutoCalcGB = true;
+
+        /// <summary>
+        /// Авторасчёт графы B (флажок страницы графы B): включение пересчитывает суммы по ДТ её записей по графе 47
+        /// товаров (CalcResultListGb).
+        /// </summary>
+        public bool AutoCalcGBBinding
+        {
+            get { return fAutoCalcGB; }
+            set
+            {
+                if (fAutoCalcGB == value)
+                    return;
+                fAutoCalcGB = value;
+                if (value)
+                    CalcResultListGb();
+                DoPropertyChanged(nameof(AutoCalcGBBinding));
+            }
+        }
+
         /// <summary>
         /// Авторасчёт графы 47 для флажка страницы графы 47 (то же, что AutoCalcG47).
         /// </summary>

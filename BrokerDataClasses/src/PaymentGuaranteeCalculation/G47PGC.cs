@@ -7,7 +7,7 @@ namespace BrokerDataClasses.PaymentGuaranteeCalculation
     /// Графа 47 расчёта обеспечения уплаты: строки прежнего расчёта (PreviousList), текущие (List)
     /// и строки результата в порядке показа (ResultList).
     /// </summary>
-    public class G47PGC : G47
+    public partial class G47PGC : G47
     {
         public G47PGC()
         {
