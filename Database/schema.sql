@@ -757,6 +757,13 @@ CREATE TABLE [dbo].[ParticipantsVED] (
 	[IdentityCardTypeEEC] nvarchar(255) NULL,
 	[IdentityCardNameEEC] nvarchar(255) NULL,
 	[IsCustomsDelegate] bit NOT NULL DEFAULT 0,
+	[UEONumber] nvarchar(50) NULL,
+	[DocName34] nvarchar(250) NULL,
+	[DocNumber34] varchar(50) NULL,
+	[DocDate34] datetime NULL,
+	[DocName35] nvarchar(250) NULL,
+	[DocNumber35] varchar(50) NULL,
+	[DocDate35] datetime NULL,
 	CONSTRAINT [PK_ParticipantsVED] PRIMARY KEY ([ID], [Lang])
 );
 GO

@@ -7,5 +7,8 @@ namespace BrokerDataClasses
 
         /// <summary>Наименование (код вида) документа о полномочиях.</summary>
         public string AuthoritesDocumentName { get; set; }
+
+        /// <summary>Номер документа о полномочиях.</summary>
+        public string AuthoritesDocumentNumber { get; set; }
     }
 }

@@ -18,6 +18,15 @@ namespace BrokerDataClasses
 
         public IdentityCard FillerIdentityCard { get; set; } = new IdentityCard();
 
+        /// <summary>Водитель: отчество, имя, фамилия, должность.</summary>
+        public string DriverMiddleName { get; set; }
+
+        public string DriverName { get; set; }
+
+        public string DriverSurname { get; set; }
+
+        public string DriverPost { get; set; }
+
         /// <summary>Страна регистрации водителя (справочник 1) и его документ.</summary>
         public CodeInfo DriverRegCountryCode { get; set; } = new CodeInfo();
 

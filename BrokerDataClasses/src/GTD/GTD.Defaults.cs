@@ -66,7 +66,7 @@ namespace BrokerDataClasses
 
         /// <summary>
         /// Добавляет товарам документ графы 44 из справочника участников ВЭД: 08034/08035 -
-        /// свидетельство участника (СЭЗ), 11002 - договор с таможенным представителем. Пустой
+        /// документы СЭЗ (1) и (2) участника (вкладка «УЭО»), 11002 - договор с таможенным представителем. Пустой
         /// список товаров ничего не добавляет.
         /// </summary>
         public void AddDocsFromParticipantsVED(List<GTDGoody> goodys, sprParticipantsVEDRec participant, string documentCode)
@@ -74,14 +74,15 @@ namespace BrokerDataClasses
             if (goodys == null || participant == null)
                 return;
             bool contract = documentCode == "11002";
+            bool second = documentCode == "08035";
             foreach (GTDGoody goody in goodys)
             {
                 var doc = new G44_Data(goody)
                 {
                     DocumentCode = documentCode,
-                    DocumentName = contract ? participant.ContractName : participant.CertificateName,
-                    DocumentNum = contract ? participant.ContractNumber : participant.CertificateNumber,
-                    DocumentDate = contract ? participant.ContractDate : participant.CertificateDate
+                    DocumentName = contract ? participant.ContractName : second ? participant.DocName35 : participant.DocName34,
+                    DocumentNum = contract ? participant.ContractNumber : second ? participant.DocNumber35 : participant.DocNumber34,
+                    DocumentDate = contract ? participant.ContractDate : second ? participant.DocDate35 : participant.DocDate34
                 };
                 doc.G44_AutoFill(true);
                 goody.g44.List.Add(doc);

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+using Sector.Core;
 
 namespace BrokerDataClasses
 {
@@ -25,5 +28,20 @@ namespace BrokerDataClasses
         public decimal Quantity { get; set; }
 
         public Unit Unit { get; set; } = new Unit();
+
+        /// <summary>
+        /// Количество с единицей измерения для списка позиций («2 ШТ»); единица - краткое
+        /// наименование, иначе наименование или код. Без количества и единицы - пусто.
+        /// </summary>
+        [XmlIgnore]
+        public string QuantityName
+        {
+            get
+            {
+                string unit = new[] { Unit?.ShortName, Unit?.Name, Unit?.Code }.FirstOrDefault(s => !string.IsNullOrWhiteSpace(s));
+                string quantity = Quantity == 0m && unit == null ? null : Quantity.Normalize().ToString();
+                return string.Join(" ", new[] { quantity, unit?.Trim() }.Where(s => !string.IsNullOrEmpty(s)));
+            }
+        }
     }
 }

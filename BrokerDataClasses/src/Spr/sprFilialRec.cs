@@ -57,6 +57,19 @@ namespace BrokerDataClasses.Spr
 
         public Address Addr { get; } = new Address();
 
+        /// <summary>Адрес филиала одной строкой (список филиалов участника).</summary>
+        public string AddressText
+        {
+            get { return Addr.StringValue; }
+        }
+
+        /// <summary>ОГРН и КПП российского филиала.</summary>
+        [NeedSave]
+        public string RuOGRN { get; set; }
+
+        [NeedSave]
+        public string RuKPP { get; set; }
+
         public override bool EqualsID(object obj)
         {
             return obj is sprFilialRec rec && rec.ID == ID;

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization;
 
 namespace BrokerDataClasses.Transit
@@ -13,5 +14,21 @@ namespace BrokerDataClasses.Transit
 
         /// <summary>Место (и дата), где принципал подписывает ТД.</summary>
         public string PlaceInfo { get; set; }
+
+        /// <summary>Представление ТД: код железнодорожной станции, место и дата.</summary>
+        public string RailwayStationCode { get; set; }
+
+        public string ExecutionPlace { get; set; }
+
+        public DateTime ExecutionDate { get; set; }
+
+        /// <summary>Документ о полномочиях: наименование, дата, номер и дата окончания полномочий.</summary>
+        public string DocumentName { get; set; }
+
+        public DateTime DocumentDate { get; set; }
+
+        public string DocumentNumber { get; set; }
+
+        public DateTime ComplationAuthorityDate { get; set; }
     }
 }

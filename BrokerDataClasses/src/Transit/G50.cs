@@ -20,6 +20,17 @@ namespace BrokerDataClasses.Transit
         /// <summary>Страна регистрации транспортного средства водителя.</summary>
         public CodeInfo DriverRegCountryCode { get; set; } = new CodeInfo();
 
+        /// <summary>Водитель ТС: отчество, имя, фамилия, должность и документ.</summary>
+        public string DriverMiddleName { get; set; }
+
+        public string DriverName { get; set; }
+
+        public string DriverSurname { get; set; }
+
+        public string DriverPost { get; set; }
+
+        public IdentityCard DriverIdentityCard { get; set; } = new IdentityCard();
+
         public string FillerSurname { get; set; }
 
         public string FillerName { get; set; }

@@ -22,6 +22,9 @@ namespace BrokerDataClasses.Transit
         /// <summary>Страна перегрузки.</summary>
         public CodeInfo ReloadCountry { get; set; } = new CodeInfo();
 
+        /// <summary>Таможенный орган в месте перегрузки (код и наименование).</summary>
+        public CodeInfo ReloadingCustomsOffice { get; set; } = new CodeInfo();
+
         /// <summary>
         /// Копирует перегрузку из другой строки графы 55.
         /// </summary>

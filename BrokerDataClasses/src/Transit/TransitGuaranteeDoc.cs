@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Sector.Core;
 
 namespace BrokerDataClasses.Transit
@@ -46,6 +47,19 @@ namespace BrokerDataClasses.Transit
         public string GoodsNumbersStr
         {
             get { return string.Join(", ", GoodsNumbers); }
+        }
+
+        /// <summary>
+        /// Свидетельство (сертификат) обеспечения для списка документов: код таможенного органа,
+        /// дата (ддММгг) и номер через "/", пустые части пропускаются.
+        /// </summary>
+        public string CertificateStr
+        {
+            get
+            {
+                string date = CertificateDocCreationDate == DateTime.MinValue ? null : CertificateDocCreationDate.ToString("ddMMyy");
+                return string.Join("/", new[] { CertificateCustomsOfficeCode, date, CertificateRegId }.Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim()));
+            }
         }
 
         /// <summary>

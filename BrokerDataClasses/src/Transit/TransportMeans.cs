@@ -62,6 +62,9 @@ namespace BrokerDataClasses.Transit
 
         public string VIN { get; set; }
 
+        /// <summary>Наименование транспортного средства (графа 55).</summary>
+        public string TransportName { get; set; }
+
         public bool IsEmpty
         {
             get
