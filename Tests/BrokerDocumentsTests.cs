@@ -486,6 +486,8 @@ namespace Tests
                 Assert.AreEqual("2", loaded.g20.PlacePer);
                 Assert.IsTrue(loaded.PrintG25);
                 Assert.IsTrue(loaded.PrintG26);
+                // Box B's page binds its auto-calculation check box through the box's owner.
+                Assert.AreSame(loaded, loaded.gB.MainObject);
             }
             finally
             {

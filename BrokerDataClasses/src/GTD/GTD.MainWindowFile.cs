@@ -57,7 +57,7 @@ namespace BrokerDataClasses
         }
 
         /// <summary>
-        /// Товары, взятые из XML, принадлежат этой декларации, нумеруются ею и считаются загруженными.
+        /// Товары (и графа B), взятые из XML, принадлежат этой декларации, нумеруются ею и считаются загруженными.
         /// </summary>
         internal void LinkLoadedGoodys()
         {
@@ -66,6 +66,7 @@ namespace BrokerDataClasses
             NumberGoodys();
             LinkLoadedGoodys(this, Goodys.Concat(ListGoodys), TableCosts);
             Regime.MainObject = this;
+            gB.MainObject = this;
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ namespace BrokerDataClasses
         {
             TableCosts = new TableCosts { MainObject = this };
             Regime.MainObject = this;
+            gB.MainObject = this;
             // Новая ДТ сразу с первым товаром; у читаемой из XML товары - те, что в XML.
             if (GetType() == typeof(GTD) && !DocumentXml.IsReading)
                 Goodys.Add(new GTDGoody(this));
