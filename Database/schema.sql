@@ -506,6 +506,16 @@ CREATE TABLE [dbo].[IdentificationMeans] (
 );
 GO
 
+CREATE TABLE [dbo].[IdentityDoc] (
+	[ID] int IDENTITY(1,1) NOT NULL,
+	[BeginDate] datetime NULL,
+	[EndDate] datetime NULL,
+	[Code] nvarchar(255) NULL,
+	[Name] nvarchar(255) NULL,
+	CONSTRAINT [PK_IdentityDoc] PRIMARY KEY ([ID])
+);
+GO
+
 CREATE TABLE [dbo].[IdentityDocEEC] (
 	[BeginDate] datetime NULL,
 	[EndDate] datetime NULL,

@@ -2,16 +2,16 @@ namespace BrokerDataClasses.Classifire
 {
     /// <summary>
     /// Номера справочников классификаторов, открываемых из документа личности
-    /// (AppData.Dictionarys.GetDictionary). Коды видов документов и участники ВЭД - номера их
-    /// справочников (33, 20); у остальных справочников номеров в первом коммите нет, им даны
-    /// свободные номера.
+    /// (AppData.Dictionarys.GetDictionary): номера их справочников. Вид документа, кем выдан и
+    /// вид документа ЕАЭС - те, что открывает та же ссылка карточки eIdentityCard_R2 (23, 24, 74);
+    /// коды видов документов для АСТАНА-1 читаются записями sprDocumentCodeRec справочника 33.
     /// </summary>
     public enum TypeGD
     {
         ParticipantsVED = 20,
-        DocumentCode = 33,
-        DocumentCodeVED = 200,
-        OrganizationCode = 201,
-        IdentityCardEEC = 202
+        DocumentCode = 23,
+        DocumentCodeVED = 33,
+        OrganizationCode = 24,
+        IdentityCardEEC = 74
     }
 }

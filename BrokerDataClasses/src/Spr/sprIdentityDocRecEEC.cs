@@ -10,12 +10,15 @@ namespace BrokerDataClasses.Spr
     [SaveClass(AutoIncKey = false, TableName = "IdentityDocEEC", IsHistoryTable = false)]
     public class sprIdentityDocRecEEC : DateRangeDictionaryRecord
     {
+        [DictionaryGridColumn(Name = "Код", Width = 80, Sort = GridColumnSort.Ascending)]
         [NeedSave]
         public string KindCode { get; set; }
 
+        [DictionaryGridColumn(Name = "Наименование", Width = 300, ColumnFilter = GridColumnFilter.Contains)]
         [NeedSave]
         public string DocumentName { get; set; }
 
+        [DictionaryGridColumn(Name = "Страна", Width = 60)]
         [NeedSave]
         public string SectionCode { get; set; }
 
