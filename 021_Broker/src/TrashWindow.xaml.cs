@@ -23,8 +23,8 @@ namespace Broker
       this.fTrash = new Trash();
       this.fTrash.Load();
 
-      // Each row gets one of the Window.Resources templates, which are keyed by document type
-      // names; their buttons call the handlers below.
+      // Each row gets the Window.Resources template that TrashTemplateSelector looks up for its
+      // document type; their buttons call the handlers below.
       this.view.DataRowTemplateSelector = new TrashTemplateSelector( this.grid );
       this.grid.ItemsSource = this.fTrash;
 		}
