@@ -862,12 +862,12 @@ namespace Broker.CommonControls
         }
 
         /// <summary>
-        /// After a successful pick from dictionary 40, focus moves to 38.
+        /// After a successful pick from dictionary 9 (procedures), focus moves to 38.
         /// </summary>
         private void linkG37_Click(object sender, RoutedEventArgs e)
         {
             DateTime docDate = GTDService.GetDocumentDate(DataSource);
-            if (AppData.Dictionarys.GetDictionary(40, new object[] { docDate }).Exec(DataSource.g37, null))
+            if (AppData.Dictionarys.GetDictionary(9, new object[] { docDate }).Exec(DataSource.g37, null))
             {
                 FocusManager.SetFocusedElement(FocusManager.GetFocusScope(this), g38);
             }

@@ -763,7 +763,7 @@ namespace Broker.KDTKTS
         private void linkG37_Click(object sender, RoutedEventArgs e)
         {
             DateTime dt = GTDService.GetDocumentDate(DataSource);
-            if (AppData.Dictionarys.GetDictionary(40, dt).Exec(DataSource.g37, null))
+            if (AppData.Dictionarys.GetDictionary(9, dt).Exec(DataSource.g37, null))
             {
                 FocusManager.SetFocusedElement(FocusManager.GetFocusScope(this), g38);
             }

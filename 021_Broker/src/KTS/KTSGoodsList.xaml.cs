@@ -515,7 +515,7 @@ namespace Broker.KTS
         /// </summary>
         private void linkG37_Click(object sender, RoutedEventArgs e)
         {
-            BaseDictionary dict = AppData.Dictionarys.GetDictionary(40, DataSource.DTNumber.Date);
+            BaseDictionary dict = AppData.Dictionarys.GetDictionary(9, DataSource.DTNumber.Date);
             if (dict.Exec(DataSource.ListGoodys[GoodyIndex].G37))
             {               
                 FocusManager.SetFocusedElement(FocusManager.GetFocusScope(this), g38);

@@ -13,6 +13,6 @@ namespace BrokerDataClasses.VTS
         Payments = (int)DictionarysID.sprLand,
 
         /// <summary>Графа 37: процедуры.</summary>
-        Koef40 = 40
+        Koef40 = (int)DictionarysID.sprViewDocumentVyvType_Blank
     }
 }
