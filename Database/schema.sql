@@ -768,6 +768,23 @@ CREATE TABLE [dbo].[ParticipantsVED] (
 );
 GO
 
+CREATE TABLE [dbo].[PaymentCodes] (
+	[ID] int IDENTITY(1,1) NOT NULL,
+	[BeginDate] datetime NULL,
+	[EndDate] datetime NULL,
+	[Code] nvarchar(255) NULL,
+	[Name] nvarchar(255) NULL,
+	[PaymentGroupName] nvarchar(255) NULL,
+	[Import] bit NOT NULL DEFAULT 0,
+	[Export] bit NOT NULL DEFAULT 0,
+	[KAZ] bit NOT NULL DEFAULT 0,
+	[RUS] bit NOT NULL DEFAULT 0,
+	[BEL] bit NOT NULL DEFAULT 0,
+	[PaymentType] int NOT NULL DEFAULT 0,
+	CONSTRAINT [PK_PaymentCodes] PRIMARY KEY ([ID])
+);
+GO
+
 CREATE TABLE [dbo].[PaymentGuaranteeMethods] (
 	[ID] int IDENTITY(1,1) NOT NULL,
 	[BeginDate] datetime NULL,

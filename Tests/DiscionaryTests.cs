@@ -150,6 +150,7 @@ namespace Tests
                 { "sprUnits", "/dlgUnits" },
                 { "sprPaymentSpecific", "/DlgPaymentSpecific" },
                 { "sprKVTP", "/DlgPaymentKind" },
+                { "sprPaymentCodes", "DlgPaymentCodes/DlgPaymentCodeEdit" },
                 { "sprTransport", "/DlgTransport" },
                 { "sprPackageTypes", "/DlgPackageTypeCode" },
             };

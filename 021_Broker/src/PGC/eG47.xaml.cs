@@ -151,7 +151,7 @@ namespace Broker.PGC
         {
             if (grid.GetFocusedRow() == null) return;
             DateTime date = GTDService.GetDocumentDate(DataSource);
-            DictionarysTable dt = AppData.Dictionarys.GetDictionary(61, new object[] { date });
+            DictionarysTable dt = AppData.Dictionarys.GetDictionary(42, new object[] { date });
 
             if (dt.Exec(grid.GetFocusedRow(), null))
                 eCountDay.Focus();

@@ -56,8 +56,8 @@ namespace Broker.SprDlg
             }
             set
             {
-                // A value that is not an sprRegimeRec becomes null, which clears the focus.
-                var rec = value as sprRegimeRec;
+                // A value that is not an sprPaymentCodesRec becomes null, which clears the focus.
+                var rec = value as sprPaymentCodesRec;
                 view.FocusedRow = (object)rec;
             }
         }

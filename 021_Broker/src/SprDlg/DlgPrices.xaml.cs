@@ -279,7 +279,7 @@ namespace Broker.SprDlg
             sprServiceRec lRec = grid.GetFocusedRow() as sprServiceRec;
             if (lRec != null)
             {
-                AppData.Dictionarys.GetDictionary(65).Exec(lRec);
+                AppData.Dictionarys.GetDictionary(2).Exec(lRec);
             }
         }
 

@@ -49,5 +49,21 @@ namespace BrokerDataClasses.Spr
         {
             return obj is sprSVHRec rec && rec.ID == ID;
         }
+
+        /// <summary>
+        /// Выбор типа склада из справочника «Места нахождения товаров» (56): его код.
+        /// </summary>
+        public override void Assign(object source)
+        {
+            if (source is sprWhereMerchRec type)
+            {
+                Type = type.Code;
+                DoPropertyChanged(nameof(Type));
+            }
+            else
+            {
+                base.Assign(source);
+            }
+        }
     }
 }

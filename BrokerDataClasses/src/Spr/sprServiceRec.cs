@@ -57,5 +57,21 @@ namespace BrokerDataClasses.Spr
         {
             return obj is sprServiceRec rec && Equals(rec.ID, ID);
         }
+
+        /// <summary>
+        /// Выбор единицы измерения (2): её краткое наименование, без него - полное.
+        /// </summary>
+        public override void Assign(object source)
+        {
+            if (source is sprUnitsRec unit)
+            {
+                Unit = string.IsNullOrEmpty(unit.ShortName) ? unit.Name : unit.ShortName;
+                DoPropertyChanged(nameof(Unit));
+            }
+            else
+            {
+                base.Assign(source);
+            }
+        }
     }
 }
