@@ -59,5 +59,24 @@ namespace Tests
 			((SaveObject)g50.Address).Assign(new sprKatoRec { Code = "750000000", Name = "Алматы" });
 			Assert.AreEqual("Алматы", g50.Address.Region);
 		}
+
+		/// <summary>
+		/// A goods' packing takes the presence code (3) and the packing kind (5), box 43 the valuation
+		/// method (38) and the control result (39); a row of its packing list the kind (5).
+		/// </summary>
+		[TestMethod]
+		public void PackingAndBox43TakeThePickedCodes()
+		{
+			GoodsPacking packing = new GoodsPacking();
+			((SaveObject)packing).Assign(new sprFormPackListRec { Code = "0" });
+			((SaveObject)packing).Assign(new sprPackageTypesRec { Code = "CT", Name = "Картонная коробка" });
+			PackingInformation row = new PackingInformation(packing);
+			((SaveObject)row).Assign(new sprPackageTypesRec { Code = "PK" });
+			G43 g43 = new G43();
+			((SaveObject)g43).Assign(new sprCustomeEvalukRec { Code = "1" });
+			((SaveObject)g43).Assign(new sprCCVresultRec { Code = "2" });
+			CollectionAssert.AreEqual(new[] { "0", "CT", "PK", "1", "2" },
+				new[] { packing.PackageTypeCode, packing.CodeVidPakage, row.Code, g43.CodePlase, g43.CodeR });
+		}
 	}
 }

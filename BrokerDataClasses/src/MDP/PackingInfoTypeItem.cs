@@ -1,3 +1,4 @@
+using BrokerDataClasses.Spr;
 using Sector.Core;
 
 namespace BrokerDataClasses.MDP
@@ -28,6 +29,20 @@ namespace BrokerDataClasses.MDP
         {
             return string.IsNullOrWhiteSpace(PackingCode) && PackingQuantity == 0 && PackagePartQuantity == 0
                 && string.IsNullOrWhiteSpace(PackingDescription);
+        }
+
+        /// <summary>Выбор из справочника видов упаковки (5): код вида.</summary>
+        public override void Assign(object source)
+        {
+            if (source is sprPackageTypesRec kind)
+            {
+                PackingCode = kind.Code;
+                DoPropertyChanged(nameof(PackingCode));
+            }
+            else
+            {
+                base.Assign(source);
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using BrokerDataClasses.Spr;
 using Sector.Core;
 
 namespace BrokerDataClasses
@@ -27,6 +28,20 @@ namespace BrokerDataClasses
         public bool IsEmpty
         {
             get { return string.IsNullOrEmpty(Code) && string.IsNullOrEmpty(Description) && Quantity == 0; }
+        }
+
+        /// <summary>Выбор из справочника видов упаковки (5): код вида.</summary>
+        public override void Assign(object source)
+        {
+            if (source is sprPackageTypesRec kind)
+            {
+                Code = kind.Code;
+                DoPropertyChanged(nameof(Code));
+            }
+            else
+            {
+                base.Assign(source);
+            }
         }
     }
 }
