@@ -2,7 +2,7 @@ using BaseDict;
 
 namespace BrokerDataClasses.Spr
 {
-    [Dictionary]
+    [Dictionary(Name = "PackingViews")]
     public class sprPackageTypes : sprClassifier<sprPackageTypesRec>
     {
         public sprPackageTypes()
