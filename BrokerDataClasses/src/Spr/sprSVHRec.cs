@@ -51,7 +51,7 @@ namespace BrokerDataClasses.Spr
         }
 
         /// <summary>
-        /// Выбор типа склада из справочника «Места нахождения товаров» (56): его код.
+        /// Выбор типа склада из справочника «Места нахождения товаров» (56) или таможенного поста (14): его код.
         /// </summary>
         public override void Assign(object source)
         {
@@ -59,6 +59,11 @@ namespace BrokerDataClasses.Spr
             {
                 Type = type.Code;
                 DoPropertyChanged(nameof(Type));
+            }
+            else if (source is sprCustomsRec post)
+            {
+                CustomsPost = post.Code;
+                DoPropertyChanged(nameof(CustomsPost));
             }
             else
             {
