@@ -194,6 +194,16 @@ CREATE TABLE [dbo].[DealCharacter] (
 );
 GO
 
+CREATE TABLE [dbo].[DealFeatures] (
+	[ID] int IDENTITY(1,1) NOT NULL,
+	[BeginDate] datetime NULL,
+	[EndDate] datetime NULL,
+	[Code] nvarchar(255) NULL,
+	[Name] nvarchar(255) NULL,
+	CONSTRAINT [PK_DealFeatures] PRIMARY KEY ([ID])
+);
+GO
+
 CREATE TABLE [dbo].[DeclarantG54] (
 	[ID] int IDENTITY(1,1) NOT NULL,
 	[SurName] nvarchar(255) NULL,
@@ -913,6 +923,16 @@ CREATE TABLE [dbo].[PropertyPresets] (
 	[BIN] nvarchar(20) NOT NULL,
 	[Name] nvarchar(250) NULL,
 	CONSTRAINT [PK_PropertyPresets] PRIMARY KEY ([ID])
+);
+GO
+
+CREATE TABLE [dbo].[RailwayStations] (
+	[ID] int IDENTITY(1,1) NOT NULL,
+	[BeginDate] datetime NULL,
+	[EndDate] datetime NULL,
+	[Code] nvarchar(255) NULL,
+	[Name] nvarchar(255) NULL,
+	CONSTRAINT [PK_RailwayStations] PRIMARY KEY ([ID])
 );
 GO
 

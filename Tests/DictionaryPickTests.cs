@@ -59,5 +59,21 @@ namespace Tests
 			((SaveObject)g50.Address).Assign(new sprKatoRec { Code = "750000000", Name = "Алматы" });
 			Assert.AreEqual("Алматы", g50.Address.Region);
 		}
+
+		/// <summary>
+		/// The declaration's box 20 takes the delivery terms' code and keeps its typed place, box 24
+		/// the deal character's code.
+		/// </summary>
+		[TestMethod]
+		public void DeclarationBoxes20And24TakeThePickedCode()
+		{
+			BrokerDataClasses.GTD gtd = new BrokerDataClasses.GTD();
+			gtd.g20.Name = "Алматы";
+			((SaveObject)gtd.g20).Assign(new sprKWRec { Code = "FCA", Name = "Франко-перевозчик" });
+			((SaveObject)gtd.g24).Assign(new sprDealCharacterRec { Code = "010", Name = "Купля-продажа" });
+			Assert.AreEqual("FCA", gtd.g20.Code);
+			Assert.AreEqual("Алматы", gtd.g20.Name);
+			Assert.AreEqual("010", gtd.g24.Code);
+		}
 	}
 }

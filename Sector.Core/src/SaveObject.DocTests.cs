@@ -26,6 +26,14 @@ namespace Sector.Core
 		}
 
 		/// <summary>
+		/// Whether the document's XML writes StringValue (XmlSerializer asks it); a record whose text is built from its saved fields says no.
+		/// </summary>
+		public virtual bool ShouldSerializeStringValue()
+		{
+			return true;
+		}
+
+		/// <summary>
 		/// A property of the record changed: it is marked changed, PropertyChanged is raised and the
 		/// text is rebuilt (at once, or later by the StringValueRecalcScheduler when it defers).
 		/// </summary>

@@ -3,8 +3,12 @@ namespace BrokerDataClasses
     public partial class G20
     {
         /// <summary>
-        /// Текст графы, как он выводится в отчётах.
+        /// Текст графы, как он выводится в отчётах (хранится в тексте записи SaveObject).
         /// </summary>
-        public string StringValue { get; set; }
+        public new string StringValue
+        {
+            get { return base.StringValue; }
+            set { base.StringValue = value; }
+        }
     }
 }
