@@ -78,5 +78,21 @@ namespace Tests
 			CollectionAssert.AreEqual(new[] { "0", "CT", "PK", "1", "2" },
 				new[] { packing.PackageTypeCode, packing.CodeVidPakage, row.Code, g43.CodePlase, g43.CodeR });
 		}
+
+		/// <summary>
+		/// The declaration's box 20 takes the delivery terms' code and keeps its typed place, box 24
+		/// the deal character's code.
+		/// </summary>
+		[TestMethod]
+		public void DeclarationBoxes20And24TakeThePickedCode()
+		{
+			BrokerDataClasses.GTD gtd = new BrokerDataClasses.GTD();
+			gtd.g20.Name = "Алматы";
+			((SaveObject)gtd.g20).Assign(new sprKWRec { Code = "FCA", Name = "Франко-перевозчик" });
+			((SaveObject)gtd.g24).Assign(new sprDealCharacterRec { Code = "010", Name = "Купля-продажа" });
+			Assert.AreEqual("FCA", gtd.g20.Code);
+			Assert.AreEqual("Алматы", gtd.g20.Name);
+			Assert.AreEqual("010", gtd.g24.Code);
+		}
 	}
 }
