@@ -94,5 +94,29 @@ namespace Tests
 			Assert.AreEqual("Алматы", gtd.g20.Name);
 			Assert.AreEqual("010", gtd.g24.Code);
 		}
+
+		/// <summary>
+		/// Box B's record takes the payment code (8) and kind (35), a warehouse its type (56) and customs
+		/// post (14), the transit box 50 the station (57) and the declarant the page adds to dictionary 60,
+		/// an identity card the kind of its document (23).
+		/// </summary>
+		[TestMethod]
+		public void OtherPicksLandInTheFieldsThePagesShow()
+		{
+			GBItem gb = new GBItem();
+			((SaveObject)gb).Assign(new sprPaymentCodesRec { Code = "5010" });
+			((SaveObject)gb).Assign(new sprKVTPRec { Code = "1010" });
+			sprSVHRec svh = new sprSVHRec { ID = 7 };
+			svh.Assign(new sprWhereMerchRec { Code = "11" });
+			svh.Assign(new sprCustomsRec { Code = "50401" });
+			BrokerDataClasses.Transit.G50 g50 = new BrokerDataClasses.Transit.G50();
+			g50.Assign(new sprRailwayStationsRec { Code = "690007" });
+			g50.Assign(new sprDeclarantG54Rec { Name = "Иван", SecondName = "Петрович", SurName = "Сидоров", Post = "Брокер" });
+			IdentityCard card = new IdentityCard();
+			card.Assign(new sprIdentityDocRec { Code = "RU01001", Name = "Паспорт" });
+			CollectionAssert.AreEqual(new object[] { "5010", "1010", 7, "11", "50401", "690007", "Сидоров Иван Петрович", "Брокер", "RU01001", "Паспорт" },
+				new object[] { gb.PaymentModeCode, gb.PaymentCode, svh.ID, svh.Type, svh.CustomsPost, g50.RailwayStationCode,
+					g50.FillerFIO, g50.FillerPost, card.IdentityCardType, card.IdentityCardName });
+		}
 	}
 }

@@ -88,6 +88,13 @@ namespace Tests
                     continue;
                 Assert.AreEqual((int)id, AppData.Dictionarys.GetDictionary((int)id).ID, id.ToString());
             }
+            // The numbers and the name that the pages open (box 7, 24, 37, 43, 52, B, packing, identity documents...).
+            foreach (int id in new[] { 5, 8, 10, 23, 27, 38, 39, 41, 45, 47, 55, 56, 57, 69, 73, 74 }
+                .Concat(Enum.GetValues(typeof(BrokerDataClasses.Classifire.TypeGD)).Cast<int>()))
+            {
+                Assert.AreEqual(id, AppData.Dictionarys.GetDictionary(id).ID, id.ToString());
+            }
+            Assert.IsInstanceOfType(AppData.Dictionarys.GetDictionary("PackingViews"), typeof(sprPackageTypes));
             Assert.IsInstanceOfType(AppData.Dictionarys.GetDictionary((int)DictionarysID.sprLand), typeof(sprCountry));
             Assert.IsInstanceOfType(AppData.Dictionarys.GetDictionary((int)DictionarysID.sprAbsizedTypes), typeof(sprUnits));
 
