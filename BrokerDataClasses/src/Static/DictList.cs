@@ -24,7 +24,7 @@ namespace BrokerDataClasses.Static
         /// <summary>Графа 20: условия поставки.</summary>
         gd_PlaceCode = 25,
 
-        /// <summary>Графа 24: особенности сделки (выбор двух частей).</summary>
+        /// <summary>Графа 24, вторая часть: особенности сделки.</summary>
         sprCustomCostDialog = 45,
 
         /// <summary>Графа 24: характер сделки.</summary>
