@@ -31,7 +31,7 @@ namespace FenneNia.Dialogs
 #pragma warning disable CS4014 // Так как этот вызов не ожидается, выполнение существующего метода продолжается до завершения вызова
             // The steps run on the thread pool so the UI stays responsive, which is why every
             // control update below goes through the Dispatcher.
-            Task.Run(() => InstallProcess());
+            Task.Run(() => InstallProcess()).ContinueWith(t => App.ShowException(t.Exception.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted);
 #pragma warning restore CS4014 // Так как этот вызов не ожидается, выполнение существующего метода продолжается до завершения вызова
         }
 
