@@ -12,21 +12,24 @@ namespace Cat.Sync.SQLite.SDK.Helpers
         /// </summary>
         public static string GetFullTableName(this BatchResponse.TableModel @this)
         {
-            if (_fullNames.TryGetValue(@this, out var name))
+            lock (_fullNames)
             {
+                if (_fullNames.TryGetValue(@this, out var name))
+                {
+                    return name;
+                }
+
+                // Tables in the dbo schema keep their bare name and others get a schema prefix, e.g.
+                // Schema "ref", Name "Unit" gives "ref_Unit".
+                name = @this.Schema == "dbo" ? @this.Name : $"{@this.Schema}_{@this.Name}";
+                _fullNames.Add(@this, name);
+
                 return name;
             }
-
-            // Tables in the dbo schema keep their bare name and others get a schema prefix, e.g.
-            // Schema "ref", Name "Unit" gives "ref_Unit".
-            name = @this.Schema == "dbo" ? @this.Name : $"{@this.Schema}_{@this.Name}";
-            _fullNames.Add(@this, name);
-
-            return name;
         }
 
         /// <summary>
-        /// Shared by all callers with no locking, and entries are never removed.
+        /// Shared by all callers under a lock on itself, and entries are never removed.
         /// </summary>
         static Dictionary<BatchResponse.TableModel, string> _fullNames = new Dictionary<BatchResponse.TableModel, string>();
     }
