@@ -223,9 +223,9 @@ namespace Cat.Sync.SQLite.SDK.Helpers
                 case ColumnClrType.Std_Char: return $"'{'\0'}'";
                 case ColumnClrType.Std_DateTime:
                 case ColumnClrType.Std_String:
-                // These types return an empty string rather than a literal, which leaves nothing
-                // between the commas of the values list.
-                case ColumnClrType.Std_Bytes: return string.Empty;
+                // These types return a quoted empty string, so the values list keeps a literal
+                // between the commas.
+                case ColumnClrType.Std_Bytes: return "''";
                 // The all-zero Guid, without surrounding quotes.
                 case ColumnClrType.Std_Guid: return new Guid().ToString();
                 default:
@@ -291,10 +291,10 @@ namespace Cat.Sync.SQLite.SDK.Helpers
                 for (int i = 0; i < max; i++)
                 {
                     result.Append('(');
-                    int j = 0;
+                    int j = 0, k = 0;
                     foreach (var column in columns)
                     {
-                        if (j > 0)
+                        if (k++ > 0)
                         {
                             result.Append(',');
                         }
