@@ -66,13 +66,13 @@ namespace CurrencyLibrary.ControlsUI
                     // If the selection is already first, nothing is shifted.
                     if (allCurrencies[0].ID == curItem.CurrenciesID)
                         break;
-                    allCurrencies[i].OrderView = allCurrencies[i+1].OrderView;
                     if (i > 0 && allCurrencies[i].ID == curItem.CurrenciesID)
                     {
                         var id = allCurrencies[i].OrderView.Value;
                         allCurrencies[i].OrderView = 1;
                         break;
                     }
+                    allCurrencies[i].OrderView = allCurrencies[i+1].OrderView;
                 }
             }
             // Runs even when nothing is selected, which sends any pending context changes to the
@@ -156,7 +156,7 @@ namespace CurrencyLibrary.ControlsUI
 
         /// <summary>
         /// Moves the selected currency to the bottom. Walking backwards, each entry after it takes
-        /// its predecessor's OrderView, and the selected one is given Count - 1.
+        /// its predecessor's OrderView, and the selected one is given the former last OrderView.
         /// </summary>
         private void MoveToLast(object sender, MouseButtonEventArgs e)
         {
@@ -166,18 +166,19 @@ namespace CurrencyLibrary.ControlsUI
                 curItem = xRatesGrid.SelectedItem as SettingsCurrency;
                 var allCurrencies = Database.context.Currencies.OrderBy(s => s.OrderView).ToList();
 
-                for (int i = allCurrencies.Count - 1; i > 0 ; i--)
+                var lastOv = allCurrencies.Max(s => s.OrderView);
+                for (int i = allCurrencies.Count - 1; i >= 0 ; i--)
                 {
                     // If the selection is already last, nothing is shifted.
                     if (allCurrencies[allCurrencies.Count - 1].ID == curItem.CurrenciesID)
                         break;
-                    allCurrencies[i].OrderView = allCurrencies[i-1].OrderView;
                     if (i < allCurrencies.Count - 1 && allCurrencies[i].ID == curItem.CurrenciesID)
                     {
                         var maxOv = allCurrencies[i].OrderView.Value;
-                        allCurrencies[i].OrderView = allCurrencies.Count - 1;
+                        allCurrencies[i].OrderView = lastOv;
                         break;
                     }
+                    allCurrencies[i].OrderView = allCurrencies[i-1].OrderView;
                 }
                 
             }
@@ -238,10 +239,8 @@ namespace CurrencyLibrary.ControlsUI
         private void Filter_KeyUp(object sender, KeyEventArgs e)
         {
             // PreviewTextInput and KeyDown fire before the TextBox text changes, so they filter on
-            // the old text. This re-filter on key up picks up the new text after Enter or
-            // Backspace.
-            if (e.Key == Key.Return || e.Key == Key.Back)
-                FilterNow();
+            // the old text. This re-filter on key up picks up the new text after any key.
+            FilterNow();
         }
 
         /// <summary>
