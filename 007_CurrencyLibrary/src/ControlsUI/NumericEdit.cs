@@ -111,8 +111,13 @@ namespace CurrencyLibrary.ControlsUI
 
         private void OnPaste(object sender, DataObjectPastingEventArgs e)
         {
-            // Pasting clears the existing text and does not filter the pasted content.
-            Text = "";
+            // Pasting clears the existing text; content that is not a number is refused.
+            string pasted = e.SourceDataObject.GetData(DataFormats.UnicodeText) as string;
+            decimal pastedValue;
+            if (pasted == null || !decimal.TryParse(pasted, NumberStyles.Number, CultureInfo.CurrentCulture, out pastedValue))
+                e.CancelCommand();
+            else
+                Text = "";
         }
 
         public int MaxDecimalCount
