@@ -105,11 +105,15 @@ namespace CurrencyLibrary.ControlsUI
         }
 
         /// <summary>
-        /// Record must be non-null here; with an empty settings table at construction this throws.
+        /// When the settings table was empty at construction, a new settings row is created here.
         /// </summary>
         private void xSaveSettings_MouseDown(object sender, MouseButtonEventArgs e)
         {
             Mouse.OverrideCursor = Cursors.Wait;
+            if (Record == null)
+            {
+                Record = new Model.CurrencySettings();
+            }
             // The cast requires isUseProxy to hold true or false, never null.
             Record.pIsUseProxy = (bool)isUseProxy.IsChecked;
             if (xAuthomaticParametrs.IsChecked == false)
@@ -135,7 +139,11 @@ namespace CurrencyLibrary.ControlsUI
 
             // The first stored row is deleted and Record inserted in its place; both are submitted
             // together in SubmitChanges.
-            Database.context.CurrencySettings.DeleteOnSubmit(Database.context.CurrencySettings.FirstOrDefault<Model.CurrencySettings>());
+            Model.CurrencySettings existing = Database.context.CurrencySettings.FirstOrDefault<Model.CurrencySettings>();
+            if (existing != null)
+            {
+                Database.context.CurrencySettings.DeleteOnSubmit(existing);
+            }
             Database.context.CurrencySettings.InsertOnSubmit(Record);
             Database.context.SubmitChanges();
             // The wait cursor is reset only on success; an exception from SubmitChanges leaves it
