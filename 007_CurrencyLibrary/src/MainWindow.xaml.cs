@@ -143,7 +143,7 @@ namespace CurrencyLibrary
             }
             else
             {      
-                newRate.EventDate = selectedCurrency.xManualDate.SelectedDate.Value;
+                newRate.EventDate = selectedCurrency.xManualDate.SelectedDate.Value.Date;
             }
             
             newRate.ID = Guid.NewGuid();
@@ -224,7 +224,9 @@ namespace CurrencyLibrary
         }
         private void xRatesDate_SelectedDateChanged(Object sender, SelectionChangedEventArgs e)
         {
-            // SelectedDate.Value throws if the picker is cleared to no date.
+            // Nothing is refreshed while the picker is cleared to no date.
+            if (!lstCurrency.xRatesDate.SelectedDate.HasValue)
+                return;
             Base.selectedDate = lstCurrency.xRatesDate.SelectedDate.Value;
             fillListOfCurrency(requestCountryProgram, Convert.ToDateTime(lstCurrency.xRatesDate.SelectedDate.Value.ToShortDateString()));
             lstCurrency.xSelectedDate.Text = "Выбранная дата: " + Base.selectedDate.ToShortDateString();
@@ -665,8 +667,8 @@ namespace CurrencyLibrary
 
         private void RatesEditManual_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            // Falls back to today when no date is picked, but the refill after the dialog still
-            // reads SelectedDate.Value directly.
+            // Falls back to today when no date is picked; the refill after the dialog uses the
+            // same date.
             DateTime selectedDate = lstCurrency.xRatesDate.SelectedDate.HasValue ? lstCurrency.xRatesDate.SelectedDate.Value.Date : DateTime.Today.Date;
 
             CurrencyExtension.CountryProgram currentValue = requestCountryProgram.GetCountryProgram();
@@ -678,7 +680,7 @@ namespace CurrencyLibrary
             if (ratesWindow.ShowDialog() == true)
             {
                 CloseInfoPanel();
-                fillListOfCurrency(requestCountryProgram, Convert.ToDateTime(lstCurrency.xRatesDate.SelectedDate.Value.ToShortDateString()));
+                fillListOfCurrency(requestCountryProgram, selectedDate);
             }
         }
 
