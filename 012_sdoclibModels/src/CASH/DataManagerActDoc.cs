@@ -245,6 +245,7 @@ namespace sdoc_lib.Models.CASH
             deserializeInserted.Clear();
             deserializeUpdated.Clear();
             deserializeSkiped.Clear();
+            _lstJsonActDoc.Clear();
 
             Context = new DataModelDataContext(ThisConnectionString);
             Context.CommandTimeout = 300;
