@@ -203,7 +203,7 @@ namespace sdoc_lib.Models.GTD
                             {
                                 List<Guid> _ids = items.Where(s => s.IsSelected == true).Select(s => s.ID).ToList();
                                 if (_ids.Any())
-                                    _docCount = mdl.Count = Context.GTD.Count(s => _ids.Contains(s.ID) && s.DocTypeID == DocType && _bd <= s.ExecutionDate && s.ExecutionDate <= _ed);
+                                    _docCount = mdl.Count = Context.GTD.Where(s => s.DocTypeID == DocType && _bd <= s.ExecutionDate && s.ExecutionDate <= _ed).Select(s => s.ID).AsEnumerable().Count(new HashSet<Guid>(_ids).Contains);
                                 else
                                     _docCount = mdl.Count = 0;
                             }
@@ -225,7 +225,7 @@ namespace sdoc_lib.Models.GTD
                             {
                                 List<Guid> _ids = items.Where(s => s.IsSelected == true).Select(s => s.ID).ToList();
                                 if (_ids.Any())
-                                    _docCount = mdl.Count = Context.GTD.Count(s => _ids.Contains(s.ID) && s.DocTypeID == DocType && _bd <= s.GTDDate && s.GTDDate <= _ed && !s.IsCloudOnly);
+                                    _docCount = mdl.Count = Context.GTD.Where(s => s.DocTypeID == DocType && _bd <= s.GTDDate && s.GTDDate <= _ed && !s.IsCloudOnly).Select(s => s.ID).AsEnumerable().Count(new HashSet<Guid>(_ids).Contains);
                                 else
                                     _docCount = mdl.Count = 0;
                             }
@@ -313,21 +313,14 @@ namespace sdoc_lib.Models.GTD
                             }
                             catch (Exception ex)
                             {
-                                // The first failure in the selected-id loop only clears _count and
-                                // is neither recorded nor counted; from the second failure on, the
+                                // Every failure in the selected-id loop clears _count; the
                                 // document number and error text go to _lstFailedDocsDescr and
                                 // CrashRecords grows.
-                                if (!_count)
-                                {
-                                    if (errornum != null)
-                                        _lstFailedDocsDescr.Add(errornum);
-                                    _lstFailedDocsDescr.Add("Описание ошибки:\r\n" + ex.Message + "\r\n" + (ex?.InnerException?.Message ?? string.Empty));
-                                    CrashRecords++;
-                                }
-                                else
-                                {
-                                    _count = false;
-                                }
+                                _count = false;
+                                if (errornum != null)
+                                    _lstFailedDocsDescr.Add(errornum);
+                                _lstFailedDocsDescr.Add("Описание ошибки:\r\n" + ex.Message + "\r\n" + (ex?.InnerException?.Message ?? string.Empty));
+                                CrashRecords++;
                             }
                         }
                         Context.Dispose();
