@@ -249,6 +249,11 @@ namespace sdoc_lib.Models.PARTICIPANTSVED
                     // The running total grows by the batch size.
                     deserializeCount[""] = deserializeCount[""] + _lstJsonParticipantsVed.Count();
                     //writing
+                    if (Context.Connection.State != System.Data.ConnectionState.Open)
+                        Context.Connection.Open();
+                    Context.Transaction = Context.Connection.BeginTransaction();
+                    try
+                    {
                     foreach (var jsonParticipant in _lstJsonParticipantsVed)
                     {
                         // A database row matches on an equal ID, or on RNN, BIN or Name when that
@@ -257,8 +262,8 @@ namespace sdoc_lib.Models.PARTICIPANTSVED
                                          (a => a.ID == jsonParticipant.ID || (jsonParticipant.RNN != null && jsonParticipant.RNN.Trim().Length > 0 && a.RNN == jsonParticipant.RNN)
                                          || (jsonParticipant.BIN != null && jsonParticipant.BIN.Trim().Length > 0 && a.BIN == jsonParticipant.BIN)
                                          || (jsonParticipant.Name != null && jsonParticipant.Name.Trim().Length > 0 && a.Name == jsonParticipant.Name)).ToList();
-                        // In update mode every matching row is deleted and committed first, so
-                        // inserting the file's record cannot collide on ID. One update is counted
+                        // In update mode every matching row is deleted first, inside the batch
+                        // transaction, so inserting the file's record cannot collide on ID. One update is counted
                         // however many rows were removed.
                         if (NeedUpdate)
                         {
@@ -294,6 +299,14 @@ namespace sdoc_lib.Models.PARTICIPANTSVED
                     // The inserts queued for this batch are written together. The list is then
                     // cleared so the next batch starts empty.
                     Context.SubmitChanges();
+                    Context.Transaction.Commit();
+                    }
+                    catch
+                    {
+                        Context.Transaction.Rollback();
+                        throw;
+                    }
+                    Context.Transaction = null;
                     _lstJsonParticipantsVed.Clear();
                     ProgressManager.Instance().UpdatePercentage(ModelsInfo.Count - i >= 100 ? 100 : ModelsInfo.Count - i);
                 }
