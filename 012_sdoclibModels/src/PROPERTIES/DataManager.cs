@@ -182,20 +182,22 @@ namespace sdoc_lib.Models.PROPERTIES
                         Part = 1;
                     }
 
-                    // All users are listed on every page. A user with no matching row in the
-                    // current page gets the literal fallback code.
-                    foreach (var user in Context.users)
+                    // All users are checked on every page. A user with no property row at all
+                    // gets the literal fallback code; a user whose row is on another page is skipped.
+                    foreach (var user in Context.users.ToList())
                     {
                         var bdProperty = _lstSqlProperty.FirstOrDefault((a) => a.PresetID == user.ID);
+                        if (bdProperty == null && Context.Properties.Any(a => a.PropertyID == 20 && a.PresetID == user.ID))
+                            continue;
 
                         _lstPropertiesWithUsers.Add($"Пользователь {user.Login}, код защитной наклейки {(bdProperty == null ? "AS1AS1": bdProperty.Value)}");
                     }
 
                     foreach (var item in _lstPropertiesWithUsers)
                     {
-                        // The line text itself is used as the file name, so the same user on a
-                        // later page writes to the same file.
-                        using (var jsonFileStream = System.IO.File.Open(jsonFolderPath + "\\_" + item + ".JSON", FileMode.OpenOrCreate))
+                        // The line text, with invalid file name characters replaced, is used as the
+                        // file name, so the same user on a later page writes to the same file.
+                        using (var jsonFileStream = System.IO.File.Open(jsonFolderPath + "\\_" + string.Join("_", item.Split(Path.GetInvalidFileNameChars())) + ".JSON", FileMode.OpenOrCreate))
                         using (var jsonWriter = new StreamWriter(jsonFileStream))
                         using (var jsonTextWriter = new Newtonsoft.Json.JsonTextWriter(jsonWriter) { Formatting = Newtonsoft.Json.Formatting.Indented })
                         {
@@ -224,7 +226,7 @@ namespace sdoc_lib.Models.PROPERTIES
             mInfo.IsSelected = true;
             mInfo.ModelAccess = this;
 
-            return null;
+            return mInfo;
         }
 
         public object[] Deserialize(object[] parameters)
