@@ -93,8 +93,8 @@ namespace Printing.Optimization
                 _paraProps[key] = paraProps;
             }
 
-            // A line is started only while a full FontSize of height is still free; the measured
-            // line height is then added.
+            // A line is started only while a full FontSize of height is still free; the line is
+            // kept only if its measured height still fits, and that height is then added.
             while (start < text.Length && consumedHeight + pt.FontSize <= pt.Height)
             {
                 using var line = _formatter.FormatLine(
@@ -104,6 +104,7 @@ namespace Printing.Optimization
                 // A zero-length line would keep start from moving, so the loop stops instead of
                 // spinning.
                 if (line.Length == 0) break;
+                if (consumedHeight + line.Height > pt.Height) break;
 
                 start += line.Length;
                 consumedHeight += line.Height;
