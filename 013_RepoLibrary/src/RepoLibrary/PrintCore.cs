@@ -40,7 +40,7 @@ namespace RepoLibrary
             }
             foreach (FrameworkElement e in cnv.Children)
             {
-                if (e != null && e is TextBlock)
+                if (e != null && e is TextBlock && e.Name == ComponentName)
                 {
                     return e as TextBlock;
                 }
@@ -170,7 +170,7 @@ namespace RepoLibrary
 
         public static void LoadXML2(XmlElement root, List<PrintFont> _styles, List<PrintPage> _pages, List<PrintGroup> _groups, object self)
         {
-            int pageIndex = -1;
+            int pageIndex = _pages == null ? -1 : _pages.Count - 1;
             int templatetype;
             // Groups are replaced, while styles and pages are appended to whatever the lists
             // already hold.
@@ -207,7 +207,8 @@ namespace RepoLibrary
                         for (XmlNode node = n.FirstChild; node != null; node = node.NextSibling)
                         {
 
-                            // pageIndex follows the number of pages added here, counting from -1.
+                            // pageIndex follows the number of pages added here, counting from the
+                            // last page already in the list (or -1).
                             // If _pages is null, AddPage returns null and the objects of this page
                             // are parsed but not stored.
                             AddPage(_pages, self);
@@ -439,7 +440,7 @@ namespace RepoLibrary
 
         private static void ExpandGroups(List<PrintPage> _pages, List<PrintGroup> _groups)
         {
-            if (_groups == null || _groups.Count == 0)
+            if (_pages == null || _groups == null || _groups.Count == 0)
             {
                 return;
             }
@@ -620,6 +621,7 @@ namespace RepoLibrary
             }
             catch
             {
+                throw;
             }
         }
 
