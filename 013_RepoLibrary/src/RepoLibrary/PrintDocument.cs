@@ -154,7 +154,7 @@ namespace RepoLibrary
         }
         /// <summary>
         /// Returns the first page holding the added text, or null if no page has it; callers in
-        /// ReplaceSysTags read its numbers without a null check.
+        /// ReplaceSysTags insert an empty string when it is null.
         /// </summary>
         public VisualPage GetPageByAddedTextID(Guid textAddedID)
         {
@@ -386,7 +386,7 @@ namespace RepoLibrary
                                 // The reference is to the page holding the added text with that
                                 // id, as found by GetPageByAddedTextID.
                                 VisualPage refPage = GetPageByAddedTextID(GetRefID(sysTagStr));
-                                inputString = inputString.Insert(firstIndex, refPage.GlobalNum.ToString());
+                                inputString = inputString.Insert(firstIndex, refPage == null ? "" : refPage.GlobalNum.ToString());
                                 inputString = ReplaceSysTags(inputString, page, template);
                                 continue;
                             }
@@ -394,7 +394,7 @@ namespace RepoLibrary
                             {
                                 inputString = inputString.Remove(firstIndex, secondIndex - firstIndex + 1);
                                 VisualPage refPage = GetPageByAddedTextID(GetRefID(sysTagStr));
-                                inputString = inputString.Insert(firstIndex, refPage.LocalNum.ToString());
+                                inputString = inputString.Insert(firstIndex, refPage == null ? "" : refPage.LocalNum.ToString());
                                 inputString = ReplaceSysTags(inputString, page, template);
                                 continue;
                             }
