@@ -40,11 +40,11 @@ namespace RepoLibrary
 
         #region Destructor
         /// <summary>
-        /// Runs on the finalizer thread and clears the page lists.
+        /// Runs on the finalizer thread; the lists a caller may still hold are left as they are.
         /// </summary>
         ~PrintEditor()
 		{
-			Reset();
+			_pageIndex = -1;
 		}
         #endregion
 
@@ -109,6 +109,7 @@ namespace RepoLibrary
 			_styles.Clear();
 			_commandSet = "";
             _variables.Clear();
+            _groups.Clear();
 		}
         //---------------------------------------------------------------------
         public void Load(string xmlFileName)
@@ -129,6 +130,7 @@ namespace RepoLibrary
             else
             {
                 PrintCore.ImportXML(nodeDocument, _pages);
+                if (_pageIndex == -1 && _pages.Count > 0) _pageIndex = 0;
             }
 		}
         //---------------------------------------------------------------------
