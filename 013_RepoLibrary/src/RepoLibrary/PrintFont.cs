@@ -53,7 +53,7 @@ namespace RepoLibrary
 						_size = float.Parse(s.Substring(0, s.IndexOf("px")), Core.FormatInfo.NumberFormat);
 						// Skips "px" and the following space; a size with no name after it leaves
 						// an empty string.
-						s = s.Substring(s.IndexOf("px") + 3);
+						s = s.Substring(Math.Min(s.IndexOf("px") + 3, s.Length));
 					}
                     if (s.Length > 0)
                     {
