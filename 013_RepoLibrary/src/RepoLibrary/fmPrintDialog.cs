@@ -333,7 +333,7 @@ namespace RepoLibrary
 
                         if (VisualPage.PrintExamples > 6 && PageIndex != 0 && PageIndex % 2 == 0)
                         {
-                            Encoding enc1251 = Encoding.GetEncoding(1252);
+                            Encoding enc1251 = Encoding.GetEncoding(1251);
                             byte[] enc1251Bytes = Encoding.Convert(Encoding.Unicode, enc1251, Encoding.Unicode.GetBytes(newTB.Text));
                             string unicodeRussian = enc1251.GetString(enc1251Bytes);
                             newTB.Text = unicodeRussian;
