@@ -604,7 +604,7 @@ namespace BaseDict
 		{
 			// A double click selects only when it lands on cell content, not on headers or empty
 			// space.
-			if (e.OriginalSource is CellEditor || e.OriginalSource is System.Windows.Controls.TextBlock)
+			if (IsModal && (e.OriginalSource is CellEditor || e.OriginalSource is System.Windows.Controls.TextBlock))
 			{
 				bOK_Click(null, null);
 			}
