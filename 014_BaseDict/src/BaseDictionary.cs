@@ -343,6 +343,7 @@ namespace BaseDict
 				{
 					AggregateException exception = task.Exception;
 					resultFromTask = false;
+					frame.Continue = false;
 					throw exception;
 				}
 
