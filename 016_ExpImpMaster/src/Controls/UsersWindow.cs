@@ -37,9 +37,11 @@ namespace ExpImpMaster.Controls
 
         private readonly bool _banAddNewUser;
 
-        private readonly System.Collections.Generic.List<IUsersExtendedModel> remoteExUsers;
+        private readonly System.Collections.Generic.List<IUsersExtendedModel> remoteExUsers =
+            new System.Collections.Generic.List<IUsersExtendedModel>();
 
-        private readonly System.Collections.Generic.List<IUsers> remoteUsers;
+        private readonly System.Collections.Generic.List<IUsers> remoteUsers =
+            new System.Collections.Generic.List<IUsers>();
 
         public System.Collections.Generic.List<IUsersExtendedModel> rExUsers =
             new System.Collections.Generic.List<IUsersExtendedModel>();
@@ -160,6 +162,11 @@ namespace ExpImpMaster.Controls
               uc.JsonUser.IsReadOnly = true;
               uc.JsonUser.Cursor = Cursors.Arrow;
               uc.JsonUser.SelectionOpacity = 1;
+              uc.SqlUser.SelectionChanged += (o, e) =>
+              {
+                var t = (TextBlock)uc.SqlUser.SelectedItem;
+                uc.selectedUser = usersList.First(s => s.Name == t.Text);
+              };
             }
             else
             {
