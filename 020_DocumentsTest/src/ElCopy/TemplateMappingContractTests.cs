@@ -1343,9 +1343,9 @@ namespace DocumentsTest.ElCopy
 
         private static bool TryParseDecimal(string raw, out decimal value)
         {
-            // Invariant culture is tried first, so "1,000" parses as one thousand there and never
-            // reaches the ru-RU attempt, where the comma would be read as a decimal separator.
-            if (decimal.TryParse(raw, NumberStyles.Number, CultureInfo.InvariantCulture, out value))
+            // Invariant culture is tried first without group separators, so "13,1" fails there and
+            // reaches the ru-RU attempt, where the comma is read as a decimal separator.
+            if (decimal.TryParse(raw, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
             {
                 return true;
             }
