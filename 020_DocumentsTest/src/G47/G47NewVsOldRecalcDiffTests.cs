@@ -101,10 +101,10 @@ namespace DocumentsTest.G47
 
                 // === Сравнение ===
                 List<GTDGoody> newAfter = LoadDocument(path, calcDate).Goodys.Where(g => !g.IsTotalGoody).ToList();
-                // Comparison uses a third, freshly loaded copy recalculated with isRecalc: false,
+                // Comparison uses a third, freshly loaded copy recalculated with isRecalc: true,
                 // so the two timed runs never feed the compared lines. The old side is oldGoods,
                 // which were recalculated in place above.
-                orchestrator.RecalcAsync(newAfter, isRecalc: false).GetAwaiter().GetResult();
+                orchestrator.RecalcAsync(newAfter, isRecalc: true).GetAwaiter().GetResult();
 
                 CollectG47Mismatches(name, oldGoods, newAfter, mismatches);
             }
