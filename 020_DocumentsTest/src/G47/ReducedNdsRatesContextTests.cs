@@ -1169,7 +1169,7 @@ namespace DocumentsTest.G47
                 return;
             }
 
-            var property = editor.GetType().GetProperty("IsHasReducedRateed", BindingFlags.Instance | BindingFlags.Public);
+            var property = editor.GetType().GetProperty("IsChecked", BindingFlags.Instance | BindingFlags.Public);
             if (property is null || !property.CanWrite)
             {
                 return;
