@@ -61,7 +61,7 @@ namespace Broker
                 {
                     foreach (DevExpress.Xpf.Core.DXTabItem item in parentWindow.Tabs.Items)
                     {
-                        if ((item.Tag as MainWindow.PageInfo).Type == MainWindow.PageInfo.PageType.GTDGoodys)
+                        if (item.Tag is MainWindow.PageInfo && (item.Tag as MainWindow.PageInfo).Type == MainWindow.PageInfo.PageType.GTDGoodys)
                         {
                             tabGoodys = item;
                             break;
