@@ -40,7 +40,7 @@ namespace Broker
             // is cleared, so it is moved at most once.
             if (fData.CalcProcentGTD?.PaymantOuts?.Any() == true)
             {
-                if (fData.Goodys[0].CalcProcentGTD?.PaymantOuts?.Count() < 1)
+                if ((fData.Goodys[0].CalcProcentGTD?.PaymantOuts?.Count() ?? 0) < 1)
                 {
                     fData.Goodys[0].CalcProcentGTD = fData.CalcProcentGTD;
                 }
@@ -235,21 +235,24 @@ namespace Broker
                     var g47 = w.Goody.g47;
                     if (g47 != null)
                     {
-                        // Existing column 47 lines with the same interest payment code are removed
-                        // first, so repeated transfers replace rather than duplicate them.
-                        foreach (var code in w.Data.PaymantOuts.Select(s => s.PaymantCodeProcent).Distinct())
+                        if (w.Data != null)
                         {
-                            foreach (var s in g47.List.Where(s => s.PaymentModeCode == code).ToList())
+                            // Existing column 47 lines with the same interest payment code are removed
+                            // first, so repeated transfers replace rather than duplicate them.
+                            foreach (var code in w.Data.PaymantOuts.Select(s => s.PaymantCodeProcent).Distinct())
                             {
-                                g47.List.Remove(s);
+                                foreach (var s in g47.List.Where(s => s.PaymentModeCode == code).ToList())
+                                {
+                                    g47.List.Remove(s);
+                                }
                             }
-                        }
 
-                        foreach (var s in w.Data.PaymantOuts)
-                        {
-                            foreach (var a in s.G47Items)
+                            foreach (var s in w.Data.PaymantOuts)
                             {
-                                g47.List.Add(a);
+                                foreach (var a in s.G47Items)
+                                {
+                                    g47.List.Add(a);
+                                }
                             }
                         }
 
