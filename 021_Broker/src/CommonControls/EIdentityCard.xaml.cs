@@ -920,7 +920,7 @@ namespace Broker.CommonControls
             {
                 participant.IdentityCardTypeEEC = rec.KindCode;
                 participant.IdentityCardNameEEC = rec.DocumentName;
-                if (card.Country != null)
+                if (card?.Country != null)
                     card.Country.Code = rec.SectionCode;
             }
             else if (card != null)
@@ -947,7 +947,7 @@ namespace Broker.CommonControls
             {
                 participant.IdentityCardTypeEEC = string.Empty;
                 participant.IdentityCardNameEEC = string.Empty;
-                participant.IdentityCard.Country.Clear();
+                participant.IdentityCard?.Country?.Clear();
             }
             else if (card != null)
             {
