@@ -30,9 +30,7 @@ namespace Broker.CommonControls.R2
              new PropertyMetadata(null, new PropertyChangedCallback(DataSourceChanged)));
 
         /// <summary>
-        /// Static reference to the control whose DataSource was set last. The static handlers
-        /// data_PropertyChanged, Redraw, RedrawRu and RedrawBl act on this instance, not on the
-        /// sender.
+        /// Static reference to the control whose DataSource was set last.
         /// </summary>
         private static eDeclarant_ex_R2 fThis;
         /// <summary>
@@ -133,7 +131,7 @@ namespace Broker.CommonControls.R2
             // one is set. oldValue is null when the bindings are refreshed for the same object.
             if (oldValue is Declarant)
             {
-                ((Declarant)oldValue).PropertyChanged -= data_PropertyChanged;
+                ((Declarant)oldValue).PropertyChanged -= c.data_PropertyChanged;
             }
 
             // Name lengths follow MaxCapacity, which is 50 or 120 depending on the
@@ -170,10 +168,10 @@ namespace Broker.CommonControls.R2
             c.RedrawRu();
             c.RedrawBl();
 
-            data.PropertyChanged += data_PropertyChanged;
+            data.PropertyChanged += c.data_PropertyChanged;
             // Outside the DT2 transition period the option "2" is removed from every contractor
             // list, leaving only 0 and 1.
-            if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2)
+            if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2 && c.cbContractorIndicatorKZ.Items.Count > 2)
             {
                 c.cbContractorIndicatorKZ.Items.RemoveAt(2);
                 c.cbContractorIndicatorRu.Items.RemoveAt(2);
@@ -330,7 +328,7 @@ namespace Broker.CommonControls.R2
             }
 
             // In the new data model address stores within declarant.
-            if (declarant.Address != null)
+            if (declarant.Address == null || declarant.Address is AddressExtended)
             {
                 return;
             }
@@ -425,6 +423,7 @@ namespace Broker.CommonControls.R2
                 sprParticipantsVEDRec tmp = AppData.Dictionarys.GetDictionary(QueryConsts.ParticipantsRU).GetDictionaryRecord(oldRow) as sprParticipantsVEDRec;
                 AppData.Dictionarys.GetDictionary(QueryConsts.ParticipantsRU).Exec(DataSource, tmp);
                 UpdateBindings(this, DataSource, null);
+                DataSource.PropertyChanged -= data_PropertyChanged;
             }
             DataSource.PropertyChanged += data_PropertyChanged;
         }
@@ -497,8 +496,9 @@ namespace Broker.CommonControls.R2
         /// with all radio groups synced, or declines and the change is undone. Any property change
         /// redraws the visibility on all tabs.
         /// </summary>
-        private static void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            eDeclarant_ex_R2 fThis = this;
             if (e.PropertyName == "IsOrganization" && !isworking)
             {
                 isworking = true;
@@ -526,15 +526,17 @@ namespace Broker.CommonControls.R2
                 {
                     fThis.DataSource.PropertyChanged -= data_PropertyChanged;
 
-                    // The KZ radio buttons still show the previous type here. They are used to
-                    // restore the value and are then flipped to match it.
-                    fThis.DataSource.IsOrganization = !fThis.rbOrgKZ.IsChecked == true;
-                    fThis.rbOrgKZ.IsChecked = !fThis.rbOrgKZ.IsChecked;
-                    fThis.rbFizKZ.IsChecked = !fThis.rbFizKZ.IsChecked;
-                    fThis.rbOrgRu.IsChecked = !fThis.rbOrgKZ.IsChecked;
-                    fThis.rbFizRu.IsChecked = !fThis.rbFizKZ.IsChecked;
-                    fThis.rbOrgBl.IsChecked = !fThis.rbOrgKZ.IsChecked;
-                    fThis.rbFizBl.IsChecked = !fThis.rbFizKZ.IsChecked;
+                    // IsOrganization has just changed, whichever tab changed it, so the previous
+                    // type is its negation. It is restored and every radio pair is set to match.
+                    fThis.DataSource.IsOrganization = !fThis.DataSource.IsOrganization;
+                    fThis.rbOrgKZ.IsChecked = fThis.DataSource.IsOrganization;
+                    fThis.rbFizKZ.IsChecked = !fThis.DataSource.IsOrganization;
+                    fThis.rbOrgForeign.IsChecked = fThis.DataSource.IsOrganization;
+                    fThis.rbFizForeign.IsChecked = !fThis.DataSource.IsOrganization;
+                    fThis.rbOrgRu.IsChecked = fThis.DataSource.IsOrganization;
+                    fThis.rbFizRu.IsChecked = !fThis.DataSource.IsOrganization;
+                    fThis.rbOrgBl.IsChecked = fThis.DataSource.IsOrganization;
+                    fThis.rbFizBl.IsChecked = !fThis.DataSource.IsOrganization;
 
                     fThis.DataSource.PropertyChanged += data_PropertyChanged;
                 }
@@ -605,6 +607,7 @@ namespace Broker.CommonControls.R2
         /// </summary>
         private void Redraw()
         {
+            eDeclarant_ex_R2 fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expander1.IsExpanded = true;
@@ -624,6 +627,7 @@ namespace Broker.CommonControls.R2
 
         private void RedrawRu()
         {
+            eDeclarant_ex_R2 fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expanderRu.IsExpanded = true;
@@ -745,6 +749,7 @@ namespace Broker.CommonControls.R2
             sprParticipantsVEDRec tmp = AppData.Dictionarys.GetDictionary(QueryConsts.ParticipantsRU).GetDictionaryRecord(oldRow) as sprParticipantsVEDRec;
             AppData.Dictionarys.GetDictionary(QueryConsts.ParticipantsRU).Exec(DataSource, tmp);
             UpdateBindings(this, DataSource, null);
+            DataSource.PropertyChanged -= data_PropertyChanged;
         }
 
         /// <summary>
@@ -753,7 +758,7 @@ namespace Broker.CommonControls.R2
         /// </summary>
         private void linkBIN_Click(object sender, RoutedEventArgs e)
         {
-            fThis.DataSource.PropertyChanged -= data_PropertyChanged;
+            DataSource.PropertyChanged -= data_PropertyChanged;
             if (IsKedenForeignTab())
             {
                 fSprForeignPersons.Exec(DataSource, null);
@@ -762,7 +767,7 @@ namespace Broker.CommonControls.R2
             {
                 OpenSprav();
             }
-            fThis.DataSource.PropertyChanged += data_PropertyChanged;
+            DataSource.PropertyChanged += data_PropertyChanged;
         }
 
         private void lBrKato_Click(object sender, RoutedEventArgs e)
@@ -1390,6 +1395,7 @@ namespace Broker.CommonControls.R2
         /// </summary>
         private void RedrawBl()
         {
+            eDeclarant_ex_R2 fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expanderBl.IsExpanded = true;
