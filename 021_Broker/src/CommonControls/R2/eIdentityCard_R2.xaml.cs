@@ -719,9 +719,8 @@ else
         }
 
         /// <summary>
-        /// Runs for an empty or unresolved code. The IsSprView branch reads
-        /// participant.IdentityCard.Country directly, with no null checks, unlike the card branch
-        /// below.
+        /// Runs for an empty or unresolved code. Like the card branch below, the IsSprView branch
+        /// skips the country when the participant has no card or the card has no country.
         /// </summary>
         private void ClearEecDocFields()
         {
@@ -733,7 +732,7 @@ else
             {
                 participant.IdentityCardTypeEEC = string.Empty;
                 participant.IdentityCardNameEEC = string.Empty;
-                participant.IdentityCard.Country.Clear();
+                participant.IdentityCard?.Country?.Clear();
             }
             // Очищаем карточку и связанного с ней участника
             else if (card != null)
