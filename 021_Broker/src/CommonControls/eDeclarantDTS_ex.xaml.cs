@@ -21,9 +21,7 @@ namespace Broker.CommonControls
     public partial class eDeclarantDTS_ex : UserControl
     {
         /// <summary>
-        /// The field is static and is reassigned on every DataSource change, so with several
-        /// instances the property-change handler always acts on the control that last received a
-        /// DataSource.
+        /// The field is static and is reassigned on every DataSource change.
         /// </summary>
         static eDeclarantDTS_ex fThis = null;
         /// <summary>
@@ -79,7 +77,7 @@ namespace Broker.CommonControls
             Declarant old = e.OldValue as Declarant;
             if (old != null)
             {
-                old.PropertyChanged -= data_PropertyChanged;
+                old.PropertyChanged -= fThis.data_PropertyChanged;
             }
 
             if (e.NewValue == null)
@@ -90,7 +88,7 @@ namespace Broker.CommonControls
             fThis.rbOrg.IsChecked = declarant.IsOrganization;
             fThis.rbFiz.IsChecked = !declarant.IsOrganization;
 
-            declarant.PropertyChanged += data_PropertyChanged;
+            declarant.PropertyChanged += fThis.data_PropertyChanged;
             Binding binding = new Binding("OrganizationName") { Source = declarant, Mode = BindingMode.TwoWay };
             fThis.eOrganizationName.SetBinding(TextEdit.EditValueProperty, binding);
             binding = new Binding("ShortName") { Source = declarant, Mode = BindingMode.TwoWay };
@@ -119,8 +117,9 @@ namespace Broker.CommonControls
         /// Switching between organization and private person discards the data of the other kind:
         /// identity card for an organization, branch data for a person.
         /// </summary>
-        static void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            eDeclarantDTS_ex fThis = this;
             if (e.PropertyName == "IsOrganization" && !isworking)
             {
                 isworking = true;
@@ -289,6 +288,7 @@ namespace Broker.CommonControls
             Dict.Exec(DataSource, dr);
             UpdateBindings();
 
+            DataSource.PropertyChanged -= data_PropertyChanged;
             DataSource.PropertyChanged += data_PropertyChanged;
         }
 
@@ -305,6 +305,7 @@ namespace Broker.CommonControls
             Dict.Exec(DataSource, dr);
             UpdateBindings();
 
+            DataSource.PropertyChanged -= data_PropertyChanged;
             DataSource.PropertyChanged += data_PropertyChanged;
         }
 
