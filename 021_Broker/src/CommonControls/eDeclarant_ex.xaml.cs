@@ -60,9 +60,7 @@ namespace Broker.CommonControls
 
         private static void DataSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            // fThis is static, so it always holds the control whose DataSource was set last; the
-            // static PropertyChanged handler and the Redraw methods act on that instance, not on
-            // the one whose event fired.
+            // fThis is static, so it always holds the control whose DataSource was set last.
             fThis = (eDeclarant_ex)sender;
             // The handler is detached while tabs are cleared and re-added so the rebuild does not
             // write a tab index into DataSource.Tab or touch the still unbound DataSource; it is
@@ -106,8 +104,7 @@ namespace Broker.CommonControls
             fThis.TabControl.SelectionChanged += fThis.TabControl_SelectionChanged;
 
             // This check runs after the tab rebuild, so a null value still leaves the tabs rebuilt
-            // before the exception; UpdateBundings sets DataSource to null briefly and reaches
-            // this throw.
+            // before the exception.
             if (e.NewValue == null)
                 throw new Exception("eDeclarant.DataSource не может быть null.");
 
@@ -119,7 +116,7 @@ namespace Broker.CommonControls
                 // drives data_PropertyChanged.
                 if (e.OldValue is Declarant)
                 {
-                    ((Declarant)e.OldValue).PropertyChanged -= data_PropertyChanged;
+                    ((Declarant)e.OldValue).PropertyChanged -= uc.data_PropertyChanged;
                 }
                 uc.eKrName.MaxLength = uc.MaxCapacity;
                 uc.eKrNameRu.MaxLength = uc.MaxCapacity;
@@ -151,10 +148,9 @@ namespace Broker.CommonControls
                 uc.RedrawRu();
                 uc.RedrawBl();
 
-                // Removes the third indicator choice from all four combo boxes. This runs on every
-                // DataSource change, so each further assignment removes one more item, and
-                // RemoveAt throws once a list has two items or fewer.
-                if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2)
+                // Removes the third indicator choice from all four combo boxes. This runs only while
+                // the lists still hold that item, so it is removed once.
+                if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2 && uc.cbContractorIndicator.Items.Count > 2)
                 {
                     uc.cbContractorIndicator.Items.RemoveAt(2);
                     uc.cbContractorIndicatorRu.Items.RemoveAt(2);
@@ -164,7 +160,7 @@ namespace Broker.CommonControls
                 
                 // Subscribed before the bindings below, so a change pushed back into data while a
                 // binding is set up already reaches data_PropertyChanged.
-                data.PropertyChanged += data_PropertyChanged;
+                data.PropertyChanged += uc.data_PropertyChanged;
 
                 // One binding object feeds all four indicator combos, so all tabs show and edit
                 // the same ContractorIndicatorInt.
@@ -572,11 +568,12 @@ namespace Broker.CommonControls
         }
 
         /// <summary>
-        /// Static handler for every Declarant this control has bound. isworking blocks re-entry
+        /// Handler for every Declarant this control has bound. isworking blocks re-entry
         /// while this method writes IsOrganization and the radio buttons itself.
         /// </summary>
-        private static void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            eDeclarant_ex fThis = this;
             if (e.PropertyName == "IsOrganization")
             {
                 if (!isworking)
@@ -609,21 +606,24 @@ namespace Broker.CommonControls
                     }
                     else
                     {
-                        // If the user declines, IsOrganization is switched back from the Kazakh
-                        // radio state, and the Kazakh, Russian and Belarusian radios are flipped
-                        // to match.
+                        // If the user declines, IsOrganization, which has just changed on
+                        // whichever tab, is switched back, and all four radio pairs are set to
+                        // match.
                         fThis.DataSource.PropertyChanged -= data_PropertyChanged;
 
-                        fThis.DataSource.IsOrganization = !fThis.rbOrg.IsChecked == true;
+                        fThis.DataSource.IsOrganization = !fThis.DataSource.IsOrganization;
 
-                        fThis.rbOrg.IsChecked = !fThis.rbOrg.IsChecked;
-                        fThis.rbFiz.IsChecked = !fThis.rbFiz.IsChecked;
+                        fThis.rbOrg.IsChecked = fThis.DataSource.IsOrganization;
+                        fThis.rbFiz.IsChecked = !fThis.DataSource.IsOrganization;
 
-                        fThis.rbOrgRu.IsChecked = !fThis.rbOrg.IsChecked;
-                        fThis.rbFizRu.IsChecked = !fThis.rbFiz.IsChecked;
+                        fThis.rbOrgForeign.IsChecked = fThis.DataSource.IsOrganization;
+                        fThis.rbFizForeign.IsChecked = !fThis.DataSource.IsOrganization;
 
-                        fThis.rbOrgBl.IsChecked = !fThis.rbOrg.IsChecked;
-                        fThis.rbFizBl.IsChecked = !fThis.rbFiz.IsChecked;
+                        fThis.rbOrgRu.IsChecked = fThis.DataSource.IsOrganization;
+                        fThis.rbFizRu.IsChecked = !fThis.DataSource.IsOrganization;
+
+                        fThis.rbOrgBl.IsChecked = fThis.DataSource.IsOrganization;
+                        fThis.rbFizBl.IsChecked = !fThis.DataSource.IsOrganization;
 
                         fThis.DataSource.PropertyChanged += data_PropertyChanged;
                     }
@@ -689,11 +689,11 @@ namespace Broker.CommonControls
         }
 
         /// <summary>
-        /// Works on fThis, the last bound control, and never closes an expander; only
-        /// btClick_ClearFilialInfo collapses them.
+        /// Never closes an expander; only btClick_ClearFilialInfo collapses them.
         /// </summary>
         private void Redraw()
         {
+            eDeclarant_ex fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expander1.IsExpanded = true;
@@ -711,6 +711,7 @@ namespace Broker.CommonControls
 
         private void RedrawRu()
         {
+            eDeclarant_ex fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expanderRu.IsExpanded = true;
@@ -826,15 +827,14 @@ namespace Broker.CommonControls
         }
 
         /// <summary>
-        /// Sets DataSource to null and then back to the same object so DataSourceChanged rebinds
-        /// everything. The null step throws in DataSourceChanged before the real value is set
-        /// again.
+        /// Runs DataSourceChanged again for the same object so everything is rebound. The
+        /// PropertyChanged handler is left detached, as the caller attaches it again.
         /// </summary>
         private void UpdateBundings()
         {
             Declarant temp = DataSource;
-            DataSource = null;
-            DataSource = temp;
+            DataSourceChanged(this, new DependencyPropertyChangedEventArgs(DataSourceProperty, temp, temp));
+            temp.PropertyChanged -= data_PropertyChanged;
         }
 
         /// <summary>
@@ -843,9 +843,9 @@ namespace Broker.CommonControls
         /// </summary>
         private void linkBIN_Click(object sender, RoutedEventArgs e)
         {
-            fThis.DataSource.PropertyChanged -= data_PropertyChanged;
+            DataSource.PropertyChanged -= data_PropertyChanged;
             OpenSprav();
-            fThis.DataSource.PropertyChanged += data_PropertyChanged;
+            DataSource.PropertyChanged += data_PropertyChanged;
         }
 
 
@@ -1370,6 +1370,7 @@ namespace Broker.CommonControls
 
         private void RedrawBl()
         {
+            eDeclarant_ex fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expanderBl.IsExpanded = true;
