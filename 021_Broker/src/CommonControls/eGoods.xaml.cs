@@ -1008,7 +1008,7 @@ namespace Broker.CommonControls
 
             if (curFocusedElement == g44)
             {
-                if (fLayerManager.ActiveLayer.GetType() == typeof(eG44))
+                if (fLayerManager.ActiveLayer is eG44_ || fLayerManager.ActiveLayer is eG44_R2)
                 {
                     return;
                 }
