@@ -40,7 +40,7 @@ namespace Broker
                 Height = 395;
 			}
 			else chkG40PrevDocCode.Visibility = Visibility.Collapsed;
-			cb_good.ItemsSource = Enumerable.Range(1, _count);
+			cb_good.ItemsSource = Enumerable.Range(1, Math.Max(_count, 0));
 			cb_good.SelectedIndex = 0;
 		} // CopyGraphWindow
 
