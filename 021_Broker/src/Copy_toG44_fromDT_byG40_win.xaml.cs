@@ -282,7 +282,7 @@ namespace Broker
                 FilterStr = AppData.Properties.G44Property.G44_CodesToCopy;
                 // The saved codes are rewritten as five-digit codes separated by spaces, e.g.
                 // "01011,02011" becomes "01011 02011".
-                FilterStr = GetFilterCodes().Aggregate((s,e) => s + " " + e);
+                FilterStr = GetFilterCodes()?.Aggregate((s,e) => s + " " + e) ?? FilterStr;
             }
 
         }
