@@ -327,10 +327,9 @@ namespace Broker.DTS
 
         private static string GetDocumentKey(string code, string number, DateTime date)
         {
-            // The key keeps the code and number exactly as given and the date only to the day, so
-            // two entries differing only in letter case get separate keys here while
-            // IsSameDocument treats them as the same document.
-            return string.Format("{0}|{1}|{2:yyyyMMdd}", code ?? string.Empty, number ?? string.Empty, date.Date);
+            // The key ignores letter case in the code and number and keeps the date only to the
+            // day, matching how IsSameDocument compares documents.
+            return string.Format("{0}|{1}|{2:yyyyMMdd}", (code ?? string.Empty).ToUpperInvariant(), (number ?? string.Empty).ToUpperInvariant(), date.Date);
         }
 
         private static bool IsSameDocument(G44_Data left, G44_Data right)
