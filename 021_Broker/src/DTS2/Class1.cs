@@ -150,7 +150,7 @@ namespace Broker.DTS2
                     g15.SetBinding(CommonControl.NumericEdit.EditValueProperty,
                         new System.Windows.Data.Binding("LoadCharges") { Source = fTableCosts.Goods.DTS_CUCustomsCostCalculation.DTSMethod56.Method56Basis, Mode = System.Windows.Data.BindingMode.TwoWay });
                     g16.SetBinding(CommonControl.NumericEdit.EditValueProperty,
-                        new System.Windows.Data.Binding("InsuranceCharges") { Source = fTableCosts.Goods.DTS_CUCustomsCostCalculation.DTSMethod56.Method56Basis, Mode = System.Windows.Data.BindingMode.OneWay });
+                        new System.Windows.Data.Binding("InsuranceCharges") { Source = fTableCosts.Goods.DTS_CUCustomsCostCalculation.DTSMethod56.Method56Basis, Mode = System.Windows.Data.BindingMode.TwoWay });
                     // Both customs values are computed on Goods and are display-only.
                     g17a.SetBinding(CommonControl.NumericEdit.EditValueProperty,
                         new System.Windows.Data.Binding("NationalDeclaredCustomsCost") { Source = fTableCosts.Goods, Mode = System.Windows.Data.BindingMode.OneWay });
