@@ -30,9 +30,9 @@ namespace Broker.DTS2
                 int visibleIndex    = (int)values[0];
                 int columnIndex     = (int)values[1];
                 GridColumn gridColumn  = values[2] as GridColumn;
-                // A column without a GridColumn in values[2] throws here before the null check on
-                // item is reached.
-                GoodsCustomsCostType item = (GoodsCustomsCostType)gridColumn.Tag;
+                // A column without a GridColumn in values[2] leaves item null, so the default
+                // black is returned.
+                GoodsCustomsCostType item = gridColumn != null ? (GoodsCustomsCostType)gridColumn.Tag : null;
 
                 if (item != null && gridColumn.Name != "Group" && gridColumn.Name != "Description")
                 {
