@@ -46,6 +46,8 @@ namespace Broker
                     // fields already show the new data when their style is chosen.
                     DoLink(fData);
                     fData.PropertyChanged += new PropertyChangedEventHandler(DTS1_PropertyChanged);
+                    r7b_no.IsChecked = !fData.G7b;
+                    r7v_no.IsChecked = !fData.G7v;
 
                     // The enabled states are set once here from the current flags; later changes
                     // arrive through DTS1_PropertyChanged.
