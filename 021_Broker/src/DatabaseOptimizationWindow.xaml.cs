@@ -498,7 +498,8 @@ namespace Broker
 
                 // The run may have finished while the confirmation dialog was open.
                 if (!IsBusy) { return; }
-                cancellationTokenSource.Cancel();
+                try { cancellationTokenSource.Cancel(); }
+                catch (ObjectDisposedException) { }
             }
         }
 
@@ -511,10 +512,16 @@ namespace Broker
         private async void bUpdate_Click(object sender, RoutedEventArgs e)
         {
             IsBusy = true;
-            await UpdateVolumeConsumption(false);
-            // Passing true updates the memory delta against the previously shown value.
-            UpdateRamConsumption(true);
-            IsBusy = false;
+            try
+            {
+                await UpdateVolumeConsumption(false);
+                // Passing true updates the memory delta against the previously shown value.
+                UpdateRamConsumption(true);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         private void viewOptimizationStages_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
