@@ -217,6 +217,14 @@ namespace Broker
         /// </summary>
         private void button1_Click(object sender, RoutedEventArgs e)
         {
+            decimal qCheck;
+            DateTime dCheck;
+            if ((!String.IsNullOrEmpty(eQuantity.Text) && !Decimal.TryParse(eQuantity.Text, out qCheck))
+                || (!String.IsNullOrEmpty(eDateVyp.Text) && !DateTime.TryParse(eDateVyp.Text, out dCheck)))
+            {
+                MessageBox.Show("Неверное значение количества или даты выпуска.");
+                return;
+            }
             AppData.SetWaitCursor();
             int maxlength = 1050;
 
