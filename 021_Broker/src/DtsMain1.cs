@@ -133,6 +133,8 @@ namespace Broker
                     r7v_yes.IsEnabled = fData.G7a;
                     g7v.IsEnabled = fData.G7v;
                     UpdateDisable(g7v);
+                    r7b_no.IsChecked = !fData.G7b;
+                    r7v_no.IsChecked = !fData.G7v;
                 }
             }
             get { return fData; }
