@@ -205,8 +205,10 @@ namespace Broker
                                         CurrencyRate.GetCurrencyRate("398", "USD", value.DocDate.Date, false)?.Rate ?? 0,
                                         CurrencyRate.GetCurrencyRate("398", "EUR", value.DocDate.Date, false)?.Rate ?? 0)
                                         );
-                                value.CurUSD = setUsd ? dollarEuro.Item1 : 0;
-                                value.CurEUR = setEur ? dollarEuro.Item2 : 0;
+                                if (setUsd)
+                                    value.CurUSD = dollarEuro.Item1;
+                                if (setEur)
+                                    value.CurEUR = dollarEuro.Item2;
                             }
                             value.DoAfterImportFromExcel();
                         }
