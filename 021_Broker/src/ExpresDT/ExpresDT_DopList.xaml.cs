@@ -413,7 +413,8 @@ namespace Broker.ExpresDT
 				// Removes at the current index, then assigns index - 1 through the setter, which
 				// relinks the screen. Deleting shipment 0 gives -1, which is clamped back to 0, so
 				// the former second shipment becomes current.
-				DataSource.ShipmentInfo.RemoveAt(ShipmentIndex--);
+				DataSource.ShipmentInfo.RemoveAt(ShipmentIndex);
+				ShipmentIndex--;
 				UpdateShipmentCount();
 			}
 		}
@@ -453,7 +454,8 @@ namespace Broker.ExpresDT
 			{
 				// Same pattern as for shipments: delete at the current index, then step back.
 				// Index 0 stays at 0 after the clamp.
-				shipment.Goods.RemoveAt(GoodyIndex--);
+				shipment.Goods.RemoveAt(GoodyIndex);
+				GoodyIndex--;
 				UpdateGoodyCount();
 			}
 		}
