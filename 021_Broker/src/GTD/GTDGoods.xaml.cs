@@ -409,7 +409,7 @@ namespace Broker.GTD
                 MainWindow mw = fLayerManager.Owner as MainWindow;
                 // The additional-items tab is found by its PageInfo type and removed with isLock
                 // set. The finally resets isLock even if the removal throws.
-                if (fData.ListGoodys.Count == 0)
+                if (mw != null && fData.ListGoodys.Count == 0)
                 {
                     // это вкладка заполнения дополнительных наименований.
                     DevExpress.Xpf.Core.DXTabItem delTabItem = null;
@@ -429,7 +429,7 @@ namespace Broker.GTD
                     }
                 }
 
-                mw.ReLinkGTD();
+                mw?.ReLinkGTD();
               
                 // If one item is left, this tab closes. If the number is past the end, it snaps to
                 // the last item. Otherwise it steps back one, but not below 2. For example,
