@@ -331,12 +331,12 @@ namespace Broker.GTD
                 }
 
                 // After deleting the last of 3 entries, index 3 becomes 2. After deleting entry 2
-                // of 3, it becomes 1. After deleting entry 1, it stays 1 without relinking.
+                // of 3, it becomes 1. After deleting entry 1, it stays 1 and is relinked.
                 if (fData.ListGoodys.Count < GoodyIndex)
                     GoodyIndex = fData.ListGoodys.Count;
                 else if (ind > 1)
                     GoodyIndex = ind - 1;
-                else if (fData.ListGoodys.Count > 1)
+                else
                     GoodyIndex = 1;
             }
         }
