@@ -16,7 +16,7 @@ namespace Broker.GTD.R2.G31Components.Views
             DependencyProperty.Register("InvestmentDataSource", typeof(InvestmentGoodsIdDetails),
             typeof(InvestmentProjectExpander), new PropertyMetadata(null));
         public static readonly DependencyProperty ChooseCountryCallbackProperty =
-            DependencyProperty.Register("ChooseCountryCallbackProperty", typeof(ChooseCountryDelegate),
+            DependencyProperty.Register("ChooseCountryCallback", typeof(ChooseCountryDelegate),
             typeof(InvestmentProjectExpander), new PropertyMetadata(null));
 
         public InvestmentGoodsIdDetails InvestmentDataSource
