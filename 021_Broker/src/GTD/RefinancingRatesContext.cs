@@ -113,7 +113,8 @@ namespace Broker.GTD
                 }
                 else
                 {
-                    old = list[i];
+                    old = new RefinancingRate() { StartDate = list[i].StartDate, StopDate = list[i].StopDate, Number = list[i].Number };
+                    old.Rates.AddRange(list[i].Rates);
                     newList.Add(old);
                 }
             }
