@@ -89,6 +89,7 @@ namespace Broker.GTD
                 // Only the stop date gets a default. Auto mode keeps asking for a start date until
                 // one is picked.
                 binding_peni.StopDate = DateTime.Today;
+                PropG47Changed(g47, new PropertyChangedEventArgs("PaymentModeCode"));
             }
 
             UpdateAvtocalcMode();
