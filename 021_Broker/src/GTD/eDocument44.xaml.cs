@@ -84,7 +84,9 @@ namespace Broker.GTD
 			DocumentData44 dd = new DocumentData44();
 			DataSource.List.Add(dd);
 			view.FocusedRow = dd;
-			fDocument.SelectedItem = null;
+			EditGridCellData cell = fDocument == null ? null : fDocument.DataContext as EditGridCellData;
+			if (cell != null && cell.RowData != null && cell.RowData.Row == dd)
+				fDocument.SelectedItem = null;
 		}
 
 		/// <summary>
