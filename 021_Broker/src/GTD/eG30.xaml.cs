@@ -465,7 +465,7 @@ namespace Broker.GTD
         /// </summary>
         private void bImport2_Click(object sender, RoutedEventArgs e)
         {
-            ExcelImportDlg.ShowExcelImportDialog<NumTC>(DataSource.TransportIdentifier, DataSource, null, false);
+            ExcelImportDlg.ShowExcelImportDialog<NumTC>(DataSource.TransportIdentifier, DataSource.MainObject, null, false);
         }
 
         private void bImport3_Click(object sender, RoutedEventArgs e)
