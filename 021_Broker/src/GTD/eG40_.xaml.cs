@@ -295,7 +295,7 @@ namespace Broker.GTD
                         {
                             // The copy is made before the match test, so the comparison uses
                             // values that have already passed through Assign.
-                            var subItem = new DocG40(this.DataSource.MainObject);
+                            var subItem = new DocG40(s);
                             subItem.Assign(item);
                             // A document is added to a goods entry only if no document there
                             // matches on all of these fields. This keeps repeated copying from
@@ -504,7 +504,7 @@ namespace Broker.GTD
                         {
                             var subItem = new DocG40(this.DataSource.MainObject);
                             subItem.Assign(item);
-                            if (s.g40.List.Any(d2 => (subItem.CodeCustom == d2.CodeCustom && subItem.DocDate == d2.DocDate &&
+                            var mSubItem = s.g40.List.FirstOrDefault(d2 => (subItem.CodeCustom == d2.CodeCustom && subItem.DocDate == d2.DocDate &&
                                 subItem.DocNumber == d2.DocNumber &&
                                 subItem.GoodNumber == d2.GoodNumber &&
                                 subItem.CountryCustom == d2.CountryCustom &&
@@ -514,11 +514,12 @@ namespace Broker.GTD
                                 subItem.CustomsCost == d2.CustomsCost &&
                                 subItem.NetWeight == d2.NetWeight &&
                                 subItem.NetWeightQuantity == d2.NetWeightQuantity &&
-                                subItem.SupplementaryGoodsQuantity.Equals(d2.SupplementaryGoodsQuantity))))
+                                subItem.SupplementaryGoodsQuantity.Equals(d2.SupplementaryGoodsQuantity)));
+                            if (mSubItem != null)
                             {
-                                s.g40.List.Remove(subItem);
+                                s.g40.List.Remove(mSubItem);
                             }
-                            remlist.Add(subItem);
+                            remlist.Add((DocG40)item);
                         }
                     }
                     finally
@@ -558,7 +559,7 @@ namespace Broker.GTD
                 var path = new System.Windows.Forms.SaveFileDialog()
                 {
                     Filter = "*.xlsx|*.xlsx",
-                    FileName = $"DT_{DateTime.Now.ToString("yyyyMMdd-HHmmssfff")} - гр 40 товара №{((GTDGoody)DataSource?.MainObject)?.GoodyNum}"
+                    FileName = $"DT_{DateTime.Now.ToString("yyyyMMdd-HHmmssfff")} - гр 40 товара №{(DataSource?.MainObject as GTDGoody)?.GoodyNum}"
                 };
 
                 if (path.ShowDialog() != System.Windows.Forms.DialogResult.OK)
