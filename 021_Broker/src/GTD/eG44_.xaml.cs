@@ -439,7 +439,7 @@ namespace Broker.GTD
                                 {
                                     // Rows are copied per goody; adding tmplist items directly
                                     // would share one object between goodys.
-                                    G44_Data temp = new G44_Data(DataSource);
+                                    G44_Data temp = new G44_Data(goody);
                                     temp.Assign(item);
                                     goody.g44.List.Add(temp);
                                 }
@@ -820,7 +820,7 @@ namespace Broker.GTD
                     {
                         if (s.ID != (DataSource.MainObject as GTDGoody)?.ID) // Пропустить себя
                         {
-                            G44_Data newdata = new G44_Data(DataSource.MainObject);
+                            G44_Data newdata = new G44_Data(s);
 
                             // IsLoaded is false during Assign so the copied values do not trigger
                             // row change logic. It is set back to true before the row is added.
@@ -863,7 +863,7 @@ namespace Broker.GTD
                     {
                         if (s.ID != (DataSource.MainObject as GTDGoody)?.ID) // Пропустить себя
                         {
-                            G44_Data newdata = new G44_Data(DataSource.MainObject);
+                            G44_Data newdata = new G44_Data(s);
 
                             newdata.IsLoaded = false;
 
