@@ -17,9 +17,7 @@ namespace Broker.GTD
         public UIElement DefaultElement { get { return eOrganizationName; } }
         public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register("DataSource", typeof(G50_OrgData), typeof(eG50Org), new PropertyMetadata(DataSourceChnaged));
         /// <summary>
-        /// Static: it holds whichever instance last received a DataSource, and data_PropertyChanged
-        /// and Redraw act on that instance, so with two panels alive a change in one data object
-        /// updates the other panel.
+        /// Static: it holds whichever instance last received a DataSource.
         /// </summary>
         private static eG50Org fThis;
 
@@ -35,8 +33,8 @@ namespace Broker.GTD
                 // Detach from the previous object before subscribing to the new one; otherwise the
                 // old object would keep raising IsOrganization changes into this panel.
                 if ((e.OldValue != null) && (e.OldValue is G50_OrgData))
-                    ((G50_OrgData)e.OldValue).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(data_PropertyChanged);
-                data.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(data_PropertyChanged);
+                    ((G50_OrgData)e.OldValue).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(ign.data_PropertyChanged);
+                data.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ign.data_PropertyChanged);
                 // The radio buttons are set directly rather than bound, and setting IsChecked
                 // raises Checked, which runs rbOrg_Checked and writes IsOrganization back to data.
                 ign.rbOrg.IsChecked = data.IsOrganization;
@@ -140,8 +138,9 @@ namespace Broker.GTD
         /// Only IsOrganization is handled here; every other field reaches the editors through the
         /// two-way bindings.
         /// </summary>
-        private static void data_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void data_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            eG50Org fThis = this;
             if (e.PropertyName == "IsOrganization")
             {
                 fThis.rbOrg.IsChecked = fThis.DataSource.IsOrganization;
@@ -182,6 +181,7 @@ namespace Broker.GTD
         /// </summary>
         private void Redraw()
         {
+            eG50Org fThis = this;
             if (fThis.DataSource.IsOrganization)
                 fThis.eIdentityCard.Visibility = Visibility.Collapsed;
             else
