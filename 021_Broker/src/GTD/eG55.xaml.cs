@@ -82,6 +82,7 @@ namespace Broker.GTD
         public eG55(object dataSource)
         {
             InitializeComponent();
+            SetValue(DataSourceProperty, dataSource);
         }
 
         private void button1_Click(object sender, RoutedEventArgs e)
