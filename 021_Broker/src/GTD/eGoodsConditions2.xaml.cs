@@ -146,16 +146,6 @@ namespace Broker.GTD
                 };
                 thisControl.eDescription.SetBinding(DevExpress.Xpf.Editors.TextEdit.EditValueProperty, bind);
 
-                // Every new DataSource gets its place, organization name, short name, addresses,
-                // ITN and identity card emptied as soon as it is attached, before the quantity and
-                // remaining bindings are set.
-                dataSource.AddressPlace.Clear();
-                dataSource.OrganizationName = "";
-                dataSource.ShortName = "";
-                dataSource.AddressOrganization.Clear();
-                dataSource.ITN.Clear();
-                dataSource.IdentityCard.Clear();
-
                 bind = new Binding("GoodsQuantity")
                 {
                     Source = dataSource,
