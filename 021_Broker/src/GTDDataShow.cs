@@ -68,7 +68,10 @@ namespace Broker
                 return;
             }
 
+            var previousData = fMainForm.Data;
             fMainForm.NewGtd(false);
+            if (fMainForm.Data == null || ReferenceEquals(fMainForm.Data, previousData))
+                return;
             fMainForm.SetResolution(createDeclaration.IntResolution);
         }
 
@@ -308,7 +311,7 @@ namespace Broker
                                 if (string.IsNullOrEmpty(item.G9_STR))
                                     command += "UPDATE DBO.GTD SET G9_STR = XmlProperties.query('/g9/StringValue').value('/','nvarchar(1000)') WHERE ID = @ID ";
                                 if (string.IsNullOrEmpty(item.IIN))
-                                    command += "UPDATE DBO.GTD SET IIN = XmlProperties.query('/g50_g54/IIN').value('/','nvarchar(10)') WHERE ID = @ID ";
+                                    command += "UPDATE DBO.GTD SET IIN = XmlProperties.query('/g50_g54/IIN').value('/','nvarchar(12)') WHERE ID = @ID ";
                                 // This ReportDate UPDATE has no ID filter, so every pass of the
                                 // loop sets ReportDate from GTDDate for all rows where it is NULL,
                                 // not just the current one.
@@ -366,7 +369,7 @@ SELECT G7_STR, G9_STR, IIN, ReportDate from GTD WHERE ID = @ID
                         }
                     }
                     catch { }
-                }, TaskContinuationOptions.ExecuteSynchronously);
+                }, TaskScheduler.FromCurrentSynchronizationContext());
 
         }
 
