@@ -614,7 +614,7 @@ namespace Broker
         {
             // When the free-of-charge flag changes, the cost mode is reapplied, because in
             // Auto_G54 that flag decides whether graph 22 can be edited.
-            if (e.PropertyName == "IsG42Gratis")
+            if (e.PropertyName == "IsG42Gratis" && this.DataSource.TableCosts != null)
             {
                 this.TableCosts_PropertyChanged(null, new PropertyChangedEventArgs("CalcCostMode"));
             }
@@ -1089,8 +1089,8 @@ namespace Broker
             }
 
             FrameworkElement fe = (FrameworkElement)Keyboard.FocusedElement;
-            // The active-layer check compares with eG30, while Open30 creates eG30_2.
-            if (fe == g30 && fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.eG30))
+            // The active-layer check compares with eG30_2, the form Open30 creates.
+            if (fe == g30 && fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.eG30_2))
             {
                 Open30();
                 return;
