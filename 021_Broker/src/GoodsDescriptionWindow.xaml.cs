@@ -59,10 +59,8 @@ namespace Broker
 			if (info == null)
 				return;
 
-			// Throws if MainObject.MainObject is not a GTD, since the cast result is used without
-			// a null check.
-			var gtd = (DataSource.MainObject.MainObject as BrokerDataClasses.GTD);
-			AppData.Dictionarys.GetDictionary(ServiceClassifierType.GTDEdIzm, new object[] { gtd.gA.Date }).Exec(info.Unit, null);
+			// The document's date is found as in edIzm_click, so an owner other than a GTD works too.
+			AppData.Dictionarys.GetDictionary(ServiceClassifierType.GTDEdIzm, new object[] { GTDService.GetDocumentDate(DataSource) }).Exec(info.Unit, null);
 		}
 
 		private void eCodeEdIzm_Loaded(object sender, RoutedEventArgs e)
