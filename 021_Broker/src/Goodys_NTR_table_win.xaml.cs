@@ -425,6 +425,7 @@ namespace Broker
                     {
                         s.IsSelected = false;
                     });
+                    g.GtdGoody.RestrictionSign_lorlavio = "";
                 }
                 g.isworking = false;
             }
