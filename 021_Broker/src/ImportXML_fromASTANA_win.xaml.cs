@@ -59,7 +59,8 @@ namespace Broker
 
             XNamespace ns2 = "urn:customs.ru:CUESADCommonAggregateTypesCust:5.12.0";
 
-            records = doc.Element(ns + "ESADout_CU").Element(ns + "ESADout_CUGoodsShipment").Elements(ns + "ESADout_CUGoods").ToList();
+            records = doc.Element(ns + "ESADout_CU")?.Element(ns + "ESADout_CUGoodsShipment")?.Elements(ns + "ESADout_CUGoods").ToList();
+            if (records == null) { listErrors.Add("В файле не найден список товаров! Импорт данных прерван"); return listErrors; }
 
                 // A count mismatch stops the import before any goods item is touched, so the
                 // declaration is left unchanged.
