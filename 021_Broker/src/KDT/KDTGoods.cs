@@ -55,6 +55,11 @@ namespace Broker.KDT
                     return;
                 fData = value;
                 fData.Goodys.ListChanged += new ListChangedEventHandler(Goodys_ListChanged);
+                if (fGoodyIndex > fData.Goodys.Count)
+                {
+                    fGoodyIndex = 2;
+                    DoPropertyChange("GoodyIndex");
+                }
                 DoPropertyChange("GoodyCount");
                 DoLink();
                 FillComboGoodyNums();
@@ -341,9 +346,9 @@ namespace Broker.KDT
         {
             if (fData.ListGoodys.Count > 0)
             {
-                for (int i = 1; i <= fData.ListGoodys.Count; i++)
+                for (int i = 0; i < fData.ListGoodys.Count; i++)
                 {
-                    if (fData.Goodys[GoodyIndex].g33 == fData.ListGoodys[i].g33)
+                    if (fData.Goodys[GoodyIndex - 1].g33 == fData.ListGoodys[i].g33)
                     {
                         MessageBox.Show("Есть список для товара. Включить?", "Внимание!");
                     }
