@@ -354,7 +354,7 @@ namespace Broker.KDT
                 fData.DoChangeTotalGoody(g.TotalGoodyID);
                 this.fData.ListGoodys.RemoveAt(GoodyIndex - 1);
                 DataSource.CalcSumListGoodys(g.TotalGoodyID);
-                if (fData.ListGoodys.Count == 1)
+                if (fData.ListGoodys.Count == 0)
                 {
                     FrameworkElement parent = this.Parent as FrameworkElement;
                     while (parent != null)
@@ -379,6 +379,7 @@ namespace Broker.KDT
                     GoodyIndex = i - 1;
                     return;
                 }
+                GoodyIndex = 1;
             }
         }
     }
