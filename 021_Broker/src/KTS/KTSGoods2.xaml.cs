@@ -29,6 +29,7 @@ namespace Broker.KTS
 
         public KTSGoods2()
         {
+            fThis = this;
             InitializeComponent();
             // G33PrintC picks which sign editor is shown as disabled: g33_2_2 when it is off,
             // CB_g33_2_2 when it is on. TryFindResource yields null if the style is missing.
@@ -66,13 +67,13 @@ namespace Broker.KTS
             set => SetValue(DataSourceProperty, value);
         }
 
-        static KTSGoods2 fThis;
+        KTSGoods2 fThis;
 
         private static void DataSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            // This static field is shared by every instance and holds the control whose DataSource
-            // was set last; DoObespech and DoLinkGoody act on it rather than on this.
-            fThis = sender as KTSGoods2;
+            // This local holds the control whose DataSource was set; DoObespech and DoLinkGoody
+            // act on that control's own editors.
+            var fThis = sender as KTSGoods2;
             var data = (KTS2)e.NewValue;
             if (data == null || fThis == null)
                 return;
@@ -477,7 +478,7 @@ namespace Broker.KTS
                 FrameworkElement el = (FrameworkElement)Keyboard.FocusedElement;
                 if (el == g44)
                 {
-                    if (fLayerManager.ActiveLayer.GetType() != typeof(eG44))
+                    if (fLayerManager.ActiveLayer.GetType() != typeof(eG44_) && fLayerManager.ActiveLayer.GetType() != typeof(GTD.R2.G44Components.eG44_R2))
                         Open44();
                 }
             }
