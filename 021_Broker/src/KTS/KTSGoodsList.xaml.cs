@@ -66,7 +66,7 @@ namespace Broker.KTS
             DependencyPropertyChangedEventArgs e)
         {
             // fThis is static, so it holds the control whose DataSource was set last. DoObespech
-            // and DoLinkGoody style and bind the editors through fThis rather than this.
+            // and DoLinkGoody style and bind the editors of their own instance.
             fThis = sender as KTSGoodsList;
             KTS2 newValue = e.NewValue as KTS2;
 
@@ -104,8 +104,8 @@ namespace Broker.KTS
         }
         public void DoObespech()
         {
-            Style notObespechStyle = (Style)fThis.FindResource("NumericEditDisable");
-            Style obespechStyle = (Style)fThis.FindResource("GTDTextEdit");
+            Style notObespechStyle = (Style)this.FindResource("NumericEditDisable");
+            Style obespechStyle = (Style)this.FindResource("GTDTextEdit");
             // Without obespech, the previous customs cost in g45_2 is shown with the disabled
             // style.
             if (!DataSource.IsObespech)
@@ -261,6 +261,7 @@ namespace Broker.KTS
         /// <param name="goody">Текущий Товар</param>
         private void DoLinkGoody(KTSGoody2 goody)
         {
+            KTSGoodsList fThis = this;
             PrintTemplate RepotPrintTemplate = AppData.Report.GetTemplate(15);
 
             Binding b = new Binding("TypeCorrect");
@@ -567,8 +568,8 @@ namespace Broker.KTS
 
             // The editor layer opens 10 px inside the border of box 44. g44 is passed as the
             // element tied to the layer.
-            fLayerManager.AddLayer((int)borderG44.GetValue(Canvas.LeftProperty) + 10,
-                                         (int)borderG44.GetValue(Canvas.TopProperty) + 10, e, g44);
+            fLayerManager.AddLayer((int)(double)borderG44.GetValue(Canvas.LeftProperty) + 10,
+                                         (int)(double)borderG44.GetValue(Canvas.TopProperty) + 10, e, g44);
             FocusManager.SetFocusedElement(FocusManager.GetFocusScope(e), e.ePresentedDocumentModeCode);
         }
 
@@ -584,8 +585,8 @@ namespace Broker.KTS
             b.Mode = BindingMode.OneWay;
             e.SetBinding(Broker.GTD.R2.G44Components.eG44_R2.DataSourceProperty, b);
 
-            fLayerManager.AddLayer((int)borderG44.GetValue(Canvas.LeftProperty) + 10,
-                                         (int)borderG44.GetValue(Canvas.TopProperty) + 10, e, g44);
+            fLayerManager.AddLayer((int)(double)borderG44.GetValue(Canvas.LeftProperty) + 10,
+                                         (int)(double)borderG44.GetValue(Canvas.TopProperty) + 10, e, g44);
             FocusManager.SetFocusedElement(FocusManager.GetFocusScope(e), e.ePresentedDocumentModeCode);
         }
 
@@ -605,7 +606,7 @@ namespace Broker.KTS
             }
 
             FrameworkElement f = (FrameworkElement)Keyboard.FocusedElement;
-            if ((f == g44) && (fLayerManager.ActiveLayer.GetType() != typeof(eG44)))
+            if ((f == g44) && (fLayerManager.ActiveLayer.GetType() != typeof(eG44_)) && (fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.R2.G44Components.eG44_R2)))
             {
                 Open44();
             }
@@ -628,8 +629,8 @@ namespace Broker.KTS
             b.Mode = BindingMode.OneWay;
             e.SetBinding(Broker.GTD.eG31.DataSourceProperty, b);
 
-            LayerManager.AddLayer((int)borderG31.GetValue(Canvas.LeftProperty) + 10,
-                                         (int)borderG31.GetValue(Canvas.TopProperty) + 10, e, g31);
+            LayerManager.AddLayer((int)(double)borderG31.GetValue(Canvas.LeftProperty) + 10,
+                                         (int)(double)borderG31.GetValue(Canvas.TopProperty) + 10, e, g31);
             FocusManager.SetFocusedElement(FocusManager.GetFocusScope(e), e.eGoodsGroupDescription);
         }
 
@@ -696,8 +697,8 @@ namespace Broker.KTS
             e.SetBinding(eG43.DataSourceProperty, b);
 
             // The layer is shifted 100 px to the left of the box 43 border.
-            fLayerManager.AddLayer((int)borderG43.GetValue(Canvas.LeftProperty) + 10-100,
-                                    (int)borderG43.GetValue(Canvas.TopProperty) + 10, e, g43_1);
+            fLayerManager.AddLayer((int)(double)borderG43.GetValue(Canvas.LeftProperty) + 10-100,
+                                    (int)(double)borderG43.GetValue(Canvas.TopProperty) + 10, e, g43_1);
             FocusManager.SetFocusedElement(FocusManager.GetFocusScope(e), e.eCodeM);
         }
 
