@@ -992,9 +992,9 @@ namespace Broker.KTS
             else
             {
                 FrameworkElement fe = (FrameworkElement)Keyboard.FocusedElement;
-                // Only the eG44 type is checked here, while Open44 creates eG44_ or eG44_R2. An
-                // active field-44 layer therefore does not block this condition.
-                if (fe == g44 && fLayerManager.ActiveLayer.GetType() != typeof(eG44))
+                // Both types that Open44 creates, eG44_ and eG44_R2, are checked here. An active
+                // field-44 layer therefore blocks this condition.
+                if (fe == g44 && fLayerManager.ActiveLayer.GetType() != typeof(eG44_) && fLayerManager.ActiveLayer.GetType() != typeof(GTD.R2.G44Components.eG44_R2))
                 {
                     Open44();
                 }
