@@ -349,7 +349,7 @@ public int GetMaxZIndex()
                         if (min == -1)
                             fLayers[fLayers.Count - 1].TabIndexes.Add(new Layer.cmp() {element = (Control) child});
                         if (((Control) child).TabIndex > min || min == -1)
-                            ((Control) child).TabIndex += Inc;
+                            ((Control) child).TabIndex = (int) Math.Min((long) ((Control) child).TabIndex + Inc, int.MaxValue);
                     }
                     SetTabIndex(child, Inc, min);
                 }
@@ -517,7 +517,7 @@ public int GetMaxZIndex()
 
 
         /// <summary>
-        /// Removes canvas children with a Z-index at or above Index. fLayers is left as it is.
+        /// Removes canvas children with a Z-index at or above Index, and the layers that held them.
         /// </summary>
         public void DeleteLayer(int Index)
         {
@@ -535,6 +535,8 @@ public int GetMaxZIndex()
                 else
                     i++;
             }
+            while (fLayers.Count > 0 && fLayers.Count >= Index)
+                fLayers.RemoveAt(fLayers.Count - 1);
             DoAfterDelete();
         }
 
