@@ -325,6 +325,8 @@ namespace Broker
 						var page = (KDT.KDTGoods)info.UC;
 						Goody = (KDTGoody)fKDT.Goodys[page.GoodyIndex - 1];
 						break;
+					default:
+						return;
 				}
 				if (Goody.IsTotalGoody)
 				{
@@ -357,7 +359,11 @@ namespace Broker
 									// The item has already been removed from Goodys. One remaining
 									// goods item means the goods page is no longer needed.
 									if (fKDT.Goodys.Count == 1)
-										Tabs.Items.Remove(Tabs.SelectedItem);
+									{
+										var goodsTab = Tabs.Items.OfType<DXTabItem>().FirstOrDefault(t => (t.Tag as PageInfo)?.Type == PageInfo.PageType.KDTGoodys);
+										if (goodsTab != null)
+											Tabs.Items.Remove(goodsTab);
+									}
 									if (needOpenListGoodys)
 									{
 										OpenKDTListGoodys();
@@ -392,6 +398,8 @@ namespace Broker
 						var page = (Broker.KDTKTS.KDTGoods)info.UC;
 						Goody = (KDTKTSGoody)fKdtkts.Goodys[page.GoodyIndex - 1];
 						break;
+					default:
+						return;
 				}
 				if (Goody.IsTotalGoody)
 				{
@@ -414,7 +422,11 @@ namespace Broker
 									fKdtkts.Goodys.Remove(Goody);
 									fKdtkts.CalcSumListGoodys(id);
 									if (fKdtkts.Goodys.Count == 1)
-										Tabs.Items.Remove(Tabs.SelectedItem);
+									{
+										var goodsTab = Tabs.Items.OfType<DXTabItem>().FirstOrDefault(t => (t.Tag as PageInfo)?.Type == PageInfo.PageType.KDTKTSGoodys);
+										if (goodsTab != null)
+											Tabs.Items.Remove(goodsTab);
+									}
 									if (needOpenListGoodys)
 									{
 										OpenKDTKTSListGoodys();
