@@ -227,6 +227,7 @@ namespace Broker
             if (resultCode != -1)
             {
                 Mouse.OverrideCursor = Cursors.Wait;
+                bool warningDeclined = false;
                 try
                 {
                     if (resultCode == 1)
@@ -237,7 +238,10 @@ namespace Broker
                         Mouse.OverrideCursor = Cursors.Arrow;
 
                         if (new WarningImportElCopyWindow { Owner = this }.ShowDialog() != true)
+                        {
+                            warningDeclined = true;
                             return;
+                        }
 
                         Mouse.OverrideCursor = Cursors.Wait;
 
@@ -287,9 +291,9 @@ namespace Broker
                 finally
                 {
                     Mouse.OverrideCursor = Cursors.Arrow;
-                    // This runs even when the user declined the warning. In that case the
-                    // resolution is still applied to whatever document is currently open.
-                    if (resultCode != 3)
+                    // This is skipped when the user declined the warning, so the open
+                    // document keeps its resolution.
+                    if (resultCode != 3 && !warningDeclined)
                     {
                         SetResolution(documentCreationResult.IntResolution);
                         ApplyIpoRegistryDefaultsForKeden(fData);
@@ -772,7 +776,7 @@ namespace Broker
         /// Moves the current goods item into the summary list of a matching total item. A match
         /// needs the same code, additional code (two empty codes count as equal), column 34, all
         /// rate codes in column 36, and the combined-duty flag. Tabs other than the main form or
-        /// goods list leave g72Goody null.
+        /// goods list are ignored.
         /// </summary>
         private void bListInTD_ItemClick(object sender, ItemClickEventArgs e)
         {
@@ -799,6 +803,8 @@ namespace Broker
                 case PageInfo.PageType.GTDGoodys:
                     g72Goody = fData.Goodys[((GTDGoods)tapInfo.UC).GoodyIndex - 1];
                     break;
+                default:
+                    return;
             }
 
             if (g72Goody.IsTotalGoody)
@@ -847,10 +853,13 @@ namespace Broker
                         fData.CalcSumListGoodys(totalGoodId);
 
                         // When only one main goods item remains, the goods-list tab is no longer
-                        // needed, so the selected tab is closed.
+                        // needed, so that tab is closed.
                         if (fData.Goodys.Count == 1)
                         {
-                            Tabs.Items.Remove(Tabs.SelectedItem);
+                            var goodsTab = Tabs.Items.OfType<DevExpress.Xpf.Core.DXTabItem>()
+                                .FirstOrDefault(t => (t.Tag as PageInfo)?.Type == PageInfo.PageType.GTDGoodys);
+                            if (goodsTab != null)
+                                Tabs.Items.Remove(goodsTab);
                         }
 
                         if (isBeginScrollOut)
