@@ -313,6 +313,8 @@ namespace Broker
         }
         private void EldocSave_buhGTM()
         {
+            if (fData == null)
+                return;
             // A declaration that is open but not yet prepared is saved first, so the report
             // reflects the current edits. A prepared declaration is exported as it is.
             if (fData != null && fData.Status != (int)GTDStatus.Prepared) //если декларация открыта и не сформирована
@@ -539,9 +541,8 @@ namespace Broker
 
         private void OpenKDTKTSTotalTableCostsDialog()
         {
-            // The Resolution is read from fData and not from fKdtkts, so a declaration must be
-            // open as well.
-            if (fData.Resolution == 2)
+            // The Resolution is read from the open KDT/KTS.
+            if (fKdtkts.Resolution == 2)
             {
                 OpenKDTKTSTotalTableCostsResolutionTwo();
             }
