@@ -192,9 +192,9 @@ namespace Broker
                     "DT_eec_" + DateTime.Now.ToString("yyyyMMdd_HHmmssfff") + ".xml")).FullName;
             }
 
-            // When a custom location is chosen, path is already absolute, so Path.Combine returns
-            // it unchanged. Otherwise it resolves to the electronic copy folder itself.
-            var saveto = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), path)).FullName;
+            // Without a custom location, the export is also copied to My Documents under the
+            // declaration number.
+            var saveto = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), fData.GetNumID() + ".xml")).FullName;
 
             var res = true;
 
@@ -223,6 +223,12 @@ namespace Broker
                 var runFLK = MessageBox.Show(this, "Запустить форматно-логический контроль?", "Внимание!", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
                 ExecFLK(FunctionsID.GTDВыгрузка, ELTemplateID.GTD, text, fData, false, "", null, ElDocExport.ErrorList, !runFLK,
                     false, false, false);
+            }
+
+            if (!isSaveToCustomLocation && File.Exists(toSaveFile))
+            {
+                try { File.Copy(toSaveFile, saveto, true); }
+                catch { }
             }
 
             MessageBox.Show($"Файл сформирован в папке \n{(isSaveToCustomLocation ? path : @"Мои документы\" + fData.GetNumID() + @".xml""")}", "", 
@@ -337,7 +343,7 @@ namespace Broker
                             if (goodysCount <= 0)
                                 break;
                             goodysCount--;
-                            good.MainObject = fData;
+                            gd.MainObject = fData;
                             gd.g37.Assign(fData.Goodys[0].g37);
                             gd.ID = Guid.NewGuid();
                             gd.TotalGoodyID = good.ID;
