@@ -42,6 +42,8 @@ namespace Broker
         {
             // Saving is skipped when Status is 2; otherwise everything is saved so the report is
             // built from saved data.
+            if (fData == null)
+                return;
             if (fData != null && fData.Status != 2)
             {
                 bSaveAll_ItemClick(null, null);
