@@ -459,9 +459,12 @@ namespace Broker
 				{
 					SaveGTD(false, true);
 					SaveDTS();
-					// fData is dereferenced here, so this path expects a DT to be open; the fData
-					// == null branch below cannot be reached without an error first.
-					fKTS.OwnerID = fData.ID;
+					// The KTS is linked to the DT only when one is open; otherwise its existing
+					// OwnerID is kept for the fData == null branch below.
+					if (fData != null)
+					{
+						fKTS.OwnerID = fData.ID;
+					}
 					fKTS.BuilXmlProperties();
 					fKTS.Save();
 				}
@@ -803,7 +806,7 @@ namespace Broker
 				// check or an OwnerID update.
 				if (fDTS.Owner == 1)
 				{
-					if (fData.ID == Guid.Empty)
+					if (fData != null && fData.ID == Guid.Empty)
 					{
 						if (MessageBox.Show("Для сохранения ДТС, необходимо сначало сохранить ДТ!\r\nСохранить ДТ и ДТС?", "Внимание!", MessageBoxButton.YesNoCancel, MessageBoxImage.Question) ==
 							MessageBoxResult.Yes)
@@ -818,8 +821,8 @@ namespace Broker
 							return;
 						}
 					}
-					// fDataID is used when no DT object is loaded. The DT ID check above reads
-					// fData directly, though.
+					// fDataID is used when no DT object is loaded. The DT ID check above is
+					// skipped in that case.
 					fDTS.OwnerID = fData == null ? fDataID : fData.ID;
 				}
 				// msgShowed tells the relation save that the DT was just saved as part of this
