@@ -898,7 +898,10 @@ namespace Broker
 			// Focus is committed only after the creation dialog succeeds. NewGtd can still stop at
 			// its own save prompt.
 			SaveFocusedElement();
+			var previousData = fData;
 			NewGtd();
+			if (fData == null || ReferenceEquals(fData, previousData))
+				return;
 			// The resolution chosen in the dialog is applied after the new GTD and its tabs exist.
 			SetResolution(result.IntResolution);
 		}
