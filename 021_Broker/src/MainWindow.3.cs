@@ -110,26 +110,27 @@ namespace Broker
                 if (file.HasKTS)
                 {
                     fKTS = file.GetKTS(fData.CurrencyList, this);
-                    // If the KTS has fewer goods than the declaration, the method returns at once.
-                    // The KDT and PGC parts of the file are then not loaded, and the tab reset and
-                    // RefreshStateButtons at the end are skipped.
-                    if (fKTS.Goodys.Count < fData.Goodys.Count) return;
-
-                    SetReferenceKTS();
-                    DoLinkSavingHandlers(fKTS);
-                    fKTSAutoSaver.Start(fKTS);
-
-
-                    OpenKTSMain();
-                    if (fKTS.Goodys.Count > 1)
+                    // If the KTS has fewer goods than the declaration, it is not opened. The KDT
+                    // and PGC parts of the file are still loaded.
+                    if (fKTS.Goodys.Count < fData.Goodys.Count) fKTS = null;
+                    else
                     {
-                        OpenKTSGoody(false);
+                        SetReferenceKTS();
+                        DoLinkSavingHandlers(fKTS);
+                        fKTSAutoSaver.Start(fKTS);
+
+
+                        OpenKTSMain();
+                        if (fKTS.Goodys.Count > 1)
+                        {
+                            OpenKTSGoody(false);
+                        }
+                        if (fKTS.ListGoodys.Count > 0)
+                        {
+                            OpenKTSListGoodys();
+                        }
+                        OpenKTSTabelFromWin();
                     }
-                    if (fKTS.ListGoodys.Count > 0)
-                    {
-                        OpenKTSListGoodys();
-                    }
-                    OpenKTSTabelFromWin();
                 }
 
                 if (file.HasKDT)
