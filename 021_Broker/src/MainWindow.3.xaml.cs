@@ -238,6 +238,7 @@ namespace Broker
       // item supports VTO, and only if that warning is enabled in print settings.
       if (!isPGC
         && AppData.Properties.PrintProperty.ShowMsg_VTOgoodys
+        && fData != null
         && fData.Regime.Direction == Direction.Export
         && fData.Regime.RegimeCode == "40"
         && fData.Goodys.Any(s => s.IsSupportVTO()))
@@ -794,7 +795,11 @@ namespace Broker
         // A silent save skips the question; read-only documents always go through the dialog path.
         if (showdialog == false && fData.IsReadOnly == false)
         {
-          SaveGTDWithCloud(true, allowCloud);
+          if (!SaveService.SaveProtected(fData, this))
+            return MessageBoxResult.Cancel;
+          BrokerDataClasses.AppData.LastDocumentsList.Record(fData);
+          if (allowCloud && !fData.IsReadOnly)
+            SaveGTDToCloud();
           fGTDAutoSaver.ClearAutoSaveData();
           return MessageBoxResult.Yes;
         }
