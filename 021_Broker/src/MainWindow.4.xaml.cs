@@ -32,7 +32,7 @@ namespace Broker
             // does not implement IDocStart.
             foreach (DXTabItem item in Tabs.Items)
             {
-                if ((item.Tag as PageInfo).Type == PageInfo.PageType.StartPage)
+                if ((item.Tag as PageInfo)?.Type == PageInfo.PageType.StartPage)
                 {
                     if (!(item.Content is IDocStart start)) break;
                     start.SaveGridState();
@@ -98,7 +98,7 @@ namespace Broker
             }
             foreach (DXTabItem item in Tabs.Items)
             {
-                if ((item.Tag as PageInfo).Type == PageInfo.PageType.StartPage)
+                if ((item.Tag as PageInfo)?.Type == PageInfo.PageType.StartPage)
                 {
                     if (!(item.Content is IDocStart start)) break;
                     start.ResetGridState();
