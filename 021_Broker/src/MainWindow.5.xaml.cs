@@ -264,7 +264,7 @@ namespace Broker
                     if (!_isNeedSave && fKDT != null)
                     {
                         fKDT.BuildXmlProperties();
-                        isNeedBuildXmlKDT = false;
+                        isNeedBuildXmlKDT = fKdtkts != null;
                         _isNeedSave = fKDT.IsNeedSave();
 
                         if (largeDoc)
