@@ -413,14 +413,19 @@ namespace Broker
                 // template. Type 2 is used for ordinary declarations.
                 fData.fDocTypeID = 1000;
                 fData.Comment = w.Value;
-                fData.BuildXmlProperties();
-                fData.Save();
-
-                fData.fDocTypeID = docTypeId;
-                fData.ID = fDataID = id;
-                fData.NumID = numIdSaved;
-                fData.Comment = commentSaved;
-                fData.Status = status;
+                try
+                {
+                    fData.BuildXmlProperties();
+                    fData.Save();
+                }
+                finally
+                {
+                    fData.fDocTypeID = docTypeId;
+                    fData.ID = fDataID = id;
+                    fData.NumID = numIdSaved;
+                    fData.Comment = commentSaved;
+                    fData.Status = status;
+                }
                 MessageBox.Show(this, "Декларация доступна в списке шаблонов.", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
