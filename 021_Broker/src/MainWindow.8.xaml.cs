@@ -319,10 +319,12 @@ namespace Broker
                 ws.Cell(index, 38).Value = fData.Goodys[j].g46.ToString() != null
                     ? fData.Goodys[j].g46.ToString()
                     : "";
-                // sum builds up across the item's g47 entries. Every import duty entry (mode
-                // starting with "2") adds to it, and column 41 or 50 is overwritten with the
-                // running total. Example: duties of 100 and 50 leave "150".
+                // sum builds up across the item's collected import duty entries (mode starting
+                // with "2"), and sumConditional across the conditionally accrued ones. Column 41
+                // or 50 is overwritten with its own running total. Example: duties of 100 and 50
+                // leave "150".
                 decimal sum = 0;   //Для расчета пошлин.
+                decimal sumConditional = 0;
                 for (int y = 0; y < fData.Goodys[j].g47.List.Count; y++)
                     if (!String.IsNullOrEmpty(fData.Goodys[j].g47.List[y].PaymentModeCode))
                     {
@@ -351,9 +353,9 @@ namespace Broker
                                 if (fData.Goodys[j].g47.List[y].PaymentModeCode[0].ToString() == "2")
                                 {
                                     sum += fData.Goodys[j].g47.List[y].PaymentAmount;
-                                    // This running sum is shared with column 50. Collected and
-                                    // conditionally accrued import duties of one item are added
-                                    // together into whichever column is written last.
+                                    // This running sum covers collected import duties only.
+                                    // Conditionally accrued import duties are totalled
+                                    // separately for column 50.
                                     ws.Cell(index, 41).Value = sum.ToString();
                                     ws.Cell(index, 43).Value =
                                         fData.Goodys[j].g47.List[y].RateDisplayed.ToString() != null
@@ -377,8 +379,8 @@ namespace Broker
 
                                 if (fData.Goodys[j].g47.List[y].PaymentModeCode[0].ToString() == "2")
                                 {
-                                    sum += fData.Goodys[j].g47.List[y].PaymentAmount;
-                                    ws.Cell(index, 50).Value = sum.ToString();
+                                    sumConditional += fData.Goodys[j].g47.List[y].PaymentAmount;
+                                    ws.Cell(index, 50).Value = sumConditional.ToString();
                                 }
                             }
                             # endregion ОП,УН,ЗН
