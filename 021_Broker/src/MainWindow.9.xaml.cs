@@ -745,12 +745,9 @@ namespace Broker
 
 		private async void bListGoodysKDT_ItemClick(object sender, ItemClickEventArgs e)
 		{
-			// With no list goods there is nothing to group or ungroup. With more than one goods
+			// With no list goods, grouping is offered. With list goods and more than one goods
 			// item, the only action offered is to convert the lists back into additional names.
-			if (fKDT.ListGoodys.Count == 0)
-				return;
-
-			if (fKDT.GoodysCount > 1)
+			if (fKDT.ListGoodys.Count > 0 && fKDT.GoodysCount > 1)
 			{
 				if (MessageBox.Show(this, "Преобразовать списки в доп. наименования?", "Внимание!", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 				{
