@@ -241,7 +241,7 @@ namespace Broker
             // When a bookkeeping electronic copy is being made, or when only electronic checks are
             // requested, the template checks are skipped. An empty list is used so that later
             // steps can still append to it.
-            if ((!fData.El_IsMakingBuhReportElCopy) && (!execElFLKOnly))
+            if ((fData == null || !fData.El_IsMakingBuhReportElCopy) && (!execElFLKOnly))
                 temp2 = AppData.ELFLK.Exec((int)tId, XMLValue);
             else
                 temp2 = new BindingList<ELFunctionResult>();
@@ -340,7 +340,7 @@ namespace Broker
             // settings.
             string templatePath = isCloudFLK ? FileUtils.GetPath() + (fData.Resolution == 2 ? ResolveElDocXmlTemplateNameR2() : "Templates\\DT_5_12_0_asycuda.xml") : AppData.Properties.TransitionPeriodProperty.GetPathDT();
             
-            CommonLib.Services.Metrics.Inc(((fData.Resolution == 2) ? "dt_tools_flk_r2" : "dt_tools_flk"));
+            CommonLib.Services.Metrics.Inc(((fData != null && fData.Resolution == 2) ? "dt_tools_flk_r2" : "dt_tools_flk"));
             switch (pi.Type)
             {
                 case PageInfo.PageType.GTDMain:
