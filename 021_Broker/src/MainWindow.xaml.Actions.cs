@@ -139,6 +139,10 @@ namespace Broker {
             var isauto = fData.AutoCalcG47;
 
             try {
+                var resultT = BrokerDataClasses.Service.GTDService.IsDTElCopy(d.FileName);
+                if (resultT == -1)
+                    return;
+
                 // Clear the goods lists and the total flags first, because the imported goods
                 // replace the current items.
                 fData.ListGoodys.Clear();
@@ -158,7 +162,6 @@ namespace Broker {
 
                 // A result of -1 skips the import. A result of 1 or 2 chooses which importer reads
                 // the file.
-                var resultT = BrokerDataClasses.Service.GTDService.IsDTElCopy(d.FileName);
                 if (resultT != -1) {
                     Mouse.OverrideCursor = Cursors.Wait;
                     try {
@@ -376,7 +379,7 @@ namespace Broker {
 
             // Rates are recalculated after column 44 changes only when G47 is calculated
             // automatically.
-            bool g44RecalcNeeded = chkG44 ? (fData?.AutoCalcG47 == true) : false;
+            bool g44RecalcNeeded = chkG44 ? (_data?.AutoCalcG47 == true) : false;
             // Caches, per column 33 code, whether that code has rates, so the lookup runs once per
             // code.
             var g44RateCalculationCache = g44RecalcNeeded
