@@ -344,9 +344,11 @@ namespace Broker
             foreach (DXTabItem item in Tabs.Items)
                 if ((item.Tag as PageInfo).Type == PageInfo.PageType.DTS2)
                 {
-                    // This sets the page as the tab's direct content, in place of the ScrollViewer
-                    // built when the tab was first created.
-                    item.Content = page;
+                    // This puts the page into the ScrollViewer built when the tab was first created.
+                    if (item.Content is ScrollViewer existingViewer)
+                        existingViewer.Content = page;
+                    else
+                        item.Content = page;
                     Tabs.SelectedItem = item;
                     SetPageScale(item);
                     return;
