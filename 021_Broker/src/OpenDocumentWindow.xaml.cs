@@ -778,13 +778,13 @@ G9_str, G7_str, IIN, gtd.[ContainersDescription], DTSExists, KDTExists, PGCExist
             if (DocList?.Any() == true)
             {
                 // GTDDate is nullable here. Min and Max skip nulls, so if every row has a null
-                // date, minDate.Value throws below.
+                // date, today is used instead.
                 var minDate = DocList?.Min(s => s.GTDDate);
                 var maxDate = DocList?.Max(s => s.GTDDate);
                 if (maxDate < DateTime.Today)
                     maxDate = DateTime.Today;
-                DateEdit_EndDate.EditValue = maxDate.Value;
-                DateEdit_StrartDate.EditValue = minDate.Value;
+                DateEdit_EndDate.EditValue = maxDate ?? DateTime.Today;
+                DateEdit_StrartDate.EditValue = minDate ?? DateTime.Today;
                 return;
             }
 
