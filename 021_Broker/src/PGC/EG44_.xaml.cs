@@ -199,7 +199,7 @@ namespace Broker.PGC {
 									}
 									foreach (var s5 in l)
 									{
-										var n = new PGCG44_Data(this.DataSource);
+										var n = new PGCG44_Data(goody);
 										n.Assign(s5);
 										goody.g44.List.Add(n);
 									}
@@ -285,7 +285,7 @@ namespace Broker.PGC {
 					{
 						foreach (var item in rows.Where(obj => obj!=null && obj is PGCG44_Data))
 						{
-							var r = new PGCG44_Data(this.DataSource.MainObject);
+							var r = new PGCG44_Data(s);
 							r.IsLoaded = false;
 							r.Assign(item);
 							r.IsLoaded = true;
@@ -307,7 +307,7 @@ namespace Broker.PGC {
 				{
 					foreach (var item in rows.Where(obj => obj!=null && obj is PGCG44_Data))
 					{
-						var r = new PGCG44_Data(this.DataSource.MainObject);
+						var r = new PGCG44_Data(s);
 						r.IsLoaded = false;
 						r.Assign(item);
 						r.IsLoaded = true;
