@@ -332,9 +332,9 @@ namespace Broker.PGC
     {
       if (fData.ListGoodys.Count > 0)
       {
-        for (int i = 1; i <= fData.ListGoodys.Count; i++)
+        for (int i = 0; i < fData.ListGoodys.Count; i++)
         {
-          if (fData.Goodys[this.GoodyIndex].g33 == fData.ListGoodys[i].g33)
+          if (fData.Goodys[this.GoodyIndex - 1].g33 == fData.ListGoodys[i].g33)
             System.Windows.MessageBox.Show("Есть список для товара. Включить?", "Внимание!");
         }
       }
