@@ -587,7 +587,7 @@ namespace Broker.PGC
                     FrameworkElement f = (FrameworkElement)Keyboard.FocusedElement;
                     if (f == g44)
                     {
-                        if (fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.eG44))
+                        if (fLayerManager.ActiveLayer.GetType() != typeof(eG44_))
                             Open44();
                     }
                 }
