@@ -118,9 +118,13 @@ namespace Broker
                     break;
                 }
             // With no tab matching groupID, the first tab (the last group inserted) is selected
-            // and no filter is applied yet; the handler is attached only afterwards.
+            // and filtered here directly, since the handler is attached only afterwards.
             if (!bFound)
+            {
                 Tabs.SelectedIndex = 0;
+                if (Tabs.Items.Count > 1)
+                    SetFilter((DXTabItem)Tabs.Items[0]);
+            }
             // Attached after the initial selection so that choosing the starting tab does not run
             // SetFilter a second time.
             Tabs.SelectionChanged += Tabs_SelectionChanged;
