@@ -29,7 +29,9 @@ namespace Broker
             GoodyList.ListChanged +=CheckCount;
             foreach (var goody in _gtd.Goodys)
             {
-                GoodyList.Add(new GoodyItemTree(goody, _gtd));
+                var item = new GoodyItemTree(goody, _gtd);
+                if (item.GoodyList != null) item.GoodyList.ListChanged += CheckCount;
+                GoodyList.Add(item);
             }
 
             trw_Goodys.ItemsSource = GoodyList;
