@@ -563,6 +563,24 @@ namespace Broker
                     SendErrorWindow.ShowError("При формировании файлов возникли ошибки", ex, this);
                 }
             }
+            else if (working)
+            {
+                canseled = true;
+                hidePrintThread.Join(1000);
+                if (hidePrintThread.IsAlive)
+                {
+                    try
+                    {
+                        hidePrintThread.Abort();
+                    }
+                    catch
+                    {
+                    }
+                }
+                working = false;
+                StackPanel_wait.Visibility = Visibility.Hidden;
+                Button_send.IsEnabled = true;
+            }
         }
 
         public static void DoPdf(List<VisualPage> visualPages, string file, IProgress<double> progress = null)
@@ -1098,7 +1116,14 @@ namespace Broker
                         else
                         {
                             BrokerDataClasses.Service.GTDService.Logger.GetLogger().LogText("attempt failed... status code other than 200 was returned (took: '" + sw.ElapsedMilliseconds.ToString() + "'");
+                            isErrorDuringSend = true;
+                            return new Exception("Не удалось отправить пакет.");
                         }
+                    }
+                    else
+                    {
+                        isErrorDuringSend = true;
+                        return new Exception("Не удалось выполнить вход на сервер отправки.");
                     }
                 }
                 catch (Exception ex)
