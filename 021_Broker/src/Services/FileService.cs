@@ -177,13 +177,14 @@ namespace Broker.Services
                                     "select ID from KDT where OwnerType=@Owner and OwnerID=@OwnerID and IsDeleted=0 order by CreateDate desc",
                                     dic);
 
-                            if (cntKdt == null)
+                            if (cntKdt != null)
                             {
                                 swf.Write("<KDT>\r\n");
                                 string strKDT = (string)
                                                 MSSQLUtils.GetSingleValue(
                                                     "select XMLProperties from KDT where OwnerType=@Owner and OwnerID=@OwnerID and IsDeleted=0 order by CreateDate desc",
                                                     dic);
+                                swf.Write(strKDT);
 
                                 swf.Write("\r\n</KDT>\r\n");
                             }
@@ -208,13 +209,14 @@ namespace Broker.Services
                                     "select ID from PGC where OwnerType=@Owner and OwnerID=@OwnerID and IsDeleted=0 order by CreateDate desc",
                                     dic);
 
-                            if (cntPGC == null)
+                            if (cntPGC != null)
                             {
                                 swf.Write("<PGC>\r\n");
                                 string strPGC = (string)
                                                 MSSQLUtils.GetSingleValue(
                                                     "select XMLProperties from PGC where OwnerType=@Owner and OwnerID=@OwnerID and IsDeleted=0 order by CreateDate desc",
                                                     dic);
+                                swf.Write(strPGC);
 
                                 swf.Write("\r\n</PGC>\r\n");
                             }
