@@ -97,6 +97,7 @@ namespace Broker.SprDlg {
 			}
 			if (!eKAZ.IsChecked.Value && !eRUS.IsChecked.Value && !eBEL.IsChecked.Value && !eARM.IsChecked.Value && !eKGZ.IsChecked.Value) {
 				strBuilder.Append("Принадлежность к стране (хотя бы к одной)\n");
+				FlagError = true;
 			}
 
 			if (FlagError) {
