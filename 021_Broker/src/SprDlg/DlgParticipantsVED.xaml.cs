@@ -243,7 +243,7 @@ namespace Broker.SprDlg
             // регистрация свойства
             var metadata = new PropertyMetadata(DataSourceChnaged);
             DataSourceProperty = DependencyProperty.Register("DataSource",
-                typeof(sprParticipantsVED), typeof(DlgParticipantsVED), metadata);
+                typeof(sprParticipantsVEDRec), typeof(DlgParticipantsVED), metadata);
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace Broker.SprDlg
         static void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // sender here is the record that raised PropertyChanged, not this window.
-            DlgParticipantsVED myThis = (DlgParticipantsVED)sender;
+            DlgParticipantsVED myThis = fThis;
             myThis.LinkIsFiz();
             myThis.LinkGridFilials();
             myThis.ApplyIdentityCardOptions();
@@ -721,6 +721,8 @@ namespace Broker.SprDlg
                     else
                     {
                         ((BindingList<sprFilialRec>)gridFilials.ItemsSource).Remove(rec);
+                        dict.List.Remove(rec);
+                        dict.OriginalList.Remove(rec);
                     }
                 }
                 catch (Exception exc)
@@ -1156,7 +1158,9 @@ namespace Broker.SprDlg
                 sprParticipantsVEDRec row = new sprParticipantsVEDRec();
                 row.NameLang = 570;
                 row.Name = name;
+                row.IsRussian = fDict.IsRussian();
                 DataSource.Add(row);
+                row.ITN.CountryProgram = fDict.IsRussian() ? CountryProgram.Russian : CountryProgram.Kazah;
                 view.FocusedRow = row;
                 btnSave.Visibility = Visibility.Visible;
                 btnAdd.Visibility = Visibility.Collapsed;
