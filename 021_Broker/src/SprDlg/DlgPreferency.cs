@@ -43,7 +43,7 @@ namespace Broker.SprDlg
             : base(aRec)
         {
             MessageBox.Show("Редактирование справочника запрещено.", "Внимание", MessageBoxButton.OK, MessageBoxImage.Stop);
-            DialogResult = false;
+            Loaded += (s, e) => DialogResult = false;
         }
 
         private void button1_Click(object sender, RoutedEventArgs e)
