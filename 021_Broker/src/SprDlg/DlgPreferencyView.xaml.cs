@@ -220,10 +220,10 @@ namespace Broker.SprDlg
             }
 
             ((DevExpress.Xpf.Core.DXTabItem)Tabs.Items[e.OldSelectedIndex]).Content = null;
-            ((DevExpress.Xpf.Core.DXTabItem)Tabs.Items[Tabs.SelectedIndex]).Content = grid;
+            ((DevExpress.Xpf.Core.DXTabItem)Tabs.Items[e.NewSelectedIndex]).Content = grid;
 
             sprPreferency dp = null;
-            switch (Tabs.SelectedIndex)
+            switch (e.NewSelectedIndex)
             {
                 case 0:
                     // Each tab loads dictionary 37 with the payment type of that tab. The second
