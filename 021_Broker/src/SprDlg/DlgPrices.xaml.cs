@@ -254,7 +254,7 @@ namespace Broker.SprDlg
             lWin.ShowDialog();
             if (lWin.DialogResult.HasValue)
             {
-                if (lWin.DialogResult.Value)
+                if (lWin.DialogResult.Value && cbPrices.SelectedIndex >= 0)
                 {
                     (DataSource[cbPrices.SelectedIndex] as sprPriceRec).Name = lWin.tbValue.Text;
                     (DataSource[cbPrices.SelectedIndex] as sprPriceRec).Save();
