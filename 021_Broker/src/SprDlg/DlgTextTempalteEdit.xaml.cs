@@ -131,13 +131,12 @@ namespace Broker.SprDlg
         }
 
         /// <summary>
-        /// An empty path uses the selected root type; text with no type selected makes GetTypebyStr
-        /// throw.
+        /// An empty path uses the selected root type; text with no type selected gives null.
         /// </summary>
         Type GetlastType()
         {
             Type t0 = GetSelected();
-            if (!string.IsNullOrEmpty(buttonEdit1.Text))
+            if (t0 != null && !string.IsNullOrEmpty(buttonEdit1.Text))
                 t0 = GetTypebyStr(t0, buttonEdit1.Text);
             return t0;
         }
