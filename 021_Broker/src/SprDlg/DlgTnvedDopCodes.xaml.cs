@@ -57,7 +57,7 @@ namespace Broker.SprDlg
 
         private void treeView1_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            DialogResult = false;
+            DialogResult = true;
         }
     }
 }
