@@ -22,12 +22,12 @@ namespace Broker.SprDlg
 		public DlgTypeKTSCorrection()
 		{
 			InitializeComponent();
-			Init();
+			this.Loaded += new RoutedEventHandler(DlgTypeKTSCorrection_Loaded);
 		}
 
 		/// <summary>
-		/// With a dictionary the setup waits for Loaded, presumably so SelectedRow is assigned by
-		/// then; the parameterless constructor runs it at once.
+		/// Both constructors make the setup wait for Loaded, presumably so SelectedRow is assigned
+		/// by then.
 		/// </summary>
 		public DlgTypeKTSCorrection(BaseDictionary aDict)
 			: base(aDict)
