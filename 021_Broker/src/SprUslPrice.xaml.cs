@@ -245,8 +245,8 @@ namespace Broker
             comm.Connection = BrokerDataClasses.AppData.Connection;
             comm.CommandTimeout = 600;
             // Counted first only to scale the progress bar. Same filter as the data query: [Code]
-            // starts with the entered prefix. The 600-second timeout applies to this count only;
-            // the data command below keeps the default.
+            // starts with the entered prefix. The 600-second timeout applies to this count and
+            // to the data command below.
             comm.CommandText = "select count(*) from PricingInformation where [Group]=@Group and [Code] like @Code + '%'";                            
             comm.Parameters.AddWithValue("@Group", group);
             comm.Parameters.AddWithValue("@Code", code);
@@ -256,6 +256,7 @@ namespace Broker
 
             comm = new System.Data.SqlClient.SqlCommand();
             comm.Connection = BrokerDataClasses.AppData.Connection;
+            comm.CommandTimeout = 600;
             // Versions below 3 do not select Izgotovitel and TovarZnak. The row fill below must
             // not touch them in that case.
             if (BrokerDataClasses.AppData.CurrentPriceVersion < 3)
@@ -310,8 +311,8 @@ namespace Broker
 
             using (System.Data.SqlClient.SqlDataReader reader = comm.ExecuteReader())
             {
-                // With no rows the table is not cleared, so the grid keeps whatever it showed
-                // before. SetFilter has already cleared it when the tab was switched.
+                // The table is cleared first, so with no rows the grid shows nothing.
+                fPriceTable.Clear();
                 if (reader.HasRows)
                 {
                     ProgressWindow wnd = new ProgressWindow(false, "");
@@ -324,7 +325,7 @@ namespace Broker
                         Double part = RecordCount / 100d;
                         Int32 c = 0;
 
-                        // Cleared only once rows are known to exist, just before refilling.
+                        // Cleared again just before refilling.
                         fPriceTable.Clear();
                         
                         while (reader.Read())
