@@ -770,9 +770,11 @@ namespace Broker.Statement
                 finally
                 {
                     DataSource.EndLoad();
+                    // If the import cleared the list and added nothing, a blank goody keeps the
+                    // at-least-one-goody rule, so the index below is never -1.
+                    if (DataSource.G8.Count == 0)
+                        DataSource.G8.Add(new StatementGoody(DataSource));
                     FillComboGoodys();
-                    // If the import cleared the list and added nothing, the count is 0 and this
-                    // sets index -1, which the G8 indexer rejects.
                     GoodyIndex = DataSource.G8.Count - 1;
                     txtGoodsCount.Text = DataSource.G8.Count.ToString();
                     RefreshNavigationGoodyButtons();
