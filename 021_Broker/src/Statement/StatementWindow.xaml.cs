@@ -1467,17 +1467,23 @@ namespace Broker.Statement
                     {
                         if (fData == null)
                             return;
-                        fCurrencyWindow.IsBusy = true;
+                        var currencyWindow = fCurrencyWindow;
+                        if (currencyWindow == null)
+                            return;
+                        currencyWindow.IsBusy = true;
                         try
                         {
                             // Reloads rates for the document's currency codes at the document's
                             // date; IsBusy is cleared in finally even when the reload fails.
                             await fData.CurrencyList?.ReloadAsync(fData.CreateCurrenyCodesList(), fData.Date);
                         }
-
+                        catch (Exception)
+                        {
+                            MessageBox.Show(this, "Произошла ошибка при обновлении курсов валют", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        }
                         finally
                         {
-                            fCurrencyWindow.IsBusy = false;
+                            currencyWindow.IsBusy = false;
                         }
                     };
                 }
