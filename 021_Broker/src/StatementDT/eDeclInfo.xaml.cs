@@ -56,8 +56,8 @@ namespace Broker.StatementDT
 
         private sprForeignPersons fSprForeignPersons;
         /// <summary>
-        /// Runs on every assignment of DataSource, including the null-then-same reassignment in
-        /// UpdateBundings. Tabs are rebuilt first, with SelectionChanged detached, so that
+        /// Runs on every assignment of DataSource, and again when UpdateBundings reruns it for the
+        /// same object. Tabs are rebuilt first, with SelectionChanged detached, so that
         /// TabControl_SelectionChanged does not write DeclInfo.Tab while the tab set is being
         /// replaced. fThis becomes this control.
         /// </summary>
@@ -123,12 +123,10 @@ namespace Broker.StatementDT
                 data.PropertyChanged += data_PropertyChanged;
 
                 //Переходный период
-                if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2)
+                if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2 && sender2.cbContractorIndicator.Items.Count > 2)
                 {
-                    // Index 2 is the third "3" item. It is removed from all four combo boxes on
-                    // each DataSource assignment, so a second assignment outside the transition
-                    // period removes the next item, and a third throws once the index is out of
-                    // range.
+                    // Index 2 is the third "3" item. It is removed from all four combo boxes only
+                    // while they still hold it, so later assignments leave the lists as they are.
                     sender2.cbContractorIndicator.Items.RemoveAt(2);
                     sender2.cbContractorIndicatorRu.Items.RemoveAt(2);
                     sender2.cbContractorIndicatorBl.Items.RemoveAt(2);
@@ -164,7 +162,7 @@ namespace Broker.StatementDT
 
                 // The contact editors bind to data.Address captured at this moment, not through a
                 // path. A replaced Address is picked up only through the rebind in
-                // data_PropertyChanged, which handles eContacts alone.
+                // data_PropertyChanged, which recreates the eContacts and eInContacts bindings.
                 sender2.eContacts.SetBinding(FrameworkElement.DataContextProperty,
                     new Binding("Contacts")
                     {
@@ -377,21 +375,18 @@ namespace Broker.StatementDT
                 else
                 {
                     fThis.DataSource.PropertyChanged -= data_PropertyChanged;
-                    // The user declined, so the type is put back. IsOrganization is set to the
-                    // opposite of rbOrg, which still shows the newly chosen type, and then each
-                    // radio button is inverted to its previous state.
-                    fThis.DataSource.IsOrganization = fThis.rbOrg.IsChecked == false;
-                    fThis.rbOrg.IsChecked = !fThis.rbOrg.IsChecked;
-                    fThis.rbFiz.IsChecked = !fThis.rbFiz.IsChecked;
+                    // The user declined, so the type is put back. IsOrganization has just changed,
+                    // on whichever tab, so the previous type is its negation; all three radio
+                    // pairs are then set to match it.
+                    fThis.DataSource.IsOrganization = !fThis.DataSource.IsOrganization;
+                    fThis.rbOrg.IsChecked = fThis.DataSource.IsOrganization;
+                    fThis.rbFiz.IsChecked = !fThis.DataSource.IsOrganization;
 
-                    // These are derived from rbOrg and rbFiz after they have already been flipped
-                    // back. The Ru and Bl pairs therefore end up showing the opposite of the
-                    // Kazakhstan pair.
-                    fThis.rbOrgRu.IsChecked = !fThis.rbOrg.IsChecked;
-                    fThis.rbFizRu.IsChecked = !fThis.rbFiz.IsChecked;
+                    fThis.rbOrgRu.IsChecked = fThis.DataSource.IsOrganization;
+                    fThis.rbFizRu.IsChecked = !fThis.DataSource.IsOrganization;
 
-                    fThis.rbOrgBl.IsChecked = !fThis.rbOrg.IsChecked;
-                    fThis.rbFizBl.IsChecked = !fThis.rbFiz.IsChecked;
+                    fThis.rbOrgBl.IsChecked = fThis.DataSource.IsOrganization;
+                    fThis.rbFizBl.IsChecked = !fThis.DataSource.IsOrganization;
                     fThis.DataSource.PropertyChanged += data_PropertyChanged;
                 }
                 isworking = false;
@@ -399,14 +394,14 @@ namespace Broker.StatementDT
             fThis.Redraw();
             fThis.RedrawRu();
             fThis.RedrawBl();
-            // Resetting DataContext to null and then to the same object makes eContacts rebind.
-            // That is needed when Address is replaced, because the Contacts binding was created
-            // with the old Address object as its Source.
+            // When Address is replaced, the Contacts bindings of eContacts and eInContacts are
+            // recreated, because they were created with the old Address object as their Source.
             if (e.PropertyName == "Address")
             {
-                object dataContext = fThis.eContacts.DataContext;
-                fThis.eContacts.DataContext = null;
-                fThis.eContacts.DataContext = dataContext;
+                fThis.eContacts.SetBinding(FrameworkElement.DataContextProperty,
+                    new Binding("Contacts") { Source = fThis.DataSource.Address, Mode = BindingMode.TwoWay });
+                fThis.eInContacts.SetBinding(FrameworkElement.DataContextProperty,
+                    new Binding("Contacts") { Source = fThis.DataSource.Address, Mode = BindingMode.TwoWay });
             }
         }
 
@@ -529,8 +524,8 @@ namespace Broker.StatementDT
         }
 
         /// <summary>
-        /// After the reference-book dialog, DataSource is reassigned to itself so that every
-        /// binding and all tab state are rebuilt from the filled object.
+        /// After the reference-book dialog, the DataSource change callback is rerun for the same
+        /// object so that every binding and all tab state are rebuilt from the filled object.
         /// </summary>
         private void OpenSprav()
         {
@@ -541,20 +536,21 @@ namespace Broker.StatementDT
         }
 
         /// <summary>
-        /// Setting null throws from DataSourceChanged, because the null check runs inside the
-        /// callback.
+        /// Reruns DataSourceChanged for the current object without assigning null, which the
+        /// callback rejects. The PropertyChanged handler is left detached, as the caller attaches
+        /// it again.
         /// </summary>
         private void UpdateBundings()
         {
             DeclInfo data = DataSource;
-            DataSource = null;
-            DataSource = data;
+            DataSourceChanged(this, new DependencyPropertyChangedEventArgs(DataSourceProperty, data, data));
+            data.PropertyChanged -= data_PropertyChanged;
         }
 
         /// <summary>
         /// The handler is detached around the dictionary fill so that IsOrganization changes coming
-        /// from the record do not prompt for deletion. UpdateBundings resubscribes as well, so the
-        /// handler ends up attached twice.
+        /// from the record do not prompt for deletion. UpdateBundings leaves it detached, so it is
+        /// attached once.
         /// </summary>
         void linkBIN_Click(object sender, RoutedEventArgs e)
         {
