@@ -62,9 +62,9 @@ namespace Broker.Transit
         /// <param name="e">Параметр, описывающий аргументы события</param>
         private static void DataSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            // fThis is one static field shared by every eDeclarant; the static handlers below
-            // always act on whichever instance last received a DataSource, not on the instance
-            // whose data raised the event.
+            // fThis is one static field shared by every eDeclarant; it records the instance that
+            // last received a DataSource. The handlers below act on the instance whose data
+            // raised the event.
             fThis = sender as eDeclarant;
             if (e.NewValue == null)
             {
@@ -80,14 +80,14 @@ namespace Broker.Transit
                 // The handler is detached from the previous Declarant so that a declarant replaced
                 // in this control no longer drives the radio buttons.
                 if (e.OldValue is Declarant)
-                    (e.OldValue as Declarant).PropertyChanged -= new PropertyChangedEventHandler(data_PropertyChanged);
+                    (e.OldValue as Declarant).PropertyChanged -= new PropertyChangedEventHandler(item.data_PropertyChanged);
                 // Checking a radio button fires rbOrg_Checked, which writes IsOrganization back;
                 // the handler is attached only after this, so the initial sync never raises the
                 // "delete data?" prompt.
                 item.rbOrg.IsChecked = source.IsOrganization;
                 item.rbFiz.IsChecked = !source.IsOrganization;
                 item.Redraw();
-                source.PropertyChanged += new PropertyChangedEventHandler(data_PropertyChanged);
+                source.PropertyChanged += new PropertyChangedEventHandler(item.data_PropertyChanged);
                 
 
                 Binding bind = new Binding("ContractorIndicator") { Source = source, Mode = BindingMode.TwoWay };
@@ -257,8 +257,9 @@ namespace Broker.Transit
         /// button updates because checking them re-enters rbOrg_Checked and would raise this event
         /// again.
         /// </summary>
-        private static void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            eDeclarant fThis = this;
             if (e.PropertyName == "IsOrganization")
             {
                 if (CanChangeType(fThis.DataSource))
@@ -297,6 +298,7 @@ namespace Broker.Transit
 
         private void Redraw()
         {
+            eDeclarant fThis = this;
 
             // A filled branch section is expanded automatically. An empty one is never collapsed
             // here, so a section the user opened stays open.
@@ -407,9 +409,9 @@ namespace Broker.Transit
             // The type-change handler is detached while the directory fills the declarant. A
             // change to IsOrganization from the directory then skips the delete prompt and the
             // cleanup that goes with it.
-            fThis.DataSource.PropertyChanged -= new PropertyChangedEventHandler(data_PropertyChanged);
+            DataSource.PropertyChanged -= new PropertyChangedEventHandler(data_PropertyChanged);
             OpenSprav();
-            fThis.DataSource.PropertyChanged += new PropertyChangedEventHandler(data_PropertyChanged);
+            DataSource.PropertyChanged += new PropertyChangedEventHandler(data_PropertyChanged);
         }
 
         private void lBrKato_Click(object sender, RoutedEventArgs e)
@@ -430,7 +432,7 @@ namespace Broker.Transit
             {
                 // Only the last character of the composed text is checked. A multi-character input
                 // that ends in a digit passes as a whole.
-                if (!char.IsDigit(e.Text, e.Text.Length - 1))
+                if (e.Text.Length > 0 && !char.IsDigit(e.Text, e.Text.Length - 1))
                     e.Handled = true;
             }
 
