@@ -50,9 +50,7 @@ namespace Broker.Transit
         static eDeclarant_ex fThis;
         private static void DataSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            // fThis is static and holds the last control to get a DataSource; the static handlers
-            // and the Redraw methods work through it, so with two live instances events reach only
-            // the latest one.
+            // fThis is static and holds the last control to get a DataSource.
             fThis = (eDeclarant_ex)sender;
             // SelectionChanged is detached while tabs are removed, re-added and reselected, so
             // TabControl_SelectionChanged does not write an intermediate tab index into the
@@ -99,8 +97,7 @@ namespace Broker.Transit
             fThis.TabControl.SelectionChanged += fThis.TabControl_SelectionChanged;
 
             // The null check comes after the tab work, so clearing DataSource still rebuilds the
-            // tabs before it throws; UpdateBundings sets null before reassigning, which relies on
-            // that.
+            // tabs before it throws.
             if (e.NewValue == null)
             {
                 throw new Exception("eDeclarant.DataSource не может быть null.");
@@ -113,7 +110,7 @@ namespace Broker.Transit
                 // data_PropertyChanged.
                 if (e.OldValue is Declarant)
                 {
-                    ((Declarant)e.OldValue).PropertyChanged -= data_PropertyChanged;
+                    ((Declarant)e.OldValue).PropertyChanged -= instanceOfLayoutClass.data_PropertyChanged;
                 }
                 // MaxLength has to be read after DataSource is set, because MaxCapacity checks
                 // DataSource.MainObject; each assignment recalculates it.
@@ -139,13 +136,12 @@ namespace Broker.Transit
                 instanceOfLayoutClass.RedrawRu();
                 instanceOfLayoutClass.RedrawBl();
                 
-                data.PropertyChanged += data_PropertyChanged;
+                data.PropertyChanged += instanceOfLayoutClass.data_PropertyChanged;
                 
                 // Outside the DT2 transition period the third indicator value ("2") is removed
-                // from every combo. RemoveAt(2) runs on each DataSource change, so a second
-                // assignment removes whichever item is now at index 2, or throws once only two
-                // remain.
-                if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2)
+                // from every combo. RemoveAt(2) runs only while the combos still hold that third
+                // item, so later assignments leave the remaining items in place.
+                if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2 && instanceOfLayoutClass.cbContractorIndicator.Items.Count > 2)
                 {
                     instanceOfLayoutClass.cbContractorIndicator.Items.RemoveAt(2);
                     instanceOfLayoutClass.cbContractorIndicatorRu.Items.RemoveAt(2);
@@ -187,8 +183,8 @@ namespace Broker.Transit
                 instanceOfLayoutClass.eITN3.SetBinding(eITN.DataSourceProperty, myBinding);
 
                 // Contacts are bound through data.Address, so replacing Address leaves this
-                // binding on the old instance; data_PropertyChanged resets the DataContext for
-                // that case.
+                // binding on the old instance; data_PropertyChanged recreates the binding for that
+                // case.
                 instanceOfLayoutClass.eContacts.SetBinding(DataContextProperty, new Binding("Contacts") { Source = data.Address, Mode = BindingMode.TwoWay });
 
                 myBinding = new Binding("OrganizationName") { Source = data.BranchDescription, Mode = BindingMode.TwoWay };
@@ -373,8 +369,9 @@ namespace Broker.Transit
         static bool isworking;
         private sprForeignPersons fSprForeignPersons;
 
-        private static void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            eDeclarant_ex fThis = this;
             if (e.PropertyName == "IsOrganization")
             {
                 if (!isworking)
@@ -401,15 +398,15 @@ namespace Broker.Transit
                         // When the user refuses, the flag and all three radio pairs are turned
                         // back to the previous type.
                         fThis.DataSource.PropertyChanged -= data_PropertyChanged;
-                        fThis.DataSource.IsOrganization = (!fThis.rbOrg.IsChecked == true);
-                        fThis.rbOrg.IsChecked = !fThis.rbOrg.IsChecked;
-                        fThis.rbFiz.IsChecked = !fThis.rbFiz.IsChecked;
+                        fThis.DataSource.IsOrganization = !fThis.DataSource.IsOrganization;
+                        fThis.rbOrg.IsChecked = fThis.DataSource.IsOrganization;
+                        fThis.rbFiz.IsChecked = !fThis.DataSource.IsOrganization;
 
-                        fThis.rbOrgRu.IsChecked = !fThis.rbOrg.IsChecked;
-                        fThis.rbFizRu.IsChecked = !fThis.rbFiz.IsChecked;
+                        fThis.rbOrgRu.IsChecked = fThis.DataSource.IsOrganization;
+                        fThis.rbFizRu.IsChecked = !fThis.DataSource.IsOrganization;
 
-                        fThis.rbOrgBl.IsChecked = !fThis.rbOrg.IsChecked;
-                        fThis.rbFizBl.IsChecked = !fThis.rbFiz.IsChecked;
+                        fThis.rbOrgBl.IsChecked = fThis.DataSource.IsOrganization;
+                        fThis.rbFizBl.IsChecked = !fThis.DataSource.IsOrganization;
                         fThis.DataSource.PropertyChanged += data_PropertyChanged;
                     }
                     isworking = false;
@@ -420,13 +417,11 @@ namespace Broker.Transit
             fThis.RedrawRu();
             fThis.RedrawBl();
 
-            // Re-setting DataContext through null makes the Contacts editor rebind to the Contacts
-            // of the new Address.
+            // When Address is replaced, the Contacts binding is recreated, because it was created
+            // with the old Address object as its Source.
             if (e.PropertyName == "Address")
             {
-                var dc = fThis.eContacts.DataContext;
-                fThis.eContacts.DataContext = null;
-                fThis.eContacts.DataContext = dc;
+                fThis.eContacts.SetBinding(DataContextProperty, new Binding("Contacts") { Source = fThis.DataSource.Address, Mode = BindingMode.TwoWay });
             }
         }
         private void rbOrg_Checked(object sender, RoutedEventArgs e)
@@ -446,6 +441,7 @@ namespace Broker.Transit
         /// </summary>
         private void Redraw()
         {
+            eDeclarant_ex fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expander1.IsExpanded = true;
@@ -463,6 +459,7 @@ namespace Broker.Transit
         }
         private void RedrawRu()
         {
+            eDeclarant_ex fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expanderRu.IsExpanded = true;
@@ -567,25 +564,24 @@ namespace Broker.Transit
             UpdateBundings();
         }
         /// <summary>
-        /// Resetting DataSource through null re-runs DataSourceChanged so every binding picks up
-        /// values the directory wrote. The null step throws in DataSourceChanged, so an exception
-        /// surfaces here.
+        /// Re-running DataSourceChanged for the current DataSource makes every binding pick up
+        /// values the directory wrote. The PropertyChanged handler is left detached, as the caller
+        /// attaches it again.
         /// </summary>
         private void UpdateBundings()
         {
             var data = this.DataSource;
-            this.DataSource = null;
-            this.DataSource = data;
+            DataSourceChanged(this, new DependencyPropertyChangedEventArgs(DataSourceProperty, data, data));
+            data.PropertyChanged -= data_PropertyChanged;
         }
 
         private void linkBIN_Click(object sender, RoutedEventArgs e)
         {
             // Unsubscribed around the directory call so that bulk field writes do not trigger
-            // type-change prompts and redraws; the rebind inside OpenSprav subscribes again, and
-            // the line after this call adds another subscription.
-            fThis.DataSource.PropertyChanged -= data_PropertyChanged;
+            // type-change prompts and redraws; the line after this call subscribes again.
+            DataSource.PropertyChanged -= data_PropertyChanged;
             OpenSprav();
-            fThis.DataSource.PropertyChanged += data_PropertyChanged;
+            DataSource.PropertyChanged += data_PropertyChanged;
         }
 
         private void lBrKato_Click(object sender, RoutedEventArgs e)
@@ -924,6 +920,7 @@ namespace Broker.Transit
         }
         private void RedrawBl()
         {
+            eDeclarant_ex fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
             {
                 fThis.expanderBl.IsExpanded = true;
