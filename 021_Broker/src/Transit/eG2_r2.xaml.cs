@@ -235,6 +235,7 @@ namespace Broker.Transit
 		private void RbOrg_Checked(object sender, RoutedEventArgs e)
 		{
 			DisableEvents();
+			_data.PropertyChanged -= Data_PropertyChanged;
 			// Only the radio pair on the visible tab decides the type; the other tab's pair is
 			// then mirrored to match.
 			_data.IsOrganization = (TabControl.SelectedIndex == 0 && rbOrg.IsChecked == true) || (TabControl.SelectedIndex == 1 && rbInOrg.IsChecked == true);
@@ -262,6 +263,7 @@ namespace Broker.Transit
 			rbInFiz.IsChecked = !_data.IsOrganization;
 
 			Redraw();
+			_data.PropertyChanged += Data_PropertyChanged;
 			EnableEvents();
 		}
 
