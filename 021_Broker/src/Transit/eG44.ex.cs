@@ -471,7 +471,7 @@ namespace Broker.Transit
                 {
                     foreach (var g in selectedDoc.Where(obj => obj != null && obj is G44_Data))
                     {
-                        G44_Data newItem = new G44_Data(this.DataSource.MainObject);
+                        G44_Data newItem = new G44_Data(s.g44.MainObject);
                         newItem.Assign(g);
                         // A document is skipped on a goods item that already has one with the same
                         // code, number and date, so repeated copying adds no duplicates; this
