@@ -306,7 +306,8 @@ namespace Broker.Transit
 			}
 			else
 			{
-				g42_1.Style = enableStyle;
+				TD td = this.DataSource != null ? this.DataSource.MainObject as TD : null;
+				g42_1.Style = (td != null && td.Regime.Direction == Direction.export) ? disableStyle : enableStyle;
 				link42.IsEnabled = true;
 			}
 		}
