@@ -65,6 +65,8 @@ namespace Broker.TransportDecl
                 // The checkbox gets its initial value before the handlers are attached, so loading
                 // never runs the Checked or Unchecked logic (adding a row or asking to clear the
                 // table).
+                fThis.chkGoodsSign.Checked -= fThis.chkGoodsSign_Checked;
+                fThis.chkGoodsSign.Unchecked -= fThis.chkGoodsSign_Unchecked;
                 fThis.chkGoodsSign.IsChecked = classObj.GoodsSign;
                 fThis.chkGoodsSign.Checked += fThis.chkGoodsSign_Checked;
                 fThis.chkGoodsSign.Unchecked += fThis.chkGoodsSign_Unchecked;
