@@ -394,8 +394,8 @@ namespace Broker.TransportDecl
         private void UpdateBundings()
         {
             var xa = DataSource;
-            DataSource = null;
-            DataSource = xa;
+            DataSourceChanged(this, new DependencyPropertyChangedEventArgs(DataSourceProperty, xa, xa));
+            xa.PropertyChanged -= data_PropertyChanged;
         }
 
         /// <summary>
