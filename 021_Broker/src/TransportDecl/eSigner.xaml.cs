@@ -163,13 +163,13 @@ namespace Broker.TransportDecl
 
         private void Hyperlink_OpensprVED_OnClick(object sender, RoutedEventArgs e)
         {
-            // Looks up the participant by BIN before the list is opened, so the list can be shown
-            // positioned on the current record.
-            var rec = ((BrokerDataClasses.Spr.sprParticipantsVED)AppData.Dictionarys.GetDictionary(20)).GetParticipantByBIN(DataSource.BIN);
             var sprWindow = AppData.Dictionarys.GetDictionary(20);
 
             if (sprWindow != null)
             {
+                // Looks up the participant by BIN before the list is opened, so the list can be shown
+                // positioned on the current record.
+                var rec = ((BrokerDataClasses.Spr.sprParticipantsVED)sprWindow).GetParticipantByBIN(DataSource.BIN);
                 ((BrokerDataClasses.Spr.sprParticipantsVED)sprWindow).EndRussian();
                 sprWindow.Exec(DataSource, rec);
 
