@@ -109,11 +109,11 @@ namespace Broker
                     gtd = this.GetDocument(doc.OwnerID, DocumentType.GTD);
                     if (gtd != null)
                     {
-                        if (AppData.IsAuthorized)
+                        if (AppData.IsAuthorized && gtd.UserID == AppData.UserID)
                         {
-                            // This cloud recovery is not guarded by the ownership check. The
-                            // recursive Recovery call below then runs the check and, when
-                            // authorised, recovers the same parent from the cloud a second time.
+                            // This cloud recovery runs only for a parent owned by the current
+                            // user. The recursive Recovery call below then runs the check again and
+                            // recovers the same parent from the cloud a second time.
                             RecoveryDeclarationFromCloud(gtd.ID);
                         }
                         // The recursive call also removes the parent from this list. Because it
