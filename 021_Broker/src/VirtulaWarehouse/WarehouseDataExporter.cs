@@ -112,6 +112,7 @@ namespace Broker.VirtulaWarehouse
                 {
                     // Proxy settings are reloaded on every send.
                     client.Proxy = GetProxy();
+                    client.Encoding = System.Text.Encoding.UTF8;
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";
 
                     result = client.UploadString(sendUrl, "POST", json);
