@@ -175,6 +175,7 @@ namespace Broker
             catch (Exception ex)
             {
                 DevExpress.Charts.Native.Debug.WriteLine(ex.Message);
+                throw;
             }
             finally
             {
