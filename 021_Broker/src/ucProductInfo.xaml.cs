@@ -166,12 +166,13 @@ namespace Broker
                 // Counted only after a successful fetch.
                 CommonLib.Services.Metrics.Inc("product_info");
             }
-            catch
+            catch (Exception ex)
             {
                 // On failure only the loading panel is hidden; the browser and print button stay
-                // collapsed and the exception is rethrown from this async void method.
+                // collapsed and the error is logged and, with isShowMsg, shown to the user.
                 gridLoading.Visibility = Visibility.Collapsed;
-                throw;
+                BrokerDataClasses.Service.GTDService.Logger.GetLogger().LogText($"PRODUCT_INFO_ERROR={ex.Message}");
+                if (isShowMsg) DXMessageBox.Show(Window.GetWindow(this), ex.Message, "Внимание!", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
@@ -268,6 +269,7 @@ namespace Broker
             if (uri == null) return;
             if (!uri.IsAbsoluteUri)
             {
+                e.Cancel = true;
                 MessageBox.Show($"Попытка открыть не-абсолютную ссылку ({uri}) заблокирована в целях безопасности.", "Внимание!");
                 return;
             }
