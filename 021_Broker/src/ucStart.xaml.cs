@@ -281,6 +281,8 @@ namespace Broker
             try
             {
                 Mouse.OverrideCursor = Cursors.Wait;
+                if (fDataSource == null)
+                    return;
                 // Each tab change refills its list from the data source, so the grid reflects
                 // changes made elsewhere.
                 if (dXTabControl1.SelectedIndex == 0 && GTDListGrid != null)
@@ -742,6 +744,12 @@ namespace Broker
 
         private void menuSaveAllToDir_Click(object sender, RoutedEventArgs e)
         {
+            if (!(DataSource is GTDDataShow))
+            {
+                MessageBox.Show("Выгрузка документов в папку доступна только для ДТ.", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
             SaveDocumentsToDir(GTDListView.SelectedRows.Cast<DocData>().ToList());
 		}
 
@@ -783,8 +791,8 @@ namespace Broker
                 if (string.IsNullOrWhiteSpace(p.SelectedPath))
                     return;
 
-                // Folder export assumes a GTDDataShow data source; the cast gives null for any
-                // other type.
+                // Folder export needs a GTDDataShow data source; both menu handlers check it
+                // first, as the cast gives null for any other type.
                 var ms = (DataSource as GTDDataShow).fMainForm;
                 ms.BeginProgressBar("Сохранение");
                 int savedCount = 0;
@@ -961,10 +969,14 @@ namespace Broker
                 using (var xmlStringReader = new System.IO.StringReader(xml))
                 using (var xmlReader = XmlReader.Create(xmlStringReader, settings))
                 {
-                    while (xmlReader.Read())
+                    xmlReader.Read();
+                    while (!xmlReader.EOF)
                     {
                         if (xmlReader.NodeType != XmlNodeType.Element)
+                        {
+                            xmlReader.Read();
                             continue;
+                        }
 
                         var node = document.ReadNode(xmlReader);
                         if (node != null)
