@@ -71,9 +71,9 @@ namespace Broker .R2
                         button3.Content = gtd.Regime.Direction == Direction.Export ? "Очищать графы 45,12" : "Очищать графы 45,12,43";
                     }
 
-                    // gtd is dereferenced here without a null check, so a MainObject that is not a
-                    // GTD with Regim still None will throw.
-                    if (fData.Regim == Direction.None)
+                    // Regim is taken from the GTD regime only when the main object is a GTD; for
+                    // any other main object it is left as it is.
+                    if (fData.Regim == Direction.None && gtd != null)
                         fData.Regim = gtd.Regime.Direction;
 
                     b = new Binding("Rate");
