@@ -61,6 +61,7 @@ namespace Transit
             {
                 // Only the exception message is shown.
                 MessageBox.Show("Произошла неизвестная ошибка\n" + exception.Message);
+                Shutdown();
             }
         }
     }
