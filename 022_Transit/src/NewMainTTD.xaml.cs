@@ -682,13 +682,13 @@ namespace Transit
         {
             if (!fLayerManager.DoBack)
             {
-                // The cast assumes focus is on a FrameworkElement; when called from OpenGraf with
+                // Focus that is not on a FrameworkElement is ignored; when called from OpenGraf with
                 // null arguments it still reads Keyboard.FocusedElement, that is, the control that
                 // received F2.
-                var frm =(FrameworkElement)Keyboard.FocusedElement;
-                if (frm.Name == "g18_1")
+                var frm = Keyboard.FocusedElement as FrameworkElement;
+                if (frm != null && frm.Name == "g18_1")
                     Open_G18();
-                else if (frm.Name == "g18_1_r2")
+                else if (frm != null && frm.Name == "g18_1_r2")
                     Open_G18_r2();
             }
         }
@@ -711,10 +711,10 @@ namespace Transit
         {
             if (!fLayerManager.DoBack)
             {
-                var frm =(FrameworkElement)Keyboard.FocusedElement;
-                if (frm.Name == "g21_1")
+                var frm = Keyboard.FocusedElement as FrameworkElement;
+                if (frm != null && frm.Name == "g21_1")
                     Open_G21();
-                else if (frm.Name == "g20_1")
+                else if (frm != null && frm.Name == "g20_1")
                     Open_G20();
             }
         }
@@ -844,11 +844,11 @@ namespace Transit
         {
             if (!fLayerManager.DoBack)
             {
-                var frm=(FrameworkElement) Keyboard.FocusedElement;
+                var frm = Keyboard.FocusedElement as FrameworkElement;
                 // Selection here is by DataContext, not Name, unlike the other boxes.
-                if (frm.DataContext == g50)
+                if (frm != null && frm.DataContext == g50)
                     Open_G50();
-                else if (frm.DataContext == g50_r2)
+                else if (frm != null && frm.DataContext == g50_r2)
                     Open_G50_r2();
             }
         }
@@ -865,10 +865,10 @@ namespace Transit
         {
             if (!fLayerManager.DoBack)
             {
-                var frm = (FrameworkElement)Keyboard.FocusedElement;
-                if (frm.Name == "g52")
+                var frm = Keyboard.FocusedElement as FrameworkElement;
+                if (frm != null && frm.Name == "g52")
                     Open_G52();
-                else if (frm.DataContext == g52_r2)
+                else if (frm != null && frm.DataContext == g52_r2)
                     Open_G52_r2();
             }
         }
@@ -884,8 +884,7 @@ namespace Transit
 
         private void canvas53_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-			// Casts without a type check; throws if the focused element is not a FrameworkElement.
-			if (!fLayerManager.DoBack && ((FrameworkElement)Keyboard.FocusedElement).Name == "g53")
+			if (!fLayerManager.DoBack && Keyboard.FocusedElement is FrameworkElement && ((FrameworkElement)Keyboard.FocusedElement).Name == "g53")
 			{
 				if (DataSource.Resolution == 2)
 					Open_G53_r2();
