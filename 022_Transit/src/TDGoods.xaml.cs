@@ -242,7 +242,10 @@ namespace Transit
                     // view then moves to the last item.
                     fData.Goodys.RemoveAt(GoodyIndex - 1);
                     fData.g52_r2.DeleteGoodsNumber(GoodyIndex.ToString());
-                    GoodyIndex = GoodyCount;
+                    if (GoodyIndex == GoodyCount)
+                        DoLink();
+                    else
+                        GoodyIndex = GoodyCount;
                     fData.DoPropertyChanged("DocumentCount");
                     fData.DoPropertyChanged("GoodyCount");
                 }
