@@ -82,12 +82,14 @@ namespace FLK
                 return;
             }
 
+            var anyRowFilled = false;
             foreach (var graph8Item in dts.G8.List)
             {
-                // Null or empty rows are ignored, so a list made only of empty rows passes this
-                // check.
+                // Null or empty rows are skipped here; a list made only of empty rows is
+                // reported after the loop.
                 if ((graph8Item == null) || (graph8Item.IsEmpty()))
                     continue;
+                anyRowFilled = true;
                 var prevDocPostIsEmpty = String.IsNullOrWhiteSpace(graph8Item.PrevDocPost);
                 var prevDocDateIsEmpty = (graph8Item.PrevDocDate == DateTime.MinValue);
                 var prevDocRegIdIsEmpty = String.IsNullOrWhiteSpace(graph8Item.PrevDocRegId);
@@ -99,6 +101,8 @@ namespace FLK
                     break;
                 }
             }
+            if (!anyRowFilled)
+                Result.Add(FlkResultCreation("В 8 графе ДТС-2 не заполнен Рег. номер прошлой ДТ"));
         }
 
         [FLKDescription("CheckG6AndG8ForPrevDtNumberFilled", "Проверка заполнения номера товара прошлой ДТ в графе 8 ДТС-2 при методах 2/3/6(на 2/3)", "В графе 8 ДТС-2 для товара не заполнен номер товара прошлой ДТ")]
