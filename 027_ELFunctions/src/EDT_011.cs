@@ -176,7 +176,7 @@ namespace ELFunctions
 
             // A missing or empty trade country returns null here; an empty country is handled by
             // EDT_011_001_00_0.
-            if ((node != null) && (!string.IsNullOrEmpty(node.Value)))
+            if ((node != null) && (!string.IsNullOrEmpty(node.Value)) && node.Value != "00" && node.Value != "EU")
             {
                 //ищем в справочнике
                 sprCountry dic = (sprCountry)BrokerDataClasses.AppData.Dictionarys.GetDictionary(1, DateFLK);
