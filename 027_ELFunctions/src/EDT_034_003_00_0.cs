@@ -79,10 +79,10 @@ namespace ELFunctions
                     var xnCountryCode = itr1.Current.SelectSingleNode("./*[local-name()='OriginCountryCode']");
                     if (xnCountryCode != null)
                     {
-                        // Empty codes are skipped here. Any non-empty code, including "00" or
-                        // "EU", is looked up as a two-letter Latin code, so those pass only if the
-                        // dictionary holds them.
-                        if (!string.IsNullOrEmpty(xnCountryCode.Value))
+                        // Empty codes, the unknown-country code "00" and the EU code "EU" are
+                        // skipped here. Any other non-empty code is looked up as a two-letter
+                        // Latin code.
+                        if (!string.IsNullOrEmpty(xnCountryCode.Value) && xnCountryCode.Value != "00" && xnCountryCode.Value != "EU")
                         {
                             var itemCountry = sprCountries.GetCountryByCodeLat2(xnCountryCode.Value);
                             if (itemCountry == null)
