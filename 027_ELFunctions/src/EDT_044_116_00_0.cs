@@ -122,11 +122,11 @@ namespace ELFunctions
                                 // exists here.
                                 if (xnPrDocumentDate != null && !string.IsNullOrEmpty(xnPrDocumentDate.Value) && DateTime.TryParse(xnPrDocumentDate.Value, Core.FormatInfo.DateTimeFormat, System.Globalization.DateTimeStyles.None, out prDocDate) && xnPresentedDocumentModeCode != null && xnPresentedDocumentModeCode.Value != "10011")
                                 {
-                                    // The document date is compared with today's date on the
-                                    // machine running the check, not with declDate. Example: with
-                                    // today as the 10th, a document dated the 11th is reported and
-                                    // one dated the 10th is not.
-                                    if (prDocDate > DateTime.Now.Date)
+                                    // The document date is compared with the declaration filing
+                                    // date (declDate). Example: with declDate as the 10th, a
+                                    // document dated the 11th is reported and one dated the 10th
+                                    // is not.
+                                    if (prDocDate > declDate.Date)
                                     {
                                         ELFunctionResult funcResult = new ELFunctionResult();
                                         funcResult.SetDataFromFunction(typeof(EDT_044_116_00_0));
@@ -134,7 +134,7 @@ namespace ELFunctions
                                         funcResult.GoodyNum = ElUtils.GoodyNum(itr1, "GoodsNumeric");
                                         funcResult.TNVED = ElUtils.GetTNVED(itr1);
                                         funcResult.Component = string.Empty;
-                                        // A result is added for each future-dated document, so one
+                                        // A result is added for each document dated after declDate, so one
                                         // goods item can produce several results. Each is named by
                                         // its mode code.
                                         funcResult.Message = string.Format(EDT_044_116_00_0.Message, xnPresentedDocumentModeCode.Value);
