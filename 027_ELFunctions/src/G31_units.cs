@@ -1,5 +1,6 @@
 using BrokerDataClasses;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.XPath;
 
@@ -85,10 +86,10 @@ namespace ELFunctions
                 var goodsQuantityMeasure = goodsShipments.Current.SelectSingleNode("./*[local-name()='GoodsGroupDescription']/*[local-name()='GoodsGroupInformation']/*[local-name()='GoodsGroupQuantity']/*[local-name()='MeasureUnitQualifierCode']");
                 if (goodsQuantity != null && !string.IsNullOrEmpty(goodsQuantity.Value))
                 {
-                    int count = 0;
+                    decimal count = 0;
                     // A quantity that is non-numeric or not positive falls through here and is not
                     // reported by either branch.
-                    if (int.TryParse(goodsQuantity.Value, out count) && count > 0)
+                    if (decimal.TryParse(goodsQuantity.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out count) && count > 0)
                     {
                         if ((goodsQuantityMeasure == null) || string.IsNullOrEmpty(goodsQuantityMeasure.Value))
                         {
