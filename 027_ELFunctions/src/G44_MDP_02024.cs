@@ -132,10 +132,10 @@ namespace ELFunctions
 
 								if (!String.IsNullOrEmpty(sCode) && sCode == "02024")
 								{
-									// If 02024 checks are off and such a document appears, the
-									// method returns null at once. This drops every result
-									// gathered so far, including 03031 ones.
-									if(!LocalFLKConfig.DT_44_016_Enabled) return null;
+									// If 02024 checks are off and such a document appears, it
+									// is skipped. Results gathered so far, including 03031
+									// ones, are kept.
+									if(!LocalFLKConfig.DT_44_016_Enabled) continue;
 									XPathNavigator navElement = nodes1.Current.SelectSingleNode("./*[local-name()='PrDocumentName']");
 									// The name is compared case-insensitively, so "Книжка МДП"
 									// passes. The message says "not filled" even when a different
@@ -384,9 +384,9 @@ namespace ELFunctions
 								else
 									if (!String.IsNullOrEmpty(sCode) && sCode == "03031")
 									{
-										// If 03031 checks are off, any such document ends the
-										// method with null and discards the collected results.
-										if (!LocalFLKConfig.DT_44_017_Enabled) return null;
+										// If 03031 checks are off, any such document is skipped
+										// and the collected results are kept.
+										if (!LocalFLKConfig.DT_44_017_Enabled) continue;
 										XPathNavigator navElement = nodes1.Current.SelectSingleNode("./*[local-name()='PrDocumentNumber']");
 										if (navElement == null || string.IsNullOrEmpty(navElement.Value))
 										{
