@@ -54,18 +54,23 @@ namespace Cat.Desktop.SDK.Helpers
                         case "Guid":
                         // Guid and DateTime are stored as text.
                         case "DateTime":
+                        case "DateTimeOffset":
+                        case "TimeSpan":
                         case "String":
                             command.Parameters.Add(propName, SqliteType.Text);
                             break;
                         // integer parameters
                         case "Byte":
                         case "Int32":
+                        case "Int16":
+                        case "Int64":
                         // Boolean is stored as integer 0 or 1.
                         case "Boolean":
                             command.Parameters.Add(propName, SqliteType.Integer);
                             break;
                         // real parameters
                         case "Double":
+                        case "Single":
                         // Decimal is stored as REAL, which is a double, so digits beyond about 15
                         // to 17 significant places are lost.
                         case "Decimal":
@@ -79,17 +84,22 @@ namespace Cat.Desktop.SDK.Helpers
                                     // text parameters
                                     case "Guid":
                                     case "DateTime":
+                                    case "DateTimeOffset":
+                                    case "TimeSpan":
                                     case "String":
                                         command.Parameters.Add(propName, SqliteType.Text);
                                         break;
                                     // integer parameters
                                     case "Byte":
                                     case "Int32":
+                                    case "Int16":
+                                    case "Int64":
                                     case "Boolean":
                                         command.Parameters.Add(propName, SqliteType.Integer);
                                         break;
                                     // real parameters
                                     case "Double":
+                                    case "Single":
                                     case "Decimal":
                                         command.Parameters.Add(propName, SqliteType.Real);
                                         break;
