@@ -268,7 +268,7 @@ namespace Cat.Desktop.SDK.Services
         }
 
         /// <summary>
-        /// The cast through FLOAT and FLOOR strips the time of day from StartDate, so a code that
+        /// The date() call strips the time of day from StartDate, so a code that
         /// starts partway through a day counts for that whole day.
         /// </summary>
         public int GetAdditionalCount(DateTime date)
@@ -285,7 +285,7 @@ select
 from
     [TnvedDopCodes]
 where
-    @date >= CAST(FLOOR(CAST([StartDate] AS FLOAT)) AS DATETIME)
+    @date >= date([StartDate])
     and (
         EndDate is null
         or @date <= EndDate)";
@@ -324,7 +324,7 @@ select
 from
     [TnvedDopCodes]
 where
-    @date >= CAST(FLOOR(CAST([StartDate] AS FLOAT)) AS DATETIME)
+    @date >= date([StartDate])
     and (EndDate is null or @date <= EndDate)
 order by
     [Tnved],
