@@ -154,6 +154,7 @@ namespace UsersMGR.ViewModels
         public void AddUser()
         {
             user.Id = Guid.NewGuid();
+            var plainPassword = user.Password;
             if (!String.IsNullOrEmpty(user.Password))
             {
                 var pass = user.Password;
@@ -187,6 +188,7 @@ namespace UsersMGR.ViewModels
             {
                 if (Repository.Repository.IsLoginExist(Login, ""))
                 {
+                    user.Password = plainPassword;
                     return;
                 }
             }
