@@ -8,6 +8,13 @@ namespace CommonLib
     public partial class CloudDbNetworkUpdatingWindow : Window, INotifyPropertyChanged
     {
         private CloudDbNetworkWindowState _currentState;
+        private bool _isClosed;
+
+        protected override void OnClosed(EventArgs e)
+        {
+            _isClosed = true;
+            base.OnClosed(e);
+        }
 
         public CloudDbNetworkUpdatingWindow()
         {
@@ -82,6 +89,10 @@ namespace CommonLib
                 CurrentState = CloudDbNetworkWindowState.Success;
                 // The Success state stays on screen for five seconds before the window closes.
                 await System.Threading.Tasks.Task.Delay(5000);
+                if (_isClosed)
+                {
+                    return;
+                }
 
                 // The owner is reactivated before closing so it becomes the active window again.
                 if (Owner != null)
