@@ -40,6 +40,13 @@ public static class DialogAccessKey
     public static void SetPreferred(DependencyObject d, string v) => d.SetValue(PreferredProperty, v);
     public static string GetPreferred(DependencyObject d) => (string)d.GetValue(PreferredProperty);
 
+    private static readonly DependencyProperty AssignedKeyProperty =
+        DependencyProperty.RegisterAttached(
+            "AssignedKey",
+            typeof(Tuple<HashSet<char>, char>),
+            typeof(DialogAccessKey),
+            new PropertyMetadata(null));
+
     private static HashSet<char> GetUsedKeys(DependencyObject d) => (HashSet<char>)d.GetValue(UsedKeysProperty);
     private static void SetUsedKeys(DependencyObject d, HashSet<char> set) => d.SetValue(UsedKeysProperty, set);
 
@@ -72,6 +79,11 @@ public static class DialogAccessKey
         if (GetUsedKeys(window) == null)
             SetUsedKeys(window, used);
 
+        // A key taken by this button on an earlier load is given back before choosing again.
+        if (btn.GetValue(AssignedKeyProperty) is Tuple<HashSet<char>, char> prev && ReferenceEquals(prev.Item1, used))
+            used.Remove(prev.Item2);
+        btn.ClearValue(AssignedKeyProperty);
+
         // Actual label
         var accessText = FindDescendant<AccessText>(btn);
         var label = ExtractRawLabel(btn, accessText);
@@ -97,6 +109,7 @@ public static class DialogAccessKey
         {
             // Access key assigned
             used.Add(char.ToUpperInvariant(chosen));
+            btn.SetValue(AssignedKeyProperty, Tuple.Create(used, char.ToUpperInvariant(chosen)));
 
             // New label
             var newText = InsertAccessKey(label, chosen);
