@@ -250,6 +250,8 @@ namespace CommonLib.Controls.Behaviors.EnterKeyNavigation
                 // When a button has keyboard focus and Enter is pressed, emulate a normal
                 // button click so that all registered Click handlers run with the button as sender.
                 button.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent, button));
+                ExecuteCommand(button, button.Command, button.CommandParameter);
+                e.Handled = true;
                 return true;
             }
 
