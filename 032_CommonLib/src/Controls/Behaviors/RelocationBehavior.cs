@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 
 namespace CommonLib.Controls.Behaviors;
@@ -221,7 +222,7 @@ public static class RelocationBehavior
             if (ReferenceEquals(cur, ancestor))
                 return true;
             // Falls back to the logical parent where no visual parent exists.
-            cur = VisualTreeHelper.GetParent(cur) ?? LogicalTreeHelper.GetParent(cur);
+            cur = (cur is Visual || cur is Visual3D ? VisualTreeHelper.GetParent(cur) : null) ?? LogicalTreeHelper.GetParent(cur);
         }
         return false;
     }
