@@ -13,11 +13,14 @@ namespace CommonLib
             InitializeComponent();
         }
 
+        private CurrencyList _dataSource;
+
         public CurrencyList DataSource
         {
-            get { return DataList.ItemsSource as CurrencyList; }
+            get { return _dataSource; }
             set
             {
+                _dataSource = value;
                 DataList.ItemsSource = value.List;
                 euroRate.SetBinding(DataContextProperty, new Binding() { Source = value });
 
