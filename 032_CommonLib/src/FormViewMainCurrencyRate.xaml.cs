@@ -89,7 +89,7 @@ namespace CommonLib
 
         private void OnDataSourceOnListChanged(object sender, ListChangedEventArgs args)
         {
-            if (args.ListChangedType == ListChangedType.ItemChanged && args.PropertyDescriptor.Name == "Status")
+            if (args.ListChangedType == ListChangedType.ItemChanged && args.PropertyDescriptor?.Name == "Status")
             {
                 var ia = DataList.ItemsSource;
                 DataList.ItemsSource = null;
