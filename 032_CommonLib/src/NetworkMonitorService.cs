@@ -125,6 +125,9 @@ namespace CommonLib
                     }
                 });
             }
+            catch (Exception)
+            {
+            }
             finally
             {
                 _isUpdating = false;
