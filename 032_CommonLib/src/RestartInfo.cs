@@ -82,7 +82,7 @@ namespace CommonLib
             var process = new ProcessStartInfo
             {
                 FileName = Process.GetCurrentProcess().MainModule.FileName,
-                Arguments = "/restart /restart_data_file=" + file,
+                Arguments = "/restart /restart_data_file=\"" + file + "\"",
                 UseShellExecute = false
             };
             Process.Start(process);
