@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
 
 namespace CommonLib.TorlaTor
@@ -23,13 +24,15 @@ namespace CommonLib.TorlaTor
                     }
                 }
 
-                if (numDots != 4)
+                if (numDots != 3)
                 {
                     IPAddress[] addresses = Dns.GetHostAddresses(hostName);
 
                     if(addresses.Length > 0)
                     {
-                        hostName = addresses[0].ToString();
+                        hostName = addresses[0].AddressFamily == AddressFamily.InterNetworkV6
+                            ? "[" + addresses[0] + "]"
+                            : addresses[0].ToString();
                     }
                 }
             }
