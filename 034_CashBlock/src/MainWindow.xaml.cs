@@ -984,6 +984,7 @@ namespace CashBlock
         {
             if (fData != null)
             {
+                fActAutoSave.Stop();
                 DocLocker.Close(fData.ID, DocumentType.Act);
                 UnlinkSavingHandlers(fData);
             }
@@ -1002,6 +1003,7 @@ namespace CashBlock
             {
                 fData.IsReadOnly = !fData.UserID.Equals(AppData.UserID);
             }
+            fActAutoSave.Start(fData);
 
             // With isLock set, tabs that go invisible during Clear are removed by
             // page_IsVisibleChanged rather than shown again.
