@@ -264,7 +264,7 @@ namespace CashBlock
                             if (grid.Columns[j].FieldName == xRoot.ChildNodes[i].Attributes["FieldName"].Value)
                             {
                                 if (Double.TryParse(xRoot.ChildNodes[i].Attributes["Width"].Value,
-                                        System.Globalization.NumberStyles.None, FormatInfo.NumberFormat, out double width))
+                                        System.Globalization.NumberStyles.Float, FormatInfo.NumberFormat, out double width))
                                 {
                                     grid.Columns[j].Width = width;
                                 }
