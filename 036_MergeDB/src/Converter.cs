@@ -97,12 +97,21 @@ namespace MergeDB
 			{
 				return Convert.ToDecimal(strValue, NumberFormat);
 			}
-			else if (dataType == typeof(int) ||
-					 dataType == typeof(uint) ||
-					 dataType == typeof(long) ||
-					 dataType == typeof(ulong))
+			else if (dataType == typeof(int))
 			{
 				return Convert.ToInt32(strValue);
+			}
+			else if (dataType == typeof(uint))
+			{
+				return Convert.ToUInt32(strValue);
+			}
+			else if (dataType == typeof(long))
+			{
+				return Convert.ToInt64(strValue);
+			}
+			else if (dataType == typeof(ulong))
+			{
+				return Convert.ToUInt64(strValue);
 			}
 			else if (dataType == typeof(byte))
 			{
@@ -141,7 +150,7 @@ namespace MergeDB
 			}
 			else if (objType == typeof(System.Int64))
 			{
-				return SqlDbType.Int;
+				return SqlDbType.BigInt;
 			}
 			else if (objType == typeof(string))
 			{
