@@ -166,9 +166,8 @@ namespace RateViewer.SprDlg
 
             var tnved = SelectedTnved;
 
-            // Code is trimmed without a null check, so a selected row with a null Code throws
-            // here.
-            if (tnved == null || tnved.Code.Trim().Length != 10)
+            // A selected row with a null Code is treated as not having a 10-digit code.
+            if (tnved == null || tnved.Code == null || tnved.Code.Trim().Length != 10)
             {
                 DXMessageBox.Show(this, "Выберите 10-й код ТН ВЭД!", "Внимание!",
                                   MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -215,9 +214,9 @@ namespace RateViewer.SprDlg
             if (name != null && name.Trim().Length > 0 && !string.IsNullOrEmpty(name))
             {
                 var count = source.Count;
-                // Splitting on single spaces produces empty entries for repeated or leading
-                // spaces. An empty pattern matches every name, so "Any" then returns all rows.
-                var words = name.Split(' ');
+                // Empty entries from repeated or leading spaces are dropped, because an empty
+                // pattern would match every name and "Any" would then return all rows.
+                var words = name.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                 if (words.Length > 0)
                 {
@@ -601,7 +600,7 @@ namespace RateViewer.SprDlg
 
                 if (comboFilterType.SelectedIndex == 1)
                 {
-                    var words = eNameFilter.Text.Split(' ');
+                    var words = eNameFilter.Text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     gridTnved10.FilterString = "";
                     // Words are joined with Or for "any word" and with And (in the branch below)
                     // for "all words". Each word becomes a substring Like condition.
