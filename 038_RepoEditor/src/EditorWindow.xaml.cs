@@ -278,6 +278,7 @@ namespace RepoEditor
         {
             if (is_updating_controls) return;
             PrintObject po = SelectedObject;
+            if (!(po is PrintText)) return;
             CheckBox chb = sender as CheckBox;
             switch (chb.Name)
             {
@@ -401,7 +402,14 @@ namespace RepoEditor
             }
             if (fileName != "")
             {
-                _printEditorObject.Save(fileName);
+                try
+                {
+                    _printEditorObject.Save(fileName);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             } 
         }
 
@@ -575,10 +583,12 @@ namespace RepoEditor
                                 (po as PrintLine).DrawType = cb.SelectedIndex;
                             break;
                         case "cbWrap":
-                            (po as PrintText).TextWrap = GetWrapbyIndex(cb.SelectedIndex);
+                            if (po is PrintText)
+                                (po as PrintText).TextWrap = GetWrapbyIndex(cb.SelectedIndex);
                             break;
                         case "cbAlign":
-                            (po as PrintText).TextAlign = GetAlignbyIndex(cb.SelectedIndex);
+                            if (po is PrintText)
+                                (po as PrintText).TextAlign = GetAlignbyIndex(cb.SelectedIndex);
                             break;
                         case "cbCopyType":
                             // The selected index is used directly as the enum value, so the combo
@@ -964,10 +974,10 @@ namespace RepoEditor
                         PrintText text = ((po as PrintText));
                         Text.Text = text.Text;
                         chb_PrintOnDop.IsChecked = text.PrintOnDop;
-                        // For text the right and bottom fields are overwritten with the raw width
-                        // and height in pixels, replacing the cm/"F" formatting set above.
-                        tbRight.Text = text.Right.ToString();
-                        tbBottom.Text = text.Bottom.ToString();
+                        // For text the right and bottom fields are overwritten with the width
+                        // and height, in cm when cm mode is on, replacing the "F" formatting set above.
+                        tbRight.Text = (NeedCM() ? incm(text.Right) : text.Right).ToString();
+                        tbBottom.Text = (NeedCM() ? incm(text.Bottom) : text.Bottom).ToString();
                         if (text.IsStyled)
                             cbTextStyle.SelectedIndex = cbTextStyle.Items.IndexOf(text.TextStyle);
                         else
@@ -1197,11 +1207,14 @@ namespace RepoEditor
         /// <param name="style"></param>
         private void RenameStyle(string oldName, PrintFont style)
         {
-            foreach (var po in _printEditorObject.PageItems.Items)
+            foreach (PrintPage page in _printEditorObject.Pages)
             {
-                if (po is PrintText && (po as PrintText).TextStyle == oldName)
+                foreach (var po in page.Items)
                 {
-                    (po as PrintText).AssignStyle(style);
+                    if (po is PrintText && (po as PrintText).TextStyle == oldName)
+                    {
+                        (po as PrintText).AssignStyle(style);
+                    }
                 }
             }
             int tmpindex = Styles.SelectedIndex;
@@ -1812,6 +1825,11 @@ namespace RepoEditor
         private void Past(object sender, RoutedEventArgs e)
         {
             if (buferExch == null)
+            {
+                return;
+            }
+            buferExch = buferExch.Where(s => s is Line || s.Tag is PrintObject).ToList();
+            if (buferExch.Count == 0)
             {
                 return;
             }
