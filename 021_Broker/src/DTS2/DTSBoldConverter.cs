@@ -31,7 +31,7 @@ namespace Broker.DTS2
 				int visibleIndex = (int)values[1];
 
 				GridColumn column = values[2] as GridColumn;
-				GoodsCustomsCostType rowData = (GoodsCustomsCostType)column.Tag;
+				GoodsCustomsCostType rowData = column != null ? (GoodsCustomsCostType)column.Tag : null;
 
 				if (rowData != null)
 				{
