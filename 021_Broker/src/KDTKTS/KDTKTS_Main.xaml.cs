@@ -1063,9 +1063,8 @@ namespace Broker.KDTKTS
                     FrameworkElement fe = (FrameworkElement)Keyboard.FocusedElement;
                     if (fe == g30)
                     {
-                        // The guard compares against eG30, but Open30 creates eG30_2. The type
-                        // check therefore never matches the layer this method opens.
-                        if (fLayerManager.ActiveLayer.GetType() != typeof(eG30))
+                        // The guard compares against eG30_2, the form Open30 creates.
+                        if (fLayerManager.ActiveLayer.GetType() != typeof(eG30_2))
                         {
                             Open30();
                         }
