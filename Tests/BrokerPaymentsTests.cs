@@ -310,5 +310,34 @@ namespace Tests
                 NdsRatesContext.Clear();
             }
         }
+
+        /// <summary>
+        /// An interest run joins two entries of equal rate; the penalty run after it keeps them
+        /// apart by their coefficients and still finds the later one for a date inside it.
+        /// </summary>
+        [TestMethod]
+        public void RefinancingCalc_InterestRunLeavesTheRatesForThePenaltyRun()
+        {
+            var list = (List<Broker.GTD.RefinancingRate>)typeof(Broker.GTD.RefinancingRatesContext)
+                .GetField("list", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var january = new Broker.GTD.RefinancingRate { StartDate = new DateTime(2011, 1, 1), StopDate = new DateTime(2011, 1, 31) };
+            january.Rates.Add(new Broker.GTD.MonthRate { Rate = 8M, Coef = 1M });
+            var february = new Broker.GTD.RefinancingRate { StartDate = new DateTime(2011, 2, 1) };
+            february.Rates.Add(new Broker.GTD.MonthRate { Rate = 8M, Coef = 2M });
+            list.Add(january);
+            list.Add(february);
+            try
+            {
+                Broker.GTD.RefinancingRatesContext.Calc(new DateTime(2011, 1, 10), new DateTime(2011, 2, 10), 10000M, false);
+                var result = Broker.GTD.RefinancingRatesContext.Calc(new DateTime(2011, 2, 10), new DateTime(2011, 2, 10), 10000M, true);
+
+                Assert.AreEqual(1, result.List.Count);
+                Assert.AreEqual(2M, result.List[0].Coef);
+            }
+            finally
+            {
+                list.Clear();
+            }
+        }
     }
 }
