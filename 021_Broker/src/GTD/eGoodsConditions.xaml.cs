@@ -137,15 +137,6 @@ namespace Broker.GTD
                 c.eDescription.SetBinding(DevExpress.Xpf.Editors.BaseEdit.EditValueProperty, b);
 
 
-                // Every assignment of DataSource clears the place address, organization names and
-                // addresses, ITN and identity card on the incoming object. Whatever those fields
-                // held before the assignment is lost, even when the same data is shown again.
-                data.AddressPlace.Clear();
-                data.OrganizationName = "";
-                data.ShortName = "";
-                data.AddressOrganization.Clear();
-                data.ITN.Clear();
-                data.IdentityCard.Clear();
                 b = new Binding("GoodsQuantity")
                 {
                     Source = data,
