@@ -178,6 +178,7 @@ namespace Printing.Optimization
 
                 // Stops when a line takes no characters, so start always moves forward.
                 if (line.Length == 0) break;
+                if (consumedHeight + line.Height > pt.Height) break;
                 start += line.Length;
                 consumedHeight += line.Height;
             }
