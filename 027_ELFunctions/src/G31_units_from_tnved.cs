@@ -132,10 +132,10 @@ namespace ELFunctions
                 var goodsQuantityMeasure = goodsShipments.Current.SelectSingleNode("./*[local-name()='GoodsGroupDescription']/*[local-name()='GoodsGroupInformation']/*[local-name()='GoodsGroupQuantity']/*[local-name()='MeasureUnitQualifierCode']");
                 if (goodsQuantity != null && !string.IsNullOrEmpty(goodsQuantity.Value))
                 {
-                    int count = 0;
-                    // Only positive whole numbers count; a fractional or zero quantity does not
-                    // trigger the missing-unit message.
-                    if (int.TryParse(goodsQuantity.Value, out count) && count > 0)
+                    decimal count = 0;
+                    // Only positive quantities count, fractional ones included; a zero quantity
+                    // does not trigger the missing-unit message.
+                    if (decimal.TryParse(goodsQuantity.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out count) && count > 0)
                     {
                         if ((goodsQuantityMeasure == null) || string.IsNullOrEmpty(goodsQuantityMeasure.Value))
                         {
