@@ -94,6 +94,14 @@ namespace Tests
                 errors.Select(e => e.Message).ToArray());
         }
 
+        [TestMethod]
+        public void G31_FractionalQuantityWithoutUnitIsReported()
+        {
+            string xml = "<ESADout_CU><ESADout_CUGoodsShipment><ESADout_CUGoods><GoodsNumeric>1</GoodsNumeric><GoodsGroupDescription><GoodsGroupInformation>"
+                + "<GoodsGroupQuantity><GoodsQuantity>12.5</GoodsQuantity></GoodsGroupQuantity></GoodsGroupInformation></GoodsGroupDescription></ESADout_CUGoods></ESADout_CUGoodsShipment></ESADout_CU>";
+            Assert.AreEqual(1, G31_units.Exec(Xml(xml)).Single().GoodyNum);
+        }
+
         private class CatalogProvider : ILegacyDataProvider
         {
             public bool CanHandle(string table)

@@ -248,6 +248,14 @@ namespace Tests
         }
 
         [TestMethod]
+        public void Dts2_G8OfEmptyRowsOnlyIsReported()
+        {
+            DTSout_CUType dts2 = new DTSout_CUType { CustomsCostMethodCode = "2" };
+            dts2.G8.List.Add(new G44_Data());
+            Assert.AreEqual("В 8 графе ДТС-2 не заполнен Рег. номер прошлой ДТ", AppData.FLK.GetFunction(3).Exec(dts2).Single().Description);
+        }
+
+        [TestMethod]
         public void Td_G40AndNonTariffMeasures()
         {
             BaseFLK flk = AppData.FLK.GetFunction(4);

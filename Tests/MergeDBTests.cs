@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -53,6 +54,13 @@ namespace Tests
             {
                 Thread.CurrentThread.CurrentCulture = culture;
             }
+        }
+
+        [TestMethod]
+        public void Int64BeyondInt32RangeIsImportedAsBigInt()
+        {
+            Assert.AreEqual(5000000000L, Converter.ConvertToObject("5000000000", "System.Int64"));
+            Assert.AreEqual(SqlDbType.BigInt, Converter.GetDBType("System.Int64"));
         }
     }
 }

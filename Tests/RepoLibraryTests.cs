@@ -82,6 +82,22 @@ namespace Tests
         }
 
         [TestMethod]
+        public void EditorImportSelectsTheFirstPage()
+        {
+            string file = WriteTemp("<form><item><Type>line</Type><ComName>L1</ComName><X1>0</X1><Y1>0</Y1><X2>30</X2><Y2>0</Y2></item></form>");
+            try
+            {
+                var editor = new PrintEditor();
+                editor.Load(file);
+                Assert.AreSame(editor.Pages[0], editor.PageItems);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [TestMethod]
         public void StyleFontStringRoundTripsWhateverTheCulture()
         {
             CultureInfo saved = Thread.CurrentThread.CurrentCulture;
