@@ -212,6 +212,11 @@ namespace sdoc_lib.Models.CASH
                     deserializeCount[""] = deserializeCount[""] + _lstJsonActPrices.Count;
                     if (replace)
                     {
+                        if (Context.Connection.State != System.Data.ConnectionState.Open)
+                            Context.Connection.Open();
+                        Context.Transaction = Context.Connection.BeginTransaction();
+                        try
+                        {
                         foreach (ActPrice lstJsonActPrice in _lstJsonActPrices)
                         {
                             ActPrice deletePrice = stdActPrice.FirstOrDefault(s => s.ID == lstJsonActPrice.ID);
@@ -231,6 +236,14 @@ namespace sdoc_lib.Models.CASH
                             Context.ActPrice.InsertOnSubmit(lstJsonActPrice);
                         }
                         Context.SubmitChanges();
+                        Context.Transaction.Commit();
+                        }
+                        catch
+                        {
+                            Context.Transaction.Rollback();
+                            throw;
+                        }
+                        Context.Transaction = null;
                     }
                     else
                     {
