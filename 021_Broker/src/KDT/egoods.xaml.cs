@@ -766,7 +766,7 @@ namespace Broker.KDT
                 else
                 {
                     FrameworkElement c = (FrameworkElement)Keyboard.FocusedElement;
-                    if (c == g44 && fLayerManager.ActiveLayer.GetType() != typeof(eG44))
+                    if (c == g44 && fLayerManager.ActiveLayer.GetType() != typeof(eG44_) && fLayerManager.ActiveLayer.GetType() != typeof(Broker.GTD.R2.G44Components.eG44_R2))
                         Open44();
                 }
         }

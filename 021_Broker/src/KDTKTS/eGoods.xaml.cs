@@ -852,7 +852,7 @@ namespace Broker.KDTKTS
                     return;
                 }
                 FrameworkElement el = (FrameworkElement)Keyboard.FocusedElement;
-                if (el == g44 && fLayerManager.ActiveLayer.GetType() != typeof(GTD.eG44))
+                if (el == g44 && fLayerManager.ActiveLayer.GetType() != typeof(GTD.eG44_) && fLayerManager.ActiveLayer.GetType() != typeof(GTD.R2.G44Components.eG44_R2))
                 {
                     Open44();
                     return;
