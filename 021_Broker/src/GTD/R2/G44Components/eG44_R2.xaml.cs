@@ -420,7 +420,7 @@ namespace Broker.GTD.R2.G44Components
                                 {
                                     // Each goods item gets its own copy of each imported row;
                                     // sharing one instance across lists would tie them together.
-                                    var newItem = new G44_Data((SaveObject)DataSource);
+                                    var newItem = new G44_Data(goody);
                                     ((SaveObject)newItem).Assign(item);
                                     goody.g44.List.Add((G44_Data)newItem);
                                 }
@@ -757,7 +757,7 @@ namespace Broker.GTD.R2.G44Components
                         // onto itself.
                         if (id != id2.GetValueOrDefault() || id2 == null)
                         {
-                            G44_Data newItem = new G44_Data(((SaveObject)DataSource).MainObject);
+                            G44_Data newItem = new G44_Data(s);
                             ((SaveObject)newItem).IsLoaded = false;
                             ((SaveObject)newItem).Assign(item);
                             ((SaveObject)newItem).IsLoaded = true;
@@ -800,7 +800,7 @@ namespace Broker.GTD.R2.G44Components
                         Guid? id3d = (((SaveObject)DataSource).MainObject as GTDGoody)?.ID;
                         if (id3 != id3d.GetValueOrDefault() || id3d == null)
                         {
-                            G44_Data newItem2 = new G44_Data(((SaveObject)DataSource).MainObject);
+                            G44_Data newItem2 = new G44_Data(s);
                             ((SaveObject)newItem2).IsLoaded = false;
                             ((SaveObject)newItem2).Assign(item);
                             ((SaveObject)newItem2).IsLoaded = true;

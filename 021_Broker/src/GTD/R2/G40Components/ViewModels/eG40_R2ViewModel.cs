@@ -330,7 +330,7 @@ namespace Broker.GTD.R2.G40Components.ViewModels
                 {
                    foreach (var o in g40List.Where(obj => obj != null))
                     {
-                        var docG40 = new DocG40(G40.MainObject);
+                        var docG40 = new DocG40(s);
                         docG40.Assign(o);
                         // A copy is added only when no row of the target list matches it on all
                         // twelve compared fields. The check also sees rows added earlier in this
@@ -628,7 +628,7 @@ namespace Broker.GTD.R2.G40Components.ViewModels
                     {
                         var newDoc = new DocG40(G40.MainObject);
                         newDoc.Assign(o);
-                        if (s.g40.List.Any(d2 => newDoc.CodeCustom == d2.CodeCustom
+                        var mDoc = s.g40.List.FirstOrDefault(d2 => newDoc.CodeCustom == d2.CodeCustom
                                                 && newDoc.DocDate == d2.DocDate
                                                 && newDoc.DocNumber == d2.DocNumber
                                                 && newDoc.GoodNumber == d2.GoodNumber
@@ -639,10 +639,10 @@ namespace Broker.GTD.R2.G40Components.ViewModels
                                                 && newDoc.CustomsCost == d2.CustomsCost
                                                 && newDoc.NetWeight == d2.NetWeight
                                                 && newDoc.NetWeightQuantity == d2.NetWeightQuantity
-                                                && newDoc.SupplementaryGoodsQuantity.Equals(d2.SupplementaryGoodsQuantity)))
-
-                            s.g40.List.Remove(newDoc);
-                        remlist.Add(newDoc);
+                                                && newDoc.SupplementaryGoodsQuantity.Equals(d2.SupplementaryGoodsQuantity));
+                        if (mDoc != null)
+                            s.g40.List.Remove(mDoc);
+                        remlist.Add(o);
                     }
                 }
                 finally
