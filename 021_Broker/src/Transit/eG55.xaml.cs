@@ -62,6 +62,7 @@ namespace Broker.Transit
         public eG55(object dataSource)
         {
             this.InitializeComponent();
+            this.SetValue(DataSourceProperty, dataSource);
         }
         private void button1_Click(object sender, RoutedEventArgs e)
         {
