@@ -93,6 +93,26 @@ namespace Tests
             }
         }
 
+        [TestMethod]
+        public void AdditionalCodesStartingAfterTheDateAreLeftOut()
+        {
+            string path = NewDatabase(
+                "create table TnvedDopCodes(Tnved text, ID integer, ParentID integer, Code text, Name text, StartDate text, EndDate text);" +
+                "insert into TnvedDopCodes values ('0101210000', 1, null, '01', 'с 2020 года', '2020-01-01 10:00:00', null);" +
+                "insert into TnvedDopCodes values ('0101210000', 2, null, '02', 'с 2025 года', '2025-01-01 00:00:00', null);");
+            try
+            {
+                var service = new TreeService(path, new OneShotEncryption());
+                Assert.AreEqual(1, service.GetAdditionalCount(new DateTime(2024, 1, 1)));
+                Assert.AreEqual(1, service.GetAdditional(new DateTime(2024, 1, 1)).Single().ID);
+            }
+            finally
+            {
+                SqliteConnection.ClearAllPools();
+                File.Delete(path);
+            }
+        }
+
         /// <summary>
         /// The program's EncryptionService, a new one a call: it keeps one decryptor a thread, and
         /// Mono's AES transforms can't be reused (CanReuseTransform is false) as .NET Framework's can.

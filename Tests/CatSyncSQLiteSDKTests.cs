@@ -71,5 +71,23 @@ namespace Tests
             Execute(connection, sql);
             CollectionAssert.AreEqual(new[] { "a", "c" }, Rows(connection, "select id from Country order by id"));
         }
+
+        [TestMethod]
+        public void TempTableInsertGivesLeadingKeyColumnItsOwnValue()
+        {
+            using var connection = new SqliteConnection("Data Source=:memory:");
+            connection.Open();
+
+            // A PrimaryKey-flagged column takes a default value; the rows hold only the other columns.
+            var table = new BatchResponse.TableModel { Schema = "ref", Name = "Unit" };
+            table.Batches.Add(new BatchResponse.TableBatchModel());
+            var columns = new List<BatchResponse.TableColumn> { Column("Code", ColumnClrType.String), Column("Name", ColumnClrType.String) };
+            columns[0].Attributes = BatchResponse.TableColumn.AttributeFlag.PrimaryKey;
+            var sql = new StringBuilder();
+            SqlGenerator.GenerateCreateTempTable(sql, table, columns);
+            SqlGenerator.GenerateInsertsIntoTempTable(sql, table, columns, new List<List<object>> { new List<object> { "шт" } });
+            Execute(connection, sql.ToString());
+            CollectionAssert.AreEqual(new[] { "|шт" }, Rows(connection, "select * from temp.ref_Unit"));
+        }
     }
 }
