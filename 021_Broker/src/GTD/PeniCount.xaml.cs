@@ -23,7 +23,7 @@ using DictionaryBase = BaseDict.BaseDictionary;
 namespace Broker.GTD
 {
     /// <summary>
-    /// Interaction logic for Рассчет_пени.xaml
+    /// Interaction logic for PeniCount.xaml
     /// </summary>
     public partial class PeniCount
     {
