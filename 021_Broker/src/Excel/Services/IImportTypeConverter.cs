@@ -4,6 +4,7 @@ using Models;
 
 /// <summary>
 /// Импортирует значение на основе данных о параметре
+/// Converts cell text to a typed value for a given import parameter.
 /// </summary>
 public interface IImportTypeConverter
 {
