@@ -51,11 +51,11 @@ namespace Broker
                 // Every box 40 entry of every goods is keyed by "customs code/ddMMyy date/number"
                 // of the declaration it names. The entries are then grouped by that key, so each
                 // earlier declaration is loaded once.
-                List<IGrouping<string, z<int, string, DocG40>>> list3 = (
+                List<IGrouping<string, G40RowByPrecedingDt<int, string, DocG40>>> list3 = (
                         from s in _gtd.Goodys.SelectMany(d => d.g40.List.Where(v => !string.IsNullOrEmpty(v.GoodNumber ) || v.IsEmpty()), (s, code) => new { num = s.GoodyNum, code = code })
-                        select new z<int, string, DocG40>(s.num, $"{s.code.CodeCustom}/{s.code.DocDate:ddMMyy}/{s.code.DocNumber}", s.code) into sl
+                        select new G40RowByPrecedingDt<int, string, DocG40>(s.num, $"{s.code.CodeCustom}/{s.code.DocDate:ddMMyy}/{s.code.DocNumber}", s.code) into sl
                         group sl by sl.dtnum).ToList();
-                List<IGrouping<string, z<int, string, DocG40>>> lgrps = (from s in list3 where s.Any() select s).ToList();
+                List<IGrouping<string, G40RowByPrecedingDt<int, string, DocG40>>> lgrps = (from s in list3 where s.Any() select s).ToList();
                 // With no box 40 entries the run stops here, before percStep would divide by a
                 // zero count.
                 if (lgrps.Count == 0)
@@ -130,7 +130,7 @@ namespace Broker
                         continue;
                     }
                     
-                    foreach (IGrouping<string, z<int, string, DocG40>> key in from l in sl
+                    foreach (IGrouping<string, G40RowByPrecedingDt<int, string, DocG40>> key in from l in sl
                         group l by l.g40.GoodNumber
                         into s
                         orderby s.Key
@@ -170,7 +170,7 @@ namespace Broker
                         // Distinct relies on G44_Data equality, so repeated entries in the source
                         // are copied once.
                         var atdep = gg.g44.List.Where(s => codes == null || codes.Contains(s.DocumentCode)).Distinct().ToList();
-                        foreach (IGrouping<int, z<int, string, DocG40>> j in from b in key
+                        foreach (IGrouping<int, G40RowByPrecedingDt<int, string, DocG40>> j in from b in key
                             group b by b.gnum)
                         {
                             // Goods numbers start at 1 and the list starts at 0, so goods 3 is

@@ -3,9 +3,9 @@ namespace Broker
     /// <summary>
     /// Запись для группировки строк графы 40 по предшествующим ДТ: номер товара, ключ ДТ ("таможня/дата/номер") и строка.
     /// </summary>
-    public class z<TNum, TKey, TRow>
+    public class G40RowByPrecedingDt<TNum, TKey, TRow>
     {
-        public z(TNum num, TKey key, TRow row)
+        public G40RowByPrecedingDt(TNum num, TKey key, TRow row)
         {
             gnum = num;
             dtnum = key;
