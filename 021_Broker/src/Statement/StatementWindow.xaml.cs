@@ -553,7 +553,7 @@ namespace Broker.Statement
             Cursor = Cursors.Wait;
             if (Application.Current != null)
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { }));
-            XtraReport1 report;
+            StatementReport report;
             try
             {
                 //Print
@@ -628,7 +628,7 @@ namespace Broker.Statement
                 htmlDocument.Save(sw);
                 var html = sw.ToString();
 
-                report = new XtraReport1(html);
+                report = new StatementReport(html);
             }
             finally
             {

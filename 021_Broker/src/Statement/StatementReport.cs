@@ -4,13 +4,13 @@ using U2UConsult.RichHtmlTextBlock;
 
 namespace Broker.Statement
 {
-	public partial class XtraReport1 : DevExpress.XtraReports.UI.XtraReport
+	public partial class StatementReport : DevExpress.XtraReports.UI.XtraReport
 	{
 		/// <summary>
 		/// Prints the given HTML in the detail band. xrRichText2 holds fixed footnotes in the
 		/// bottom margin.
 		/// </summary>
-		public XtraReport1(string html)
+		public StatementReport(string html)
 		{
 			InitializeComponent();
 			xrRichText1.Html = html;

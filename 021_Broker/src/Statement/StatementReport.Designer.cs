@@ -1,6 +1,6 @@
 namespace Broker.Statement
 {
-	partial class XtraReport1
+	partial class StatementReport
 	{
 		private System.ComponentModel.IContainer components = null;
 
@@ -17,7 +17,7 @@ namespace Broker.Statement
 
 		private void InitializeComponent()
 		{
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(XtraReport1));
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(StatementReport));
 			this.Detail = new DevExpress.XtraReports.UI.DetailBand();
 			this.xrRichText1 = new DevExpress.XtraReports.UI.XRRichText();
 			this.TopMargin = new DevExpress.XtraReports.UI.TopMarginBand();
@@ -69,7 +69,7 @@ namespace Broker.Statement
 			this.xrRichText2.SizeF = new System.Drawing.SizeF(812.625F, 93.12508F);
 			this.xrRichText2.PrintOnPage += new DevExpress.XtraReports.UI.PrintOnPageEventHandler(this.xrRichText2_PrintOnPage);
 			// 
-			// XtraReport1
+			// StatementReport
 			// 
 			this.Bands.AddRange(new DevExpress.XtraReports.UI.Band[] {
 			this.Detail,
