@@ -219,15 +219,15 @@ namespace Broker
                 ws.Cell(curRow, 27).Value = (fData.Goodys[i].g42.Count.ToString() == null) ? "" : fData.Goodys[i].g42.Count.ToString();
                 ws.Cell(curRow, 28).Value = (fData.Goodys[i].g45.ToString() == null) ? "" : fData.Goodys[i].g45.ToString();
                 ws.Cell(curRow, 29).Value = (fData.Goodys[i].g46.ToString() == null) ? "" : fData.Goodys[i].g46.ToString();
-                // perc and percU are reset once per goods item and sum the collected and the
-                // conditional import duty lines separately.
+                // perc and percConditional are reset once per goods item and sum the collected
+                // and the conditional import duty lines separately.
                 decimal perc;
                 perc = 0;
-                decimal percU = 0;
+                decimal percConditional = 0;
                 // Payment lines are scanned in order and each one writes into the column chosen by
                 // its payment code and the first character of its mode code. A later line with the
                 // same code overwrites the earlier cell, except import duty (mode "2"), which is
-                // summed in perc or percU.
+                // summed in perc or percConditional.
                 for (int j = 0; j < fData.Goodys[i].g47.List.Count; j++)
                 {
                     if (fData.Regime.DirectionName == "ИМ")
@@ -257,8 +257,8 @@ namespace Broker
                             }
                             if (fData.Goodys[i].g47.List[j].PaymentModeCode[0].ToString() == "2")
                             {
-                                percU = percU + fData.Goodys[i].g47.List[j].PaymentAmount;
-                                ws.Cell(curRow, 39).Value = percU.ToString();
+                                percConditional = percConditional + fData.Goodys[i].g47.List[j].PaymentAmount;
+                                ws.Cell(curRow, 39).Value = percConditional.ToString();
                             }
                         }
                     }

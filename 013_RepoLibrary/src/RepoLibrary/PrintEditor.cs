@@ -40,7 +40,8 @@ namespace RepoLibrary
 
         #region Destructor
         /// <summary>
-        /// Runs on the finalizer thread; the lists a caller may still hold are left as they are.
+        /// Runs on the finalizer thread and only resets the page index; the lists a caller may
+        /// still hold are left as they are.
         /// </summary>
         ~PrintEditor()
 		{

@@ -628,7 +628,7 @@ namespace Broker.GTD.R2.G40Components.ViewModels
                     {
                         var newDoc = new DocG40(G40.MainObject);
                         newDoc.Assign(o);
-                        var mDoc = s.g40.List.FirstOrDefault(d2 => newDoc.CodeCustom == d2.CodeCustom
+                        var docToRemove = s.g40.List.FirstOrDefault(d2 => newDoc.CodeCustom == d2.CodeCustom
                                                 && newDoc.DocDate == d2.DocDate
                                                 && newDoc.DocNumber == d2.DocNumber
                                                 && newDoc.GoodNumber == d2.GoodNumber
@@ -640,8 +640,8 @@ namespace Broker.GTD.R2.G40Components.ViewModels
                                                 && newDoc.NetWeight == d2.NetWeight
                                                 && newDoc.NetWeightQuantity == d2.NetWeightQuantity
                                                 && newDoc.SupplementaryGoodsQuantity.Equals(d2.SupplementaryGoodsQuantity));
-                        if (mDoc != null)
-                            s.g40.List.Remove(mDoc);
+                        if (docToRemove != null)
+                            s.g40.List.Remove(docToRemove);
                         remlist.Add(o);
                     }
                 }
