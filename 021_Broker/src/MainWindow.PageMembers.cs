@@ -14,10 +14,9 @@ namespace Broker
 {
     /// <summary>
     /// The members of the MainWindow partials that the pages call and that need no other partial:
-    /// PageInfo and Resolution2ConversionCopyMarker (moved whole from MainWindow.15.xaml.cs), the
-    /// progress bar of the status bar (moved whole from MainWindow.9.xaml.cs), GetPath and
-    /// SaveFocusedElement (moved whole from MainWindow.2.xaml.cs, for MainWindow.1 and .8), OpenNR
-    /// (moved whole from MainWindow.cs, for CommonControls/eGoods).
+    /// PageInfo and Resolution2ConversionCopyMarker, the progress bar of the status bar, GetPath and
+    /// SaveFocusedElement (for MainWindow.SpecExcel and .SpecExcelExtended), OpenNR (for
+    /// CommonControls/eGoods).
     /// </summary>
     public partial class MainWindow
     {

@@ -21,8 +21,8 @@ using System.Printing;
 namespace Broker
 {
     /// <summary>
-    /// The ribbon captions that follow the open documents, moved whole from MainWindow.4.xaml.cs
-    /// (the ribbon's state refresh, MainWindowHandlerRibbon, calls them).
+    /// The ribbon captions that follow the open documents (the ribbon's state refresh,
+    /// MainWindowHandlerRibbon, calls them).
     /// </summary>
     public partial class MainWindow
     {

@@ -91,7 +91,7 @@ namespace Broker
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
-        // The onboarding ripple over the versions-history button (MainWindow.5): a new ripple each interval
+        // The onboarding ripple over the versions-history button (MainWindow.VersionsHistoryOnboarding): a new ripple each interval
         // (the length of one ripple), while the user hasn't yet passed the onboarding.
         private bool? _versionsHistoryOnboardingPassed;
         private bool _isVersionsHistoryRippleAnimationActive;
@@ -106,7 +106,7 @@ namespace Broker
         private CommonLib.ProgressWindow progress_win;
 
         /// <summary>
-        /// The currency-rates window of the open document, while it is open (MainWindow.3 moves it to the document
+        /// The currency-rates window of the open document, while it is open (MainWindow.OpenFromFile moves it to the document
         /// of the selected tab).
         /// </summary>
         private CommonLib.FormViewMainCurrencyRate fCurrencyWindow;

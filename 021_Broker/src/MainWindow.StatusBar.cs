@@ -8,8 +8,8 @@ using BrokerDataClasses;
 namespace Broker
 {
     /// <summary>
-    /// The status bar's handlers, moved whole from the MainWindow partials (.9: progress, .11: SQL info, .12: key
-    /// info, .2.xaml and .3: zoom): the status bar of MainWindow.xaml and MainWindow.15's style connector join them.
+    /// The status bar's handlers (progress, SQL info, key info, zoom): the status bar of MainWindow.xaml and
+    /// MainWindow.StyleConnector join them.
     /// </summary>
     public partial class MainWindow
     {

@@ -29,8 +29,8 @@ using ProgressWindow = CommonLib.ProgressWindow;
 namespace Broker
 {
     /// <summary>
-    /// The onboarding ripple over the versions-history button, moved whole from MainWindow.5.xaml.cs
-    /// (the ribbon's state refresh, MainWindowHandlerRibbon, calls it).
+    /// The onboarding ripple over the versions-history button (the ribbon's state refresh,
+    /// MainWindowHandlerRibbon, calls it).
     /// </summary>
     public partial class MainWindow
     {
