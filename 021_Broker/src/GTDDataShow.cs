@@ -105,6 +105,7 @@ namespace Broker
                 // routes below.
                 if (isDtElCopy != -1)
                 {
+                    var previousData = fMainForm.Data;
                     Mouse.OverrideCursor = Cursors.Wait;
                     try
                     {
@@ -124,9 +125,9 @@ namespace Broker
                             Mouse.OverrideCursor = Cursors.Wait;
                             fMainForm.SaveFocusedElement(); //Ставим фокус на форму и сразу снимаем фокус, чтобы сработал Validate binding'a
 
-                            // If NewGtd leaves no document data, the import is abandoned; the
-                            // finally block still runs and resets the resolution and the cursor.
-                            if (fMainForm.IsFdataNull())
+                            // If NewGtd leaves no document data or the old document, the import
+                            // is abandoned; the finally block still resets the cursor.
+                            if (fMainForm.IsFdataNull() || ReferenceEquals(fMainForm.Data, previousData))
                                 return;
 
                             fMainForm.ImportGTDELCopy_GTM(openFileDialog.FileName, createDeclaration.Resolution.Value);
@@ -137,11 +138,14 @@ namespace Broker
                     }
                     finally
                     {
-                        // The resolution is set again in finally so the declaration gets the
+                        // The resolution is set again in finally so the new declaration gets the
                         // chosen format even when an import throws; on success it has already been
                         // set once in the try block.
-                        fMainForm?.SetResolution(createDeclaration.IntResolution);
-                        fMainForm?.ApplyIpoRegistryDefaultsForKeden();
+                        if (fMainForm.Data != null && !ReferenceEquals(fMainForm.Data, previousData))
+                        {
+                            fMainForm.SetResolution(createDeclaration.IntResolution);
+                            fMainForm.ApplyIpoRegistryDefaultsForKeden();
+                        }
                         Mouse.OverrideCursor = Cursors.Arrow;
                     }
                 }
