@@ -156,7 +156,7 @@ namespace Broker
                                     {
                                         double v;
                                         if (double.TryParse(rootNode.ChildNodes[i].Attributes["Width"].Value,
-                                            System.Globalization.NumberStyles.None, FormatInfo.NumberFormat, out v))
+                                            System.Globalization.NumberStyles.Float, FormatInfo.NumberFormat, out v))
                                         {
                                             GTDListGrid.Columns[j].Width = v;
                                         }

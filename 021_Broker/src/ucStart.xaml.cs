@@ -480,7 +480,7 @@ namespace Broker
                             if (grid.Columns[j].FieldName != n.ChildNodes[i].Attributes["FieldName"].Value)
                                 continue;
                             if (double.TryParse(n.ChildNodes[i].Attributes["Width"].Value,
-                                System.Globalization.NumberStyles.None, Core.FormatInfo.NumberFormat, out var width))
+                                System.Globalization.NumberStyles.Float, Core.FormatInfo.NumberFormat, out var width))
                                 grid.Columns[j].Width = width;
                             if (Enum.TryParse(n.ChildNodes[i].Attributes["SortOrder"].Value, true, out ColumnSortOrder sortOrder))
                                 grid.Columns[j].SortOrder = sortOrder;
