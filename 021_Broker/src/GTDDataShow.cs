@@ -68,9 +68,7 @@ namespace Broker
                 return;
             }
 
-            var previousData = fMainForm.Data;
-            fMainForm.NewGtd(false);
-            if (fMainForm.Data == null || ReferenceEquals(fMainForm.Data, previousData))
+            if (!fMainForm.NewGtd(false))
                 return;
             fMainForm.SetResolution(createDeclaration.IntResolution);
         }
@@ -105,7 +103,9 @@ namespace Broker
                 // routes below.
                 if (isDtElCopy != -1)
                 {
-                    var previousData = fMainForm.Data;
+                    // The el-copy import always opens a new declaration; the GTM import only when
+                    // NewGtd does.
+                    var isNewDeclaration = isDtElCopy == 1;
                     Mouse.OverrideCursor = Cursors.Wait;
                     try
                     {
@@ -121,13 +121,13 @@ namespace Broker
                             // The cursor goes back to the arrow while NewGtd opens the new form,
                             // then returns to the wait cursor for the import.
                             Mouse.OverrideCursor = Cursors.Arrow;
-                            fMainForm.NewGtd(false);
+                            isNewDeclaration = fMainForm.NewGtd(false);
                             Mouse.OverrideCursor = Cursors.Wait;
                             fMainForm.SaveFocusedElement(); //Ставим фокус на форму и сразу снимаем фокус, чтобы сработал Validate binding'a
 
-                            // If NewGtd leaves no document data or the old document, the import
-                            // is abandoned; the finally block still resets the cursor.
-                            if (fMainForm.IsFdataNull() || ReferenceEquals(fMainForm.Data, previousData))
+                            // If NewGtd opens no new declaration, the import is abandoned; the
+                            // finally block still resets the cursor.
+                            if (!isNewDeclaration)
                                 return;
 
                             fMainForm.ImportGTDELCopy_GTM(openFileDialog.FileName, createDeclaration.Resolution.Value);
@@ -141,7 +141,7 @@ namespace Broker
                         // The resolution is set again in finally so the new declaration gets the
                         // chosen format even when an import throws; on success it has already been
                         // set once in the try block.
-                        if (fMainForm.Data != null && !ReferenceEquals(fMainForm.Data, previousData))
+                        if (isNewDeclaration)
                         {
                             fMainForm.SetResolution(createDeclaration.IntResolution);
                             fMainForm.ApplyIpoRegistryDefaultsForKeden();

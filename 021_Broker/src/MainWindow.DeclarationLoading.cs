@@ -565,11 +565,13 @@ namespace Broker
 
 		/// <summary>
 		/// Nothing is torn down if the user cancels the save prompt for the current document.
+		/// Returns whether a new declaration is open: false when the save prompt is cancelled or
+		/// the direction declined.
 		/// </summary>
-		public void NewGtd(bool isNotImportedVedGTD = false)
+		public bool NewGtd(bool isNotImportedVedGTD = false)
 		{
 			if (SaveGTD(true, true) == MessageBoxResult.Cancel)
-				return;
+				return false;
 
 			if (fData != null)
 			{
@@ -617,7 +619,7 @@ namespace Broker
 						fData.NeedCloseTabListGoodys -= fData_NeedCloseTabListGoodys;
 						fData.UnregisterEventHandlers();
 						fData = null;
-						return;
+						return false;
 					}
 
 					InitSyncInfo();
@@ -650,6 +652,7 @@ namespace Broker
 			RefreshStateButtons();
 
 			fData.AllowShowPromotion = true;
+			return true;
 		}
 
 		void fData_NeedCloseTabListGoodys(object sender, EventArgs e)
@@ -898,9 +901,7 @@ namespace Broker
 			// Focus is committed only after the creation dialog succeeds. NewGtd can still stop at
 			// its own save prompt.
 			SaveFocusedElement();
-			var previousData = fData;
-			NewGtd();
-			if (fData == null || ReferenceEquals(fData, previousData))
+			if (!NewGtd())
 				return;
 			// The resolution chosen in the dialog is applied after the new GTD and its tabs exist.
 			SetResolution(result.IntResolution);
