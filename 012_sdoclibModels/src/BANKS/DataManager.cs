@@ -276,10 +276,7 @@ namespace sdoc_lib.Models.BANKS
 
                     deserializeCount[""] = deserializeCount[""] + _lstJsonBanks.Count;
 
-                    if (Context.Connection.State != System.Data.ConnectionState.Open)
-                        Context.Connection.Open();
-                    Context.Transaction = Context.Connection.BeginTransaction();
-                    try
+                    BatchTransaction.Run(Context, () =>
                     {
                     foreach (Bank jsonBank in _lstJsonBanks)
                     {
@@ -321,14 +318,7 @@ namespace sdoc_lib.Models.BANKS
 
                     // Inserts are written once per batch of 100 files.
                     Context.SubmitChanges();
-                    Context.Transaction.Commit();
-                    }
-                    catch
-                    {
-                        Context.Transaction.Rollback();
-                        throw;
-                    }
-                    Context.Transaction = null;
+                    });
                     // The list is emptied so each batch starts fresh.
                     _lstJsonBanks.Clear();
                     ProgressManager.Instance().UpdatePercentage(modelsInfo.Count - skipCount >= 100 ? 100 : modelsInfo.Count - skipCount);

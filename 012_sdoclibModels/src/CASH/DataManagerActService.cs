@@ -212,10 +212,7 @@ namespace sdoc_lib.Models.CASH
                     deserializeCount[""] = deserializeCount[""] + _lstJsonActPrices.Count;
                     if (replace)
                     {
-                        if (Context.Connection.State != System.Data.ConnectionState.Open)
-                            Context.Connection.Open();
-                        Context.Transaction = Context.Connection.BeginTransaction();
-                        try
+                        BatchTransaction.Run(Context, () =>
                         {
                         foreach (ActPrice lstJsonActPrice in _lstJsonActPrices)
                         {
@@ -236,14 +233,7 @@ namespace sdoc_lib.Models.CASH
                             Context.ActPrice.InsertOnSubmit(lstJsonActPrice);
                         }
                         Context.SubmitChanges();
-                        Context.Transaction.Commit();
-                        }
-                        catch
-                        {
-                            Context.Transaction.Rollback();
-                            throw;
-                        }
-                        Context.Transaction = null;
+                        });
                     }
                     else
                     {

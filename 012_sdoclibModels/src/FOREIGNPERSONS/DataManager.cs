@@ -236,10 +236,7 @@ namespace sdoc_lib.Models.FOREIGNPERSONS
                         }
                     }
                     deserializeCount[""] = deserializeCount[""] + _lstJsonForeignPersons.Count;
-                    if (Context.Connection.State != System.Data.ConnectionState.Open)
-                        Context.Connection.Open();
-                    Context.Transaction = Context.Connection.BeginTransaction();
-                    try
+                    BatchTransaction.Run(Context, () =>
                     {
                     foreach (var jsonForeignPerson in _lstJsonForeignPersons)
                     {
@@ -283,14 +280,7 @@ namespace sdoc_lib.Models.FOREIGNPERSONS
                     // One submit per batch of 100 files; if this throws, earlier batches are
                     // already committed and this batch's deletes are rolled back.
                     Context.SubmitChanges();
-                    Context.Transaction.Commit();
-                    }
-                    catch
-                    {
-                        Context.Transaction.Rollback();
-                        throw;
-                    }
-                    Context.Transaction = null;
+                    });
                     // This is a field, so it is cleared to start the next batch empty.
                     _lstJsonForeignPersons.Clear();
                     ProgressManager.Instance().UpdatePercentage(info.Count - skipCount >= 100 ? 100 : info.Count - skipCount);

@@ -249,10 +249,7 @@ namespace sdoc_lib.Models.PARTICIPANTSVED
                     // The running total grows by the batch size.
                     deserializeCount[""] = deserializeCount[""] + _lstJsonParticipantsVed.Count();
                     //writing
-                    if (Context.Connection.State != System.Data.ConnectionState.Open)
-                        Context.Connection.Open();
-                    Context.Transaction = Context.Connection.BeginTransaction();
-                    try
+                    BatchTransaction.Run(Context, () =>
                     {
                     foreach (var jsonParticipant in _lstJsonParticipantsVed)
                     {
@@ -299,14 +296,7 @@ namespace sdoc_lib.Models.PARTICIPANTSVED
                     // The inserts queued for this batch are written together. The list is then
                     // cleared so the next batch starts empty.
                     Context.SubmitChanges();
-                    Context.Transaction.Commit();
-                    }
-                    catch
-                    {
-                        Context.Transaction.Rollback();
-                        throw;
-                    }
-                    Context.Transaction = null;
+                    });
                     _lstJsonParticipantsVed.Clear();
                     ProgressManager.Instance().UpdatePercentage(ModelsInfo.Count - i >= 100 ? 100 : ModelsInfo.Count - i);
                 }
