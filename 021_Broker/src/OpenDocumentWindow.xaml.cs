@@ -530,9 +530,9 @@ G9_str, G7_str, IIN, gtd.[ContainersDescription], DTSExists, KDTExists, PGCExist
 
         private void ContextMenu_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
-            // DocList is always a BindingList<DocData> here, so this type comparison decides
-            // whether the delete item is shown.
-            if (DocList != null && DocList.GetType() == typeof(GTDDataShow))
+            // DocList holds only declarations, the kind menuDelete_Click deletes, so the delete
+            // item is shown whenever the list exists.
+            if (DocList != null)
                 menuDelete.Visibility = Visibility.Visible;
             else
                 menuDelete.Visibility = Visibility.Hidden;
