@@ -194,10 +194,9 @@ namespace RateViewer.SprDlg
 
                 for (var i = 0; i < count; i++)
                 {
-                    // The search text is used as a regular expression pattern, so characters such
-                    // as '(' or '.' keep their regex meaning. A malformed pattern throws from
-                    // Regex.IsMatch.
-                    if (Regex.IsMatch(source[i].TreeName, name, RegexOptions.IgnoreCase))
+                    // The search text is escaped, so characters such as '(' or '.' are matched
+                    // literally.
+                    if (Regex.IsMatch(source[i].TreeName, Regex.Escape(name), RegexOptions.IgnoreCase))
                     {
                         list.Add(source[i]);
                     }
@@ -224,7 +223,7 @@ namespace RateViewer.SprDlg
                     {
                         foreach (var item in words)
                         {
-                            if (Regex.IsMatch(source[i].TreeName, item, RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(source[i].TreeName, Regex.Escape(item), RegexOptions.IgnoreCase))
                             {
                                 // The break stops after the first matching word so a row is added
                                 // at most once.
@@ -258,7 +257,7 @@ namespace RateViewer.SprDlg
                         {
                             // A row is kept only if every word matches. The first miss ends the
                             // check for that row.
-                            if (!Regex.IsMatch(source[i].TreeName, item, RegexOptions.IgnoreCase))
+                            if (!Regex.IsMatch(source[i].TreeName, Regex.Escape(item), RegexOptions.IgnoreCase))
                             {
                                 canAppend = false;
                                 break;
@@ -409,7 +408,7 @@ namespace RateViewer.SprDlg
         /// </summary>
         private void FindTreeText()
         {
-            // The wait cursor is always reset in finally, even if the regex throws.
+            // The wait cursor is always reset in finally, even if the search throws.
             BeginWaitCursor();
             try
             {
