@@ -30,11 +30,12 @@ namespace FenneNia
 		private void Window_Closing(object sender, CancelEventArgs e)
 		{
 			// Closing is allowed only once the wizard shows "Готово"; otherwise the cancel
-			// confirmation runs instead.
+			// confirmation runs instead, unless Cancel is off while the steps run.
 			if (!((string)NextButton.Content == "Готово"))
 			{
 				e.Cancel = true;
-				CloseFormShow();
+				if (CancelButton.IsEnabled)
+					CloseFormShow();
 			}
 		}
 

@@ -25,6 +25,9 @@ namespace FenneNia.Dialogs
         {
             mainWindow.PrevButton.IsEnabled = false;
             mainWindow.NextButton.IsEnabled = false;
+            // The steps cannot be stopped, so Cancel stays off; the exit or error page that
+            // follows keeps it off.
+            mainWindow.CancelButton.IsEnabled = false;
             // This flag is set before any step starts, so it is already true while the first step
             // runs.
             App.IsInstallationStarted = true;
