@@ -218,7 +218,7 @@ namespace Broker.DTS {
 			if (e.Key == Key.Enter) {
 				// Enter moves down the rows, but on focused row 22 it jumps to the first row of
 				// the next cell, so input runs down one good column and then on to the next.
-				if ((int)Grid.GetFocusedRow() == 22) {
+				if (View.FocusedRowHandle == 22) {
 					DevExpress.Xpf.Grid.GridCommands.MoveFirstRow.Execute(null, null);
 					DevExpress.Xpf.Grid.GridCommands.MoveNextCell.Execute(null, null);
 				}
@@ -315,6 +315,8 @@ namespace Broker.DTS {
 			binding.Source = this.fDTS;
 			binding.Mode = BindingMode.TwoWay;
 			ed.SetBinding(eDopData.DataSourceProperty, binding);
+			Point p = tb1.TranslatePoint(new Point(0, 0), this);
+			fLayerManager.AddLayer((int)p.X, (int)p.Y, ed, tb1);
 		}
 
 		private void linkCurrencyCode_Click(object sender, RoutedEventArgs e) {
@@ -370,7 +372,7 @@ namespace Broker.DTS {
 		private void DoEquallDTS_DT(object sender, RoutedEventArgs e)
 		{
 			var sel = new WinSelector_graf_DoequalDTS_dt();
-			sel.ShowDialog();
+			if (sel.ShowDialog() != true) return;
 			byte c = sel.GetSelector();
 
 			(this.fDTS.Goodys.ToList()).ForEach(s =>
@@ -441,11 +443,15 @@ namespace Broker.DTS {
 		{
             if (win == null) return;
             win.BeginProgressBar("Подсчет таможенной стоимости");
-            // The warning is shown but its result is ignored, so the recalculation always goes
-            // ahead.
-            if (!this.fDTS.CheckActualDTS(this.fDTS.fdt))
-				MessageBox.Show(win, "ДТС является не действительной, т.к. взаимосвязанные поля ДТ изменены.", "Внимание!",
-					MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            // On a stale DTS the warning is shown, and Cancel (or closing it) stops the
+            // recalculation.
+            if (!this.fDTS.CheckActualDTS(this.fDTS.fdt)
+				&& MessageBox.Show(win, "ДТС является не действительной, т.к. взаимосвязанные поля ДТ изменены.", "Внимание!",
+					MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+            {
+                win.EndProgressBar();
+                return;
+            }
             try
             {
                 int k = fDTS.Goodys.Count; // кол-во товаров
