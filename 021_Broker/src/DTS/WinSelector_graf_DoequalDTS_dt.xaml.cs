@@ -37,12 +37,12 @@ namespace Broker.DTS
         }
 
         /// <summary>
-        /// Only closes the dialog. DialogResult is not set, so the caller reads the choice through
-        /// GetSelector.
+        /// Closes the dialog with DialogResult true, so the caller applies the choice it reads
+        /// through GetSelector; closing the window otherwise leaves the goods unchanged.
         /// </summary>
         private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
         {
-            Close();
+            DialogResult = true;
         }
     }
 }
