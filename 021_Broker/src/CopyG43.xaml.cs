@@ -11,5 +11,10 @@ namespace Broker
         {
             InitializeComponent();
         }
+
+        private void bOK_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -571,11 +571,11 @@ namespace Broker
                 return;
             CopyG43 dlg = new CopyG43();
             // The list shows 1-based goody numbers, but the 0-based SelectedIndex is passed on.
-            // The dialog result is not checked, so closing the dialog still copies from the
-            // selected entry.
+            // Only OK copies; cancelling or closing the dialog leaves the goods as they are.
             dlg.ComboBox.ItemsSource = Enumerable.Range(1, fKTS.Goodys.Count);
             dlg.ComboBox.SelectedIndex = 0;
-            dlg.ShowDialog();
+            if (dlg.ShowDialog() != true)
+                return;
             fKTS.CopyG43(dlg.ComboBox.SelectedIndex);
         }
 
