@@ -273,5 +273,38 @@ namespace Tests
             Assert.IsNull(CommonLib.NewLogin.UserPassword.Check(null, false, ""));
             Assert.AreEqual(CommonLib.NewLogin.UserPassword.WrongPassword, CommonLib.NewLogin.UserPassword.Check(null, false, "Пароль1"));
         }
+
+        private sealed class SlowTransferSync : ISettingsProfileSync
+        {
+            public readonly TaskCompletionSource<bool> Done = new TaskCompletionSource<bool>();
+            public int Kept;
+
+            public bool IsChoicePending => true;
+
+            public Task<SettingsSources> GetSources() => Task.FromResult(new SettingsSources { ComputerUsers = { new SettingsSource { Name = "petrov" } } });
+
+            public void KeepCurrentSettings() => Kept++;
+
+            public Task Transfer(SettingsSource source) => Done.Task;
+
+            public Task<bool> SignIn(Guid userId, string bin, bool isFirstSignIn, bool isOffline) => Task.FromResult(true);
+        }
+
+        [TestMethod]
+        public async Task SettingsImportClosedDuringTransferKeepsOnlyTheTransfer()
+        {
+            Bootstrap.RegisterDependecies(c => c.RegisterInstance<IDialogService>(new Dialogs()));
+            var sync = new SlowTransferSync();
+            var model = await ImportUserSettingsViewModel.ForPendingChoice(sync, null);
+            model.Groups[0].Tiles[0].IsSelected = true;
+            Task apply = model.Apply();
+
+            model.Decline();
+            sync.Done.SetResult(true);
+            await apply;
+
+            Assert.AreEqual(0, sync.Kept);
+            Assert.IsTrue(model.IsCompleted);
+        }
     }
 }

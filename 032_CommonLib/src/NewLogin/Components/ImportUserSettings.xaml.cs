@@ -40,8 +40,8 @@ public partial class ImportUserSettings : Window
     protected override void OnClosing(CancelEventArgs e)
     {
         // Every way of closing passes through Decline. After a successful Apply it does nothing,
-        // because IsCompleted is already set.
-        _viewModel.Decline();
+        // because IsCompleted is already set; while a transfer is awaited the window stays open.
+        e.Cancel = !_viewModel.Decline();
         base.OnClosing(e);
     }
 }

@@ -80,6 +80,8 @@ public class ImportUserSettingsViewModel : INotifyPropertyChanged
 
     private SettingsTileViewModel? _selectedTile;
 
+    private bool _transferring;
+
     public IReadOnlyList<SettingsTileGroup> Groups { get; }
 
     /// <summary>
@@ -173,6 +175,7 @@ public class ImportUserSettingsViewModel : INotifyPropertyChanged
             // another choice, and closing it falls back to Decline.
             try
             {
+                _transferring = true;
                 await _sync.Transfer(selectedTile.Source);
             }
             catch (Exception ex)
@@ -180,6 +183,10 @@ public class ImportUserSettingsViewModel : INotifyPropertyChanged
                 GTDService.Logger.GetLogger().LogException(ex);
                 _dialogService.ShowMessage("Не удалось перенести настройки «" + selectedTile.Name + "». Выберите другой вариант или начните со стандартных настроек.\n" + ex.Message, "Перенос настроек", DialogButtons.Ok, DialogIcon.Error);
                 return;
+            }
+            finally
+            {
+                _transferring = false;
             }
         }
         // IsCompleted must be set before RequestClose, because closing calls Decline, which would
@@ -189,10 +196,15 @@ public class ImportUserSettingsViewModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Закрытие окна без явного выбора: текущие настройки сохраняются.
+    /// Закрытие окна без явного выбора: текущие настройки сохраняются. Пока идёт перенос, окно
+    /// не закрывается (false): выбор решит перенос.
     /// </summary>
-    public void Decline()
+    public bool Decline()
     {
+        if (_transferring)
+        {
+            return false;
+        }
         // The guard ensures KeepCurrentSettings runs at most once, and never after a completed
         // Apply.
         if (!IsCompleted)
@@ -200,6 +212,7 @@ public class ImportUserSettingsViewModel : INotifyPropertyChanged
             _sync.KeepCurrentSettings();
             IsCompleted = true;
         }
+        return true;
     }
 
     private SettingsTileViewModel Tile(SettingsSource source)
