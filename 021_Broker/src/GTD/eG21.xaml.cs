@@ -93,6 +93,7 @@ namespace Broker.GTD
 					binding = new Binding("TransportMeansQuantiry");
 					binding.Source = v;
 					binding.Mode = BindingMode.TwoWay;
+					_this.eCountTS.SetBinding(CommonControl.NumericEdit.EditValueProperty, binding);
 					
 					// The document format decides which of the two columns is kept; the
 					// active-vehicle identifier editor is shown only for the new format.
