@@ -41,7 +41,7 @@ namespace Broker.GTD.R2.G54Components
             SetDS(dataSource, type);
         }
         /// <summary>
-        /// Throws InvalidCastException if the DataContext is not a G54, e.g. a KTS2 filler person.
+        /// Throws InvalidCastException if the DataContext is not a G54 (a KTS2 filler person is one).
         /// </summary>
         public G54 DataSource
         {
