@@ -55,12 +55,23 @@ namespace Stat.Client
             System.Net.ServicePointManager.Expect100Continue = false;
             System.Net.ServicePointManager.DefaultConnectionLimit = 1000000000;
         }
+        /// <summary>
+        /// Releases the channel: an opened client is closed, any other (or one whose Close fails)
+        /// is aborted.
+        /// </summary>
         public void Disposable()
         {
-            if (!this.IsConnected)
-                return;
-            if (this.State == CommunicationState.Opened)
-                this.Close();
+            try
+            {
+                if (this.State == CommunicationState.Opened)
+                    this.Close();
+                else
+                    this.Abort();
+            }
+            catch
+            {
+                this.Abort();
+            }
             this.IsConnected = false;
         }
         /// <summary>

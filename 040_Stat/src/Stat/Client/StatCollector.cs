@@ -37,8 +37,15 @@ namespace Stat.Client
         public SendResult SendHardwareInfo(string url, string dataStr,VerInfo verInfo)
         { 
             StatClient client = StatClient.GetStatClient(url, this.Proxy);
-            Stream arc = Arch(dataStr, "hardwareinfo");
-            return client.StatChannel.SendHardwareInfo(Utils.ReadFully(arc), verInfo);
+            try
+            {
+                Stream arc = Arch(dataStr, "hardwareinfo");
+                return client.StatChannel.SendHardwareInfo(Utils.ReadFully(arc), verInfo);
+            }
+            finally
+            {
+                client.Disposable();
+            }
         }
 
         /// <summary>
@@ -47,9 +54,10 @@ namespace Stat.Client
         /// </summary>
         public SendResult Ping(string url)
         {
+            StatClient client = null;
             try
             {
-                StatClient client = StatClient.GetStatClient(url, this.Proxy);
+                client = StatClient.GetStatClient(url, this.Proxy);
                 var z = client.StatChannel.Ping(10);
                 if (z != 10)
                 {
@@ -62,12 +70,17 @@ namespace Stat.Client
             {
                 return new SendResult() { IsSuccess = false, ErrorStr = ex.ToString(), ErrorCode = 1000 };
             }
+            finally
+            {
+                client?.Disposable();
+            }
         }
         /// <summary>
         /// Отправка данных сбора из БД на StatService
         /// </summary>
         public SendResult SendStat(string url)
         { 
+            StatClient client = null;
             try
             {
                 // Fetching also increments TryCount on every fetched row, so a row counts as
@@ -78,7 +91,7 @@ namespace Stat.Client
                 if (items.Count == 0)
                     return new SendResult() { IsSuccess = true, ErrorStr = "nothing to send" };
 
-                StatClient client = StatClient.GetStatClient(url, this.Proxy);
+                client = StatClient.GetStatClient(url, this.Proxy);
                 if (!client.IsConnected)
                     return new SendResult() { IsSuccess = false, ErrorCode = 10, ErrorStr = "unable to connect to StatService" };
 
@@ -137,6 +150,10 @@ namespace Stat.Client
             catch (Exception ex)
             {
                 return new SendResult() { IsSuccess = false, ErrorStr = "SendStat error!" + ex.Message };
+            }
+            finally
+            {
+                client?.Disposable();
             }
 
         }
@@ -214,10 +231,11 @@ namespace Stat.Client
             using (ZipFile z = new ZipFile(Encoding.Unicode))
             {
                 var data = Encoding.Unicode.GetBytes(dtInfo);
-                z.AddEntry("dtInfo", data);
-                // Password must be set before Save for the entry to be AES-256 encrypted.
+                // Password and encryption must be set before AddEntry: they apply only to entries
+                // added afterwards, so this entry is AES-256 encrypted.
                 z.Password = password;
                 z.Encryption = EncryptionAlgorithm.WinZipAes256;
+                z.AddEntry("dtInfo", data);
                 z.Save(result);
             }
             // Rewind so the caller reads the archive from its start rather than from the end.
