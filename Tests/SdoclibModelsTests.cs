@@ -187,5 +187,47 @@ namespace Tests
             statements.InitFilter(null);
             Assert.IsTrue(statement.IsSelected);
         }
+
+        /// <summary>
+        /// An act row whose UserID is null (the column allows it) loads with no user.
+        /// </summary>
+        [TestMethod]
+        public void ActDocWithoutUserLoads()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("ID", typeof(Guid));
+            table.Columns.Add("CreateDate", typeof(DateTime));
+            table.Columns.Add("UserID", typeof(Guid));
+            table.Columns.Add("IsInvoice", typeof(bool));
+            table.Columns.Add("IsReport", typeof(bool));
+            Guid id = Guid.NewGuid();
+            table.Rows.Add(id, DateTime.Today, DBNull.Value, false, false);
+
+            // DataContext is reached by reflection, as the tests don't reference System.Data.Linq.
+            object context = Activator.CreateInstance(typeof(sdoc_lib.Models.CASH.DataModelDataContext), (System.Data.IDbConnection)new OpenConnection());
+            using ((IDisposable)context)
+            {
+                var translate = context.GetType().GetMethod("Translate", new[] { typeof(Type), typeof(System.Data.Common.DbDataReader) });
+                var acts = ((System.Collections.IEnumerable)translate.Invoke(context, new object[] { typeof(sdoc_lib.Models.CASH.ActDoc), table.CreateDataReader() }))
+                    .Cast<sdoc_lib.Models.CASH.ActDoc>().ToList();
+                Assert.AreEqual(id, acts.Single().ID);
+                Assert.IsNull(acts.Single().UserID);
+            }
+        }
+
+        /// <summary>An always open connection that names a SQL Server 2014, so no server is needed.</summary>
+        private class OpenConnection : System.Data.Common.DbConnection
+        {
+            public override string ConnectionString { get; set; } = "";
+            public override string Database => "x";
+            public override string DataSource => "x";
+            public override string ServerVersion => "12.00.2000";
+            public override System.Data.ConnectionState State => System.Data.ConnectionState.Open;
+            public override void ChangeDatabase(string databaseName) { }
+            public override void Close() { }
+            public override void Open() { }
+            protected override System.Data.Common.DbTransaction BeginDbTransaction(System.Data.IsolationLevel isolationLevel) => throw new NotSupportedException();
+            protected override System.Data.Common.DbCommand CreateDbCommand() => new System.Data.SqlClient.SqlCommand();
+        }
     }
 }

@@ -187,7 +187,7 @@ namespace sdoc_lib.Models.CASH
                     // loop writes nothing for that pass.
                     foreach (ActDoc item in _lstSqlActDoc)
                     {
-                        users.Add(item.UserID);
+                        if (item.UserID != null) users.Add(item.UserID.Value);
 
                         // FileMode.CreateNew throws if the file already exists. The folder is
                         // recreated empty, so this happens only if the same ID is read twice in

@@ -22,7 +22,7 @@ namespace sdoc_lib.Models.CASH
 		
 		private string _XmlProperties;
 		
-		private System.Guid _UserID;
+		private System.Nullable<System.Guid> _UserID;
 		
 		private string _NumID;
 		
@@ -48,7 +48,7 @@ namespace sdoc_lib.Models.CASH
     partial void OnCreateDateChanged();
     partial void OnXmlPropertiesChanging(string value);
     partial void OnXmlPropertiesChanged();
-    partial void OnUserIDChanging(System.Guid value);
+    partial void OnUserIDChanging(System.Nullable<System.Guid> value);
     partial void OnUserIDChanged();
     partial void OnNumIDChanging(string value);
     partial void OnNumIDChanged();
@@ -134,7 +134,7 @@ namespace sdoc_lib.Models.CASH
 		}
 		
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_UserID", DbType="UniqueIdentifier")]
-		public System.Guid UserID
+		public System.Nullable<System.Guid> UserID
 		{
 			get
 			{
