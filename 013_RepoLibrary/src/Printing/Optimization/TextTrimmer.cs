@@ -42,7 +42,7 @@ namespace Printing.Optimization
             // Null and empty input come back unchanged, and overflow stays empty.
             if (string.IsNullOrEmpty(text)) return text;
 
-            // Fast path: likely fits (avoids even touching WPF)
+            // Fast path: surely fits (avoids even touching WPF)
             if (FitsRoughly(text.Length, pt)) return text;
 
             // The result is the count of characters WPF placed on lines that fit within Height, so
@@ -62,13 +62,13 @@ namespace Printing.Optimization
         #region crude estimate
         private static bool FitsRoughly(int length, PrintText pt)
         {
-            // Example: at FontSize 12 one character is taken as 6 wide, so Width 300 allows 50
-            // characters, and with the 1.1 slack that is 55.
-            double emWidth = pt.FontSize * 0.5;       // assume half‑em avg.
+            // Example: at FontSize 12 one character is taken as 12 wide, so Width 300 allows 25
+            // characters.
+            double emWidth = pt.FontSize;             // assume no character wider than an em
             double maxChars = pt.Width / emWidth;
-            // Only an estimate, so text up to 10% over the guess is returned without WPF measuring
-            // it.
-            return length <= maxChars * 1.1;          // little slack
+            // Only an estimate, so it is trusted only for text that surely fits one line, in a box
+            // at least two font sizes high; anything else is measured by WPF.
+            return length <= maxChars && pt.Height >= pt.FontSize * 2;
         }
         #endregion
 
