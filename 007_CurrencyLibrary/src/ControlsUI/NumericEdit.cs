@@ -306,14 +306,14 @@ namespace CurrencyLibrary.ControlsUI
             if (evBinding != null && evBinding.ParentBinding != null && evBinding.ParentBinding.Mode == BindingMode.OneWay) { return; }
 
             // Partial entries such as a lone "-" or a separator clear the value instead of failing
-            // conversion.
+            // conversion; a zero, which focus shows as empty text, stays zero.
             if (String.IsNullOrEmpty(Text) ||
                 Text.Trim() == "" ||
                 Text.Trim() == "." ||
                 Text.Trim() == "," ||
                 Text.Trim() == "-")
             {
-                SetValue(NumericEdit.EditValueProperty, null);
+                SetValue(NumericEdit.EditValueProperty, EditValue == 0m ? EditValue : null);
 
             }
             else
