@@ -11,14 +11,21 @@ namespace Tests
     [TestClass]
     public class StatTests
     {
-        [TestMethod]
-        public void PingReachesStatService()
+        /// <summary>A StatService URL on a loopback port that is free now.</summary>
+        private static string FreeStatServiceUrl()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             string url = "http://127.0.0.1:" + port + "/StatService.svc";
+            return url;
+        }
+
+        [TestMethod]
+        public void PingReachesStatService()
+        {
+            string url = FreeStatServiceUrl();
 
             using (var host = new ServiceHost(typeof(EchoStatService)))
             {
@@ -41,11 +48,7 @@ namespace Tests
         [TestMethod]
         public void HardwareInfoArchiveIsEncrypted()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port + "/StatService.svc";
+            string url = FreeStatServiceUrl();
 
             using (var host = new ServiceHost(typeof(ArchiveStatService)))
             {
