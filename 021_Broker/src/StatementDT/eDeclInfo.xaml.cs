@@ -95,7 +95,7 @@ namespace Broker.StatementDT
                 var data = (DeclInfo) e.NewValue;
                 // The old source is unsubscribed so a replaced DeclInfo no longer triggers redraws
                 // on this control.
-                if (e.OldValue is DeclInfo) ((DeclInfo) e.OldValue).PropertyChanged -= data_PropertyChanged;
+                if (e.OldValue is DeclInfo) ((DeclInfo) e.OldValue).PropertyChanged -= sender2.data_PropertyChanged;
                 sender2.eKrName.MaxLength = sender2.MaxCapacity;
                 sender2.eKrNameRu.MaxLength = sender2.MaxCapacity;
                 sender2.eKrNameIn.MaxLength = sender2.MaxCapacity;
@@ -120,7 +120,7 @@ namespace Broker.StatementDT
                 sender2.RedrawBl();
                 // Subscribed after the radio buttons are set above, so their Checked events are
                 // not handled here while the control is being initialised.
-                data.PropertyChanged += data_PropertyChanged;
+                data.PropertyChanged += sender2.data_PropertyChanged;
 
                 //Переходный период
                 if (!AppData.Properties.TransitionPeriodProperty.IsTransitionPeriodDateDT2 && sender2.cbContractorIndicator.Items.Count > 2)
@@ -346,13 +346,13 @@ namespace Broker.StatementDT
         private static bool isworking = false;
 
         /// <summary>
-        /// Static handler shared by every DeclInfo this control was bound to; it always acts on
-        /// fThis, the control whose DataSource changed last. The isworking flag stops the
+        /// Each control handles the DeclInfo it is bound to. The isworking flag stops the
         /// IsOrganization branch from re-entering, because the radio button updates below raise
         /// Checked, which writes IsOrganization again.
         /// </summary>
-        private static void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void data_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            eDeclInfo fThis = this;
             if (e.PropertyName == "IsOrganization" && !isworking)
             {
                 isworking = true;
@@ -419,11 +419,11 @@ namespace Broker.StatementDT
         }
 
         /// <summary>
-        /// Uses fThis rather than this, so it always redraws the last bound instance. The branch
-        /// expander is only ever opened here, never closed.
+        /// The branch expander is only ever opened here, never closed.
         /// </summary>
         private void Redraw()
         {
+            eDeclInfo fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
                 fThis.expander1.IsExpanded = true;
             if (fThis.rbOrg.IsChecked == true)
@@ -434,6 +434,7 @@ namespace Broker.StatementDT
 
         private void RedrawRu()
         {
+            eDeclInfo fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
                 fThis.expanderRu.IsExpanded = true;
             if (fThis.DataSource.IsOrganization)
@@ -554,9 +555,9 @@ namespace Broker.StatementDT
         /// </summary>
         void linkBIN_Click(object sender, RoutedEventArgs e)
         {
-            fThis.DataSource.PropertyChanged -= data_PropertyChanged;
+            DataSource.PropertyChanged -= data_PropertyChanged;
             OpenSprav();
-            fThis.DataSource.PropertyChanged += data_PropertyChanged;
+            DataSource.PropertyChanged += data_PropertyChanged;
         }
 
         private void lBrKato_Click(object sender, RoutedEventArgs e)
@@ -1027,6 +1028,7 @@ namespace Broker.StatementDT
         /// </summary>
         private void RedrawBl()
         {
+            eDeclInfo fThis = this;
             if (!fThis.DataSource.BranchDescription.IsEmpty())
                 fThis.expanderBl.IsExpanded = true;
             if (fThis.DataSource.IsOrganization)
