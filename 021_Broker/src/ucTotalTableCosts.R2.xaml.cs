@@ -583,6 +583,11 @@ namespace Broker .R2
                     clm.FieldName = "TableCostG23";
                     clm.Width = 200;
                     break;
+                case ChargesAndDeductionsType.Gr24:
+                    clm.Name = "clmEX11";
+                    clm.FieldName = "TableCostEX11";
+                    clm.Width = 200;
+                    break;
             }
 
             return clm;
@@ -645,6 +650,9 @@ namespace Broker .R2
                     break;
                 case ChargesAndDeductionsType.Gr23:
                     s.FieldName = "TableCostG23";
+                    break;
+                case ChargesAndDeductionsType.Gr24:
+                    s.FieldName = "TableCostEX11";
                     break;
 
             }

@@ -485,7 +485,7 @@ namespace Broker
             };
             // Each charge type maps to one TableCost property of the goods rows.
             // CreateTotalSummary must use the same field names, or the totals will not line up
-            // with the columns. Types not listed get a column with no field.
+            // with the columns.
             switch (chargesAndDeductionsType)
             {
                 case ChargesAndDeductionsType.ExciseTax:
@@ -558,6 +558,11 @@ namespace Broker
                     column.FieldName = "TableCostG23";
                     column.Width = 200;
                     break;
+                case ChargesAndDeductionsType.VatUndefined:
+                    column.Name = "clmEX11";
+                    column.FieldName = "TableCostEX11";
+                    column.Width = 200;
+                    break;
             }
             return column;
         }
@@ -616,6 +621,9 @@ namespace Broker
                     break;
                 case ChargesAndDeductionsType.FinalPayment:
                     summaryColumn.FieldName = "TableCostG23";
+                    break;
+                case ChargesAndDeductionsType.VatUndefined:
+                    summaryColumn.FieldName = "TableCostEX11";
                     break;
             }
             return summaryColumn;
