@@ -349,9 +349,9 @@ namespace Broker.GTD
         {
             for (int i = 0; i < _numTOinx.Length - 1; i++)
             {
-                if (_numTOinx[i].Gnum == GoodyIndexStr)
+                if (_numTOinx[i].Index == fGoodyIndex - 1)
                 {
-                    GoodyIndexStr = _numTOinx[i+1].Gnum;
+                    GoodyIndex = _numTOinx[i+1].Index + 1;
                     break;
                 }
             }
@@ -365,9 +365,9 @@ namespace Broker.GTD
         {
             for (int i = 1; i < _numTOinx.Length; i++)
             {
-                if (_numTOinx[i].Gnum == GoodyIndexStr)
+                if (_numTOinx[i].Index == fGoodyIndex - 1)
                 {
-                    GoodyIndexStr = _numTOinx[i-1].Gnum;
+                    GoodyIndex = _numTOinx[i-1].Index + 1;
                     break;
                 }
             }

@@ -316,9 +316,9 @@ namespace Broker.KDT
             // Likewise, Prior does nothing on the first.
             for (int i = 0; i < _numTOinx.Length - 1; i++)
             {
-                if (_numTOinx[i].Gnum == GoodyIndexStr)
+                if (_numTOinx[i].Index == fGoodyIndex - 1)
                 {
-                    GoodyIndexStr = _numTOinx[i + 1].Gnum;
+                    GoodyIndex = _numTOinx[i + 1].Index + 1;
                     break;
                 }
             }
@@ -328,9 +328,9 @@ namespace Broker.KDT
         {
             for (int i = 1; i < _numTOinx.Length; i++)
             {
-                if (_numTOinx[i].Gnum == GoodyIndexStr)
+                if (_numTOinx[i].Index == fGoodyIndex - 1)
                 {
-                    GoodyIndexStr = _numTOinx[i - 1].Gnum;
+                    GoodyIndex = _numTOinx[i - 1].Index + 1;
                     break;
                 }
             }

@@ -663,12 +663,12 @@ namespace Broker.KTS
         private void bNextGoody_Click(object sender, RoutedEventArgs e)
         {            
             // The loop stops one short of the end, so on the last line the button does nothing.
-            // The lines are matched by label, not by index.
+            // The lines are matched by index, as lines outside any total share a null label.
             for (int i = 0; i < _numTOinx.Length-1; i++)
             {
-                if (_numTOinx[i].Gnum==GoodyIndexStr)
+                if (_numTOinx[i].Index==fGoodyIndex)
                 {
-                    GoodyIndexStr = _numTOinx[i+1].Gnum;
+                    GoodyIndex = _numTOinx[i+1].Index;
                     break;
                 }
             }
@@ -679,9 +679,9 @@ namespace Broker.KTS
             // Starts at 1, so on the first line the button does nothing.
             for (int i = 1; i < _numTOinx.Length; i++)
             {
-                if (_numTOinx[i].Gnum==GoodyIndexStr)
+                if (_numTOinx[i].Index==fGoodyIndex)
                 {
-                    GoodyIndexStr = _numTOinx[i-1].Gnum;
+                    GoodyIndex = _numTOinx[i-1].Index;
                     break;
                 }
             }
